@@ -1,0 +1,10 @@
+namespace Mobile.Core.Utilities
+{
+	/// <summary>
+	/// Short transient message that defaults to long length and the light theme.
+	/// </summary>
+	public interface IToast
+	{
+		void ShowToast(string message, CoreToastLength toastLength = CoreToastLength.Long, CoreToastTheme toastTheme = CoreToastTheme.Light);
+	}
+}

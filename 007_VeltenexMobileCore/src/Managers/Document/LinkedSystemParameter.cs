@@ -1,0 +1,11 @@
+using System;
+
+namespace Veltenex.Mobile.Core.Managers.Document
+{
+  public class LinkedSystemParameter
+  {
+    public Guid Doclink { get; set; }
+
+    public Guid? SystemId { get; set; }
+  }
+}

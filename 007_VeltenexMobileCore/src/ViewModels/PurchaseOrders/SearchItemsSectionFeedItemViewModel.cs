@@ -1,0 +1,17 @@
+namespace Veltenex.Mobile.Core.ViewModels.PurchaseOrders
+{
+    public class SearchItemsSectionFeedItemViewModel : SearchItemsFeedItemViewModel
+    {
+        /// <summary>
+        /// Both values are fixed once the row is built, because the setters are init-only.
+        /// </summary>
+        public SearchItemsSectionFeedItemViewModel(bool isTitle,
+            string text)
+        {
+            IsTitle = isTitle;
+            Text = text;
+        }
+        public bool IsTitle { get; init; }
+        public string Text { get; init; }
+    }
+}

@@ -1,0 +1,41 @@
+using Android.Views;
+using Android.Widget;
+using AndroidX.Core.Content;
+using AndroidX.RecyclerView.Widget;
+using Veltenex.Mobile.Core.ViewModels.Order;
+using Veltenex.Mobile.Droid.ViewHolders;
+using System;
+using System.Collections.Generic;
+
+namespace Veltenex.Mobile.Droid.Adapters
+{
+    /// <summary>
+    /// List of order detail actions, each shown with the action item holder.
+    /// </summary>
+    public class OrderDetailsActionItemsAdapter : VeltenexBaseListAdapter<ActionItemViewModel>
+    {
+        private const int ActionItemViewType = 0;
+
+        /// <summary>
+        /// Items are required; there is no null default.
+        /// </summary>
+        public OrderDetailsActionItemsAdapter(IList<ActionItemViewModel> items)
+            : base(items)
+        {
+        }
+
+        public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
+        {
+            var inflator = LayoutInflater.From(parent.Context);
+
+            // Only view type 0 is accepted, so every position must report 0.
+            if (viewType == ActionItemViewType)
+            {
+                return new ActionItemViewHolder(inflator?.Inflate(2131558546, parent, false));
+            }
+
+            // Any other view type throws an argument exception.
+            throw new ArgumentException("Unknown view type");
+        }
+    }
+}

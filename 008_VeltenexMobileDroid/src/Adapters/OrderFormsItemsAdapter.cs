@@ -1,0 +1,40 @@
+using Android.Views;
+using Android.Widget;
+using AndroidX.Core.Content;
+using AndroidX.RecyclerView.Widget;
+using Veltenex.Mobile.Core.ViewModels.Order.Forms;
+using Veltenex.Mobile.Droid.ViewHolders;
+using System;
+using System.Collections.Generic;
+
+namespace Veltenex.Mobile.Droid.Adapters
+{
+    /// <summary>
+    /// List of order forms, each row shown with the form item holder.
+    /// </summary>
+    public class OrderFormsItemsAdapter : VeltenexBaseListAdapter<OrderFormItemViewModel>
+    {
+        private const int ActionItemViewType = 0;
+
+        /// <summary>
+        /// Accepts any sequence, not only a list, and passes it to the base as given.
+        /// </summary>
+        public OrderFormsItemsAdapter(IEnumerable<OrderFormItemViewModel> items)
+            : base(items)
+        {
+        }
+
+        public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
+        {
+            var inflator = LayoutInflater.From(parent.Context);
+
+            // Only view type 0 is accepted, so every position must report 0.
+            if (viewType == ActionItemViewType)
+            {
+                return new OrderFormItemViewHolder(inflator?.Inflate(2131558551, parent, false));
+            }
+
+            throw new ArgumentException("Unknown view type");
+        }
+    }
+}

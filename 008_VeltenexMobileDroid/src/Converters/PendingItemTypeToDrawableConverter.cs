@@ -1,0 +1,44 @@
+using Android.Graphics.Drawables;
+using AndroidX.Core.Content;
+using Mobile.Core.Mvvm.Common.Bindings.Converters.Base;
+using Veltenex.Mobile.Core.ViewModels.Dashboard;
+using System;
+
+namespace Veltenex.Mobile.Droid.Converters
+{
+    /// <summary>
+    /// Resolves the drawable shown for a pending item's type, using the application context rather
+    /// than a view's context.
+    /// </summary>
+    public class PendingItemTypeToDrawableConverter : BaseBindingConverter<PendingItemType, Drawable>
+    {
+        public override Drawable Convert(PendingItemType value, object parameter)
+        {
+            // -1 marks a type with no drawable and is checked below before any lookup.
+            int selectedColor = value switch
+            {
+                PendingItemType.Priority => 2131099827,
+                PendingItemType.Open => 2131099828,
+                PendingItemType.Stale => 2131099829,
+                _ => -1,
+            };
+
+            // Lookup happens only for mapped types; any other type gets null, so the bound view
+            // must accept a null drawable.
+            if (selectedColor != -1)
+            {
+                return ContextCompat.GetDrawable(Android.App.Application.Context, selectedColor);
+            }
+            
+            return null;
+        }
+
+        /// <summary>
+        /// Binding must stay one-way; converting back always throws.
+        /// </summary>
+        public override PendingItemType ConvertBack(Drawable value, object parameter)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

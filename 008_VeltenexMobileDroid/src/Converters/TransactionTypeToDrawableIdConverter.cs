@@ -1,0 +1,30 @@
+using Mobile.Core.Mvvm.Common.Bindings.Converters.Base;
+using Veltenex.Mobile.Core.ViewModels.Order.Payment;
+using System;
+
+namespace Veltenex.Mobile.Droid.Converters
+{
+    /// <summary>
+    /// Maps a payment transaction type to a drawable resource id for binding.
+    /// </summary>
+    public class TransactionTypeToDrawableIdConverter : BaseBindingConverter<TransactionType, int>
+    {
+        public override int Convert(TransactionType value, object parameter)
+        {
+            // Only app, check and refund payments have an icon. Every other type yields -1, which
+            // the bound view must treat as "no icon".
+            return value switch
+            {
+                TransactionType.AppPayment => 2131230970,
+                TransactionType.CheckPayment => 2131230956,
+                TransactionType.RefundPayment => 2131230991,
+                _ => -1,
+            };
+        }
+
+        public override TransactionType ConvertBack(int value, object parameter)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}
