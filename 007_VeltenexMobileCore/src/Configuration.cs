@@ -24,7 +24,7 @@ namespace Veltenex.Mobile.Core
 		{
 			get
 			{
-				return "https://services.service-cloud.example/";
+				return Environment.GetEnvironmentVariable("VELTENEX_BASE_URL") ?? "https://services.service-cloud.example/";
 			}
 			set
 			{
@@ -74,7 +74,7 @@ namespace Veltenex.Mobile.Core
 				return "https://mobile2.ftnirdc.com";
 			}
 		}
-		public string FTNIBaseUrl { get; set; } = "https://mobile2.ftnirdc.com";
+		public string FTNIBaseUrl { get; set; } = Environment.GetEnvironmentVariable("VELTENEX_FTNI_URL") ?? "https://mobile2.ftnirdc.com";
 
 	}
 }

@@ -37,7 +37,7 @@ namespace Veltenex.Mobile.Core
 		public static readonly string ServiceHistoryDateFormat = @"MM/dd/yyyy";
 		public static readonly string FormsDateFormat = @"MM/dd/yyyy";
 
-		public static string CBMBaseUrl = "https://cbm-api.service-cloud.example";
+		public static string CBMBaseUrl => Environment.GetEnvironmentVariable("VELTENEX_CBM_URL") ?? "https://cbm-api.service-cloud.example";
 
 		public static readonly string PushToken = "VeltenexPushToken";
 		public static readonly string PushServerTopic = "VeltenexServerPush";
