@@ -24,8 +24,7 @@ public sealed partial class Api
 
     JsonObject OrderOf(string id) => store.Order(id) ?? throw new Fail(404, "No such order");
 
-    static (DateTime Start, DateTime End) Range(Call c) => (T(new JsonObject { ["v"] = c["startDate"] }, "v") ?? throw new Fail(400, "startDate"),
-        T(new JsonObject { ["v"] = c["endDate"] }, "v") ?? throw new Fail(400, "endDate"));
+    static (DateTime Start, DateTime End) Range(Call c) => (Time(c["startDate"]) ?? throw new Fail(400, "startDate"), Time(c["endDate"]) ?? throw new Fail(400, "endDate"));
 
     static bool In((DateTime Start, DateTime End) range, DateTime? t) => t >= range.Start && t <= range.End;
 
@@ -109,7 +108,7 @@ public sealed partial class Api
             var isQuote = S(h, "Type") == "QUO";
             var sameType = Objs(store.Orders).Where(o => (S(o["Header"], "Type") == "QUO") == isQuote);
             h["OrderNo"] = (sameType.Select(o => int.TryParse(store.OrderNo(o), out var n) ? n : 0).DefaultIfEmpty(0).Max() + 1).ToString(Inv);
-            h.Remove("Status"); h.Remove("WorkTypeDesc"); h.Remove("DeptDesc");
+            if (store.Status(S(h, "StatusId")) == null) h["StatusId"] = S(Objs(store.Lookup("OrdSts")).First(st => B(st, "IsQuote") == isQuote), "Id");
             var reference = Objs(store.Orders).FirstOrDefault(o => Same(store.OrderNo(o), S(h, "RefOrder")));
             var order = new JsonObject
             {

@@ -113,7 +113,7 @@ public sealed partial class Api
     {
         Arr(order, "Payments").Add(new JsonObject
         {
-            ["Id"] = id ?? NewId(), ["Amount"] = amount, ["ChkCcNo"] = number ?? "", ["Reference"] = reference ?? "", ["DateAdd"] = T(new JsonObject { ["d"] = date }, "d") is { } d ? Iso(d) : Now,
+            ["Id"] = id ?? NewId(), ["Amount"] = amount, ["ChkCcNo"] = number ?? "", ["Reference"] = reference ?? "", ["DateAdd"] = Time(date) is { } d ? Iso(d) : Now,
             ["AddedBy"] = by, ["PayType"] = payType, ["IsCC"] = payType == "Credit" ? "Y" : "N",
         });
         return id;

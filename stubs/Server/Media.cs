@@ -13,7 +13,7 @@ static class Media
         _ => "application/octet-stream",
     };
 
-    /// Draws "x,y" points, one a line, with "-1,-1" between strokes, scaled into a 400x200 white image.
+    // Draws "x,y" points, one a line, with "-1,-1" between strokes, scaled into a 400x200 white image.
     public static byte[] SignaturePng(string signData)
     {
         const int W = 400, H = 200, Pad = 10;
@@ -76,7 +76,7 @@ static class Media
 
     static byte[] BigEndian(int v) => [(byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v];
 
-    /// A one-page PDF with the given lines of text.
+    // A one-page PDF with the given lines of text.
     public static byte[] TextPdf(IEnumerable<string> lines)
     {
         static string Escape(string s) => new string((s ?? "").Select(ch => ch < 128 ? ch : '?').ToArray()).Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)");

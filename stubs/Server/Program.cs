@@ -19,7 +19,7 @@ namespace Veltenex.StubServer
 {
     public static class ServerHost
     {
-        /// Starts the server on 127.0.0.1:port with data seeded from dataFile (default: seed.json beside the server).
+        // Starts the server on 127.0.0.1:port with data seeded from dataFile (default: seed.json beside the server).
         public static WebApplication Start(int port, string dataFile = null)
         {
             var builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
@@ -33,7 +33,7 @@ namespace Veltenex.StubServer
         }
     }
 
-    /// One request as the handlers see it: body (JSON or form), route values, the signed-in employee and this server's base URL.
+    // One request as the handlers see it: body (JSON or form), route values, the signed-in employee and this server's base URL.
     public sealed class Call
     {
         public HttpContext Http;
@@ -59,8 +59,8 @@ namespace Veltenex.StubServer
 
     public sealed partial class Api(WebApplication app, Store store)
     {
-        /// Maps one endpoint: reads the body, checks the bearer token, runs the handler under the store's lock and writes
-        /// its result, inside the {meta, data} envelope when wrap is set.
+        // Maps one endpoint: reads the body, checks the bearer token, runs the handler under the store's lock and writes
+        // its result, inside the {meta, data} envelope when wrap is set.
         void Map(string method, string pattern, Func<Call, object> handler, Auth auth = Auth.Token, bool wrap = true)
         {
             app.MapMethods(pattern, [method], async (HttpContext ctx) =>

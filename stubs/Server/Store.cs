@@ -66,7 +66,8 @@ public sealed class Store
     public static bool B(JsonNode n, string key) => n?[key] is JsonValue v && (v.TryGetValue<bool>(out var b) ? b : Same(S(n, key), "Y") || Same(S(n, key), "true"));
     public static decimal M(JsonNode n, string key) => n?[key] is JsonValue v
         ? (v.TryGetValue<decimal>(out var d) ? d : decimal.TryParse(S(n, key), NumberStyles.Float, Inv, out d) ? d : 0) : 0;
-    public static DateTime? T(JsonNode n, string key) => DateTime.TryParse(S(n, key), Inv, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out var t) ? t : null;
+    public static DateTime? T(JsonNode n, string key) => Time(S(n, key));
+    public static DateTime? Time(string s) => DateTime.TryParse(s, Inv, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out var t) ? t : null;
     public static JsonNode Clone(JsonNode n) => n?.DeepClone();
     public static JsonObject Find(JsonArray list, string key, string value) => Objs(list).FirstOrDefault(o => Same(S(o, key), value));
     public JsonArray Lookup(string name) => Arr(Lookups, name);
@@ -83,7 +84,7 @@ public sealed class Store
         return unsigned + "." + B64(HMACSHA256.HashData(Secret, Encoding.ASCII.GetBytes(unsigned)));
     }
 
-    /// The signed-in employee of a bearer token, or null when the token is missing, forged, expired or logged out.
+    // The signed-in employee of a bearer token, or null when the token is missing, forged, expired or logged out.
     public JsonObject Authenticate(string authorization, out string tokenId)
     {
         tokenId = null;
@@ -226,7 +227,7 @@ public sealed class Store
         h["Freight"] ??= 0;
     }
 
-    /// Tax of the taxable lines, each at its own rates or else at the order's rates.
+    // Tax of the taxable lines, each at its own rates or else at the order's rates.
     public decimal Tax(JsonObject order)
     {
         var h = order["Header"];
@@ -241,8 +242,8 @@ public sealed class Store
         return Math.Round(tax, 2);
     }
 
-    /// Unit price from the price book: quantity breaks, the client's parts discount, agreement flat rates,
-    /// and templates priced from their components unless they carry their own price.
+    // Unit price from the price book: quantity breaks, the client's parts discount, agreement flat rates,
+    // and templates priced from their components unless they carry their own price.
     public decimal UnitPrice(JsonObject item, double quantity, JsonObject client)
     {
         var type = S(item, "Type");
@@ -268,7 +269,7 @@ public sealed class Store
         ["City"] = S(n, "City"), ["State"] = S(n, "State"), ["Zip"] = S(n, "Zip"),
     };
 
-    /// A worklist entry (WorkOrder): the header flattened, with the schedules and the client.
+    // A worklist entry (WorkOrder): the header flattened, with the schedules and the client.
     public JsonObject OrderSummary(JsonObject order)
     {
         var h = order["Header"];
@@ -290,7 +291,7 @@ public sealed class Store
         return summary;
     }
 
-    /// A full order (WorkOrderDetail).
+    // A full order (WorkOrderDetail).
     public JsonObject OrderDetail(JsonObject order)
     {
         var id = S(order["Header"], "Id");
