@@ -23,4 +23,10 @@ public static class ExceptionExtensions
 
         return messages.ToString();
     }
+
+    /// <summary>
+    /// Rethrows ex keeping its original stack trace.
+    /// </summary>
+    public static void CaptureAndThrow(this Exception ex)
+        => System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(ex).Throw();
 }

@@ -151,7 +151,6 @@ namespace Mobile.Core.Utilities
                 OpenFileCacheTimeout = 30,
                 AutoFlush = false,
                 OpenFileFlushTimeout = 30,
-                ConcurrentWrites = false,
             };
             config.AddTarget("file", filetarget);
             LoggingRule fileRule = new LoggingRule("*", NLog.LogLevel.Info, filetarget);

@@ -36,7 +36,7 @@ namespace Mobile.Core.SAL.Telematics
 
             // A single HttpClient is created per instance and reused for every request, so its
             // 30-second Timeout applies to all of them.
-            Client = new HttpClient(HttpClientHandlerFactory.GetHttpClientHandler(allowAutoRedirect: true))
+            Client = new HttpClient(HttpClientHandlerFactory.GetHttpClientHandler(enableCompression: true))
             {
                 Timeout = DefaultTimeOut
             };

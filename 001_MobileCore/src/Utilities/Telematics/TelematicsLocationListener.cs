@@ -146,7 +146,7 @@ namespace Mobile.Core.Utilities.Telematics
 
         public void Update(LocationPositionEvent lpe)
         {
-            if (lpe.LocationPositionEventType == TrackerLocationPositionEventType.LocationChanged)
+            if (lpe.LocationPositionEventType == LocationPositionEventType.Location)
             {
                 lock (LockPosition)
                 {

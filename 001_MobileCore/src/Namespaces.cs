@@ -1,0 +1,5 @@
+namespace Mobile.Core.Extensions { }
+namespace Mobile.Core.Exceptions { }
+namespace Mobile.Core.Utilities.Logging { }
+namespace Mobile.Core.Utilities.Storage { }
+namespace Mobile.Core.Utilities.CorePermissionService.Handlers { }

@@ -1,0 +1,99 @@
+// Stand-in for the TinyIoC container: registration, singletons, constructor injection and [Inject] property injection.
+using System.Reflection;
+
+namespace TinyIoC
+{
+    [AttributeUsage(AttributeTargets.Property)]
+    public sealed class InjectAttribute : Attribute
+    {
+    }
+
+    public sealed class RegisterOptions
+    {
+        internal Type Implementation;
+        internal bool Singleton;
+        internal object Instance;
+
+        public RegisterOptions AsSingleton()
+        {
+            Singleton = true;
+            return this;
+        }
+    }
+
+    public sealed class TinyIoCContainer
+    {
+        public static TinyIoCContainer Current { get; } = new TinyIoCContainer();
+
+        private readonly Dictionary<Type, RegisterOptions> _registrations = new Dictionary<Type, RegisterOptions>();
+
+        public static T TinyResolver<T>() where T : class => Current.Resolve<T>();
+
+        public RegisterOptions Register<TRegister>() where TRegister : class => Register(typeof(TRegister), typeof(TRegister));
+
+        public RegisterOptions Register<TRegister, TImplementation>() where TRegister : class where TImplementation : class, TRegister
+            => Register(typeof(TRegister), typeof(TImplementation));
+
+        private RegisterOptions Register(Type type, Type implementation)
+        {
+            var options = new RegisterOptions { Implementation = implementation };
+            lock (_registrations)
+                _registrations[type] = options;
+            return options;
+        }
+
+        public T Resolve<T>() where T : class => (T)Resolve(typeof(T));
+
+        /// <summary>Fills the null public [Inject] properties whose type is registered; the others stay as they are.</summary>
+        public void BuildUp(object input)
+        {
+            foreach (var property in input.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (property.CanWrite && property.IsDefined(typeof(InjectAttribute), true) && IsRegistered(property.PropertyType)
+                    && property.GetValue(input) == null)
+                    property.SetValue(input, Resolve(property.PropertyType));
+            }
+        }
+
+        private bool IsRegistered(Type type)
+        {
+            lock (_registrations)
+                return _registrations.ContainsKey(type);
+        }
+
+        private object Resolve(Type type)
+        {
+            RegisterOptions options;
+            lock (_registrations)
+                _registrations.TryGetValue(type, out options);
+            if (options == null)
+                return Construct(type);
+            if (!options.Singleton)
+                return Construct(options.Implementation);
+            lock (options)
+                return options.Instance ??= Construct(options.Implementation);
+        }
+
+        private object Construct(Type type)
+        {
+            if (type.IsAbstract || type.IsInterface || type.IsValueType || type == typeof(string))
+                throw new InvalidOperationException($"Unable to resolve type: {type.FullName}");
+            Exception failure = null;
+            foreach (var constructor in type.GetConstructors().OrderByDescending(c => c.GetParameters().Length))
+            {
+                try
+                {
+                    var arguments = constructor.GetParameters()
+                        .Select(p => p.HasDefaultValue && !IsRegistered(p.ParameterType) ? p.DefaultValue : Resolve(p.ParameterType))
+                        .ToArray();
+                    return constructor.Invoke(arguments);
+                }
+                catch (InvalidOperationException e)
+                {
+                    failure = e;
+                }
+            }
+            throw new InvalidOperationException($"Unable to resolve type: {type.FullName}", failure);
+        }
+    }
+}
