@@ -44,14 +44,21 @@ namespace TinyIoC
 
         public T Resolve<T>() where T : class => (T)Resolve(typeof(T));
 
-        /// <summary>Fills the null public [Inject] properties whose type is registered; the others stay as they are.</summary>
+        /// <summary>Fills the null public [Inject] properties whose type is registered and can be built; the others stay as they are.</summary>
         public void BuildUp(object input)
         {
             foreach (var property in input.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
-                if (property.CanWrite && property.IsDefined(typeof(InjectAttribute), true) && IsRegistered(property.PropertyType)
-                    && property.GetValue(input) == null)
+                if (!property.CanWrite || !property.IsDefined(typeof(InjectAttribute), true) || !IsRegistered(property.PropertyType)
+                    || property.GetValue(input) != null)
+                    continue;
+                try
+                {
                     property.SetValue(input, Resolve(property.PropertyType));
+                }
+                catch (InvalidOperationException)
+                {
+                }
             }
         }
 

@@ -106,4 +106,130 @@ namespace Mobile.Core.Bus
             : base(string.Format(ERROR_TEXT, messageType, reason), innerException)
         { }
     }
+
+    /// <summary>
+    /// Publish/subscribe hub: a message goes to every live subscription of its type (or a base
+    /// type) whose filter accepts it, through that subscription's proxy. Subscriptions hold their
+    /// action strongly unless asked not to; a weak one ends when the action's target is collected.
+    /// </summary>
+    public sealed class TinyMessengerHub : ITinyMessengerHub
+    {
+        private readonly List<(ITinyMessageSubscription Subscription, ITinyMessageProxy Proxy)> _Subscriptions = new();
+
+        public TinyMessageSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction) where TMessage : class, ITinyMessage
+            => Subscribe(deliveryAction, m => true, true, DefaultTinyMessageProxy.Instance);
+
+        public TinyMessageSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction, ITinyMessageProxy proxy) where TMessage : class, ITinyMessage
+            => Subscribe(deliveryAction, m => true, true, proxy);
+
+        public TinyMessageSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction, bool useStrongReferences) where TMessage : class, ITinyMessage
+            => Subscribe(deliveryAction, m => true, useStrongReferences, DefaultTinyMessageProxy.Instance);
+
+        public TinyMessageSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction, bool useStrongReferences, ITinyMessageProxy proxy) where TMessage : class, ITinyMessage
+            => Subscribe(deliveryAction, m => true, useStrongReferences, proxy);
+
+        public TinyMessageSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction, Func<TMessage, bool> messageFilter) where TMessage : class, ITinyMessage
+            => Subscribe(deliveryAction, messageFilter, true, DefaultTinyMessageProxy.Instance);
+
+        public TinyMessageSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction, Func<TMessage, bool> messageFilter, ITinyMessageProxy proxy) where TMessage : class, ITinyMessage
+            => Subscribe(deliveryAction, messageFilter, true, proxy);
+
+        public TinyMessageSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction, Func<TMessage, bool> messageFilter, bool useStrongReferences) where TMessage : class, ITinyMessage
+            => Subscribe(deliveryAction, messageFilter, useStrongReferences, DefaultTinyMessageProxy.Instance);
+
+        public TinyMessageSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction, Func<TMessage, bool> messageFilter, bool useStrongReferences, ITinyMessageProxy proxy) where TMessage : class, ITinyMessage
+        {
+            if (deliveryAction == null)
+                throw new ArgumentNullException(nameof(deliveryAction));
+            if (messageFilter == null)
+                throw new ArgumentNullException(nameof(messageFilter));
+            if (proxy == null)
+                throw new ArgumentNullException(nameof(proxy));
+
+            var token = new TinyMessageSubscriptionToken(this, typeof(TMessage));
+            lock (_Subscriptions)
+                _Subscriptions.Add((new Subscription<TMessage>(token, deliveryAction, messageFilter, useStrongReferences), proxy));
+            return token;
+        }
+
+        public void Unsubscribe<TMessage>(TinyMessageSubscriptionToken subscriptionToken) where TMessage : class, ITinyMessage
+        {
+            if (subscriptionToken == null)
+                throw new ArgumentNullException(nameof(subscriptionToken));
+
+            lock (_Subscriptions)
+                _Subscriptions.RemoveAll(s => s.Subscription.SubscriptionToken == subscriptionToken);
+        }
+
+        public void Publish<TMessage>(TMessage message) where TMessage : class, ITinyMessage
+        {
+            if (message == null)
+                throw new ArgumentNullException(nameof(message));
+
+            List<(ITinyMessageSubscription Subscription, ITinyMessageProxy Proxy)> targets;
+            lock (_Subscriptions)
+                targets = _Subscriptions.Where(s => s.Subscription.ShouldAttemptDelivery(message)).ToList();
+
+            // One failing subscriber does not keep the message from the others.
+            foreach (var target in targets)
+            {
+                try
+                {
+                    target.Proxy.Deliver(message, target.Subscription);
+                }
+                catch (Exception)
+                {
+                }
+            }
+        }
+
+        public void PublishAsync<TMessage>(TMessage message) where TMessage : class, ITinyMessage
+            => PublishAsync(message, null);
+
+        public void PublishAsync<TMessage>(TMessage message, AsyncCallback callback) where TMessage : class, ITinyMessage
+            => Task.Run(() => Publish(message)).ContinueWith(task => callback?.Invoke(task));
+
+        private sealed class Subscription<TMessage> : ITinyMessageSubscription where TMessage : class, ITinyMessage
+        {
+            private readonly Action<TMessage> _Action;
+            private readonly WeakReference _Target;
+            private readonly MethodInfo _Method;
+            private readonly Func<TMessage, bool> _Filter;
+
+            public TinyMessageSubscriptionToken SubscriptionToken { get; }
+
+            public Subscription(TinyMessageSubscriptionToken token, Action<TMessage> action, Func<TMessage, bool> filter, bool strong)
+            {
+                SubscriptionToken = token;
+                _Filter = filter;
+                if (strong || action.Target == null)
+                    _Action = action;
+                else
+                {
+                    _Target = new WeakReference(action.Target);
+                    _Method = action.Method;
+                }
+            }
+
+            private Action<TMessage> Action
+            {
+                get
+                {
+                    if (_Action != null)
+                        return _Action;
+                    var target = _Target.Target;
+                    return target == null ? null : (Action<TMessage>)_Method.CreateDelegate(typeof(Action<TMessage>), target);
+                }
+            }
+
+            public bool ShouldAttemptDelivery(ITinyMessage message)
+                => message is TMessage typed && Action != null && _Filter(typed);
+
+            public void Deliver(ITinyMessage message)
+            {
+                if (message is TMessage typed)
+                    Action?.Invoke(typed);
+            }
+        }
+    }
 }

@@ -44,6 +44,9 @@ public static class ObjectEtensions
         });
     }
 
+    public static void RunAsync(this Task task, Action onSuccess, Action onFailed, Action onException)
+        => task.RunAsync(null, onSuccess, onFailed, onException);
+
     /// <summary>
     /// This only stops waiting; the wrapped task is not cancelled.
     /// </summary>

@@ -9,6 +9,10 @@ namespace Mobile.Core.Utilities
         Pdf = 1,
         Image = 2,
         Video = 3,
-        Text = 4
+        Text = 4,
+        Audio = 5,
+        Jpeg = 6,
+        Png = 7,
+        Heic = 8
     }
 }

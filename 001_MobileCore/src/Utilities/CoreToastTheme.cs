@@ -6,6 +6,9 @@ namespace Mobile.Core.Utilities
     public enum CoreToastTheme
     {
         Light = 0,
-        Dark = 1
+        Dark = 1,
+        Success = 2,
+        InAppText = 3,
+        Error = 4
     }
 }

@@ -9,6 +9,7 @@ namespace Mobile.Core.Utilities
         Positive = 1,
         Negative = 2,
         Neutral = 3,
-        Destructive = 4
+        Destructive = 4,
+        Ok = Positive
     }
 }

@@ -25,7 +25,7 @@ public interface IDialog
 
     void WithOkCancelButtons(string title, string message, Func<Task> okAction, Func<Task> cancelAction, string okButtonText = "OK", string cancelButtonText = "Cancel");
 
-    void WithDestructiveAction(string title, string message, Func<Task> primaryAction, Func<Task> cancelAction, string primaryActionText, string cancelButtonText = "Cancel");
+    void WithDestructiveAction(string title, string message, Func<Task> rightActionOnTap, Func<Task> leftActionOnTap, string rightButtonText, string leftButtonText = "Cancel");
 
     /// <summary>
     /// The actions and actionTexts arrays are paired by index, so both must have the same length.

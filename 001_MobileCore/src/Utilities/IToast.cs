@@ -5,6 +5,6 @@ namespace Mobile.Core.Utilities
 	/// </summary>
 	public interface IToast
 	{
-		void ShowToast(string message, CoreToastLength toastLength = CoreToastLength.Long, CoreToastTheme toastTheme = CoreToastTheme.Light);
+		void ShowToast(string message, CoreToastLength duration = CoreToastLength.Long, CoreToastTheme toastTheme = CoreToastTheme.Light);
 	}
 }

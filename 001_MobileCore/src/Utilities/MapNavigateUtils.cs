@@ -15,13 +15,15 @@ namespace Mobile.Core.Utilities
             OpenInMap
         }
 
-        public static async Task<bool> NavigateTo(double? lat, double? lng, string address = null)
+        public static async Task<bool> NavigateTo(double? lat = null, double? lng = null, string address = null)
         {
             return await TriggerMapOperation(MapOperation.NavigateTo, lat, lng, address);
         }
 
+        public static Task<bool> NavigateTo(string addressString) => NavigateTo(null, null, addressString);
 
-        public static async Task<bool> OpenInMap(double? lat, double? lng, string address = null)
+
+        public static async Task<bool> OpenInMap(double? lat = null, double? lng = null, string address = null)
         {
             return await TriggerMapOperation(MapOperation.OpenInMap, lat, lng, address);
         }

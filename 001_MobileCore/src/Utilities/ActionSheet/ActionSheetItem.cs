@@ -97,11 +97,11 @@ namespace Mobile.Core.Utilities.ActionSheet
             return attributes.Length > 0 ? (T)attributes[0] : null;
         }
 
-        public static ActionSheetItem<TEnum> GetActionSheetItem<TEnum>(this TEnum @enum, string title) where TEnum : Enum
+        public static ActionSheetItem<TEnum> GetActionSheetItem<TEnum>(TEnum @enum, string title) where TEnum : Enum
         {
             return new ActionSheetItem<TEnum>(title, @enum, @enum.GetIconName(), null);
         }
-        public static ActionSheetItem<TEnum> GetActionSheetItem<TEnum>(this TEnum @enum, string title, ActionSheetItemAccessory accessory) where TEnum : Enum
+        public static ActionSheetItem<TEnum> GetActionSheetItem<TEnum>(TEnum @enum, string title, ActionSheetItemAccessory accessory) where TEnum : Enum
         {
             return new ActionSheetItem<TEnum>(title, @enum, @enum.GetIconName(), accessory);
         }

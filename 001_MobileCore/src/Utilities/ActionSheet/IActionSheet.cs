@@ -8,7 +8,7 @@ namespace Mobile.Core.Utilities.ActionSheet;
 /// </summary>
 public interface IActionSheet
 {
-    Task<OptionalResult<TAction>> ShowActionSheetAsync<TAction>(string title, params ActionSheetItem<TAction>[] actionItems);
+    Task<OptionalResult<TAction>> ShowActionSheetAsync<TAction>(string title = null, params ActionSheetItem<TAction>[] items);
 
     Task<OptionalResult<TAction>> ShowAlertSheetAsync<TAction>(string message, params AlertSheetButtonItems<TAction>[] alertButtonItems);
 
