@@ -27,6 +27,9 @@ namespace TinyIoC
 
         private readonly Dictionary<Type, RegisterOptions> _registrations = new Dictionary<Type, RegisterOptions>();
 
+        [ThreadStatic]
+        private static HashSet<Type> _constructing;
+
         public static T TinyResolver<T>() where T : class => Current.Resolve<T>();
 
         public RegisterOptions Register<TRegister>() where TRegister : class => Register(typeof(TRegister), typeof(TRegister));
@@ -85,6 +88,21 @@ namespace TinyIoC
         {
             if (type.IsAbstract || type.IsInterface || type.IsValueType || type == typeof(string))
                 throw new InvalidOperationException($"Unable to resolve type: {type.FullName}");
+            _constructing ??= new HashSet<Type>();
+            if (!_constructing.Add(type))
+                throw new InvalidOperationException($"Circular dependency on type: {type.FullName}");
+            try
+            {
+                return ConstructWithConstructor(type);
+            }
+            finally
+            {
+                _constructing.Remove(type);
+            }
+        }
+
+        private object ConstructWithConstructor(Type type)
+        {
             Exception failure = null;
             foreach (var constructor in type.GetConstructors().OrderByDescending(c => c.GetParameters().Length))
             {
