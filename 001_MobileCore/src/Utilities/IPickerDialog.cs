@@ -8,6 +8,6 @@ namespace Mobile.Core.Utilities;
 /// </summary>
 public interface IPickerDialog
 {
-    Task<OptionalResult<DateTime>> DatePickerAsync(DateTime selectedDate, DateTime? minimumDate = null, DateTime? maximumDate = null);
+    Task<OptionalResult<DateTime>> DatePickerAsync(DateTime selectedDate, DateTime? minDate = null, DateTime? maxDate = null);
     Task<OptionalResult<DateTime>> TimePickerAsync(DateTime selectedTime);
 }

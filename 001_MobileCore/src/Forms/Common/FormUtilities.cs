@@ -1,9 +1,9 @@
 using Mobile.Core.Forms.Common;
-using Mobile.Core.Forms.Common.PDFBase;
+using static Mobile.Core.Forms.Common.PDFBase;
 using Mobile.Core.Utilities;
 using NaturalSort.Extension;
 
-namespace Veltenex.Mobile.Core.Managers.Form;
+namespace Mobile.Core.Forms.Common;
 
 public static class FormUtilities
 {
