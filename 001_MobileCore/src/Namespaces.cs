@@ -1,3 +1,4 @@
+// Namespaces that files of this project import but that hold no type (nothing is used from them).
 namespace Mobile.Core.Extensions { }
 namespace Mobile.Core.Exceptions { }
 namespace Mobile.Core.Utilities.Logging { }

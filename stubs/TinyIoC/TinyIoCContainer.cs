@@ -37,6 +37,13 @@ namespace TinyIoC
         public RegisterOptions Register<TRegister, TImplementation>() where TRegister : class where TImplementation : class, TRegister
             => Register(typeof(TRegister), typeof(TImplementation));
 
+        public RegisterOptions Register<TRegister>(TRegister instance) where TRegister : class
+        {
+            var options = Register(typeof(TRegister), instance.GetType()).AsSingleton();
+            options.Instance = instance;
+            return options;
+        }
+
         private RegisterOptions Register(Type type, Type implementation)
         {
             var options = new RegisterOptions { Implementation = implementation };
