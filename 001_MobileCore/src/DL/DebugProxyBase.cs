@@ -3,10 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
-using Mobile.Core.Exceptions;
 using System.Diagnostics.CodeAnalysis;
 using Mobile.Core.Utilities;
-using Mobile.Core.Extensions;
 using Mobile.Core.SAL;
 
 namespace Mobile.Core.DL

@@ -1,6 +1,3 @@
-using Mobile.Core.Utilities.CorePermissionService.Handlers;
-using Mobile.Core.Utilities.Logging;
-using Mobile.Core.Utilities.Storage;
 using Microsoft.Maui.ApplicationModel;
 using TinyIoC;
 using System;

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Threading;
 using System.Threading.Tasks;
-using Mobile.Core.Extensions;
 
 namespace Mobile.Core.Utilities.Telematics
 {
