@@ -54,17 +54,18 @@ namespace TinyIoC
 
         public T Resolve<T>() where T : class => (T)Resolve(typeof(T));
 
-        /// <summary>Fills the null public [Inject] properties whose type is registered and can be built; the others stay as they are.</summary>
+        /// <summary>Fills the null public [Inject] properties (static ones too) that can be built; an interface or abstract type without registration stays null.</summary>
         public void BuildUp(object input)
         {
-            foreach (var property in input.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            foreach (var property in input.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static))
             {
-                if (!property.CanWrite || !property.IsDefined(typeof(InjectAttribute), true) || !IsRegistered(property.PropertyType)
-                    || property.GetValue(input) != null)
+                var target = property.GetMethod.IsStatic ? null : input;
+                if (!property.CanWrite || !property.IsDefined(typeof(InjectAttribute), true) || property.GetValue(target) != null
+                    || (!IsRegistered(property.PropertyType) && (property.PropertyType.IsInterface || property.PropertyType.IsAbstract)))
                     continue;
                 try
                 {
-                    property.SetValue(input, Resolve(property.PropertyType));
+                    property.SetValue(target, Resolve(property.PropertyType));
                 }
                 catch (InvalidOperationException)
                 {
