@@ -265,6 +265,8 @@ namespace Veltenex.Mobile.Core.Managers.Document
       });
     }
 
+    public Task CleanupAfterCancelledUpload() => Task.Run(FilesystemManager.ClearTempDirectory);
+
     #endregion
     
     private async Task DownloadDocument(Guid orderId, Veltenex.Mobile.Core.Entities.Document document, CancellationToken cancellationToken)

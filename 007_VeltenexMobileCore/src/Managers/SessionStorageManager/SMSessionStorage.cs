@@ -101,6 +101,11 @@ public class SmSessionStorage : SMBaseManager, ISmSessionStorage
     #region Public Methods
 
     /// <summary>
+    /// A maximum of 0 (the default, or Reset) means the work list is not capped.
+    /// </summary>
+    public (bool isDisplayMaxSchedules, int value) GetDisplayMaxSchedulesRule() => (DisplayMaxSchedules > 0, DisplayMaxSchedules);
+
+    /// <summary>
     /// Parse the employee's information to extract feature access flags and save to session storage (see constants).
     /// Should be called after sign-in (user info is downloaded for the first time)
     /// </summary>

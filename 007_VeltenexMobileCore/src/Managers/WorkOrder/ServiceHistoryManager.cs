@@ -232,7 +232,7 @@ namespace Veltenex.Mobile.Core.Managers.WorkOrder
                 }
 
                 cancellationToken.ThrowIfCancellationRequested();
-                var serviceHistoryRecordPage = await Proxy.LoadServiceHistoryPage(clientId);
+                var serviceHistoryRecordPage = await Proxy.LoadServiceHistoryPage(clientId, 0);
 
                 cancellationToken.ThrowIfCancellationRequested();
                 await TrySaveInitialPage(clientId, serviceHistoryRecordPage, cancellationToken);

@@ -1,7 +1,7 @@
 using Mobile.Core.Mvvm.Common.Commands;
 using Veltenex.Mobile.Core.Resources;
 using Veltenex.Mobile.Core.Services;
-using Veltenex.Mobile.Core.Services.RadioButtonDialog;
+using Mobile.Core.Utilities.RadioButtonDialog;
 using TinyIoC;
 
 namespace Veltenex.Mobile.Core.ViewModels.Abstract;

@@ -281,10 +281,10 @@ namespace Veltenex.Mobile.Core.ViewModels.Appointment
                 var statusList = SelectableStatuses.Select(x => x.Status).ToArray();
                 var result = await RadioButtonDialog.ShowRadioButtonDialog(
                     title: AppStrings.ChangeStatus,
-                    okText: AppStrings.OkButtonTitle,
-                    cancelText: AppStrings.CancelButtonTitle,
-                    preselectedIndex: SelectedStatusIndex,
-                    showCustomAgreementContent: false,
+                    AppStrings.OkButtonTitle,
+                    AppStrings.CancelButtonTitle,
+                    SelectedStatusIndex,
+                    false,
                     statusList
                     );
 

@@ -27,7 +27,7 @@ public class SearchItemsForPurchaseOrderViewModel : SMBaseFeedViewModel<SearchIt
     public IItemsManager ItemsManager { get; set; }
 
     [Inject]
-    public Services.RadioButtonDialog.IRadioButtonDialog RadioButtonDialog { get; set; }
+    public global::Mobile.Core.Utilities.RadioButtonDialog.IRadioButtonDialog RadioButtonDialog { get; set; }
 
     [Inject]
     public RunWithConnectivityVeltenex RunWithConnectivity { get; set; }
@@ -292,7 +292,7 @@ public class SearchItemsForPurchaseOrderViewModel : SMBaseFeedViewModel<SearchIt
             AppStrings.OkButtonTitle,
             AppStrings.CancelButtonTitle,
             selectedIndex,
-            showEmptyTitle: false,
+            false,
             list.ToArray());
 
         return result.TryGetValue(out int newIndex) ? newIndex : selectedIndex;

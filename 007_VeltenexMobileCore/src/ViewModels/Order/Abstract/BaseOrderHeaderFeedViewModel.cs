@@ -12,7 +12,7 @@ using Veltenex.Mobile.Core.Resources;
 using Veltenex.Mobile.Core.Services;
 using Veltenex.Mobile.Core.Services.ActionSheet.Enums;
 using Veltenex.Mobile.Core.Services.Permissions;
-using Veltenex.Mobile.Core.Services.RadioButtonDialog;
+using Mobile.Core.Utilities.RadioButtonDialog;
 using Veltenex.Mobile.Core.ViewModels.Abstract;
 using Veltenex.Mobile.Core.ViewModels.Navigation;
 using Veltenex.Mobile.Core.ViewModels.ServiceHistory;

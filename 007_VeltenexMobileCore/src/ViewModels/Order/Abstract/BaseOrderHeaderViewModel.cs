@@ -21,7 +21,7 @@ using Veltenex.Mobile.Core.Services;
 using Veltenex.Mobile.Core.Services.ActionSheet;
 using Veltenex.Mobile.Core.Services.ActionSheet.Enums;
 using Veltenex.Mobile.Core.Services.Permissions;
-using Veltenex.Mobile.Core.Services.RadioButtonDialog;
+using Mobile.Core.Utilities.RadioButtonDialog;
 using Veltenex.Mobile.Core.ViewModels.Abstract;
 using Veltenex.Mobile.Core.ViewModels.Navigation;
 using Veltenex.Mobile.Core.ViewModels.ServiceHistory;
@@ -320,11 +320,11 @@ namespace Veltenex.Mobile.Core.ViewModels.Order.Abstract
             // The preselected index is -1 when the current status is not among the selectable
             // ones.
             var selectedDialogIndex = await RadioButtonDialog.ShowRadioButtonDialog(title: AppStrings.ChangeStatus,
-                                                                                    positiveButtonTitle: AppStrings.OkButtonTitle,
-                                                                                    negativeButtonTitle: AppStrings.CancelButtonTitle,
-                                                                                    selectedRadioIndex: currentOrderStatusIndex,
-                                                                                    clickOutToCancelDialog: false,
-                                                                                    buttonTextList: Statuses.Select(s => s.Status).ToArray());
+                                                                                    AppStrings.OkButtonTitle,
+                                                                                    AppStrings.CancelButtonTitle,
+                                                                                    currentOrderStatusIndex,
+                                                                                    false,
+                                                                                    Statuses.Select(s => s.Status).ToArray());
 
             // No value means the dialog was cancelled.
             if (!selectedDialogIndex.TryGetValue(out var selectedIndex))

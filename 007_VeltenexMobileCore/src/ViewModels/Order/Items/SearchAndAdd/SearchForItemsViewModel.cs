@@ -12,7 +12,7 @@ using Veltenex.Mobile.Core.Managers.Items;
 using Veltenex.Mobile.Core.Managers.WorkOrder;
 using Veltenex.Mobile.Core.Resources;
 using Veltenex.Mobile.Core.Services.ActionSheet;
-using Veltenex.Mobile.Core.Services.RadioButtonDialog;
+using Mobile.Core.Utilities.RadioButtonDialog;
 using Veltenex.Mobile.Core.ViewModels.Abstract;
 using Veltenex.Mobile.Core.ViewModels.Common;
 using Veltenex.Mobile.Core.ViewModels.Navigation;

@@ -1,0 +1,7 @@
+namespace Veltenex.Mobile.Core.Managers.Language;
+
+public interface ILanguageManager
+{
+    string CurrentLanguage { get; }
+    void SetLocale();
+}
