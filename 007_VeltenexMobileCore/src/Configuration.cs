@@ -60,6 +60,10 @@ namespace Veltenex.Mobile.Core
 				return "YOUR_PSPDFKIT_ANDROID_LICENSE_KEY";
 			}
 		}
+		public string MapsApiKey => "YOUR_GOOGLE_MAPS_API_KEY";
+		public string StreetViewApiKey => "YOUR_GOOGLE_STREET_VIEW_API_KEY";
+		public string GoogleMapApiKeyAndroid => "YOUR_GOOGLE_MAPS_ANDROID_API_KEY";
+		public string GoogleMapApiKeyiOS => "YOUR_GOOGLE_MAPS_IOS_API_KEY";
 		public string FTNITestUrl
 		{
 			get

@@ -193,7 +193,7 @@ public static class FormUtilities
             }
             catch (FormatException)
             {
-                standardDate = Constants.StandardFormDateFormat;
+                standardDate = global::Mobile.Core.Forms.Common.Constants.StandardFormDateFormat;
             }
             
             return standardDate;

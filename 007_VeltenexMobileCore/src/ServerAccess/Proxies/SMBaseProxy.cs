@@ -97,7 +97,7 @@ namespace Veltenex.Mobile.Core.ServerAccess.Proxies
         /// <summary>
         /// This is the low level method that is used to queue generic DELETE requests
         /// </summary>
-        protected async Task QueueDeleteRequest(string endpoint, object body)
+        protected async Task QueueDeleteRequest(string endpoint, object body = null)
         {
             var req = BuildRequest(BuildRequestUri(endpoint), body, System.Net.Http.HttpMethod.Delete);
             await PersistentClient.QueueRequestAsync(req);

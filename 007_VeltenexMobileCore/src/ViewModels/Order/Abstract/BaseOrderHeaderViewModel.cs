@@ -186,7 +186,7 @@ namespace Veltenex.Mobile.Core.ViewModels.Order.Abstract
                 {
                     SwitchLoadingState(false);
                 }
-            }, errorMessage: null);
+            });
         }
 
         public override async Task InitializeAsync()

@@ -405,7 +405,7 @@ public class OrderSummaryViewModel : BaseOrderHeaderViewModel
         var actionType = obj.OrderActionType;
         
         ChildNavigationEvent?.Invoke(this, new NavigationArgs(
-            param: Param,
+            Param,
             ActionToRoute(actionType)));
     }
 

@@ -215,7 +215,7 @@ public abstract class BaseOrderItemDetailEditViewModel : SMBasePageViewModel
 		}
 	}
 
-	protected async Task InitSystems(Guid? selectedSystemId)
+	protected async Task InitSystems(Guid? selectedSystemId = null)
 	{
 		Systems = await GetSystems();
 
@@ -246,7 +246,7 @@ public abstract class BaseOrderItemDetailEditViewModel : SMBasePageViewModel
 		return string.IsNullOrWhiteSpace(title) ? number : $"{number} - {title}";
 	}
 
-	protected async Task InitJobs(Guid? selectedJobId)
+	protected async Task InitJobs(Guid? selectedJobId = null)
 	{
 		var shouldShowSelectedJob = CurrentOrder?.JobId is not null && CurrentOrder?.JobNumber is not null;
 		JobId = CurrentOrder?.JobId;

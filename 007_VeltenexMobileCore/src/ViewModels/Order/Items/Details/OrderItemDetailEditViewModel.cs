@@ -211,7 +211,7 @@ namespace Veltenex.Mobile.Core.ViewModels.Order.Items.Details
             ViewLinkedPoCommand.NotifyCanExecuteChanged();
         }
 
-        protected async Task InitWarehouses(string selectedWhId)
+        protected async Task InitWarehouses(string selectedWhId = null)
         {
             Warehouses = (await ItemsManager.GetWarehousesAsync()).ToArray();
 

@@ -1,0 +1,8 @@
+namespace Veltenex.Mobile.Core.Services.ActionSheet.Enums;
+
+public enum OrderDocumentActionType
+{
+    Edit,
+    Delete,
+    Download
+}

@@ -1,0 +1,10 @@
+namespace Veltenex.Mobile.Core.Services.ActionSheet.Enums;
+
+/// <summary>
+/// The sheet offers Delete and the forms screen handles DeleteForm: both name the same value.
+/// </summary>
+public enum OrderFormsActionType
+{
+    Delete,
+    DeleteForm = Delete
+}

@@ -1,0 +1,6 @@
+namespace Veltenex.Mobile.Core.Services.ActionSheet.Enums;
+
+public enum OrderTransactionActionType
+{
+    Delete
+}

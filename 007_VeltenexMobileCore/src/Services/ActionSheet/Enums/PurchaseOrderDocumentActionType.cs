@@ -1,0 +1,7 @@
+namespace Veltenex.Mobile.Core.Services.ActionSheet.Enums;
+
+public enum PurchaseOrderDocumentActionType
+{
+    TakePhoto,
+    PickFromGallery
+}
