@@ -6,19 +6,15 @@ using System.Threading.Tasks;
 namespace Mobile.Core.Utilities
 {
     /// <summary>
-    /// Keeps each order's documents in Documents/{orderId}/ and working copies in Temp/, both under
-    /// the platform folders of IPathUtility.
+    /// Order documents live in Documents/{orderId}/{fileName}; files being edited in Temp.
     /// </summary>
     public class CoreDocumentFilesystemManager : ICoreDocumentFilesystemManager
     {
-        private const int DocumentsKeptDays = 30;
+        private const int DaysToKeepDocuments = 30;
 
         private readonly IPathUtility PathUtility;
 
-        public CoreDocumentFilesystemManager(IPathUtility pathUtility)
-        {
-            PathUtility = pathUtility;
-        }
+        public CoreDocumentFilesystemManager(IPathUtility pathUtility) => PathUtility = pathUtility;
 
         private string DocumentsDirectory => PathUtility.GetPath(DocumentPaths.Documents);
 
@@ -26,12 +22,17 @@ namespace Mobile.Core.Utilities
 
         public bool CheckIfDocumentExist(Guid orderId, string fileName) => File.Exists(GetFileFullPath(orderId, fileName));
 
-        public string GetFileFullPath(Guid orderId, string fileName) => Path.Combine(DocumentsDirectory, orderId.ToString(), fileName);
+        public string GetFileFullPath(Guid orderId, string fileName)
+        {
+            var directory = Path.Combine(DocumentsDirectory, orderId.ToString());
+            Directory.CreateDirectory(directory);
+            return Path.Combine(directory, fileName);
+        }
 
-        public void SaveDocument(byte[] data, Guid orderId, string fileName) => Write(GetFileFullPath(orderId, fileName), data);
+        public void SaveDocument(byte[] data, Guid orderId, string fileName) => File.WriteAllBytes(GetFileFullPath(orderId, fileName), data);
 
         /// <summary>
-        /// Null when the file does not exist; videos are told by the file's MIME type.
+        /// Null when the file does not exist.
         /// </summary>
         public CoreFileValidationData GetFileValidationData(string fileLocalPath)
         {
@@ -41,14 +42,14 @@ namespace Mobile.Core.Utilities
             return new CoreFileValidationData
             {
                 FileSizeBytes = new FileInfo(fileLocalPath).Length,
-                IsVideo = MimeTypes.GetMimeType(fileLocalPath).StartsWith("video/", StringComparison.OrdinalIgnoreCase)
+                IsVideo = Path.GetExtension(fileLocalPath).GetFileDocumentTypeByExtension(out _) == CoreMediaDocumentType.Video
             };
         }
 
         public void ClearTempDirectory()
         {
-            if (Directory.Exists(TempDirectory))
-                Directory.Delete(TempDirectory, true);
+            foreach (var file in Directory.GetFiles(TempDirectory))
+                File.Delete(file);
         }
 
         public Task<string> CopyFileToTempLocationPreserveExtension(string newName, CoreFileResult file)
@@ -57,23 +58,23 @@ namespace Mobile.Core.Utilities
         public string CopyFileToTempLocationPreserveExtension(string fileName, byte[] data, string newName = null)
         {
             var path = Path.Combine(TempDirectory, (newName ?? Path.GetFileNameWithoutExtension(fileName)) + Path.GetExtension(fileName));
-            Write(path, data);
+            File.WriteAllBytes(path, data);
             return path;
         }
 
         public async Task<string> CopyFileToNewDirLocationPreserveExtension(string newDir, string newName, CoreFileResult file)
         {
-            var path = Path.Combine(newDir, newName + Path.GetExtension(file.FileName));
             Directory.CreateDirectory(newDir);
+            var path = Path.Combine(newDir, newName + Path.GetExtension(file.FileName));
             using (var source = await file.OpenReadAsync())
             using (var target = File.Create(path))
-            {
                 await source.CopyToAsync(target);
-            }
-
             return path;
         }
 
+        /// <summary>
+        /// A document that was never downloaded has no local file to rename.
+        /// </summary>
         public void RenameExistingDocument(Guid orderId, string oldName, string newName)
         {
             var oldPath = GetFileFullPath(orderId, oldName);
@@ -84,7 +85,6 @@ namespace Mobile.Core.Utilities
         public string SaveNewFileToOrderDocuments(Guid orderId, string fileLocalPath, string name)
         {
             var path = GetFileFullPath(orderId, name);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.Copy(fileLocalPath, path, true);
             return path;
         }
@@ -94,35 +94,23 @@ namespace Mobile.Core.Utilities
         public byte[] ReadFileAsData(string localFilePath) => File.ReadAllBytes(localFilePath);
 
         /// <summary>
-        /// Deletes downloaded documents not written for DocumentsKeptDays days.
+        /// Removes the folders of orders whose documents were not touched for DaysToKeepDocuments days.
         /// </summary>
         public Task CleanUpOldDocumentsAsync() => Task.Run(() =>
         {
-            if (!Directory.Exists(DocumentsDirectory))
-                return;
-
-            var limit = DateTime.UtcNow.AddDays(-DocumentsKeptDays);
-            foreach (var file in Directory.GetFiles(DocumentsDirectory, "*", SearchOption.AllDirectories).Where(f => File.GetLastWriteTimeUtc(f) < limit))
-                File.Delete(file);
+            var limit = DateTime.UtcNow.AddDays(-DaysToKeepDocuments);
+            foreach (var directory in Directory.GetDirectories(DocumentsDirectory).Where(d => Directory.GetLastWriteTimeUtc(d) < limit))
+                Directory.Delete(directory, true);
         });
 
         /// <summary>
-        /// A name already taken gets " (n)" before its extension.
+        /// A new name without an extension keeps the old file's extension.
         /// </summary>
         public string RenameFileAndGetNewName(Guid attachID, string oldFileName, string newFileName)
         {
-            var name = newFileName;
-            for (var n = 1; !name.Equals(oldFileName, StringComparison.OrdinalIgnoreCase) && CheckIfDocumentExist(attachID, name); n++)
-                name = $"{Path.GetFileNameWithoutExtension(newFileName)} ({n}){Path.GetExtension(newFileName)}";
-
+            var name = Path.HasExtension(newFileName) ? newFileName : newFileName + Path.GetExtension(oldFileName);
             RenameExistingDocument(attachID, oldFileName, name);
             return name;
-        }
-
-        private static void Write(string path, byte[] data)
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllBytes(path, data);
         }
     }
 }
