@@ -11,7 +11,7 @@ namespace Mobile.Core.Mvvm.Common.Bindings.Base;
 /// <typeparam name="TOwningTarget"></typeparam>
 /// <typeparam name="TSource"></typeparam>
 public abstract class BaseBindingDescriptionSet<TOwningTarget, TSource>
-    : IDisposable
+    : IDisposable, IBindingDescriptionSet<TSource>
     where TOwningTarget : class, IBindingContextOwner
 {
     /// <summary>
