@@ -565,7 +565,10 @@ namespace Mobile.Core.CheckScanner.Common.FTNI
             WrongCredentials,
             NoCheckNumber,
             Duplicate,
-            Timeout
+            Timeout,
+            InitialCredentialsAreNotCorrect,
+            CheckFrontCaptureFailed,
+            TakingPictureTimeOut
         }
     }
 }

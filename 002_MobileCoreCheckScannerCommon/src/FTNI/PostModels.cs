@@ -80,6 +80,11 @@ namespace Mobile.Core.CheckScanner.Common.FTNI
         /// <summary>
         /// Used for bad credentials; no photos are deleted.
         /// </summary>
-        CloseScanner
+        CloseScanner,
+        Ok,
+        RestartCapture,
+        RestartSession,
+        RetakeFront,
+        RetakeBack
     }
 }
