@@ -1,0 +1,19 @@
+namespace Veltenex.Mobile.Core.Entities;
+
+public class DocumentType : VeltenexBusinessEntityBase
+{
+    public string Type { get; set; }
+    public string DocDesc { get; set; }
+    public string FileNamePrefix { get; set; }
+    public string SubFolder { get; set; }
+
+    /// <summary>
+    /// "Y" for a document type of quotes, anything else for one of orders.
+    /// </summary>
+    public string Quote { get; set; }
+
+    public bool GetIsQuote()
+    {
+        return Quote == "Y";
+    }
+}

@@ -1,0 +1,7 @@
+namespace Veltenex.Mobile.Core.Entities;
+
+public enum FeatureAccessLevel
+{
+    NoAccess = 0,
+    FullAccess = 1
+}

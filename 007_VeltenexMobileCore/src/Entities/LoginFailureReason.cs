@@ -1,0 +1,7 @@
+namespace Veltenex.Mobile.Core.Entities;
+
+public enum LoginFailureReason
+{
+    InitialRequestFailure,
+    LookupDownloadError
+}

@@ -1,0 +1,18 @@
+namespace Veltenex.Mobile.Core.Entities.MobileModels;
+
+/// <summary>
+/// Card network of a stored card. The Android layer names three of them differently; those names
+/// are aliases of the same values.
+/// </summary>
+public enum CreditCardType
+{
+    Unknown,
+    Visa,
+    MC,
+    Amex,
+    Discover,
+    Other,
+    Undefined = Unknown,
+    MasterCard = MC,
+    AmericanExpress = Amex
+}

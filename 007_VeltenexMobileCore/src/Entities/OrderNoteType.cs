@@ -1,0 +1,5 @@
+namespace Veltenex.Mobile.Core.Entities;
+
+public class OrderNoteType : LookUp
+{
+}

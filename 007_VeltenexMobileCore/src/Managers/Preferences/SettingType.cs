@@ -1,0 +1,6 @@
+namespace Veltenex.Mobile.Core.Managers.Preferences;
+
+public enum SettingType
+{
+    HomeViewLayout
+}

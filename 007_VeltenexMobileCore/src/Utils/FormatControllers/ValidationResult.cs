@@ -1,0 +1,14 @@
+namespace Veltenex.Mobile.Core.Utils.FormatControllers;
+
+/// <summary>
+/// Empty: nothing typed. AllowInputNoNumber: may be kept but is no number yet (a lone sign or
+/// separator). AllowInputZero: a number equal to zero. Valid: a non-zero number. Invalid: reject.
+/// </summary>
+public enum ValidationResult
+{
+    Empty,
+    Invalid,
+    AllowInputNoNumber,
+    AllowInputZero,
+    Valid
+}

@@ -1,0 +1,17 @@
+namespace Veltenex.Mobile.Core.ViewModels.Order;
+
+/// <summary>
+/// Opens an order or quote: a historical one is read-only, a linked quote is shown from its order.
+/// </summary>
+public class OrderNavigationParameter
+{
+    public OrderNavigationParameter(Guid orderId, bool isHistorical = false)
+    {
+        OrderId = orderId;
+        IsHistorical = isHistorical;
+    }
+
+    public Guid OrderId { get; }
+    public bool IsHistorical { get; }
+    public bool IsLinkedQuote { get; set; }
+}

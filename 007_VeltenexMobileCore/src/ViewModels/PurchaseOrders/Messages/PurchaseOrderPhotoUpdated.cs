@@ -1,0 +1,17 @@
+using Mobile.Core.Bus;
+
+namespace Veltenex.Mobile.Core.ViewModels.PurchaseOrders.Messages;
+
+/// <summary>
+/// The purchase order photo changed; a null path means it was removed.
+/// </summary>
+public class PurchaseOrderPhotoUpdated : TinyMessageBase
+{
+    public PurchaseOrderPhotoUpdated(string newLocalFilePath, object sender)
+        : base(sender)
+    {
+        NewLocalFilePath = newLocalFilePath;
+    }
+
+    public string NewLocalFilePath { get; }
+}
