@@ -25,7 +25,7 @@ public class Address
         var address23 = string.Join(" ", new[] { Address1?.Trim(), Address2?.Trim(), Address3?.Trim() }.Where(s => !s.IsEmpty()));
         if (!address23.IsEmpty())
         {
-            address = $"{address23}{global::System.Environment.NewLine}{address}";
+            address = $"{address23}{(global::System.Environment.NewLine)}{address}";
         }
 
         return address;

@@ -16,13 +16,13 @@ public class ServiceHistoryRecord
     public DateTime OrderDate { get; set; }
     public DateTime? LastScheduledDate { get; set; }
     public string OrderStatus { get; set; }
-    public Guid OrderStatusId { get; set; }
+    public string OrderStatusId { get; set; }
     public string OrderRequest { get; set; }
     public string DeptId { get; set; }
     public string DeptDesc { get; set; }
     public string WorkTypeId { get; set; }
     public string WorkTypeDesc { get; set; }
-    public Guid? JobId { get; set; }
+    public string JobId { get; set; }
     public string JobDesc { get; set; }
 
     public bool IsQuote()

@@ -1,6 +1,6 @@
 namespace Veltenex.Mobile.Core.Entities.PurchaseOrders
 {
-    using System;
+    using global::System;
 
     /// <summary>
     /// One purchase order line, stored inside the PurchaseOrder Details blob rather than as its own

@@ -8,7 +8,7 @@ namespace Veltenex.Mobile.Core.ViewModels.Dashboard;
 /// </summary>
 public class AppointmentItemViewModel : HomeItemViewModel
 {
-    public AppointmentItemViewModel(Appointment appointment, bool shouldDisplayTitle)
+    public AppointmentItemViewModel(Entities.Appointment appointment, bool shouldDisplayTitle)
     {
         Appointment = appointment;
         // Fixed at construction. AppointmentsViewModel passes false.
@@ -18,7 +18,7 @@ public class AppointmentItemViewModel : HomeItemViewModel
     public Guid Id => Appointment.Id;
 
     // Data model
-    public Appointment Appointment { get; }
+    public Entities.Appointment Appointment { get; }
 
     // Parameters
     public bool ShouldDisplayTitle { get; }

@@ -6,7 +6,6 @@ using Mobile.Core.Mvvm.Common.Services;
 using Mobile.Core.SAL;
 using Mobile.Core.Utilities;
 using Veltenex.Mobile.Core.Entities;
-using Veltenex.Mobile.Core.Entities.LiveData;
 using Veltenex.Mobile.Core.Managers.Language;
 using Veltenex.Mobile.Core.Managers.User;
 using Veltenex.Mobile.Core.Resources;

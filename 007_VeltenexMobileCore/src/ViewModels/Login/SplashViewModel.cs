@@ -1,5 +1,4 @@
 using Mobile.Core.Utilities;
-using Veltenex.Mobile.Core.Entities.LiveData;
 using Veltenex.Mobile.Core.Extensions;
 using Veltenex.Mobile.Core.Managers.ClientBoundMsg;
 using Veltenex.Mobile.Core.Managers.Database;

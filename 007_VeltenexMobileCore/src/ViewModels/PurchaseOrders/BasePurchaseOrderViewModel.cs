@@ -5,7 +5,6 @@ using Veltenex.Mobile.Core.Entities;
 using Veltenex.Mobile.Core.Managers.Items;
 using Veltenex.Mobile.Core.Managers.LookUp;
 using Veltenex.Mobile.Core.Managers.PurchaseOrders;
-using Veltenex.Mobile.Core.Models.BusMessages;
 using Veltenex.Mobile.Core.Services;
 using Veltenex.Mobile.Core.Services.ActionSheet;
 using Veltenex.Mobile.Core.Services.ActionSheet.Enums;

@@ -1,6 +1,4 @@
-using Mobile.Core.Mvvm.Common.Messages;
 using Mobile.Core.Mvvm.Common.Navigation;
-using Mobile.Core.Services.Messaging.EventBus;
 using Mobile.Core.Utilities;
 using Veltenex.Mobile.Core.Entities.PurchaseOrders;
 using Veltenex.Mobile.Core.Extensions;

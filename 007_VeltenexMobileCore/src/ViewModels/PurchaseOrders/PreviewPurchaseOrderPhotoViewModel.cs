@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Mobile.Core.Mvvm.Common.Commands;
 using Mobile.Core.Mvvm.Common.Navigation;
 using Mobile.Core.Utilities;
-using Veltenex.Mobile.Core.Messaging.Managers;
 using Veltenex.Mobile.Core.ViewModels.Abstract;
 using Veltenex.Mobile.Core.ViewModels.PurchaseOrders.Helpers;
 using Veltenex.Mobile.Core.ViewModels.PurchaseOrders.Messages;

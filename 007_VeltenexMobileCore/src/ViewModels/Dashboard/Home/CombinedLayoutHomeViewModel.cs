@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Threading.Tasks;
-using Mobile.Core.CheckScanner.Common.Extensions;
 using Veltenex.Mobile.Core.Entities;
 using Veltenex.Mobile.Core.Extensions;
 using Veltenex.Mobile.Core.Managers.Appointment;
@@ -90,7 +89,7 @@ public class CombinedLayoutHomeViewModel : PendingsViewModel
 	/// the appointment's. There is no employee or date, so the item is always available.
 	/// </summary>
 	private static HomeItemHolder CreateAppointmentItemHolder(
-		Appointment appointment,
+		Entities.Appointment appointment,
 		List<ApptOrdSts> statuses)
 	{
 		var isCompleted = statuses

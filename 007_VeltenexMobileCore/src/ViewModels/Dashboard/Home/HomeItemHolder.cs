@@ -23,7 +23,7 @@ public class HomeItemHolder
     /// <summary>
     /// Appointment entity.
     /// </summary>
-    private readonly Appointment? Appointment;
+    private readonly Entities.Appointment? Appointment;
 
     /// <summary>
     /// Work order entity.
@@ -76,7 +76,7 @@ public class HomeItemHolder
     /// <param name="appointment">The <see cref="Appointment"/> provided.</param>
     /// <param name="isCompleted">Indicates that appointment(s) work order(s) is completed.</param>
     /// <param name="scheduledTime">The scheduled time.</param>
-    public HomeItemHolder(Appointment appointment, bool isCompleted, DateTime? scheduledTime)
+    public HomeItemHolder(Entities.Appointment appointment, bool isCompleted, DateTime? scheduledTime)
     {
         // Leaves WorkOrder null, which is what sends ProduceViewModel to the appointment branch.
         Appointment = appointment;

@@ -1,7 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using CommunityToolkit.Mvvm.Input;
-using Veltenex.Mobile.Core.Exceptions;
-using Veltenex.Mobile.Core.Interfaces;
 using Veltenex.Mobile.Core.Managers.Appointment;
 using Veltenex.Mobile.Core.Managers.Preferences;
 using Veltenex.Mobile.Core.Managers.Preferences.Messages;

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Veltenex.Mobile.Core.Entities.Inputs;
-using Veltenex.Mobile.Core.Exceptions;
 using System;
 
 namespace Veltenex.Mobile.Core.ViewModels.Navigation.Parameters

@@ -4,13 +4,10 @@ using System.Threading.Tasks;
 using CommunityToolkit.Mvvm.Input;
 using NaturalSort.Extension;
 using Veltenex.Mobile.Core.Entities;
-using Veltenex.Mobile.Core.Managers.Bnp;
 using Veltenex.Mobile.Core.Managers.WorkOrder;
 using Veltenex.Mobile.Core.Resources;
 using Veltenex.Mobile.Core.ViewModels.Navigation;
 using Veltenex.Mobile.Core.ViewModels.Order.Abstract;
-using Veltenex.Mobile.Core.ViewModels.Order.Create;
-using Veltenex.Mobile.Core.ViewModels.Schedule;
 
 namespace Veltenex.Mobile.Core.ViewModels.Order.FollowUp;
 

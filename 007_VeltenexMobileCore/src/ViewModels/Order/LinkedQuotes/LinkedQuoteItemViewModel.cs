@@ -1,5 +1,4 @@
 using Veltenex.Mobile.Core.Entities;
-using Veltenex.Mobile.Core.Entities.VeltenexServices;
 using Veltenex.Mobile.Core.Extensions;
 using Veltenex.Mobile.Core.ViewModels.Dashboard;
 using TinyIoC;

@@ -1,5 +1,4 @@
 using Veltenex.Mobile.Core.Entities;
-using Veltenex.Mobile.Core.Extensions.RunWithConnectivity;
 using Veltenex.Mobile.Core.Resources;
 using Veltenex.Mobile.Core.ViewModels.Navigation;
 using Veltenex.Mobile.Core.ViewModels.Order.Abstract;

@@ -5,7 +5,6 @@ using Mobile.Core.Mvvm.Common.Navigation;
 using Mobile.Core.Mvvm.Common.ViewModels;
 using Mobile.Core.Utilities;
 using Veltenex.Mobile.Core.Entities;
-using Veltenex.Mobile.Core.Extensions.RunWithConnectivity;
 using Veltenex.Mobile.Core.Managers.Note;
 using Veltenex.Mobile.Core.Managers.User;
 using Veltenex.Mobile.Core.Managers.WorkOrder;

@@ -2,7 +2,6 @@ using CommunityToolkit.Mvvm.Input;
 using Mobile.Core.Mvvm.Common.Collections;
 using Mobile.Core.Mvvm.Common.Extensions;
 using Mobile.Core.Mvvm.Common.Navigation;
-using Mobile.Core.Mvvm.Common.Utilities;
 using Mobile.Core.Utilities;
 using Veltenex.Mobile.Core.Entities;
 using Veltenex.Mobile.Core.Managers.LookUp;

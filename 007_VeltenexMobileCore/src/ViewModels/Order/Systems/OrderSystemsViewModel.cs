@@ -5,12 +5,10 @@ using Veltenex.Mobile.Core.Entities;
 using Veltenex.Mobile.Core.Managers.Systems;
 using Veltenex.Mobile.Core.Resources;
 using Veltenex.Mobile.Core.Services;
-using Veltenex.Mobile.Core.Utilities;
 using Veltenex.Mobile.Core.ViewModels.Abstract;
 using Veltenex.Mobile.Core.ViewModels.Order.Abstract;
 using Veltenex.Mobile.Core.ViewModels.Navigation;
 using Veltenex.Mobile.Core.Managers.WorkOrder;
-using Veltenex.Mobile.Core.Enums;
 using TinyIoC;
 using Mobile.Core.Utilities;
 

@@ -12,12 +12,10 @@ using Veltenex.Mobile.Core.ViewModels.Navigation;
 using TinyIoC;
 using Veltenex.Mobile.Core.Managers.Document;
 using Veltenex.Mobile.Core.Managers.WorkOrder;
-using Veltenex.Mobile.Core.Models.I18n;
 using Mobile.Core.Utilities.InAppNotification;
 using Veltenex.Mobile.Core.Resources;
 using Veltenex.Mobile.Core.Services;
 using Veltenex.Mobile.Core.Services.ActionSheet.Enums;
-using Veltenex.Mobile.Core.ViewModels.Order.Documents.Validator;
 using Mobile.Core.Utilities;
 
 namespace Veltenex.Mobile.Core.ViewModels.Order.Forms.DocumentsPicker;

@@ -1,13 +1,10 @@
 using System.Globalization;
 using System.Runtime.CompilerServices;
-using Mobile.Core.Common.Utils;
 using Mobile.Core.Mvvm.Common.Collections;
 using CommunityToolkit.Mvvm.Input;
 using Mobile.Core.Mvvm.Common.Extensions;
 using Mobile.Core.Utilities;
-using Veltenex.Mobile.Core.Common.Bus;
 using Veltenex.Mobile.Core.Entities;
-using Veltenex.Mobile.Core.Enums;
 using Veltenex.Mobile.Core.Managers.Items;
 using Veltenex.Mobile.Core.Managers.SessionStorageManager;
 using Veltenex.Mobile.Core.Managers.Systems;
