@@ -9,7 +9,7 @@ namespace Veltenex.Mobile.Core.ViewModels.PurchaseOrders
         public SearchItemsForPurchaseOrderItemViewModel(PoDetailBlueprint poDetailBlueprint,
             IRelayCommand addCommand,
             IRelayCommand showMoreCommand,
-            SearchItemDTO costData
+            SearchItemDTO costData = null
             )
         {
             Entity = poDetailBlueprint;

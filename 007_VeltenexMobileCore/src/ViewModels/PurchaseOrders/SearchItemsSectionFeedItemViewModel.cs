@@ -5,10 +5,10 @@ namespace Veltenex.Mobile.Core.ViewModels.PurchaseOrders
         /// <summary>
         /// Both values are fixed once the row is built, because the setters are init-only.
         /// </summary>
-        public SearchItemsSectionFeedItemViewModel(bool isTitle,
+        public SearchItemsSectionFeedItemViewModel(bool isFoundInOrder,
             string text)
         {
-            IsTitle = isTitle;
+            IsTitle = isFoundInOrder;
             Text = text;
         }
         public bool IsTitle { get; init; }

@@ -273,7 +273,7 @@ namespace Veltenex.Mobile.Core.ViewModels.Order.Abstract
                     break;
 
                 case OrderDetailsActionType.LinkedQuotes:
-                    NavigateTo(param: Param.OrderId, route: NavigationRoutes.OrderViewLinkedQuotes);
+                    NavigateTo(Param.OrderId, NavigationRoutes.OrderViewLinkedQuotes);
                     break;
                 
                 case OrderDetailsActionType.ServiceHistory:

@@ -28,7 +28,7 @@ public class OrderDocumentItemViewModel : SMFeedItemViewModel, IDisposable
         InitWithEntity(documentInfo);
         // The facade raises FileStateChanged for every document. Dispose drops this subscription,
         // so the owning list must dispose each item.
-        token = DocumentsFacade.WeakSubscribe(nameof(DocumentsFacade.FileStateChanged),
+        token = DocumentsFacade.WeakSubscribe<IDocumentsFacade, DocumentStateChangedEventArgs>(nameof(DocumentsFacade.FileStateChanged),
             OrderDocumentsManagerOnStateChanged);
     }
 

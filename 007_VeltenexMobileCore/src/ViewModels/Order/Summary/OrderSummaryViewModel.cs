@@ -118,7 +118,7 @@ public class OrderSummaryViewModel : BaseOrderHeaderViewModel
         // Both schedule commands are disabled in read-only access mode. The canExecute check runs
         // whenever the command is queried.
         AddScheduleDateCommand = new AsyncRelayCommand<DateTime>(
-            asyncExecute: AddScheduleDate,
+            AddScheduleDate,
             canExecute: (_) => !IsReadOnlyAccessMode
         );
         ClearScheduleDateCommand = new AsyncRelayCommand(ClearScheduleDate, 

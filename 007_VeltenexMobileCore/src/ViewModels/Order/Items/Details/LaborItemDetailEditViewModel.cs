@@ -70,7 +70,7 @@ namespace Veltenex.Mobile.Core.ViewModels.Order.Items.Details
             protected set
             {
                 this.SetPropertyAndUpdateSaveButton(ref billableDurationValue, value);
-                OnExtendedPriceChanged(notifyUI: true);
+                OnExtendedPriceChanged(true);
             }
         }
 
