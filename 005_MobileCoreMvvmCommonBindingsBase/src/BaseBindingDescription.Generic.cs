@@ -114,11 +114,14 @@ public class BaseBindingDescription<TTarget, TSource> : BaseBindingDescription
     // Watches the target property for TwoWay: INotifyPropertyChanged, else an event named <Property>Changed or <Property>Change.
     protected virtual IDisposable SubscribeToTargetChanges(object owningObject, string propertyName)
     {
-        var eventName = owningObject is INotifyPropertyChanged
-            ? nameof(INotifyPropertyChanged.PropertyChanged)
-            : BindingConstants.TargetChangedEventSuffixes.Select(suffix => propertyName + suffix)
-                  .FirstOrDefault(name => owningObject.GetType().GetEvent(name) != null)
-              ?? throw new BindingException($"{owningObject.GetType().Name}.{propertyName} raises no change event");
+        if (owningObject is INotifyPropertyChanged notifier)
+        {
+            return notifier.WeakSubscribe<INotifyPropertyChanged, EventArgs>(nameof(INotifyPropertyChanged.PropertyChanged), OnTargetChanged);
+        }
+
+        var eventName = BindingConstants.TargetChangedEventSuffixes.Select(suffix => propertyName + suffix)
+                            .FirstOrDefault(name => owningObject.GetType().GetEvent(name) != null)
+                        ?? throw new BindingException($"{owningObject.GetType().Name}.{propertyName} raises no change event");
         return owningObject.WeakSubscribe<object, EventArgs>(eventName, OnTargetChanged);
     }
 
