@@ -7,8 +7,6 @@ namespace Mobile.Core.Mvvm.Common.ViewModels;
 public abstract class FeedViewModel<TItem> : PageViewModel
     where TItem : FeedItemViewModel
 {
-    private DateTime lastSelection = DateTime.MinValue;
-
     protected FeedViewModel()
     {
         ItemsCollection.CollectionChanged += OnItemsCollectionChanged;
@@ -23,8 +21,8 @@ public abstract class FeedViewModel<TItem> : PageViewModel
 
     public bool IsNotEmpty => !IsEmpty;
 
-    // A selection within this many milliseconds of the previous one is ignored.
-    public virtual int ClickDelayMs { get; protected set; } = 500;
+    // A selection is handled this many milliseconds after the tap, once the row's touch feedback has shown.
+    public virtual int ClickDelayMs { get; protected set; } = 300;
 
     protected virtual Task OnItemSelectedAsync(TItem item) => item.SelectAsync();
 
@@ -34,16 +32,15 @@ public abstract class FeedViewModel<TItem> : PageViewModel
         OnPropertyChanged(nameof(IsNotEmpty));
     }
 
-    private Task SelectItemAsync(TItem item)
+    private async Task SelectItemAsync(TItem item)
     {
-        var now = DateTime.UtcNow;
-        if (item == null || (now - lastSelection).TotalMilliseconds < ClickDelayMs)
+        if (item == null)
         {
-            return Task.CompletedTask;
+            return;
         }
 
-        lastSelection = now;
-        return OnItemSelectedAsync(item);
+        await Task.Delay(ClickDelayMs);
+        await OnItemSelectedAsync(item);
     }
 
     private void OnItemsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => OnItemsCollectionChanged();
