@@ -15,7 +15,7 @@ public interface IActionSheetService
     Task<OptionalResult<OrderDocumentActionType>> ShowDownloadDocumentActionSheetAsync();
     Task<OptionalResult<OrderTransactionActionType>> ShowDeleteTransactionSheetAsync(string title);
     Task<OptionalResult<OrderItemsActionType>> ShowOrderItemsDeleteActionSheetAsync(string itemId);
-    Task<OptionalResult<OrderSystemsActionType>> ShowOrderSystemActionSheetAsync(string type, bool attach);
+    Task<OptionalResult<OrderSystemsActionType>> ShowOrderSystemActionSheetAsync(string type, bool isAttach);
     Task<OptionalResult<OrderSystemsActionType>> ShowOrderDocumentSystemLinkActionSheetAsync(string type);
     Task<OptionalResult<OrderFormsActionType>> ShowDeleteFormActionSheetAsync(string title);
     Task<OptionalResult<PendingItemActionType>> ShowWarehousesInventoryActionSheetAsync(string name, string address);

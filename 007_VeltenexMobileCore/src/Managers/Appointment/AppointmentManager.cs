@@ -30,7 +30,7 @@ public class AppointmentManager : SMBaseManager, IAppointmentManager
     public Task DeleteAppointmentsAsync(List<Entities.Appointment> appointments) => DbProxy.DeleteAsync<Entities.Appointment>(appointments);
 
     /// <summary>
-    /// Copies the server's details onto the stored appointments (or new ones); the schedule is kept.
+    /// Copies the server's details onto the stored appointments (or new ones); a detail without schedule keeps the stored one.
     /// </summary>
     public async Task DownloadAppointmentsDetailAsync(List<Guid> appointmentIds)
     {
@@ -45,8 +45,7 @@ public class AppointmentManager : SMBaseManager, IAppointmentManager
             appointment.ActivityDesc = detail.ActivityDesc;
             appointment.Contact = detail.Contact;
             appointment.Phone = detail.Phone;
-            appointment.StartTime = detail.StartTime;
-            appointment.EndTime = detail.EndTime;
+            appointment.Schedule = detail.Schedule ?? appointment.Schedule;
             appointment.Address = detail.Address;
             appointment.Attendees = detail.Attendees ?? [];
             appointments.Add(appointment);

@@ -4,7 +4,6 @@ using Veltenex.Mobile.Core.Managers.Appointment;
 using Veltenex.Mobile.Core.Managers.WorkOrder;
 using Veltenex.Mobile.Core.ServerAccess.Proxies;
 using Mobile.Core.Bus;
-using Mobile.Core.Managers;
 using Mobile.Core.SAL;
 using Veltenex.Mobile.Core.Managers.SessionStorageManager;
 using Mobile.Core.Utilities;

@@ -87,7 +87,7 @@ public class FormsManager : SMBaseManager, IFormsManager
     }
 
     public Task SendEmails(int? formId, Guid? formGuid, string[] emails)
-        => FormsProxy.SendEmail(new EmailFormManagerForm { FormId = formId, MobileGuid = formGuid, Emails = emails });
+        => FormsProxy.SendEmail(new EmailFormManagerForm { FormId = formId, MobileGuid = formGuid, Emails = [.. emails] });
 
     private bool HasLookups() => FormsLookupManager.GetEmployeeLookupResults().Any() && FormsLookupManager.GetRoleLookupResults().Any();
 

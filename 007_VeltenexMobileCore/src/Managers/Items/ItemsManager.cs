@@ -1,11 +1,8 @@
-using Mobile.Core.DL.Common;
-using Mobile.Core.ServerAccess.Managers.Common;
 using Mobile.Core.Utilities;
 using Veltenex.Mobile.Core.Entities;
 using Veltenex.Mobile.Core.Entities.Response.Warehouse;
 using Veltenex.Mobile.Core.Managers.PurchaseOrders;
 using Veltenex.Mobile.Core.ServerAccess.Proxies;
-using Veltenex.Mobile.Core.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -44,7 +41,7 @@ namespace Veltenex.Mobile.Core.Managers.Items
 
         public async Task<List<Detail>> GetItemsAsync(Guid id)
         {
-            var workOrder = await DbProxy.GetWithChildrenAsync<WorkOrder>(id);
+            var workOrder = await DbProxy.GetWithChildrenAsync<Entities.WorkOrder>(id);
             return workOrder.Details;
         }
 
@@ -106,14 +103,14 @@ namespace Veltenex.Mobile.Core.Managers.Items
 
         public async Task<Detail> GetDetailItemAsync(Guid workOrderId, Guid detailId)
         {
-            var workOrder = await DbProxy.GetWithChildrenAsync<WorkOrder>(workOrderId);
+            var workOrder = await DbProxy.GetWithChildrenAsync<Entities.WorkOrder>(workOrderId);
 
             return workOrder.Details.FirstOrDefault(detail => detail.Id == detailId);
         }
 
         public async Task RemoveDetailItemAsync(Guid workOrderId, Guid detailId)
         {
-            var workOrder = (await DbProxy.WhereAsync<WorkOrder>(w => w.Id == workOrderId)).FirstOrDefault();
+            var workOrder = (await DbProxy.WhereAsync<Entities.WorkOrder>(w => w.Id == workOrderId)).FirstOrDefault();
             if (workOrder == null)
                 return;
 
@@ -206,7 +203,7 @@ namespace Veltenex.Mobile.Core.Managers.Items
 
         public async Task AddItemsDetailsAsync(Guid workOrderId, Detail detailItem, SearchItemComponentDTO[] components)
         {
-            var order = (await DbProxy.WhereAsync<WorkOrder>(w => w.Id == workOrderId)).FirstOrDefault();
+            var order = (await DbProxy.WhereAsync<Entities.WorkOrder>(w => w.Id == workOrderId)).FirstOrDefault();
             if (order == null)
             {
                 Logger.Warn($"No order found for order id {workOrderId}");
@@ -257,7 +254,7 @@ namespace Veltenex.Mobile.Core.Managers.Items
 
         public async Task<UpdateDetailItemDTO> UpdateDetailItemAsync(Guid workOrderId, Guid detailId, Detail updateModel, bool checkForNewPrice)
         {
-            var order = (await DbProxy.WhereAsync<WorkOrder>(w => w.Id == workOrderId)).FirstOrDefault();
+            var order = (await DbProxy.WhereAsync<Entities.WorkOrder>(w => w.Id == workOrderId)).FirstOrDefault();
             if (order == null)
             {
                 return new UpdateDetailItemDTO()

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Veltenex.Mobile.Core.Entities;
 using Veltenex.Mobile.Core.Entities.PurchaseOrders;
-using Veltenex.Mobile.Core.Logging;
 using Veltenex.Mobile.Core.Managers.LookUp;
 using Veltenex.Mobile.Core.Managers.SessionStorageManager;
 using Veltenex.Mobile.Core.Managers.WorkOrder;
@@ -294,9 +293,9 @@ namespace Veltenex.Mobile.Core.Managers.PurchaseOrders
         /// for notification, even when its work order or detail is not found locally. A work order
         /// is added once per matched line, always as the same instance.
         /// </summary>
-        private async Task<(List<WorkOrder>, List<Guid>)> GetLinkedEntitiesForNewPo(PoDetailBlueprint[] items, Guid poId, string? poNumber)
+        private async Task<(List<Entities.WorkOrder>, List<Guid>)> GetLinkedEntitiesForNewPo(PoDetailBlueprint[] items, Guid poId, string? poNumber)
         {
-            List<WorkOrder> workOrders = new List<WorkOrder>();
+            List<Entities.WorkOrder> workOrders = new List<Entities.WorkOrder>();
             List<Guid> itemsToNotify = new List<Guid>();
 
             foreach (var poDetailBlueprint in items)
@@ -304,7 +303,7 @@ namespace Veltenex.Mobile.Core.Managers.PurchaseOrders
                 if (poDetailBlueprint.OrderId != null && poDetailBlueprint.OrderDetId != null)
                 {
                     itemsToNotify.Add(poDetailBlueprint.OrderDetId.Value);
-                    WorkOrder? workOrder = await GetWorkOrderFromDbOrCache(workOrders, poDetailBlueprint.OrderId.Value);
+                    Entities.WorkOrder? workOrder = await GetWorkOrderFromDbOrCache(workOrders, poDetailBlueprint.OrderId.Value);
                     var detail = workOrder?.Details.FirstOrDefault(d => d.Id == poDetailBlueprint.OrderDetId);
 
                     if (detail != null)
@@ -323,9 +322,9 @@ namespace Veltenex.Mobile.Core.Managers.PurchaseOrders
         /// Reuses the instance already edited in this pass. Reloading from the database would
         /// return a fresh copy and lose link changes made for earlier lines of the same work order.
         /// </summary>
-        private async Task<WorkOrder?> GetWorkOrderFromDbOrCache(List<WorkOrder> workOrdersToUpdate, Guid workOrderId)
+        private async Task<Entities.WorkOrder?> GetWorkOrderFromDbOrCache(List<Entities.WorkOrder> workOrdersToUpdate, Guid workOrderId)
         {
-            WorkOrder? workOrderToReturn = workOrdersToUpdate.FirstOrDefault(wo => wo.Id == workOrderId);
+            Entities.WorkOrder? workOrderToReturn = workOrdersToUpdate.FirstOrDefault(wo => wo.Id == workOrderId);
 
             return workOrderToReturn ?? await WorkOrderManager.GetWorkOrderAsync(workOrderId);
         }
@@ -466,7 +465,7 @@ namespace Veltenex.Mobile.Core.Managers.PurchaseOrders
         /// <param name="poId">The id of the purchase order</param>
         /// <param name="poNo">The po no of the purchase order</param>
         /// <returns>A tuple of work order list to be updated, and 2 lists - one of the ids of the work order items still linked to po and one of those no longer linked</returns>
-        private async Task<(List<WorkOrder>, List<Guid>, List<Guid>)> GetLinkedEntitiesForExistingPo(PoDetailBlueprint[] existingItems, PoDetailBlueprint[] deletedItems,
+        private async Task<(List<Entities.WorkOrder>, List<Guid>, List<Guid>)> GetLinkedEntitiesForExistingPo(PoDetailBlueprint[] existingItems, PoDetailBlueprint[] deletedItems,
             Guid poId, string? poNo)
         {
             // Deleted lines are processed after the kept ones and share the same work order
@@ -479,7 +478,7 @@ namespace Veltenex.Mobile.Core.Managers.PurchaseOrders
                 if (deletedItem.OrderId != null && deletedItem.OrderDetId != null)
                 {
                     itemsToRemove.Add(deletedItem.OrderDetId.Value);
-                    WorkOrder? workOrder = await GetWorkOrderFromDbOrCache(workOrders, deletedItem.OrderId.Value);
+                    Entities.WorkOrder? workOrder = await GetWorkOrderFromDbOrCache(workOrders, deletedItem.OrderId.Value);
 
                     var detail = workOrder?.Details.FirstOrDefault(d => d.Id == deletedItem.OrderDetId);
 
@@ -518,7 +517,7 @@ namespace Veltenex.Mobile.Core.Managers.PurchaseOrders
             return await DbProxy.GetWithChildrenAsync<PurchaseOrder>(poId.Value);
         }
 
-        private static PurchaseOrderWrapper CreatePoWrapper(PurchaseOrder po, List<Vendor> vendors, IEnumerable<WorkOrder> allWorkOrders)
+        private static PurchaseOrderWrapper CreatePoWrapper(PurchaseOrder po, List<Vendor> vendors, IEnumerable<Entities.WorkOrder> allWorkOrders)
         {
             Vendor? vendor = vendors.FirstOrDefault(v => v.VendorId == po.VendorId);
             var workOrders = po.Details?
@@ -545,7 +544,7 @@ namespace Veltenex.Mobile.Core.Managers.PurchaseOrders
         /// Prefers local work order data. Otherwise it falls back to the order number on the
         /// group's first line, and a group without an order id or number is left out.
         /// </summary>
-        private static PoWorkOrder? CreateWrapperForPoItem(IGrouping<Guid?, PurchaseOrderItem> poi, IEnumerable<WorkOrder> allWorkOrders)
+        private static PoWorkOrder? CreateWrapperForPoItem(IGrouping<Guid?, PurchaseOrderItem> poi, IEnumerable<Entities.WorkOrder> allWorkOrders)
         {
             (Guid? orderId, string? orderNo) = (poi.Key, poi.FirstOrDefault()?.OrderNo);
 

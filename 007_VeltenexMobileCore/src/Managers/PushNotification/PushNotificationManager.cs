@@ -5,9 +5,7 @@ using Veltenex.Mobile.Core.Extensions;
 using Veltenex.Mobile.Core.Managers;
 using Veltenex.Mobile.Core.Managers.ClientBoundMsg;
 using Veltenex.Mobile.Core.Managers.User;
-using Veltenex.Mobile.Core.ServerAccess.Providers;
 using Veltenex.Mobile.Core.ServerAccess.Proxies;
-using Mobile.Core.Entities;
 
 namespace Veltenex.Mobile.Core.Managers.PushNotification;
 

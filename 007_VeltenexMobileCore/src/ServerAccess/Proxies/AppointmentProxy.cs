@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 
 using Mobile.Core;
-using Mobile.Core.Extensions;
 
 using Veltenex.Mobile.Core.Entities;
 using Veltenex.Mobile.Core.Entities.Inputs;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Mobile.Core.DL;
-using Mobile.Core.Extensions;
 using Mobile.Core.SAL;
 using Mobile.Core.Utilities;
 using Veltenex.Mobile.Core.Entities;

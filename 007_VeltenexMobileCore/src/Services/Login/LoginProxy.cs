@@ -7,6 +7,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Veltenex.Mobile.Core.Entities;
 using Veltenex.Mobile.Core.ServerAccess.Proxies;
+using Mobile.Core.DL;
 
 namespace Veltenex.Mobile.Core.Services.Login
 {

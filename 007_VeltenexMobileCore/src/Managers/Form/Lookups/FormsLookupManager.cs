@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Veltenex.Mobile.Core.Entities;
-using Veltenex.Mobile.Core.Helpers.Logs;
 using Veltenex.Mobile.Core.Managers.Form.Entities.Lookups;
 using Veltenex.Mobile.Core.Managers.LookUp;
 using Veltenex.Mobile.Core.ServerAccess.Proxies;
