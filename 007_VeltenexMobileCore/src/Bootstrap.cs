@@ -1,4 +1,5 @@
 using Mobile.Core.CheckScanner.Common.FTNI;
+using Mobile.Core.CheckScanner.Common.Interfaces;
 using Mobile.Core.Forms.Common.Interfaces;
 using Mobile.Core.Interfaces;
 using Veltenex.Mobile.Core.Managers.Appointment;
@@ -32,6 +33,7 @@ using Veltenex.Mobile.Core.Services;
 using Veltenex.Mobile.Core.Services.Forms;
 using Veltenex.Mobile.Core.Services.Login;
 using Veltenex.Mobile.Core.Services.Permissions;
+using Veltenex.Mobile.Core.Services.Scanner;
 using Veltenex.Mobile.Core.Utils;
 using Veltenex.Mobile.Core.ViewModels.Dashboard.Home;
 using Veltenex.Mobile.Core.ViewModels.Order.Abstract;
@@ -100,6 +102,7 @@ namespace Veltenex.Mobile.Core
 			container.Register<FTNIManager, SmFTNIManager>().AsSingleton();
 			container.Register<ICheckScannerFacade, CheckScannerFacade>().AsSingleton();
 			container.Register<ICheckScannerContext, CheckScannerContext>().AsSingleton();
+			container.Register<ICheckScannerStrings, CheckScannerStrings>().AsSingleton();
 			container.Register<OrderStatusCache>().AsSingleton();
 			container.Register<AppointmentStatusCache>().AsSingleton();
 			container.Register<LocationReader>().AsSingleton();
