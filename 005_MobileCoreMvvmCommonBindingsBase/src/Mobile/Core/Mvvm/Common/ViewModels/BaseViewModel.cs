@@ -1,4 +1,5 @@
 using CommunityToolkit.Mvvm.Input;
+using Mobile.Core.Bus;
 using Mobile.Core.Mvvm.Common.Bindable;
 using TinyIoC;
 
@@ -12,6 +13,9 @@ public abstract class BaseViewModel : BindableBase, IDisposable
         TinyIoCContainer.Current.BuildUp(this);
         LoadDataCommand = new AsyncRelayCommand(LoadDataAsync);
     }
+
+    [Inject]
+    public BusManager BusManager { get; set; }
 
     public IAsyncRelayCommand LoadDataCommand { get; }
 
