@@ -1,8 +1,6 @@
+// Appointment (activity) type.
 namespace Veltenex.Mobile.Core.Entities;
 
-/// <summary>
-/// Appointment (activity) type.
-/// </summary>
 public class AppType : LookUp
 {
 }

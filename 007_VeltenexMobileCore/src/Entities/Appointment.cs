@@ -1,3 +1,4 @@
+// Stored appointment. Its time comes from its one schedule, so a reschedule that replaces the schedule moves it; an unscheduled appointment has no start time.
 using System.Globalization;
 using Newtonsoft.Json;
 using SQLite;
@@ -5,10 +6,6 @@ using SQLiteNetExtensions.Attributes;
 
 namespace Veltenex.Mobile.Core.Entities;
 
-/// <summary>
-/// Stored appointment. Its time comes from its one schedule, so a reschedule that replaces the
-/// schedule moves it; an unscheduled appointment has no start time.
-/// </summary>
 public class Appointment : VeltenexBusinessEntityBase
 {
     public string Status { get; set; }
@@ -26,9 +23,7 @@ public class Appointment : VeltenexBusinessEntityBase
     public Schedule Schedule { get; set; }
     public string ScheduleBlobbed { get; set; }
 
-    /// <summary>
-    /// EmpIds of the attendees.
-    /// </summary>
+    // EmpIds of the attendees.
     [TextBlob(nameof(AttendeesBlobbed))]
     public List<string> Attendees { get; set; }
     public string AttendeesBlobbed { get; set; }
@@ -39,17 +34,13 @@ public class Appointment : VeltenexBusinessEntityBase
     [Ignore, JsonIgnore]
     public DateTime? EndTime => StartTime?.AddHours(Schedule.Duration);
 
-    /// <summary>
-    /// For example "09:00 AM - 10:30 AM"; empty when unscheduled.
-    /// </summary>
+    // For example "09:00 AM - 10:30 AM"; empty when unscheduled.
     public string GetIntervalTime()
     {
         return Schedule?.GetDuration() ?? string.Empty;
     }
 
-    /// <summary>
-    /// For example "09:00 AM - 10:30 AM • Jan 02, 2024"; empty when unscheduled.
-    /// </summary>
+    // For example "09:00 AM - 10:30 AM • Jan 02, 2024"; empty when unscheduled.
     public string GetIntervalDateAndTime()
     {
         if (StartTime is not { } startTime)

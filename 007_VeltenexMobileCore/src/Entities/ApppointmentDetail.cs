@@ -1,9 +1,6 @@
+// One element of the appointment detail download; its fields are copied onto the stored Appointment of the same Id.
 namespace Veltenex.Mobile.Core.Entities;
 
-/// <summary>
-/// One element of the appointment detail download; its fields are copied onto the stored
-/// Appointment of the same Id.
-/// </summary>
 public class ApppointmentDetail
 {
     public Guid Id { get; set; }

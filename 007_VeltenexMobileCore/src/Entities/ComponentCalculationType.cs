@@ -1,8 +1,6 @@
+// How a template or flat rate is priced: from its components or from its own price.
 namespace Veltenex.Mobile.Core.Entities;
 
-/// <summary>
-/// How a template or flat rate is priced: from its components or from its own price.
-/// </summary>
 public enum ComponentCalculationType
 {
     None,

@@ -7,9 +7,7 @@ public class DocumentType : VeltenexBusinessEntityBase
     public string FileNamePrefix { get; set; }
     public string SubFolder { get; set; }
 
-    /// <summary>
-    /// "Y" for a document type of quotes, anything else for one of orders.
-    /// </summary>
+    // "Y" for a document type of quotes, anything else for one of orders.
     public string Quote { get; set; }
 
     public bool GetIsQuote()

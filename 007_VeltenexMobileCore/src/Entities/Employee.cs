@@ -7,21 +7,15 @@ public class Employee : VeltenexBusinessEntityBase
     public string Last { get; set; }
     public string Name { get; set; }
 
-    /// <summary>
-    /// Department code (Department.Code).
-    /// </summary>
+    // Department code (Department.Code).
     public string DeptId { get; set; }
 
-    /// <summary>
-    /// Mobile profile: days of past work shown, days of future work shown, most orders shown.
-    /// </summary>
+    // Mobile profile: days of past work shown, days of future work shown, most orders shown.
     public int Smm2Prev { get; set; }
     public int Smm2Days { get; set; }
     public int Smm2Ords { get; set; }
 
-    /// <summary>
-    /// Raw values of FeatureAccessLevel and PriceVisibility as the back office sends them.
-    /// </summary>
+    // Raw values of FeatureAccessLevel and PriceVisibility as the back office sends them.
     public int FormsAccess { get; set; }
     public int PriceAccess { get; set; }
 

@@ -2,8 +2,6 @@ namespace Veltenex.Mobile.Core.Entities;
 
 public class ItSubCat : LookUp
 {
-    /// <summary>
-    /// Code of the primary category this subcategory belongs to.
-    /// </summary>
+    // Code of the primary category this subcategory belongs to.
     public string PriCat { get; set; }
 }

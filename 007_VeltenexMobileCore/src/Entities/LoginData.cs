@@ -1,11 +1,9 @@
+// The login answer. The company's API address comes as the "redirectUrl" claim of the JWT.
 using System.Text;
 using Newtonsoft.Json.Linq;
 
 namespace Veltenex.Mobile.Core.Entities;
 
-/// <summary>
-/// The login answer. The company's API address comes as the "redirectUrl" claim of the JWT.
-/// </summary>
 public class LoginData
 {
     private const string RedirectUrlClaim = "redirectUrl";
@@ -19,9 +17,7 @@ public class LoginData
     public string Jwt { get; }
     public string RedirectUrl { get; }
 
-    /// <summary>
-    /// Reads a claim from the JWT payload (second, base64url-encoded part); null when absent.
-    /// </summary>
+    // Reads a claim from the JWT payload (second, base64url-encoded part); null when absent.
     private static string ReadClaim(string jwt, string claim)
     {
         var parts = jwt?.Split('.');

@@ -1,9 +1,6 @@
+// Success carries the login data; a failure carries its reason (an exception counts as a failed initial request).
 namespace Veltenex.Mobile.Core.Entities;
 
-/// <summary>
-/// Success carries the login data; a failure carries its reason (an exception counts as a failed
-/// initial request).
-/// </summary>
 public class LoginResult
 {
     public LoginResult(LoginData data)

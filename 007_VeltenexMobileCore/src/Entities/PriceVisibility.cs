@@ -1,8 +1,6 @@
+// Who sees item prices: the employee on the device, the customer's documents, or both.
 namespace Veltenex.Mobile.Core.Entities;
 
-/// <summary>
-/// Who sees item prices: the employee on the device, the customer's documents, or both.
-/// </summary>
 public enum PriceVisibility
 {
     None = 0,

@@ -1,8 +1,6 @@
+// Item kinds of the item search, in the order the type filter lists them; None means no filter.
 namespace Veltenex.Mobile.Core.Entities;
 
-/// <summary>
-/// Item kinds of the item search, in the order the type filter lists them; None means no filter.
-/// </summary>
 public enum SearchItemType
 {
     None,

@@ -1,16 +1,12 @@
+// One past order or quote of a client, as the service history endpoint sends it.
 namespace Veltenex.Mobile.Core.Entities;
 
-/// <summary>
-/// One past order or quote of a client, as the service history endpoint sends it.
-/// </summary>
 public class ServiceHistoryRecord
 {
     public Guid OrderId { get; set; }
     public string OrderNo { get; set; }
 
-    /// <summary>
-    /// Constants.OrderType: "SVC" or "QUO".
-    /// </summary>
+    // Constants.OrderType: "SVC" or "QUO".
     public string OrderType { get; set; }
 
     public DateTime OrderDate { get; set; }

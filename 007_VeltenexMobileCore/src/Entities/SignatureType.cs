@@ -5,8 +5,6 @@ public class SignatureType : VeltenexBusinessEntityBase
     public string SigType { get; set; }
     public string SigDesc { get; set; }
 
-    /// <summary>
-    /// Disclaimer shown above the signature pad; may be null.
-    /// </summary>
+    // Disclaimer shown above the signature pad; may be null.
     public string Msg { get; set; }
 }

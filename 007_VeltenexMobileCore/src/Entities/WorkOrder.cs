@@ -1,3 +1,4 @@
+// Stored order or quote: the header fields flattened, the child lists and the address kept as text blobs. The worklist sends it in this shape; the detail download fills the rest.
 using Newtonsoft.Json;
 using SQLite;
 using SQLiteNetExtensions.Attributes;
@@ -6,17 +7,11 @@ using Veltenex.Mobile.Core.Resources;
 
 namespace Veltenex.Mobile.Core.Entities;
 
-/// <summary>
-/// Stored order or quote: the header fields flattened, the child lists and the address kept as
-/// text blobs. The worklist sends it in this shape; the detail download fills the rest.
-/// </summary>
 public class WorkOrder : VeltenexBusinessEntityBase
 {
     public string OrderNo { get; set; }
 
-    /// <summary>
-    /// Constants.OrderType: "SVC" for an order, "QUO" for a quote.
-    /// </summary>
+    // Constants.OrderType: "SVC" for an order, "QUO" for a quote.
     public string Type { get; set; }
 
     public string Company { get; set; }
@@ -40,9 +35,7 @@ public class WorkOrder : VeltenexBusinessEntityBase
     public bool? Taxable { get; set; }
     public Guid TermsId { get; set; }
 
-    /// <summary>
-    /// Number of the order this one follows up, or that this quote was created from.
-    /// </summary>
+    // Number of the order this one follows up, or that this quote was created from.
     public string RefOrder { get; set; }
 
     public DateTime CreatedDate { get; set; }
@@ -99,24 +92,18 @@ public class WorkOrder : VeltenexBusinessEntityBase
     [Ignore, JsonIgnore]
     public string CompanyName => Company;
 
-    /// <summary>
-    /// The main contact's full name, else the header contact.
-    /// </summary>
+    // The main contact's full name, else the header contact.
     [Ignore, JsonIgnore]
     public string ContactName => GetMainContact()?.FullName is { Length: > 0 } name ? name : Contact;
 
-    /// <summary>
-    /// The main contact's first phone, else the header phone.
-    /// </summary>
+    // The main contact's first phone, else the header phone.
     [Ignore, JsonIgnore]
     public string MainPhoneNumber => GetMainContact()?.Phone1 is { Length: > 0 } phone ? phone : PhoneNumber;
 
     [Ignore, JsonIgnore]
     public string ContractInfo => Client?.FirstOrDefault()?.ContractInfo;
 
-    /// <summary>
-    /// Schedules from Constants.DaysVisibleInPast days ago on, by local date; never null.
-    /// </summary>
+    // Schedules from Constants.DaysVisibleInPast days ago on, by local date; never null.
     [Ignore, JsonIgnore]
     public List<Schedule> VisibleSchedules => Schedules?
         .Where(s => s.StartTime.ToLocalTime().Date >= DateTime.Today.AddDays(-Constants.DaysVisibleInPast))
@@ -127,9 +114,7 @@ public class WorkOrder : VeltenexBusinessEntityBase
         return OrderContacts?.FirstOrDefault(c => c.IsMainContact());
     }
 
-    /// <summary>
-    /// An order or quote made on the device has no number until the back office assigns one.
-    /// </summary>
+    // An order or quote made on the device has no number until the back office assigns one.
     public string GetOrderNo()
     {
         return OrderNo.IsEmpty() ? AppStrings.New : OrderNo;
@@ -140,9 +125,7 @@ public class WorkOrder : VeltenexBusinessEntityBase
         return WorkTypeDesc.IsEmpty() ? WorkTypeId : WorkTypeDesc;
     }
 
-    /// <summary>
-    /// Sum of the lines' extended prices.
-    /// </summary>
+    // Sum of the lines' extended prices.
     public double GetSubTotal()
     {
         return (double)(Details?.Sum(d => d.Extended) ?? 0m);
@@ -153,25 +136,19 @@ public class WorkOrder : VeltenexBusinessEntityBase
         return !IsQuote && !RefOrder.IsEmpty();
     }
 
-    /// <summary>
-    /// A follow-up made on the device that the back office has not numbered yet.
-    /// </summary>
+    // A follow-up made on the device that the back office has not numbered yet.
     public bool IsNewFollowUpOrder()
     {
         return IsFollowUpOrder() && OrderNo.IsEmpty();
     }
 
-    /// <summary>
-    /// A quote created from an order.
-    /// </summary>
+    // A quote created from an order.
     public bool IsCreatedQuote()
     {
         return IsQuote && !RefOrder.IsEmpty();
     }
 
-    /// <summary>
-    /// Follow-up orders get their schedule set on the device.
-    /// </summary>
+    // Follow-up orders get their schedule set on the device.
     public bool CanReSchedule()
     {
         return IsFollowUpOrder();

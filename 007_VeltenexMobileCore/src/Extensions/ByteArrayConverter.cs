@@ -1,10 +1,8 @@
+// Writes a byte array as a JSON array of numbers (not the default base64 text) and reads it back.
 using Newtonsoft.Json;
 
 namespace Veltenex.Mobile.Core.Extensions;
 
-/// <summary>
-/// Writes a byte array as a JSON array of numbers (not the default base64 text) and reads it back.
-/// </summary>
 public class ByteArrayConverter : JsonConverter
 {
     public override bool CanConvert(Type objectType) => objectType == typeof(byte[]);

@@ -1,9 +1,6 @@
+// Stored twin of Mobile.Core.Forms.Common.PDF (one page of a form and its fields); AutoMapper maps the two by member name.
 namespace Veltenex.Mobile.Core.Entities.Forms;
 
-/// <summary>
-/// Stored twin of Mobile.Core.Forms.Common.PDF (one page of a form and its fields); AutoMapper
-/// maps the two by member name.
-/// </summary>
 public class PDF
 {
     public List<PDFObject> PdfObjList { get; set; } = new List<PDFObject>();

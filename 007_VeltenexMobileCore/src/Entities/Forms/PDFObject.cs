@@ -1,8 +1,6 @@
+// Stored twin of Mobile.Core.Forms.Common.PDFObject: the field's data without its behaviour.
 namespace Veltenex.Mobile.Core.Entities.Forms;
 
-/// <summary>
-/// Stored twin of Mobile.Core.Forms.Common.PDFObject: the field's data without its behaviour.
-/// </summary>
 public class PDFObject
 {
     public string FieldId { get; set; }

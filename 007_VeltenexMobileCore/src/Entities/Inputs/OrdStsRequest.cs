@@ -1,8 +1,6 @@
+// Status change of an order; Lat, Long and GeoAcc only when a location is known.
 namespace Veltenex.Mobile.Core.Entities.Inputs;
 
-/// <summary>
-/// Status change of an order; Lat, Long and GeoAcc only when a location is known.
-/// </summary>
 public class OrdStsRequest
 {
     public Guid Id { get; set; }

@@ -1,13 +1,9 @@
+// What the user typed for a card payment; sent as is to get the hosted payment page.
 namespace Veltenex.Mobile.Core.Entities.Inputs;
 
-/// <summary>
-/// What the user typed for a card payment; sent as is to get the hosted payment page.
-/// </summary>
 public class PaymentCreditCardUserInput
 {
-    /// <summary>
-    /// The order id.
-    /// </summary>
+    // The order id.
     public Guid Id { get; set; }
 
     public decimal Amount { get; set; }

@@ -1,12 +1,9 @@
+// A payment recorded on an order (cash, check, scanned check or card); the stored-card call returns one too.
 using Mobile.Core.CheckScanner.Common.FTNI;
 using Veltenex.Mobile.Core.Entities.PaymentApi;
 
 namespace Veltenex.Mobile.Core.Entities.Inputs;
 
-/// <summary>
-/// A payment recorded on an order (cash, check, scanned check or card); the stored-card call
-/// returns one too.
-/// </summary>
 public class PaymentRequest
 {
     public string Id { get; set; }

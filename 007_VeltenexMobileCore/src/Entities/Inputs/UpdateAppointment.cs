@@ -1,8 +1,6 @@
+// Change of an appointment; only the fields set are sent.
 namespace Veltenex.Mobile.Core.Entities.Inputs;
 
-/// <summary>
-/// Change of an appointment; only the fields set are sent.
-/// </summary>
 public class UpdateAppointment
 {
     public Guid Id { get; set; }

@@ -1,8 +1,6 @@
+// Change of an order's address and work type.
 namespace Veltenex.Mobile.Core.Entities.Inputs;
 
-/// <summary>
-/// Change of an order's address and work type.
-/// </summary>
 public class UpdateOrderSummary
 {
     public Guid Id { get; set; }

@@ -1,9 +1,6 @@
+// Card network of a stored card. The Android layer names three of them differently; those names are aliases of the same values.
 namespace Veltenex.Mobile.Core.Entities.MobileModels;
 
-/// <summary>
-/// Card network of a stored card. The Android layer names three of them differently; those names
-/// are aliases of the same values.
-/// </summary>
 public enum CreditCardType
 {
     Unknown,

@@ -1,9 +1,6 @@
+// The hosted payment page's result, read from the query of its callback address, so every value is text.
 namespace Veltenex.Mobile.Core.Entities.PaymentApi;
 
-/// <summary>
-/// The hosted payment page's result, read from the query of its callback address, so every value
-/// is text.
-/// </summary>
 public class PaymentResponse
 {
     public string TransactionStatus { get; set; }

@@ -1,8 +1,6 @@
+// Judges number text while it is typed.
 namespace Veltenex.Mobile.Core.Utils.FormatControllers;
 
-/// <summary>
-/// Judges number text while it is typed.
-/// </summary>
 public interface IInputValidator
 {
     ValidationResult Validate(string inputWithoutGroupSeparators);

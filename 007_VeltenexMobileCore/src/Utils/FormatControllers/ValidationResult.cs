@@ -1,9 +1,6 @@
+// Empty: nothing typed. AllowInputNoNumber: may be kept but is no number yet (a lone sign or separator). AllowInputZero: a number equal to zero. Valid: a non-zero number. Invalid: reject.
 namespace Veltenex.Mobile.Core.Utils.FormatControllers;
 
-/// <summary>
-/// Empty: nothing typed. AllowInputNoNumber: may be kept but is no number yet (a lone sign or
-/// separator). AllowInputZero: a number equal to zero. Valid: a non-zero number. Invalid: reject.
-/// </summary>
 public enum ValidationResult
 {
     Empty,

@@ -1,9 +1,6 @@
+// Routes a view model raises and its screen handles. Where the Android screen tests a route under another name than the view model raises, that name is an alias with the same value.
 namespace Veltenex.Mobile.Core.ViewModels.Navigation;
 
-/// <summary>
-/// Routes a view model raises and its screen handles. Where the Android screen tests a route under
-/// another name than the view model raises, that name is an alias with the same value.
-/// </summary>
 public enum NavigationRoutes
 {
     Empty,

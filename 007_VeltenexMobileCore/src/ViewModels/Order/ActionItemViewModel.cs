@@ -1,11 +1,9 @@
+// One tile of an order's action bar; selecting it marks it selected.
 using CommunityToolkit.Mvvm.Input;
 using Mobile.Core.Mvvm.Common.ViewModels;
 
 namespace Veltenex.Mobile.Core.ViewModels.Order;
 
-/// <summary>
-/// One tile of an order's action bar; selecting it marks it selected.
-/// </summary>
 public class ActionItemViewModel : FeedItemViewModel
 {
     private bool isSelected;

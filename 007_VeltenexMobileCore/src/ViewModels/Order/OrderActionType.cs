@@ -1,9 +1,6 @@
+// Tiles of an order's action bar, and icons the Android layer shows for other actions. The Android child pages find their own tile under a second name; those are aliases.
 namespace Veltenex.Mobile.Core.ViewModels.Order;
 
-/// <summary>
-/// Tiles of an order's action bar, and icons the Android layer shows for other actions. The
-/// Android child pages find their own tile under a second name; those are aliases.
-/// </summary>
 public enum OrderActionType
 {
     None,

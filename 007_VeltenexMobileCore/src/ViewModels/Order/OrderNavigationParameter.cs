@@ -1,8 +1,6 @@
+// Opens an order or quote: a historical one is read-only, a linked quote is shown from its order.
 namespace Veltenex.Mobile.Core.ViewModels.Order;
 
-/// <summary>
-/// Opens an order or quote: a historical one is read-only, a linked quote is shown from its order.
-/// </summary>
 public class OrderNavigationParameter
 {
     public OrderNavigationParameter(Guid orderId, bool isHistorical = false)

@@ -1,10 +1,8 @@
+// A child page of an order asks the order summary to open another tile's page.
 using Mobile.Core.Bus;
 
 namespace Veltenex.Mobile.Core.ViewModels.Order;
 
-/// <summary>
-/// A child page of an order asks the order summary to open another tile's page.
-/// </summary>
 public class OrderTileNavigationRequestedMessage : TinyMessageBase
 {
     public OrderTileNavigationRequestedMessage(object sender, Guid orderId, bool isHistorical, OrderActionType orderActionType)

@@ -1,11 +1,9 @@
+// A purchase order line was edited; a null UpdatedItem means it was removed.
 using Mobile.Core.Bus;
 using Veltenex.Mobile.Core.ViewModels.PurchaseOrders.Parameters;
 
 namespace Veltenex.Mobile.Core.ViewModels.PurchaseOrders.Messages;
 
-/// <summary>
-/// A purchase order line was edited; a null UpdatedItem means it was removed.
-/// </summary>
 public class PurchaseOrderItemUpdatedMessage : TinyMessageBase
 {
     public PurchaseOrderItemUpdatedMessage(Guid itemId, PoDetailBlueprint Item, object sender)

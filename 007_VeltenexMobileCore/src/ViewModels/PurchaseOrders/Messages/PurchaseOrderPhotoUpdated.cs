@@ -1,10 +1,8 @@
+// The purchase order photo changed; a null path means it was removed.
 using Mobile.Core.Bus;
 
 namespace Veltenex.Mobile.Core.ViewModels.PurchaseOrders.Messages;
 
-/// <summary>
-/// The purchase order photo changed; a null path means it was removed.
-/// </summary>
 public class PurchaseOrderPhotoUpdated : TinyMessageBase
 {
     public PurchaseOrderPhotoUpdated(string newLocalFilePath, object sender)

@@ -1,11 +1,9 @@
+// A work order line got linked to a purchase order, or unlinked when LinkedPo is null.
 using Mobile.Core.Bus;
 using Veltenex.Mobile.Core.Entities.PurchaseOrders;
 
 namespace Veltenex.Mobile.Core.ViewModels.PurchaseOrders.Messages;
 
-/// <summary>
-/// A work order line got linked to a purchase order, or unlinked when LinkedPo is null.
-/// </summary>
 public class WorkOrderItemLinkedToPurchaseOrderMessage : TinyMessageBase
 {
     public WorkOrderItemLinkedToPurchaseOrderMessage(Guid updatedEntityId, PurchaseOrder linkedPo, object sender)

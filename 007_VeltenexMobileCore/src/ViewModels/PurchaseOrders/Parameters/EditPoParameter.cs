@@ -1,9 +1,6 @@
+// Opens an existing purchase order; NavSource says where from, which decides where going back leads.
 namespace Veltenex.Mobile.Core.ViewModels.PurchaseOrders.Parameters;
 
-/// <summary>
-/// Opens an existing purchase order; NavSource says where from, which decides where going back
-/// leads.
-/// </summary>
 public class EditPoParameter : BasePoNavParameter
 {
     public enum EditSource

@@ -1,12 +1,9 @@
+// A purchase order line being prepared or edited, possibly linked to a work order line. Two blueprints are equal when their Id is, so an edited copy still stands for the same line.
 using Veltenex.Mobile.Core.Entities;
 using Veltenex.Mobile.Core.Entities.PurchaseOrders;
 
 namespace Veltenex.Mobile.Core.ViewModels.PurchaseOrders.Parameters;
 
-/// <summary>
-/// A purchase order line being prepared or edited, possibly linked to a work order line. Two
-/// blueprints are equal when their Id is, so an edited copy still stands for the same line.
-/// </summary>
 public record PoDetailBlueprint
 {
     public Guid Id { get; init; } = Guid.NewGuid();
@@ -50,9 +47,7 @@ public record PoDetailBlueprint
         ScheduleDate = item.ScheduleDate
     };
 
-    /// <summary>
-    /// The line as the item detail editor shows it.
-    /// </summary>
+    // The line as the item detail editor shows it.
     public static implicit operator Detail(PoDetailBlueprint blueprint) => new()
     {
         Id = blueprint.Id,
