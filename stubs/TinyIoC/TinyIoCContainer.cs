@@ -54,17 +54,17 @@ namespace TinyIoC
 
         public T Resolve<T>() where T : class => (T)Resolve(typeof(T));
 
-        /// <summary>Fills the null public [Inject] properties whose type is registered and can be built; the others stay as they are.</summary>
+        /// <summary>Fills the null public [Inject] properties (static ones too) that can be built: registered types and unregistered classes, as TinyIoC does; unregistered interfaces stay null.</summary>
         public void BuildUp(object input)
         {
-            foreach (var property in input.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            foreach (var property in input.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static))
             {
-                if (!property.CanWrite || !property.IsDefined(typeof(InjectAttribute), true) || !IsRegistered(property.PropertyType)
-                    || property.GetValue(input) != null)
+                if (!property.CanWrite || !property.IsDefined(typeof(InjectAttribute), true) || (!IsRegistered(property.PropertyType) && (property.PropertyType.IsInterface || property.PropertyType.IsAbstract))
+                    || property.GetValue(property.GetMethod.IsStatic ? null : input) != null)
                     continue;
                 try
                 {
-                    property.SetValue(input, Resolve(property.PropertyType));
+                    property.SetValue(property.SetMethod.IsStatic ? null : input, Resolve(property.PropertyType));
                 }
                 catch (InvalidOperationException)
                 {
