@@ -193,7 +193,7 @@ public static class FormUtilities
             }
             catch (FormatException)
             {
-                standardDate = global::Mobile.Core.Forms.Common.Constants.StandardFormDateFormat;
+                standardDate = Constants.StandardFormDateFormat;
             }
             
             return standardDate;
