@@ -8,20 +8,17 @@ using Mobile.Core.Mvvm.Common.BindingContext;
 using Mobile.Core.Mvvm.Common.Commands;
 using Mobile.Core.Mvvm.Common.Navigation;
 using Mobile.Core.Utilities;
-using Mobile.Core.Utilities.Factory;
 using Mobile.Core.Utilities.InAppNotification;
 using Veltenex.Mobile.Core.Entities;
 using Veltenex.Mobile.Core.Extensions;
-using Veltenex.Mobile.Core.Helpers.RunWithConnectivity;
 using Veltenex.Mobile.Core.Managers.WorkOrder;
 using Veltenex.Mobile.Core.Managers.SessionStorageManager;
-using Veltenex.Mobile.Core.MBS.Data.Common;
 using Veltenex.Mobile.Core.Resources;
 using Veltenex.Mobile.Core.Services;
 using Veltenex.Mobile.Core.Services.ActionSheet;
 using Veltenex.Mobile.Core.Services.ActionSheet.Enums;
 using Veltenex.Mobile.Core.Services.Permissions;
-using Veltenex.Mobile.Core.Services.RadioButtonDialog;
+using Mobile.Core.Utilities.RadioButtonDialog;
 using Veltenex.Mobile.Core.ViewModels.Abstract;
 using Veltenex.Mobile.Core.ViewModels.Navigation;
 using Veltenex.Mobile.Core.ViewModels.ServiceHistory;
@@ -186,7 +183,7 @@ namespace Veltenex.Mobile.Core.ViewModels.Order.Abstract
                 {
                     SwitchLoadingState(false);
                 }
-            }, errorMessage: null);
+            });
         }
 
         public override async Task InitializeAsync()
@@ -276,7 +273,7 @@ namespace Veltenex.Mobile.Core.ViewModels.Order.Abstract
                     break;
 
                 case OrderDetailsActionType.LinkedQuotes:
-                    NavigateTo(param: Param.OrderId, route: NavigationRoutes.OrderViewLinkedQuotes);
+                    NavigateTo(Param.OrderId, NavigationRoutes.OrderViewLinkedQuotes);
                     break;
                 
                 case OrderDetailsActionType.ServiceHistory:
@@ -320,11 +317,11 @@ namespace Veltenex.Mobile.Core.ViewModels.Order.Abstract
             // The preselected index is -1 when the current status is not among the selectable
             // ones.
             var selectedDialogIndex = await RadioButtonDialog.ShowRadioButtonDialog(title: AppStrings.ChangeStatus,
-                                                                                    positiveButtonTitle: AppStrings.OkButtonTitle,
-                                                                                    negativeButtonTitle: AppStrings.CancelButtonTitle,
-                                                                                    selectedRadioIndex: currentOrderStatusIndex,
-                                                                                    clickOutToCancelDialog: false,
-                                                                                    buttonTextList: Statuses.Select(s => s.Status).ToArray());
+                                                                                    AppStrings.OkButtonTitle,
+                                                                                    AppStrings.CancelButtonTitle,
+                                                                                    currentOrderStatusIndex,
+                                                                                    false,
+                                                                                    Statuses.Select(s => s.Status).ToArray());
 
             // No value means the dialog was cancelled.
             if (!selectedDialogIndex.TryGetValue(out var selectedIndex))

@@ -1,0 +1,6 @@
+// Appointment (activity) type.
+namespace Veltenex.Mobile.Core.Entities;
+
+public class AppType : LookUp
+{
+}
