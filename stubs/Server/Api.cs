@@ -108,7 +108,7 @@ public sealed partial class Api
             var isQuote = S(h, "Type") == "QUO";
             var sameType = Objs(store.Orders).Where(o => (S(o["Header"], "Type") == "QUO") == isQuote);
             h["OrderNo"] = (sameType.Select(o => int.TryParse(store.OrderNo(o), out var n) ? n : 0).DefaultIfEmpty(0).Max() + 1).ToString(Inv);
-            if (store.Status(S(h, "StatusId")) == null) h["StatusId"] = S(Objs(store.Lookup("OrdSts")).First(st => B(st, "IsQuote") == isQuote), "Id");
+            if (store.Status(S(h, "StatusId")) == null) h["StatusId"] = S(Objs(store.Lookup("OrdSts")).First(st => (S(st, "Type") == "QUO") == isQuote), "Id");
             var reference = Objs(store.Orders).FirstOrDefault(o => Same(store.OrderNo(o), S(h, "RefOrder")));
             var order = new JsonObject
             {
@@ -127,7 +127,7 @@ public sealed partial class Api
         {
             var order = OrderOf(S(c.Body, "Id"));
             var status = store.Status(S(c.Body, "StatusId")) ?? throw new Fail(400, "Unknown status");
-            if (B(status, "IsQuote") != (S(order["Header"], "Type") == "QUO")) throw new Fail(400, "Status of the other order type");
+            if (S(status, "Type") != S(order["Header"], "Type")) throw new Fail(400, "Status of the other order type");
             order["Header"]["StatusId"] = S(status, "Id");
             order["Header"]["Status"] = S(status, "Status");
             store.OrderChanged(order, c.Emp);
@@ -141,7 +141,7 @@ public sealed partial class Api
                 if (c.Body[key] != null) h[key] = S(c.Body, key);
             if ((S(c.Body, "WorkTypeId") ?? S(c.Body, "WorkType")) is { } code)
             {
-                var workType = Objs(store.Lookup("WorkType")).FirstOrDefault(w => Same(S(w, "Code"), code) || Same(S(w, "Id"), code)) ?? throw new Fail(400, "Unknown work type");
+                var workType = Objs(store.Lookup("WorkTypes")).FirstOrDefault(w => Same(S(w, "Code"), code) || Same(S(w, "Id"), code)) ?? throw new Fail(400, "Unknown work type");
                 h["WorkType"] = S(workType, "Code");
                 h["WorkTypeDesc"] = S(workType, "Desc");
             }
@@ -206,7 +206,7 @@ public sealed partial class Api
             if (S(c.Body, "Status") is { } status)
                 appointment["Status"] = S(Find(store.Lookup("ApptOrdSts"), "Status", status), "Status") ?? throw new Fail(400, "Unknown status");
             if (S(c.Body, "ActivityCode") is { } code)
-                appointment["ActivityCode"] = S(Find(store.Lookup("AppointmentType"), "Code", code), "Code") ?? throw new Fail(400, "Unknown type");
+                appointment["ActivityCode"] = S(Find(store.Lookup("AppTypes"), "Code", code), "Code") ?? throw new Fail(400, "Unknown type");
             foreach (var key in new[] { "Note", "Contact", "Phone" })
                 if (c.Body[key] != null) appointment[key] = S(c.Body, key);
             store.Notify("appointment", "Update", S(appointment, "Id"), AppointmentPeople(appointment).Append(c.Emp));
@@ -220,7 +220,7 @@ public sealed partial class Api
             {
                 var h = o["Header"];
                 var date = T(h, "DatetimeIn");
-                return Matches(S(f, "DeptId"), S(h, "DeptId"), "Department") && Matches(S(f, "WorkTypeId"), S(h, "WorkType"), "WorkType")
+                return Matches(S(f, "DeptId"), S(h, "DeptId"), "Departments") && Matches(S(f, "WorkTypeId"), S(h, "WorkType"), "WorkTypes")
                     && (string.IsNullOrEmpty(S(f, "StatusId")) || Same(S(f, "StatusId"), S(h, "StatusId")) || Same(S(f, "StatusId"), S(h, "Status")))
                     && (T(f, "FromDate") is not { } from || date >= from) && (T(f, "ToDate") is not { } to || date <= to.AddDays(1))
                     && (string.IsNullOrEmpty(S(f, "DocType")) || Same(S(f, "DocType"), S(h, "Type")))
@@ -241,7 +241,7 @@ public sealed partial class Api
         Map("GET", "Type/Mobile/Lookups", c =>
         {
             var all = store.Lookups.DeepClone().AsObject();
-            all["Employee"] = new JsonArray(Objs(store.Employees).Select(Public).ToArray());
+            all["Employees"] = new JsonArray(Objs(store.Employees).Select(Public).ToArray());
             return all;
         });
         Map("GET", "employees", c => new JsonArray(Objs(store.Employees).Select(Public).ToArray()));
@@ -353,7 +353,7 @@ public sealed partial class Api
             if (system == null) store.Systems.Add(system = new JsonObject { ["Id"] = id, ["ClientId"] = S(order, "ClientId") });
             foreach (var (key, value) in c.Body.AsObject().Where(p => p.Key != "Id" && p.Value != null))
                 if (!(Same(key, "PurDate") && S(c.Body, key).StartsWith("0001-01-01"))) system[key] = value.DeepClone();
-            if (c.Body["Type"] != null) system["TypeDesc"] = S(Find(store.Lookup("EqType"), "Type", S(system, "Type")), "Desc") ?? S(system, "TypeDesc");
+            if (c.Body["Type"] != null) system["TypeDesc"] = S(Find(store.Lookup("EqTypes"), "Type", S(system, "Type")), "Desc") ?? S(system, "TypeDesc");
             Attach(order, id);
             store.OrderChanged(order, c.Emp);
             return null;
@@ -397,7 +397,7 @@ public sealed partial class Api
         {
             var order = OrderOf(c.Form.GetValueOrDefault("id"));
             var name = c.Form.GetValueOrDefault("fileName") ?? c.FileName ?? throw new Fail(400, "File name");
-            var type = Find(store.Lookup("DocumentType"), "Type", c.Form.GetValueOrDefault("docType.type")) ?? new JsonObject
+            var type = Find(store.Lookup("DocumentTypes"), "Type", c.Form.GetValueOrDefault("docType.type")) ?? new JsonObject
             {
                 ["Type"] = c.Form.GetValueOrDefault("docType.type"), ["DocDesc"] = c.Form.GetValueOrDefault("docType.docDesc"),
                 ["FileNamePrefix"] = c.Form.GetValueOrDefault("docType.fileNamePrefix"), ["SubFolder"] = c.Form.GetValueOrDefault("docType.subFolder"),
@@ -415,7 +415,7 @@ public sealed partial class Api
         {
             var order = OrderOf(S(c.Body, "Id"));
             var doc = Find(Arr(order, "Documents"), "FileName", S(c.Body, "FileName")) ?? throw new Fail(404, "No such document");
-            var type = c.Body["NewDocType"] is JsonObject t ? Find(store.Lookup("DocumentType"), "Id", S(t, "Id")) ?? t : doc["DocType"];
+            var type = c.Body["NewDocType"] is JsonObject t ? Find(store.Lookup("DocumentTypes"), "Id", S(t, "Id")) ?? t : doc["DocType"];
             var name = S(c.Body, "NewFileName") ?? S(doc, "FileName");
             var bytes = store.Files[S(doc, "FilePath")];
             store.Files.Remove(S(doc, "FilePath"));

@@ -268,13 +268,13 @@ public sealed partial class Api
                     ["roleList"] = new JsonArray(ids.Select(i => (JsonNode)S(Find(roles, "id", i), "name")).ToArray()), ["roleIds"] = new JsonArray(ids.Select(i => (JsonNode)i).ToArray()),
                 };
             }).ToArray()),
-            "departments" => From(store.Lookup("Department"), "Desc", "Code"),
-            "worktype" => From(store.Lookup("WorkType"), "Desc", "Code"),
-            "terms" => From(store.Lookup("TermType"), "Desc", "Code"),
+            "departments" => From(store.Lookup("Departments"), "Desc", "Code"),
+            "worktype" => From(store.Lookup("WorkTypes"), "Desc", "Code"),
+            "terms" => From(store.Lookup("TermTypes"), "Desc", "Code"),
             "jobgroup" => From(store.Lookup("JobGroups"), "Desc", "Code"),
-            "manufacturer" => From(store.Lookup("SystemManufacturer"), "Desc", "Code"),
+            "manufacturer" => From(store.Lookup("SystemManufacturers"), "Desc", "Code"),
             "system" => From(store.Systems, "Desc", "SystemNo"),
-            "warehouse" => From(store.Lookup("WareHouse"), "Name", "WhId"),
+            "warehouse" => From(store.Lookup("WareHouses"), "Name", "WhId"),
             _ => store.FormsLookups.FirstOrDefault(p => Same(p.Key, name)).Value?.DeepClone() as JsonArray,
         };
     }
@@ -285,7 +285,7 @@ public sealed partial class Api
         Map("GET", "PurchaseOrders", c =>
         {
             var range = Range(c);
-            var visible = Objs(store.PurchaseOrders).Where(p => B(Find(store.Lookup("PurchaseOrderSts"), "Status", S(p["PoHdr"], "Status")), "OnMobile")).ToList();
+            var visible = Objs(store.PurchaseOrders).Where(p => B(Find(store.Lookup("PurchaseOrderSts"), "Status", S(p["PoHdr"], "Status")), "Mobile")).ToList();
             var scheduled = visible.Where(p => Objs(p["PoDets"]).Any(l => In(range, T(l, "ScheduleDate"))
                 && Objs(store.Order(S(l, "OrderId"))?["Schedules"]).Any(s => Same(S(s, "empId"), c.Emp))));
             var added = visible.Where(p => Same(S(p["PoHdr"], "EnteredBy"), c.Emp) && In(range, T(p["PoHdr"], "DtIn")));
@@ -299,14 +299,14 @@ public sealed partial class Api
             var isNew = po == null;
             if (isNew)
             {
-                var vendor = Find(store.Lookup("Vendor"), "Id", S(header, "VendorId")) ?? throw new Fail(400, "Unknown vendor");
+                var vendor = Find(store.Lookup("Vendors"), "Id", S(header, "VendorId")) ?? throw new Fail(400, "Unknown vendor");
                 po = new JsonObject { ["PoHdr"] = new JsonObject { ["Id"] = S(header, "Id"), ["VendorId"] = S(vendor, "VendorId"), ["EnteredBy"] = c.Emp, ["DtIn"] = S(header, "DtIn") ?? Now,
                     ["PoNo"] = (Objs(store.PurchaseOrders).Select(p => int.TryParse(S(p["PoHdr"], "PoNo"), out var n) ? n : 0).DefaultIfEmpty(7000).Max() + 1).ToString(Inv) }, ["PoDets"] = new JsonArray() };
                 store.PurchaseOrders.Add(po);
             }
             var h = po["PoHdr"].AsObject();
-            if (header["DeptId"] != null) h["DeptId"] = S(header, "DeptId") == "" ? null : S(Find(store.Lookup("Department"), "Id", S(header, "DeptId")), "Code") ?? throw new Fail(400, "Unknown department");
-            if (header["ShiptoWh"] != null) h["ShiptoWh"] = S(Find(store.Lookup("WareHouse"), "Id", S(header, "ShiptoWh")), "WhId") ?? throw new Fail(400, "Unknown warehouse");
+            if (header["DeptId"] != null) h["DeptId"] = S(header, "DeptId") == "" ? null : S(Find(store.Lookup("Departments"), "Id", S(header, "DeptId")), "Code") ?? throw new Fail(400, "Unknown department");
+            if (header["ShiptoWh"] != null) h["ShiptoWh"] = S(Find(store.Lookup("WareHouses"), "Id", S(header, "ShiptoWh")), "WhId") ?? throw new Fail(400, "Unknown warehouse");
             if (header["Status"] != null) h["Status"] = S(Find(store.Lookup("PurchaseOrderSts"), "Status", S(header, "Status")), "Status") ?? throw new Fail(400, "Unknown status");
             if (header["Request"] != null) h["Request"] = S(header, "Request");
             var lines = po["PoDets"].AsArray();

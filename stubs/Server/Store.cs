@@ -137,8 +137,8 @@ public sealed class Store
             h[to] ??= S(client, from) ?? "";
         h["Contact"] ??= S(Objs(order["OrderContacts"]).FirstOrDefault(c => S(c, "Fromord") == "Y"), "FullName") ?? S(client, "Contact");
         h["Status"] = S(Status(S(h, "StatusId")), "Status");
-        h["WorkTypeDesc"] = S(Find(Lookup("WorkType"), "Code", S(h, "WorkType")), "Desc");
-        h["DeptDesc"] = S(Find(Lookup("Department"), "Code", S(h, "DeptId")), "Desc");
+        h["WorkTypeDesc"] = S(Find(Lookup("WorkTypes"), "Code", S(h, "WorkType")), "Desc");
+        h["DeptDesc"] = S(Find(Lookup("Departments"), "Code", S(h, "DeptId")), "Desc");
         h["DatetimeIn"] ??= Now;
         h["ModifiedDate"] ??= S(h, "DatetimeIn");
         foreach (var d in Objs(order["Details"])) FillDetail(d, order);
@@ -150,7 +150,7 @@ public sealed class Store
         {
             var bytes = Encoding.UTF8.GetBytes(S(doc, "Content"));
             doc.Remove("Content");
-            AddDocument(order, doc, S(doc, "FileName"), Find(Lookup("DocumentType"), "Type", S(doc, "DocType")), bytes);
+            AddDocument(order, doc, S(doc, "FileName"), Find(Lookup("DocumentTypes"), "Type", S(doc, "DocType")), bytes);
         }
         FillTotals(order);
     }
@@ -183,7 +183,7 @@ public sealed class Store
         n["User"] = S(user, "EmpId");
         n["UserFirstName"] = S(user, "First");
         n["UserLastName"] = S(user, "Last");
-        var types = Lookup(S(order["Header"], "Type") == "QUO" ? "QuoteNoteType" : "OrderNoteType");
+        var types = Lookup(S(order["Header"], "Type") == "QUO" ? "QuoteNoteTypes" : "OrderNoteTypes");
         n["TypeDesc"] = S(Find(types, "Code", S(n, "Type")), "Desc") ?? S(n, "TypeDesc");
     }
 
@@ -192,7 +192,7 @@ public sealed class Store
         var date = T(s, "Date") ?? DateTime.UtcNow;
         s["Date"] = Iso(date);
         s["Time"] = date.ToLocalTime().ToString("HH:mm", Inv);
-        s["SigDesc"] ??= S(Find(Lookup("SignatureType"), "SigType", S(s, "SigType")), "SigDesc");
+        s["SigDesc"] ??= S(Find(Lookup("SignatureTypes"), "SigType", S(s, "SigType")), "SigDesc");
     }
 
     public static void FillSchedule(JsonObject s)
@@ -315,7 +315,7 @@ public sealed class Store
         return new JsonObject
         {
             ["Id"] = S(a, "Id"), ["Status"] = S(a, "Status"), ["Note"] = S(a, "Note"), ["ActivityCode"] = S(a, "ActivityCode"),
-            ["ActivityDesc"] = S(Find(Lookup("AppointmentType"), "Code", S(a, "ActivityCode")), "Desc"),
+            ["ActivityDesc"] = S(Find(Lookup("AppTypes"), "Code", S(a, "ActivityCode")), "Desc"),
             ["Contact"] = S(a, "Contact"), ["Phone"] = S(a, "Phone"), ["Address"] = AddressOf(Find(Clients, "Id", S(a, "ClientId"))),
             ["StartTime"] = Iso(start), ["EndTime"] = Iso(start.AddHours((double)M(schedule, "Duration"))),
             ["Schedule"] = schedule, ["Attendees"] = Clone(a["Attendees"]),
@@ -337,7 +337,7 @@ public sealed class Store
     // ---- purchase orders ----
     public void FillPurchaseOrder(JsonObject po, JsonObject h, JsonArray lines)
     {
-        var vendor = Find(Lookup("Vendor"), "VendorId", S(h, "VendorId"));
+        var vendor = Find(Lookup("Vendors"), "VendorId", S(h, "VendorId"));
         h["Id"] ??= NewId();
         h["PoId"] = S(h, "PoNo");
         foreach (var (to, from) in new[] { ("Company", "Name"), ("Address1", "Address1"), ("City", "City"), ("State", "State"), ("Zip", "Zip"), ("Phone1", "Phone") })

@@ -1,11 +1,16 @@
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using Microsoft.AspNetCore.Builder;
 using Mobile.Core.DL;
+using Mobile.Core.Mvvm.Common.ViewModels;
 using Mobile.Core.SAL;
 using Mobile.Core.Utilities;
 using TinyIoC;
 using Veltenex.Mobile.Core;
-using Veltenex.Mobile.Core.Entities;
 using Veltenex.Mobile.Core.Managers.Database;
+using Veltenex.Mobile.Core.Managers.User;
+using Veltenex.StubServer;
 using Xunit;
 
 // DatabaseProxy and RestDatabaseProxy keep one static connection each, so tests that open databases must not overlap.
@@ -14,8 +19,8 @@ using Xunit;
 namespace Veltenex.Tests.App;
 
 /// <summary>
-/// The app as Bootstrap joins it, with its databases and documents in a temporary folder, a stored
-/// session whose server address refuses connections, and test doubles for what only Android registers.
+/// The app as Bootstrap joins it against the stand-in server on a free 127.0.0.1 port, with its databases and
+/// documents in a temporary folder and test doubles for what only Android registers.
 /// </summary>
 public sealed class AppFixture : IDisposable
 {
@@ -23,17 +28,25 @@ public sealed class AppFixture : IDisposable
 
     public IPathUtility Paths { get; }
 
+    private readonly WebApplication Server;
+
     public AppFixture()
     {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        Server = ServerHost.Start(port);
+        Environment.SetEnvironmentVariable("VELTENEX_BASE_URL", $"http://127.0.0.1:{port}/");
+        Environment.SetEnvironmentVariable("VELTENEX_CBM_URL", $"http://127.0.0.1:{port}");
+        Environment.SetEnvironmentVariable("VELTENEX_FTNI_URL", $"http://127.0.0.1:{port}");
+
         Bootstrap.RegisterInjections();
         var container = TinyIoCContainer.Current;
         Paths = Fake.Of<IPathUtility>(Root);
         container.Register(Paths);
         foreach (var type in AndroidOnly)
             typeof(Fake).GetMethod(nameof(Fake.Register)).MakeGenericMethod(type).Invoke(null, []);
-
-        container.Resolve<ISecureStore>().Store(Constants.SessionKey,
-            new SessionInfo { SessionId = "jwt", Username = "EMP1", CompanyId = "C1", RedirectUrl = "http://localhost:1/" });
         container.Resolve<IDatabaseManager>().CreateDatabaseAsync().Wait();
     }
 
@@ -46,10 +59,57 @@ public sealed class AppFixture : IDisposable
         typeof(IGeoLocation), typeof(global::Mobile.Core.Utilities.ActionSheet.IActionSheet),
         typeof(Veltenex.Mobile.Core.Services.ActionSheet.ITextModalSheet), typeof(Veltenex.Mobile.Core.Services.Permissions.ISMPermissionService),
         typeof(IVideoCompressor), typeof(IAnalytics), typeof(IRayGun), typeof(ISupportInformation), typeof(IDialog),
-        typeof(ICoreMediaPicker), typeof(IRunWithConnectivity)
+        typeof(ICoreMediaPicker), typeof(IRunWithConnectivity), typeof(IToast), typeof(IUserContactUtils),
+        typeof(global::Mobile.Core.Utilities.RadioButtonDialog.IRadioButtonDialog), typeof(global::Mobile.Core.Mvvm.Common.Services.IWebBrowser),
+        typeof(global::Mobile.Core.Utilities.InAppNotification.IInAppNotificationService)
     ];
 
-    public void Dispose() => TinyIoCContainer.Current.Resolve<PersistentClient>().Stop();
+    public static T Resolve<T>() where T : class => TinyIoCContainer.Current.Resolve<T>();
+
+    /// <summary>
+    /// Opens a screen's view model as the page base does: resolved (its constructor builds it up), Param set from
+    /// the navigation parameter, then InitializeAsync.
+    /// </summary>
+    public static async Task<T> Open<T>(object param = null) where T : class, IBasePageViewModel
+    {
+        var viewModel = Resolve<T>();
+        if (param != null)
+            typeof(T).GetProperty("Param").SetValue(viewModel, param);
+        await viewModel.InitializeAsync();
+        return viewModel;
+    }
+
+    /// <summary>
+    /// Logs the technician in through the login facade unless the session is already theirs.
+    /// </summary>
+    public static async Task LogInAsync(string user = "TECH1", string password = "dana123")
+    {
+        if (Resolve<IUserManager>().GetCurrentSession()?.Username == user)
+            return;
+        Assert.True((await Resolve<ILoginFacade>().LoginAsync("100", user, password)).Success);
+    }
+
+    /// <summary>
+    /// Waits (at most 10 s) until the persistent client has sent every queued write.
+    /// </summary>
+    public static async Task FlushedAsync()
+    {
+        var client = Resolve<PersistentClient>();
+        for (var i = 0; i < 100 && (client.QueueCount > 0 || client.BusStatus == BusStatus.Running); i++)
+            await Task.Delay(100);
+        Assert.Equal(0, client.QueueCount);
+    }
+
+    /// <summary>
+    /// The GUID the stand-in server's seed gives to "#tag".
+    /// </summary>
+    public static Guid Seeded(string tag) => Guid.Parse(Store.Tag(tag));
+
+    public void Dispose()
+    {
+        Resolve<PersistentClient>().Stop();
+        Server.StopAsync().Wait();
+    }
 }
 
 [CollectionDefinition("App")]
@@ -58,11 +118,14 @@ public class AppCollection : ICollectionFixture<AppFixture>
 }
 
 /// <summary>
-/// Test double: calls return defaults, Save/Store calls keep their value for the Get/Retrieve calls with the
-/// same key, paths lie under Root, and HTTP handlers are real.
+/// Test double: calls are recorded; a call whose result is an optional value takes the next matching answer;
+/// other calls return defaults (true for bool); Save/Store calls keep their value for the Get/Retrieve calls with
+/// the same key, Remove drops it; paths lie under Root, and HTTP handlers are real.
 /// </summary>
 public class Fake : DispatchProxy
 {
+    public static readonly List<(string Method, object[] Args)> Calls = new();
+    public static readonly Queue<object> Answers = new();
     private readonly Dictionary<string, object> Values = new();
     private string Root;
 
@@ -77,25 +140,32 @@ public class Fake : DispatchProxy
 
     protected override object Invoke(MethodInfo method, object[] args)
     {
+        lock (Calls)
+            Calls.Add((method.Name, args));
         object result = null;
         var key = args.Length > 0 ? args[0]?.ToString() : null;
+        var type = method.ReturnType;
+        var inner = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Task<>) ? type.GenericTypeArguments[0] : type;
         if (method.Name is "GetPath" or "GetAbsolutePath")
             result = Directory.CreateDirectory(Path.Combine(Root, key)).FullName + (args.Length > 1 ? "/" + args[1] : "");
-        else if (method.ReturnType == typeof(TimeoutHandler))
+        else if (type == typeof(TimeoutHandler))
             result = new TimeoutHandler { InnerHandler = new HttpClientHandler() };
         else if (method.Name.StartsWith("Save") || method.Name.StartsWith("Store"))
             Values[key] = args[1];
+        else if (method.Name.StartsWith("Remove") && key != null)
+            Values.Remove(key);
         else if (key != null && (method.Name.StartsWith("Get") || method.Name.StartsWith("Retrieve")))
             result = Values.TryGetValue(key, out var value) ? value : args.Length > 1 ? args[1] : null;
+        else if (inner.IsGenericType && inner.GetGenericTypeDefinition() == typeof(OptionalResult<>)
+                 && Answers.TryPeek(out var answer) && inner.GenericTypeArguments[0].IsInstanceOfType(answer))
+            result = inner.GetMethod("Create").Invoke(null, [Answers.Dequeue()]);
 
-        var type = method.ReturnType;
         if (type == typeof(Task))
             return Task.CompletedTask;
-        if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Task<>))
-            return typeof(Task).GetMethod(nameof(Task.FromResult)).MakeGenericMethod(type.GenericTypeArguments[0])
-                .Invoke(null, [result ?? Default(type.GenericTypeArguments[0])]);
+        if (inner != type)
+            return typeof(Task).GetMethod(nameof(Task.FromResult)).MakeGenericMethod(inner).Invoke(null, [result ?? Default(inner)]);
         return result ?? Default(type);
     }
 
-    private static object Default(Type type) => type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
+    private static object Default(Type type) => type == typeof(bool) ? true : type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
 }

@@ -56,19 +56,4 @@ public class ManagersTests(AppFixture app)
         Assert.Contains(await manager.GetWorkOrdersByDateAsync(DateTimeRange.Create(day)), o => o.Id == order.Id);
         Assert.DoesNotContain(await manager.GetWorkOrdersByDateAsync(DateTimeRange.Create(day.AddDays(1))), o => o.Id == order.Id);
     }
-
-    [Fact]
-    public async Task AppointmentStatusChangesLocallyAndItsWriteIsQueued()
-    {
-        var manager = Resolve<IAppointmentManager>();
-        var id = Guid.NewGuid();
-        await manager.UpsertAppointmentsAsync([new Appointment { Id = id, Status = "Scheduled" }]);
-
-        await manager.UpdateAppointmentStatusAsync(id, "Arrived");
-
-        Assert.Equal("Arrived", (await manager.GetAppointmentDetailItemViewModelAsync(id)).Status);
-        var queued = new RestDatabaseProxy(app.Paths).All().ToList();
-        Assert.Contains(queued, m => m.Method == "PUT" && m.Url == "http://localhost:1/mobile/appointments"
-                                     && m.Body.Contains($"\"Id\":\"{id}\"") && m.Body.Contains("\"Status\":\"Arrived\""));
-    }
 }
