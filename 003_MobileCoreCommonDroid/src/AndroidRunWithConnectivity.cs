@@ -21,7 +21,7 @@ namespace Mobile.Core.Common.Droid
 	/// Runs work behind a progress dialog or full-screen animation, with an offline fallback and
 	/// error messages.
 	/// </summary>
-	public class AndroidRunWithConnectivity : IRunWithConnectivity
+	public partial class AndroidRunWithConnectivity : IRunWithConnectivity
 	{
 		public ICommonStrings CommonStrings = TinyIoCContainer.Current.Resolve<ICommonStrings>();
 		public MGF.IInAppNotificationService InAppNotificationService = TinyIoCContainer.Current.Resolve<MGF.IInAppNotificationService>();

@@ -83,7 +83,7 @@ namespace Mobile.Core.Common.Droid.Adapters
 		/// </summary>
 		public void OnDestroy()
 		{
-			global::GridCalendarGridViewAdapter.ClearCache();
+			GridCalendarGridViewAdapter.ClearCache();
 		}
 	}
 }

@@ -15,7 +15,7 @@ public class ViewOnClickListener : Java.Lang.Object, View.IOnClickListener
     readonly int _delayMs;
     private long _lastClickTime;
 
-    public ViewOnClickListener(Action action, int delayMs)
+    public ViewOnClickListener(Action action, int delayMs = 1000)
     {
         _action = action;
         _delayMs = delayMs;

@@ -4,7 +4,7 @@ using AndroidX.Core.Content;
 
 namespace Mobile.Core.Common.Droid.Utility;
 
-public class ColorUtil
+public static class ColorUtil
 {
     /// <summary>
     /// Resolves the colour resource to a packed ARGB int through ContextCompat.
@@ -20,7 +20,7 @@ public class ColorUtil
     /// hex must not be null. "#" is added when missing, so "FF0000" and "#FF0000" both parse.
     /// Unparseable input gives black.
     /// </summary>
-    public static Color ColorFromHex(string hex)
+    public static Color ColorFromHex(this string hex)
     {
         if (!hex.StartsWith("#"))
         {

@@ -9,7 +9,7 @@ using TinyIoC;
 
 namespace Mobile.Core.Common.Droid.Services.ActionSheet
 {
-    public class ActionSheet : IActionSheet
+    public partial class ActionSheet : IActionSheet
     {
         public Task<OptionalResult<TAction>> ShowActionSheetAsync<TAction>(string title,
             params ActionSheetItem<TAction>[] actionItems)
