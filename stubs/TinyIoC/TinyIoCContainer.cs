@@ -27,12 +27,22 @@ namespace TinyIoC
 
         private readonly Dictionary<Type, RegisterOptions> _registrations = new Dictionary<Type, RegisterOptions>();
 
+        [ThreadStatic]
+        private static HashSet<Type> _constructing;
+
         public static T TinyResolver<T>() where T : class => Current.Resolve<T>();
 
         public RegisterOptions Register<TRegister>() where TRegister : class => Register(typeof(TRegister), typeof(TRegister));
 
         public RegisterOptions Register<TRegister, TImplementation>() where TRegister : class where TImplementation : class, TRegister
             => Register(typeof(TRegister), typeof(TImplementation));
+
+        public RegisterOptions Register<TRegister>(TRegister instance) where TRegister : class
+        {
+            var options = Register(typeof(TRegister), instance.GetType()).AsSingleton();
+            options.Instance = instance;
+            return options;
+        }
 
         private RegisterOptions Register(Type type, Type implementation)
         {
@@ -44,14 +54,21 @@ namespace TinyIoC
 
         public T Resolve<T>() where T : class => (T)Resolve(typeof(T));
 
-        /// <summary>Fills the null public [Inject] properties whose type is registered; the others stay as they are.</summary>
+        /// <summary>Fills the null public [Inject] properties whose type is registered and can be built; the others stay as they are.</summary>
         public void BuildUp(object input)
         {
             foreach (var property in input.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
-                if (property.CanWrite && property.IsDefined(typeof(InjectAttribute), true) && IsRegistered(property.PropertyType)
-                    && property.GetValue(input) == null)
+                if (!property.CanWrite || !property.IsDefined(typeof(InjectAttribute), true) || !IsRegistered(property.PropertyType)
+                    || property.GetValue(input) != null)
+                    continue;
+                try
+                {
                     property.SetValue(input, Resolve(property.PropertyType));
+                }
+                catch (InvalidOperationException)
+                {
+                }
             }
         }
 
@@ -78,6 +95,21 @@ namespace TinyIoC
         {
             if (type.IsAbstract || type.IsInterface || type.IsValueType || type == typeof(string))
                 throw new InvalidOperationException($"Unable to resolve type: {type.FullName}");
+            _constructing ??= new HashSet<Type>();
+            if (!_constructing.Add(type))
+                throw new InvalidOperationException($"Circular dependency on type: {type.FullName}");
+            try
+            {
+                return ConstructWithConstructor(type);
+            }
+            finally
+            {
+                _constructing.Remove(type);
+            }
+        }
+
+        private object ConstructWithConstructor(Type type)
+        {
             Exception failure = null;
             foreach (var constructor in type.GetConstructors().OrderByDescending(c => c.GetParameters().Length))
             {
