@@ -1,0 +1,237 @@
+// Stand-in for Android: Android.Hardware.Camera2, Android.Locations, Android.Media, Android.Graphics.Pdf,
+// Android.Provider, Android.Speech and Android.Webkit, only the members the app calls. The stand-in
+// device has no camera, media decoder, speech recogniser, geocoder or PDF renderer: those accept
+// the calls; a location a test sets in LocationManager.TestLocation is reported to listeners.
+namespace Android.Hardware.Camera2
+{
+    public class CameraMetadata : global::Java.Lang.Object { }
+    public class CaptureRequest : CameraMetadata
+    {
+        public static Key ControlAeMode { get; } = new();
+        public static Key ControlAeTargetFpsRange { get; } = new();
+        public class Key : global::Java.Lang.Object { }
+    }
+    public enum ControlAEMode { Off = 0, On = 1 }
+}
+namespace Android.Locations
+{
+    using Bundle = global::Android.OS.Bundle;
+    using Context = global::Android.Content.Context;
+    using Locale = global::Java.Util.Locale;
+    using Looper = global::Android.OS.Looper;
+    using PendingIntent = global::Android.App.PendingIntent;
+
+    public class Location : global::Java.Lang.Object
+    {
+        public Location(string provider) { Provider = provider; }
+        public string Provider { get; }
+        public virtual double Latitude { get; set; }
+        public virtual double Longitude { get; set; }
+        public virtual double Altitude { get; set; }
+        public virtual float Accuracy { get; set; }
+        public virtual float Speed { get; set; }
+        public virtual float Bearing { get; set; }
+        public virtual long Time { get; set; }
+        public virtual bool HasAccuracy => Accuracy > 0;
+    }
+    public interface ILocationListener : global::Android.Runtime.IJavaObject
+    {
+        void OnLocationChanged(Location location);
+        void OnProviderDisabled(string provider);
+        void OnProviderEnabled(string provider);
+        void OnStatusChanged(string provider, Availability status, Bundle extras);
+    }
+    public enum Availability { OutOfService = 0, TemporarilyUnavailable = 1, Available = 2 }
+    public class LocationRequest : global::Java.Lang.Object { }
+    public class LocationManager : global::Java.Lang.Object
+    {
+        public const string GpsProvider = "gps", NetworkProvider = "network", PassiveProvider = "passive", FusedProvider = "fused";
+        /// <summary>Where the stand-in device is; null while it has no fix.</summary>
+        public static Location TestLocation { get; set; }
+        public virtual IList<string> GetProviders(bool enabledOnly) => new List<string> { PassiveProvider, GpsProvider, NetworkProvider, FusedProvider };
+        public virtual bool IsProviderEnabled(string provider) => true;
+        public virtual Location GetLastKnownLocation(string provider) => TestLocation;
+        /// <summary>A listener hears TestLocation (when set) on the main queue.</summary>
+        public virtual void RequestLocationUpdates(string provider, long minTimeMs, float minDistanceM, ILocationListener listener, Looper looper)
+        {
+            var location = TestLocation;
+            if (location != null) global::Android.OS.MainQueue.Post(() => listener.OnLocationChanged(location));
+        }
+        public virtual void RequestLocationUpdates(string provider, LocationRequest request, PendingIntent intent) { }
+        public virtual void RemoveUpdates(ILocationListener listener) { }
+        public virtual void RemoveUpdates(PendingIntent intent) { }
+    }
+    public class Address : global::Java.Lang.Object
+    {
+        public Address(Locale locale) { }
+        public virtual string AdminArea { get; set; }
+        public virtual string Locality { get; set; }
+        public virtual string PostalCode { get; set; }
+        public virtual string CountryCode { get; set; }
+        public virtual string Thoroughfare { get; set; }
+    }
+    /// <summary>No geocoding service: no address is found.</summary>
+    public class Geocoder : global::Java.Lang.Object
+    {
+        public Geocoder(Context context) { }
+        public virtual Task<IList<Address>> GetFromLocationAsync(double latitude, double longitude, int maxResults) => Task.FromResult<IList<Address>>(new List<Address>());
+    }
+}
+namespace Android.Media
+{
+    using Bitmap = global::Android.Graphics.Bitmap;
+    using ByteBuffer = global::Java.Nio.ByteBuffer;
+    using File = global::Java.IO.File;
+    using ImageFormatType = global::Android.Graphics.ImageFormatType;
+    using Rect = global::Android.Graphics.Rect;
+    using Size = global::Android.Util.Size;
+    using ThumbnailKind = global::Android.Provider.ThumbnailKind;
+
+    /// <summary>Reads the orientation a photo's EXIF data gives.</summary>
+    public class ExifInterface : global::Java.Lang.Object
+    {
+        public const string TagOrientation = "Orientation";
+        readonly int orientation;
+        public ExifInterface(string filename)
+        {
+            if (!System.IO.File.Exists(filename)) throw new global::Java.IO.FileNotFoundException(filename);
+            using var codec = SkiaSharp.SKCodec.Create(filename);
+            orientation = codec == null ? 0 : (int)codec.EncodedOrigin;
+        }
+        public virtual int GetAttributeInt(string tag, int defaultValue) => tag == TagOrientation && orientation > 0 ? orientation : defaultValue;
+    }
+    public enum Orientation { Undefined = 0, Normal = 1, Rotate180 = 3, Rotate90 = 6, Rotate270 = 8 }
+    public abstract class Image : global::Java.Lang.Object
+    {
+        public virtual Rect CropRect { get; set; }
+        public abstract ImageFormatType Format { get; }
+        public abstract int Width { get; }
+        public abstract int Height { get; }
+        public abstract Plane[] GetPlanes();
+        public abstract class Plane : global::Java.Lang.Object
+        {
+            public abstract ByteBuffer Buffer { get; }
+            public abstract int PixelStride { get; }
+            public abstract int RowStride { get; }
+        }
+    }
+    /// <summary>No media decoder: a video's data source cannot be read.</summary>
+    public class MediaMetadataRetriever : global::Java.Lang.Object
+    {
+        public virtual void SetDataSource(global::Android.Content.Context context, global::Android.Net.Uri uri) => throw new global::Java.Lang.RuntimeException("setDataSource failed: no media decoder");
+        public virtual string ExtractMetadata(MetadataKey keyCode) => null;
+        public virtual void Release() { }
+    }
+    public enum MetadataKey { Duration = 9, VideoWidth = 18, VideoHeight = 19, Bitrate = 20, VideoFrameCount = 32 }
+    /// <summary>Image thumbnails are the scaled picture; videos give none.</summary>
+    public class ThumbnailUtils : global::Java.Lang.Object
+    {
+        public static Bitmap CreateImageThumbnail(string filePath, ThumbnailKind kind) => Scaled(global::Android.Graphics.BitmapFactory.DecodeFile(filePath), 512, 384);
+        public static Bitmap CreateImageThumbnail(File file, Size size, global::Android.OS.CancellationSignal signal) =>
+            Scaled(global::Android.Graphics.BitmapFactory.DecodeFile(file.AbsolutePath) ?? throw new global::Java.IO.IOException("Cannot decode " + file), size.Width, size.Height);
+        public static Bitmap CreateVideoThumbnail(string filePath, ThumbnailKind kind) => null;
+        public static Bitmap CreateVideoThumbnail(File file, Size size, global::Android.OS.CancellationSignal signal) => throw new global::Java.IO.IOException("No video decoder");
+        static Bitmap Scaled(Bitmap b, int width, int height)
+        {
+            if (b == null) return null;
+            var scale = Math.Min(1f, Math.Min((float)width / b.Width, (float)height / b.Height));
+            return Bitmap.CreateScaledBitmap(b, Math.Max(1, (int)(b.Width * scale)), Math.Max(1, (int)(b.Height * scale)), true);
+        }
+    }
+}
+namespace Android.Graphics.Pdf
+{
+    /// <summary>No PDF renderer: pages render as nothing (the bitmap is left as it is).</summary>
+    public class PdfRenderer : global::Java.Lang.Object
+    {
+        public PdfRenderer(global::Android.OS.ParcelFileDescriptor input) { }
+        public virtual int PageCount => 1;
+        public virtual Page OpenPage(int index) => new();
+        public virtual void Close() { }
+        public class Page : global::Java.Lang.Object
+        {
+            public virtual void Render(Bitmap destination, Rect destClip, Matrix transform, PdfRenderMode renderMode) { }
+            public virtual void Close() { }
+        }
+    }
+    public enum PdfRenderMode { ForDisplay = 1, ForPrint = 2 }
+}
+namespace Android.Provider
+{
+    using ContentResolver = global::Android.Content.ContentResolver;
+
+    public interface IOpenableColumns
+    {
+        public const string DisplayName = "_display_name";
+        public const string Size = "_size";
+    }
+    public enum ThumbnailKind { MiniKind = 1, MicroKind = 3 }
+    public class NameValueTable : global::Java.Lang.Object { }
+    public sealed class Settings : global::Java.Lang.Object
+    {
+        public sealed class Secure : NameValueTable
+        {
+            public const string AndroidId = "android_id";
+            /// <summary>The stand-in device's id comes from the machine's name.</summary>
+            public static string GetString(ContentResolver resolver, string name) =>
+                name == AndroidId ? Convert.ToHexString(System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(Environment.MachineName)))[..16].ToLowerInvariant() : null;
+        }
+    }
+    public sealed class ContactsContract : global::Java.Lang.Object
+    {
+        public sealed class CommonDataKinds : global::Java.Lang.Object { }
+    }
+}
+namespace Android.Speech
+{
+    public class RecognizerIntent : global::Java.Lang.Object
+    {
+        public const string ActionRecognizeSpeech = "android.speech.action.RECOGNIZE_SPEECH";
+        public const string ExtraLanguageModel = "android.speech.extra.LANGUAGE_MODEL";
+        public const string ExtraPrompt = "android.speech.extra.PROMPT";
+        public const string ExtraResults = "android.speech.extra.RESULTS";
+        public const string LanguageModelFreeForm = "free_form";
+    }
+}
+namespace Android.Sax
+{
+    public class RootElement : global::Java.Lang.Object { }
+}
+namespace Android.Webkit
+{
+    using Context = global::Android.Content.Context;
+    using IAttributeSet = global::Android.Util.IAttributeSet;
+
+    public class WebSettings : global::Java.Lang.Object
+    {
+        public virtual bool JavaScriptEnabled { get; set; }
+        public virtual bool DomStorageEnabled { get; set; }
+        public virtual bool LoadsImagesAutomatically { get; set; } = true;
+    }
+    /// <summary>Loads nothing: LoadUrl reports the page started and finished to its client on the main queue, so a test can follow a page's navigation by loading the next URL.</summary>
+    public class WebView : global::Android.Widget.AbsoluteLayout
+    {
+        WebViewClient client = new();
+        public WebView(Context context) : base(context) { }
+        public WebView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public virtual WebSettings Settings { get; } = new();
+        public virtual string Url { get; private set; }
+        public virtual void SetWebViewClient(WebViewClient client) => this.client = client ?? new WebViewClient();
+        public virtual void LoadUrl(string url) => global::Android.OS.MainQueue.Post(() =>
+        {
+            if (Url != null && client.ShouldOverrideUrlLoading(this, url)) return;
+            Url = url;
+            client.OnPageStarted(this, url, null);
+            client.OnPageFinished(this, url);
+        });
+        public virtual void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) => LoadUrl(baseUrl ?? "about:blank");
+        public virtual void StopLoading() { }
+        public virtual bool CanGoBack() => false;
+    }
+    public class WebViewClient : global::Java.Lang.Object
+    {
+        public virtual bool ShouldOverrideUrlLoading(WebView view, string url) => false;
+        public virtual void OnPageStarted(WebView view, string url, global::Android.Graphics.Bitmap favicon) { }
+        public virtual void OnPageFinished(WebView view, string url) { }
+    }
+}
