@@ -64,11 +64,18 @@ namespace Android.Locations
     public class Address : global::Java.Lang.Object
     {
         public Address(Locale locale) { }
+        public virtual double Latitude { get; set; }
+        public virtual double Longitude { get; set; }
+        public virtual string FeatureName { get; set; }
         public virtual string AdminArea { get; set; }
+        public virtual string SubAdminArea { get; set; }
         public virtual string Locality { get; set; }
+        public virtual string SubLocality { get; set; }
         public virtual string PostalCode { get; set; }
         public virtual string CountryCode { get; set; }
+        public virtual string CountryName { get; set; }
         public virtual string Thoroughfare { get; set; }
+        public virtual string SubThoroughfare { get; set; }
     }
     /// <summary>No geocoding service: no address is found.</summary>
     public class Geocoder : global::Java.Lang.Object

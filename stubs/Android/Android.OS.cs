@@ -21,12 +21,12 @@ public static class MainQueue
     static int threadId;
 
     public static SynchronizationContext Context { get; } = new MainSynchronizationContext();
-    public static bool IsMainThread => threadId == 0 || threadId == Environment.CurrentManagedThreadId;
+    public static bool IsMainThread => threadId == 0 || threadId == System.Environment.CurrentManagedThreadId;
 
     /// <summary>Makes the calling thread the main thread, with the main SynchronizationContext.</summary>
     public static void Install()
     {
-        threadId = Environment.CurrentManagedThreadId;
+        threadId = System.Environment.CurrentManagedThreadId;
         if (SynchronizationContext.Current != Context) SynchronizationContext.SetSynchronizationContext(Context);
     }
 
@@ -138,7 +138,7 @@ public class Looper : Object
     public virtual global::Java.Lang.Thread Thread => new MainThread();
     sealed class MainThread : global::Java.Lang.Thread
     {
-        public override bool Equals(object obj) => obj is System.Threading.Thread t ? t.ManagedThreadId == Environment.CurrentManagedThreadId && MainQueue.IsMainThread : obj is MainThread;
+        public override bool Equals(object obj) => obj is System.Threading.Thread t ? t.ManagedThreadId == System.Environment.CurrentManagedThreadId && MainQueue.IsMainThread : obj is MainThread;
         public override int GetHashCode() => 1;
     }
 }
@@ -177,7 +177,7 @@ public class ParcelFileDescriptor : Object
 public enum ParcelFileMode { ReadOnly = 268435456 }
 public class SystemClock : Object
 {
-    public static long ElapsedRealtime() => Environment.TickCount64;
+    public static long ElapsedRealtime() => System.Environment.TickCount64;
 }
 public abstract class VibrationEffect : Object
 {
@@ -194,3 +194,4 @@ public abstract class Vibrator : Object
 public class CancellationSignal : Object { }
 public interface IBinder : global::Android.Runtime.IJavaObject { }
 public interface IParcelable : global::Android.Runtime.IJavaObject { }
+public sealed class Environment : Object { }

@@ -1,7 +1,7 @@
 // Stand-in for Android: Android.Runtime, only the members the app calls.
 namespace Android.Runtime;
 
-public interface IJavaObject { }
+public interface IJavaObject : IDisposable { }
 public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1 }
 public static class AndroidEnvironment
 {

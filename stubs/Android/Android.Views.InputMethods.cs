@@ -18,4 +18,3 @@ public enum ShowFlags { Implicit = 1, Forced = 2 }
 public enum ImeAction { ImeNull = 0, None = 1, Go = 2, Search = 3, Send = 4, Next = 5, Done = 6 }
 [Flags]
 public enum ImeFlags { NoExtractUi = 268435456 }
-public class InputMethod : Object { }

@@ -14,9 +14,12 @@ public class Object : IJavaObject, IDisposable
     public static implicit operator Object(string value) => value == null ? null : new String(value);
     public static implicit operator Object(int value) => new Integer(value);
     public static explicit operator string(Object value) => value?.ToString();
+    public static explicit operator int(Object value) => ((Integer)value).IntValue();
+    public static explicit operator long(Object value) => value is Long l ? l.LongValue() : ((Integer)value).IntValue();
 }
 public class Throwable : System.Exception, IJavaObject
 {
+    public void Dispose() { }
     public Throwable() { }
     public Throwable(string message) : base(message) { }
     public Throwable(string message, System.Exception cause) : base(message, cause) { }
@@ -69,7 +72,19 @@ public sealed class String : Object, ICharSequence
     public IEnumerator<char> GetEnumerator() => value.GetEnumerator();
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
 }
-public class Number : Object { }
+public class Number : Object
+{
+    public static explicit operator long(Number value) => (long)(Object)value;
+}
+public sealed class Long : Number
+{
+    readonly long value;
+    public Long(long value) { this.value = value; }
+    public long LongValue() => value;
+    public override bool Equals(object obj) => obj is Long l && l.value == value;
+    public override int GetHashCode() => value.GetHashCode();
+    public override string ToString() => value.ToString();
+}
 public sealed class Integer : Number
 {
     readonly int value;
@@ -114,12 +129,19 @@ public class Runtime : Object
     public static Runtime GetRuntime() => Current;
     public virtual long MaxMemory() => GC.GetGCMemoryInfo().TotalAvailableMemoryBytes;
 }
-public class AbstractStringBuilder : Object { }
+public class AbstractStringBuilder : Object, ICharSequence
+{
+    protected readonly System.Text.StringBuilder text = new();
+    public char CharAt(int index) => text[index];
+    public int Length() => text.Length;
+    public ICharSequence SubSequenceFormatted(int start, int end) => new String(text.ToString(start, end - start));
+    public override string ToString() => text.ToString();
+    public IEnumerator<char> GetEnumerator() => text.ToString().GetEnumerator();
+    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+}
 public class StringBuilder : AbstractStringBuilder
 {
-    readonly System.Text.StringBuilder text;
-    public StringBuilder(string value) { text = new System.Text.StringBuilder(value); }
+    public StringBuilder(string value) { text.Append(value); }
     public virtual StringBuilder Delete(int start, int end) { text.Remove(start, System.Math.Min(end, text.Length) - start); return this; }
     public virtual StringBuilder Replace(int start, int end, string value) { Delete(start, end); text.Insert(start, value); return this; }
-    public override string ToString() => text.ToString();
 }
