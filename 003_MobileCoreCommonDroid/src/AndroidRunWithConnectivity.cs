@@ -9,7 +9,6 @@ using Mobile.Core.Interfaces;
 using Mobile.Core.Common.Droid.Utility.Extensions;
 using MGF = Mobile.Core.Utilities.InAppNotification;
 using Android.Widget;
-using Mobile.Core.Common.UserNotificationController;
 using _Microsoft.Android.Resource.Designer;
 
 #pragma warning disable 4014

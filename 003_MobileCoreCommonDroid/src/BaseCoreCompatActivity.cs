@@ -1,3 +1,4 @@
+using Android.App;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.OS;

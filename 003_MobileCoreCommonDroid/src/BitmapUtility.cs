@@ -15,6 +15,7 @@ using Java.Lang;
 using Android.Runtime;
 using static Android.Provider.ContactsContract.CommonDataKinds;
 using Android.Webkit;
+using Orientation = Android.Media.Orientation;
 
 namespace Mobile.Core.Common.Droid
 {

@@ -1,9 +1,9 @@
 using Android.Content;
 using Java.IO;
+using File = Java.IO.File;
 using Java.Lang;
 using Mobile.Core.SAL;
 using Mobile.Core.Utilities;
-using Mobile.Core.Utilities.HttpResponse;
 using System;
 using System.Collections.Generic;
 using System.Net;

@@ -298,7 +298,7 @@ namespace Mobile.Core.Common.Droid
             MicrophoneButton.AddClickHandler(() =>
             {
                 SearchText.Hint = CommonStrings.TapAndHold;
-            }, milliseconds: 1000);
+            }, delayMs: 1000);
             MicrophoneButton.AddLongClickHandler(() => //Will not work on some emulators
             {
                 var activities = Context.PackageManager.QueryIntentActivities(new Intent(RecognizerIntent.ActionRecognizeSpeech), 0);

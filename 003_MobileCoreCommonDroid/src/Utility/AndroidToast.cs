@@ -6,7 +6,7 @@ namespace Mobile.Core.Common.Droid.Utility
 {
     public class AndroidToast : IToast
     {
-        public void ShowToast(string message, CoreToastLength toastLength, CoreToastTheme toastTheme = CoreToastTheme.Default)
+        public void ShowToast(string message, CoreToastLength toastLength, CoreToastTheme toastTheme = CoreToastTheme.Light)
         {
             // Toasts must be created on the UI thread. This uses the current MAUI activity as
             // context.

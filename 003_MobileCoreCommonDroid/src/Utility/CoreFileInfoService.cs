@@ -23,7 +23,7 @@ public class CoreFileInfoService : ICoreFileInfoService
         var retriever = new MediaMetadataRetriever();
         try
         {
-            retriever.SetDataSource(filePath);
+            retriever.SetDataSource(Platform.AppContext, Android.Net.Uri.FromFile(new Java.IO.File(filePath)));
             return long.Parse(retriever.ExtractMetadata(MetadataKey.Duration)) / 1000;
         }
         finally

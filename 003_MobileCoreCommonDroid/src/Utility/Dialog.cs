@@ -151,7 +151,7 @@ public class Dialog(ILogger logger, int destructiveThemeId) : IDialog
         });
     }
     /// <summary>
-    /// Completes with Ok when the button is tapped, or with Cancel when there is no activity.
+    /// Completes with Ok when the button is tapped, or with Negative when there is no activity.
     /// Unlike the other variants, the default button label is the literal "OK" rather than the
     /// localized string.
     /// </summary>
@@ -165,7 +165,7 @@ public class Dialog(ILogger logger, int destructiveThemeId) : IDialog
         if (topActivity is null)
         {
             logger.Error("AndroidDialog.WithOkButton no top activity");
-            tcs.SetResult(DialogResult.Cancel);
+            tcs.SetResult(DialogResult.Negative);
             return await tcs.Task;
         }
 
@@ -247,7 +247,7 @@ public class Dialog(ILogger logger, int destructiveThemeId) : IDialog
     }
 
     /// <summary>
-    /// Resolves to Destroy or Cancel. With no activity it returns default(DialogResult), not Cancel
+    /// Resolves to Ok or Negative. With no activity it returns default(DialogResult), not Negative
     /// as WithOkButtonAsync does.
     /// </summary>
     public async Task<DialogResult> WithDestructiveActionAsync(string title, string message, string primaryActionText, string cancelButtonText)
@@ -265,11 +265,11 @@ public class Dialog(ILogger logger, int destructiveThemeId) : IDialog
         alertDialog.SetCancelable(false);
         alertDialog.SetPositiveButton(primaryActionText, (senderAlert, args) =>
         {            
-            tcs.SetResult(DialogResult.Destroy);
+            tcs.SetResult(DialogResult.Ok);
         });
         alertDialog.SetNegativeButton(cancelButtonText, (senderAlert, args) =>
         {
-            tcs.SetResult(DialogResult.Cancel);
+            tcs.SetResult(DialogResult.Negative);
         });
         topActivity.EnsureInvokeOnUIThread(() =>
         {

@@ -8,6 +8,7 @@ using Mobile.Core.DL;
 using Mobile.Core.Utilities;
 using Newtonsoft.Json;
 using TinyIoC;
+using Exception = System.Exception;
 
 namespace Mobile.Core.Common.Droid.Utility;
 
@@ -180,10 +181,10 @@ public class LocalNotificationCenter : ILocalNotificationCenter
             var serializedRequest = JsonConvert.SerializeObject(localScheduledNotification);
 
             intent.PutExtra(LocalNotificationExtraId.LOCALNOTIFICATIONMESSAGE_ID, serializedRequest);
-            // ForegroundActivityCreation reuses the activity at the top of the stack. Any other
+            // SingleTop reuses the activity at the top of the stack. Any other
             // value clears the activities above the target.
             intent.AddFlags(androidOptions.NotificationActionFlag ==
-                            NotificationActionFlag.ForegroundActivityCreation
+                            NotificationActionFlag.SingleTop
                 ? ActivityFlags.SingleTop
                 : ActivityFlags.ClearTop);
 

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Text.Format;
+using System.Globalization;
 using AndroidX.Fragment.App;
 using Microsoft.Maui.ApplicationModel;
 using Mobile.Core.Common.Droid.Utility.Extensions;
@@ -57,7 +57,7 @@ public class PickerDialog : IPickerDialog
         activity.EnsureInvokeOnUIThread(() =>
         {
             var dialog = new TimePickerDialog(activity, (_, e) => tcs.TrySetResult(selectedTime.Date.AddHours(e.HourOfDay).AddMinutes(e.Minute)),
-                selectedTime.Hour, selectedTime.Minute, DateFormat.Is24HourFormat(activity));
+                selectedTime.Hour, selectedTime.Minute, CultureInfo.CurrentCulture.DateTimeFormat.ShortTimePattern.Contains('H'));
             dialog.DismissEvent += (_, _) => tcs.TrySetResult(OptionalResult<DateTime>.None);
             dialog.Show();
         });
@@ -73,7 +73,7 @@ public class PickerDialog : IPickerDialog
         public DateTime? MaxDate { get; set; }
         public Action Dismissed { get; set; }
 
-        public override Dialog OnCreateDialog(Bundle savedState)
+        public override Android.App.Dialog OnCreateDialog(Bundle savedState)
         {
             var dialog = (DatePickerDialog)base.OnCreateDialog(savedState);
             if (MaxDate.HasValue)

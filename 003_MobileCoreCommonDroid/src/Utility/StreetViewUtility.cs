@@ -1,5 +1,6 @@
 using Android.Content;
 using Android.Net;
+using Uri = Android.Net.Uri;
 using Mobile.Core.Common.Droid.Utility.Actions;
 
 namespace Mobile.Core.Common.Droid.Utility;

@@ -143,7 +143,7 @@ public class VideoCompressor : IVideoCompressor
                 // Only failures while starting the transcode are wrapped here. Later failures
                 // arrive through OnTranscodeFailed.
                 throw new CompressionErrorException($"Failed to compress video: {ex.Message}", ex,
-                    CompressionErrorType.Unknown);
+                    CompressionErrorType.UnknownError);
             }
 
             // Waits until one of the completion callbacks releases the semaphore.

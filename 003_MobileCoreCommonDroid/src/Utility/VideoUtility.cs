@@ -5,6 +5,7 @@ using Microsoft.Maui.ApplicationModel;
 using Mobile.Core.Utilities;
 using Java.Interop;
 using Java.IO;
+using File = Java.IO.File;
 using TinyIoC;
 
 namespace Mobile.Core.Common.Droid.Utility;

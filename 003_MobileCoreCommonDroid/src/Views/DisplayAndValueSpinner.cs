@@ -27,14 +27,14 @@ namespace Mobile.Core.Common.Droid.Views
         /// </summary>
         public (IDisplayAndValue item, int position) GetItemBasedOnDisplay(string Display)
         {
-            var results = this.DisplayAndDropDownValueList.WithIndex().Where(x => x.item.Display.ToUpper() == Display?.ToUpper())
+            var results = this.DisplayAndDropDownValueList.WithIndex().Where(x => x.val.Display.ToUpper() == Display?.ToUpper())
                 .FirstOrDefault();
             return results;
         }
         
         public (IDisplayAndValue item, int position) GetItemBasedOnValue(string Value)
         {
-            var results = this.DisplayAndDropDownValueList.WithIndex().Where(x => x.item.Value.ToUpper() == Value?.ToUpper())
+            var results = this.DisplayAndDropDownValueList.WithIndex().Where(x => x.val.Value.ToUpper() == Value?.ToUpper())
                 .FirstOrDefault();
             return results;
         }

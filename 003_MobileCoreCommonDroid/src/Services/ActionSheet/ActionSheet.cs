@@ -2,7 +2,6 @@ using System.Threading.Tasks;
 using Mobile.Core.Common.Droid.Services.ActionSheet.BottomSheets;
 using Mobile.Core.Common.Droid.Services.ActionSheet.Configuration;
 using Mobile.Core.Common.Droid.Services.alertSheet.BottomSheets;
-using Mobile.Core.DL.Exceptions;
 using Mobile.Core.Utilities;
 using Mobile.Core.Utilities.ActionSheet;
 using TinyIoC;

@@ -411,9 +411,9 @@ namespace Mobile.Core.Common.Droid.Utility.BarcodeScanning
             {
                 case Barcode.TypeCalendarEvent: return BarcodeTypes.CalendarEvent;
                 case Barcode.TypeContactInfo: return BarcodeTypes.ContactInfo;
-                case Barcode.TypeDriverLicense: return BarcodeTypes.DriverLicense;
+                case Barcode.TypeDriverLicense: return BarcodeTypes.DriversLicense;
                 case Barcode.TypeEmail: return BarcodeTypes.Email;
-                case Barcode.TypeGeo: return BarcodeTypes.Geo;
+                case Barcode.TypeGeo: return BarcodeTypes.GeographicCoordinates;
                 case Barcode.TypeIsbn: return BarcodeTypes.Isbn;
                 case Barcode.TypePhone: return BarcodeTypes.Phone;
                 case Barcode.TypeProduct: return BarcodeTypes.Product;
@@ -438,7 +438,7 @@ namespace Mobile.Core.Common.Droid.Utility.BarcodeScanning
 
             // Documentation about the barcode formats can be found here:
             // https://developers.google.com/ml-kit/reference/android/com/google/mlkit/vision/barcode/Barcode
-            if (barcodeFormats.HasFlag(BarcodeFormats.Codabar))
+            if (barcodeFormats.HasFlag(BarcodeFormats.CodaBar))
             {
                 barcodeFormat |= Barcode.FormatCodabar;
             }
@@ -454,7 +454,7 @@ namespace Mobile.Core.Common.Droid.Utility.BarcodeScanning
             {
                 barcodeFormat |= Barcode.FormatCode39;
             }
-            if (barcodeFormats.HasFlag(BarcodeFormats.Codabar))
+            if (barcodeFormats.HasFlag(BarcodeFormats.CodaBar))
             {
                 barcodeFormat |= Barcode.FormatCodabar;
             }
@@ -478,15 +478,15 @@ namespace Mobile.Core.Common.Droid.Utility.BarcodeScanning
             {
                 barcodeFormat |= Barcode.FormatPdf417;
             }
-            if (barcodeFormats.HasFlag(BarcodeFormats.QR))
+            if (barcodeFormats.HasFlag(BarcodeFormats.QRCode))
             {
                 barcodeFormat |= Barcode.FormatQrCode;
             }
-            if (barcodeFormats.HasFlag(BarcodeFormats.UPCA))
+            if (barcodeFormats.HasFlag(BarcodeFormats.Upca))
             {
                 barcodeFormat |= Barcode.FormatUpcA;
             }
-            if (barcodeFormats.HasFlag(BarcodeFormats.UPCE))
+            if (barcodeFormats.HasFlag(BarcodeFormats.Upce))
             {
                 barcodeFormat |= Barcode.FormatUpcE;
             }

@@ -77,7 +77,7 @@ public class BarcodeUtility : IDisposable
 
     #region CONSTRUCTOR
 
-    public BarcodeUtility(Context context, PreviewView control, CaptureQuality captureQuality = CaptureQuality.HIGH)
+    public BarcodeUtility(Context context, PreviewView control, CaptureQuality captureQuality = CaptureQuality.High)
     {
         _context = context;
         _control = control;
@@ -191,7 +191,7 @@ public class BarcodeUtility : IDisposable
 
     private CameraSelector SelectCamera(ProcessCameraProvider cameraProvider)
     {
-        if (CameraFacing == CameraFacing.FRONT)
+        if (CameraFacing == CameraFacing.Front)
         {
             if (cameraProvider.HasCamera(CameraSelector.DefaultFrontCamera))
                 return CameraSelector.DefaultFrontCamera;
@@ -213,11 +213,11 @@ public class BarcodeUtility : IDisposable
     {
         return _captureQuality switch
         {
-            CaptureQuality.VERY_LOW => new Size(352, 288),
-            CaptureQuality.LOW => new Size(640, 480),
-            CaptureQuality.MEDIUM => new Size(1280, 720),
-            CaptureQuality.HIGH => new Size(1920, 1080),
-            CaptureQuality.VERY_HIGH => new Size(3840, 2160),
+            CaptureQuality.Lowest => new Size(352, 288),
+            CaptureQuality.Low => new Size(640, 480),
+            CaptureQuality.Medium => new Size(1280, 720),
+            CaptureQuality.High => new Size(1920, 1080),
+            CaptureQuality.Highest => new Size(3840, 2160),
             _ => throw new ArgumentOutOfRangeException(nameof(CaptureQuality))
         };
     }
