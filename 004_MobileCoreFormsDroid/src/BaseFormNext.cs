@@ -16,7 +16,6 @@ using AndroidX.Core.Widget;
 using AndroidX.Fragment.App;
 using AndroidX.RecyclerView.Widget;
 using Mobile.Core.Common.Droid;
-using Mobile.Core.Common.Droid.Helpers;
 using Mobile.Core.Common.Droid.Utility.Extensions;
 using Mobile.Core.Forms.Common;
 using Mobile.Core.Forms.Common.Interfaces;

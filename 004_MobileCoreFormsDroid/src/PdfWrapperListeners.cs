@@ -12,7 +12,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Java.Lang;
-using Mobile.Core.Forms.Common.Interfaces.DB;
 using PSPDFKit.Profiling;
 using PSPDFKit.UI.Outline;
 using PSPDFKit.UI.Search;
