@@ -21,6 +21,7 @@ public enum PackageInfoFlags { Activities = 1, MetaData = 128 }
 /// <summary>The app's own package: version from the manifest values the host sets.</summary>
 public class PackageManager : Object
 {
+    public const int PermissionGranted = 0, PermissionDenied = -1;
     public static string VersionName { get; set; } = "1.0";
     public static long VersionCode { get; set; } = 1;
     public virtual PackageInfo GetPackageInfo(string packageName, global::Android.Content.PM.PackageInfoFlags flags) => new PackageInfo { PackageName = packageName, VersionName = VersionName, LongVersionCode = VersionCode };

@@ -164,6 +164,7 @@ public class Matrix : Object
     public virtual void SetScale(float sx, float sy, float px, float py) => Native = SKMatrix.CreateScale(sx, sy, px, py);
     public virtual void SetScale(float sx, float sy) => Native = SKMatrix.CreateScale(sx, sy);
     public virtual void Reset() => Native = SKMatrix.Identity;
+    public virtual void Set(Matrix src) => Native = src?.Native ?? SKMatrix.Identity;
     public virtual bool MapRect(RectF dst, RectF src) { var r = Native.MapRect(src.ToSK()); dst.Set(r.Left, r.Top, r.Right, r.Bottom); return true; }
     public virtual void MapPoints(float[] pts) { for (var i = 0; i + 1 < pts.Length; i += 2) { var p = Native.MapPoint(pts[i], pts[i + 1]); pts[i] = p.X; pts[i + 1] = p.Y; } }
 }
