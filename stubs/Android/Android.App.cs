@@ -353,6 +353,7 @@ sealed class AlertController
     public View View;
     public string[] Items;
     public Action<IDialogInterface, int> ItemsHandler;
+    public int CheckedItem = -2;
     public bool Cancelable = true;
     public ListView ListView { get; private set; }
 
@@ -372,7 +373,7 @@ sealed class AlertController
         {
             ListView = new ListView(context);
             ListView.Adapter = new global::Android.Widget.ArrayAdapter<string>(context, global::Android.Resource.Layout.SimpleListItem1, Items);
-            ListView.ItemClick += (s, e) => { ItemsHandler?.Invoke(dialog, e.Position); dialog.Dismiss(); };
+            ListView.ItemClick += (s, e) => { if (CheckedItem > -2) CheckedItem = e.Position; ItemsHandler?.Invoke(dialog, e.Position); if (CheckedItem == -2) dialog.Dismiss(); };
             root.AddView(ListView);
         }
         if (View != null) { (View.Parent as ViewGroup)?.RemoveView(View); root.AddView(View); }
@@ -424,6 +425,25 @@ public class AlertDialog : Dialog
         public virtual Builder SetItems(string[] items, EventHandler<DialogClickEventArgs> handler) { alert.Items = items; alert.ItemsHandler = AlertController.Handler(handler); return this; }
         public virtual AlertDialog Create() => new AlertDialog(Context) { Alert = alert };
         public virtual AlertDialog Show() { var d = Create(); d.Show(); return d; }
+    }
+}
+public class TimePickerDialog : AlertDialog
+{
+    public TimePickerDialog(Context context, EventHandler<TimeSetEventArgs> callBack, int hourOfDay, int minute, bool is24HourView) : base(context)
+    {
+        (HourOfDay, Minute) = (hourOfDay, minute);
+        Alert.SetButton(-1, "OK", (d, w) => callBack?.Invoke(this, new TimeSetEventArgs(HourOfDay, Minute)));
+        Alert.SetButton(-2, "Cancel", null);
+    }
+    /// <summary>The time shown, which OK reports.</summary>
+    public int HourOfDay { get; private set; }
+    public int Minute { get; private set; }
+    public virtual void UpdateTime(int hourOfDay, int minuteOfHour) => (HourOfDay, Minute) = (hourOfDay, minuteOfHour);
+    public class TimeSetEventArgs : EventArgs
+    {
+        public TimeSetEventArgs(int hourOfDay, int minute) { HourOfDay = hourOfDay; Minute = minute; }
+        public int HourOfDay { get; }
+        public int Minute { get; }
     }
 }
 public class DatePickerDialog : AlertDialog

@@ -22,6 +22,9 @@ public enum PackageInfoFlags { Activities = 1, MetaData = 128 }
 public class PackageManager : Object
 {
     public const int PermissionGranted = 0, PermissionDenied = -1;
+    public const string FeatureFingerprint = "android.hardware.fingerprint", FeatureFace = "android.hardware.biometrics.face";
+    /// <summary>The stand-in device has none of the optional hardware (camera, fingerprint reader …).</summary>
+    public virtual bool HasSystemFeature(string featureName) => false;
     public static string VersionName { get; set; } = "1.0";
     public static long VersionCode { get; set; } = 1;
     public virtual PackageInfo GetPackageInfo(string packageName, global::Android.Content.PM.PackageInfoFlags flags) => new PackageInfo { PackageName = packageName, VersionName = VersionName, LongVersionCode = VersionCode };

@@ -209,6 +209,22 @@ namespace Android.Webkit
     using Context = global::Android.Content.Context;
     using IAttributeSet = global::Android.Util.IAttributeSet;
 
+    public class MimeTypeMap : global::Java.Lang.Object
+    {
+        static readonly Dictionary<string, string> types = new()
+        {
+            ["pdf"] = "application/pdf", ["jpg"] = "image/jpeg", ["jpeg"] = "image/jpeg", ["png"] = "image/png", ["gif"] = "image/gif",
+            ["webp"] = "image/webp", ["heic"] = "image/heic", ["bmp"] = "image/bmp", ["mp4"] = "video/mp4", ["3gp"] = "video/3gpp",
+            ["mov"] = "video/quicktime", ["txt"] = "text/plain", ["csv"] = "text/csv", ["html"] = "text/html", ["xml"] = "text/xml",
+            ["zip"] = "application/zip", ["doc"] = "application/msword", ["xls"] = "application/vnd.ms-excel",
+            ["docx"] = "application/vnd.openxmlformats-officedocument.wordprocessingml.document",
+            ["xlsx"] = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet",
+        };
+        public static MimeTypeMap Singleton { get; } = new();
+        public static string GetFileExtensionFromUrl(string url) => System.IO.Path.GetExtension(url?.Split('?', '#')[0] ?? "").TrimStart('.').ToLowerInvariant();
+        public virtual string GetMimeTypeFromExtension(string extension) => extension != null && types.TryGetValue(extension.ToLowerInvariant(), out var t) ? t : null;
+        public virtual bool HasExtension(string extension) => GetMimeTypeFromExtension(extension) != null;
+    }
     public class WebSettings : global::Java.Lang.Object
     {
         public virtual bool JavaScriptEnabled { get; set; }

@@ -95,6 +95,7 @@ public class Canvas : Object
     public virtual void Translate(float dx, float dy) => Native.Translate(dx, dy);
     public virtual void Scale(float sx, float sy) => Native.Scale(sx, sy);
     public virtual void Rotate(float degrees) => Native.RotateDegrees(degrees);
+    public virtual bool ClipRect(int left, int top, int right, int bottom) { Native.ClipRect(new SKRect(left, top, right, bottom)); return true; }
     public virtual void DrawColor(Color color) => Native.Clear(color.Native);
     public virtual void DrawColor(Color color, PorterDuff.Mode mode) => Native.Clear(mode == PorterDuff.Mode.Clear ? SKColors.Transparent : color.Native);
     public virtual void DrawBitmap(Bitmap bitmap, float left, float top, Paint paint) => Native.DrawBitmap(bitmap.Native, left, top, paint?.Native);
@@ -180,6 +181,8 @@ public class Paint : Object
     public virtual float StrokeWidth { get => Native.StrokeWidth; set => Native.StrokeWidth = value; }
     public virtual float TextSize { get => Native.TextSize; set => Native.TextSize = value; }
     public virtual Align TextAlign { get; set; } = Align.Left;
+    public virtual Cap StrokeCap { get => Cap.All.First(c => c.Native == Native.StrokeCap); set => Native.StrokeCap = value.Native; }
+    public virtual Join StrokeJoin { get => Join.All.First(c => c.Native == Native.StrokeJoin); set => Native.StrokeJoin = value.Native; }
     public virtual void SetStyle(Style style) => Native.Style = style.Native;
     public virtual void SetARGB(int a, int r, int g, int b) => Color = Color.Argb(a, r, g, b);
     public virtual Typeface SetTypeface(Typeface typeface) => typeface;
@@ -212,6 +215,22 @@ public class Paint : Object
         public static Style Fill { get; } = new() { Native = SKPaintStyle.Fill };
         public static Style Stroke { get; } = new() { Native = SKPaintStyle.Stroke };
         public static Style FillAndStroke { get; } = new() { Native = SKPaintStyle.StrokeAndFill };
+    }
+    public sealed class Cap
+    {
+        internal SKStrokeCap Native;
+        public static Cap Butt { get; } = new() { Native = SKStrokeCap.Butt };
+        public static Cap Round { get; } = new() { Native = SKStrokeCap.Round };
+        public static Cap Square { get; } = new() { Native = SKStrokeCap.Square };
+        internal static Cap[] All => new[] { Butt, Round, Square };
+    }
+    public sealed class Join
+    {
+        internal SKStrokeJoin Native;
+        public static Join Miter { get; } = new() { Native = SKStrokeJoin.Miter };
+        public static Join Round { get; } = new() { Native = SKStrokeJoin.Round };
+        public static Join Bevel { get; } = new() { Native = SKStrokeJoin.Bevel };
+        internal static Join[] All => new[] { Miter, Round, Bevel };
     }
     public class FontMetrics : Object
     {

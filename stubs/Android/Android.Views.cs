@@ -186,6 +186,7 @@ public class View : Object
     public virtual void StartAnimation(Animation animation) => animation?.Run();
     public virtual void ClearAnimation() { }
     public virtual void Invalidate() { }
+    public virtual void SetWillNotDraw(bool willNotDraw) { }
     public virtual void RequestLayout() { }
     public virtual void JumpDrawablesToCurrentState() { }
     public virtual void ScrollTo(int x, int y) { }
@@ -380,7 +381,7 @@ public class LayoutInflater : Object
         return (View)(type.GetConstructor(new[] { typeof(Context) }) ?? throw new InflateException("No view constructor on " + type)).Invoke(new object[] { Context });
     }
 
-    /// <summary>C# full names first (app views), then Java names mapped to their C# namespaces.</summary>
+    /// <summary>C# full names first (app views), then Java names mapped to their C# namespaces (matched ignoring case: androidx.recyclerview → AndroidX.RecyclerView).</summary>
     static Type ViewType(string name)
     {
         lock (types)
@@ -405,11 +406,11 @@ public class LayoutInflater : Object
     static Type Find(string fullName)
     {
         foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-            if (asm.GetType(fullName) is { } t) return t;
+            if (asm.GetType(fullName, false, true) is { } t) return t;
         var dot = fullName.LastIndexOf('.');
         for (var ns = dot < 0 ? "" : fullName[..dot]; ns.Length > 0; ns = ns.Contains('.') ? ns[..ns.LastIndexOf('.')] : "")
         {
-            try { if (Assembly.Load(ns).GetType(fullName) is { } t) return t; }
+            try { if (Assembly.Load(ns).GetType(fullName, false, true) is { } t) return t; }
             catch (IOException) { }
         }
         return null;

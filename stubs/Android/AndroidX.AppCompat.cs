@@ -317,6 +317,8 @@ namespace AndroidX.AppCompat.App
             public virtual Builder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler) => Button(-2, Context.GetString(textId), handler);
             public virtual Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => Button(-3, text, handler);
             public virtual Builder SetItems(string[] items, EventHandler<DialogClickEventArgs> handler) { alert.Items = items; alert.ItemsHandler = AlertController.Handler(handler); return this; }
+            /// <summary>A tap on an item checks it and reports it; the dialog stays open.</summary>
+            public virtual Builder SetSingleChoiceItems(string[] items, int checkedItem, EventHandler<DialogClickEventArgs> handler) { SetItems(items, handler); alert.CheckedItem = checkedItem; return this; }
             public virtual AlertDialog Create() => new AlertDialog(Context) { Alert = alert };
             public virtual AlertDialog Show() { var d = Create(); d.Show(); return d; }
         }
