@@ -390,7 +390,7 @@ namespace Android.Views
         /// <returns>The view.</returns>
         /// <param name="view">The view</param>
         /// <param name="isVisible">visible if set to <c>true</c> then the view is made visible, otherwise hidden.</param>
-        public static View Visible(this View view, bool isVisible)
+        public static View Visible(this View view, bool isVisible = true)
         {
             if (isVisible)
                 view.Visibility = ViewStates.Visible;

@@ -594,7 +594,7 @@ namespace Mobile.Core.Forms.Droid
         //
         // Summary:
         //     Fills the field value based on the actual field type
-        public void FillFieldValue(PDFObject pdfObject, ActualFieldValue actualFieldValue, FormElement formElement, bool updateCustomAnnotation, bool notify)
+        public void FillFieldValue(PDFObject pdfObject, ActualFieldValue actualFieldValue, FormElement formElement, bool updateCustomAnnotation, bool notify = true)
         {
             if (pdfObject.FieldType == "Text")
             {
