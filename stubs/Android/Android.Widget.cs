@@ -192,11 +192,12 @@ public class AutoCompleteTextView : EditText
     public virtual void DismissDropDown() => IsPopupShowing = false;
     public virtual void SetDropDownBackgroundDrawable(Drawable d) { }
     public virtual void SetText(string text, bool filter) => Text = text;
-    /// <summary>Picks an item of the drop-down as a tap on it does: the adapter's item view is clicked, then ItemClick is raised.</summary>
+    /// <summary>A tap on a row of the drop-down: a row with its own click handler takes it; else the text becomes the item's and ItemClick is raised.</summary>
     public virtual void PerformItemClick(int position)
     {
         var view = Adapter.GetView(position, null, null);
-        view.PerformClick();
+        if (view.PerformClick()) return;
+        Text = Adapter.GetItem(position)?.ToString();
         ItemClick?.Invoke(this, new AdapterView.ItemClickEventArgs(null, view, position, Adapter.GetItemId(position)));
         DismissDropDown();
     }
@@ -487,6 +488,7 @@ public class ArrayAdapter : BaseAdapter, IFilterable
     public override long GetItemId(int position) => position;
     public virtual int GetPosition(object item) => Objects.IndexOf(item);
     public virtual void Add(object item) { Objects.Add(item); NotifyDataSetChanged(); }
+    public virtual void AddAll(System.Collections.ICollection collection) { foreach (var item in collection) Objects.Add(item); NotifyDataSetChanged(); }
     public virtual void Clear() { Objects.Clear(); NotifyDataSetChanged(); }
     public virtual void SetDropDownViewResource(int resource) => dropDownResource = resource;
     public override View GetView(int position, View convertView, ViewGroup parent) => ItemView(position, convertView, parent, resource);

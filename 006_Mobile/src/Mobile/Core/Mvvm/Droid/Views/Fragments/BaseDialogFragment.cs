@@ -6,7 +6,6 @@ using AndroidX.AppCompat.Widget;
 using AndroidX.Fragment.App;
 using AndroidX.Transitions;
 using Google.Android.Material.AppBar;
-using Mobile.Core.Droid.Extensions;
 using Mobile.Core.Mvvm.Common.BindingContext;
 using Mobile.Core.Mvvm.Common.BindingContext.Extensions;
 using Mobile.Core.Mvvm.Common.ViewModels;

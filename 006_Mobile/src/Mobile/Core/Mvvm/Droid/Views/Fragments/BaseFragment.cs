@@ -5,7 +5,6 @@ using AndroidX.AppCompat.Widget;
 using AndroidX.Fragment.App;
 using Google.Android.Material.AppBar;
 using GalaSoft.MvvmLight.Helpers;
-using Mobile.Core.Droid.Extensions;
 using Mobile.Core.Mvvm.Common.BindingContext;
 using Mobile.Core.Mvvm.Common.BindingContext.Extensions;
 using Mobile.Core.Mvvm.Common.Bindings.Base;
