@@ -323,6 +323,7 @@ public class LayoutInflater : Object
             return root;
         }
         var view = Create(xml);
+        if (root != null) view.LayoutParameters = LayoutParamsOf(xml);
         if (attachToRoot && root != null) { root.AddView(view); return root; }
         return view;
     }
@@ -363,8 +364,20 @@ public class LayoutInflater : Object
                 if (child.Attribute(XName.Get("id", AndroidNs)) is { } includeId && group.ChildCount == before + 1) group.GetChildAt(before).Id = IdOf(includeId.Value);
             }
             else if (child.Name.LocalName is "requestFocus" or "tag") { }
-            else group.AddView(Create(child));
+            else group.AddView(Create(child), LayoutParamsOf(child));
         }
+    }
+
+    /// <summary>layout_width/layout_height (match_parent, wrap_content or a dimension) as the parent gives them.</summary>
+    static ViewGroup.MarginLayoutParams LayoutParamsOf(XElement e)
+    {
+        int Size(string name) => (string)e.Attribute(XName.Get(name, AndroidNs)) switch
+        {
+            null or "wrap_content" => ViewGroup.LayoutParams.WrapContent,
+            "match_parent" or "fill_parent" => ViewGroup.LayoutParams.MatchParent,
+            var d => (int)ResourceTable.ParseDimension(d, new DisplayMetrics()),
+        };
+        return new ViewGroup.MarginLayoutParams(Size("layout_width"), Size("layout_height"));
     }
 
     static int IdOf(string value)
