@@ -52,8 +52,11 @@ public interface ICharSequence : IJavaObject, IEnumerable<char>
     char CharAt(int index);
     int Length();
     ICharSequence SubSequenceFormatted(int start, int end);
-    string SubSequence(int start, int end) => ToString().Substring(start, end - start);
     string ToString();
+}
+public static class ICharSequenceExtensions
+{
+    public static string SubSequence(this ICharSequence text, int start, int end) => text.ToString().Substring(start, end - start);
 }
 /// <summary>A Java string: a .NET string that is a char sequence.</summary>
 public sealed class String : Object, ICharSequence
