@@ -43,6 +43,8 @@ public class RecyclerView : ViewGroup
     public virtual void AddOnScrollListener(OnScrollListener listener) => scrollListeners.Add(listener);
     public virtual void RemoveOnScrollListener(OnScrollListener listener) => scrollListeners.Remove(listener);
     public virtual void ScrollToPosition(int position) { }
+    /// <summary>Every item is laid out at once: the list is never scrolled.</summary>
+    public virtual int ComputeVerticalScrollOffset() => 0;
     public virtual void SmoothScrollToPosition(int position) { }
     public virtual int GetChildAdapterPosition(View child) => Holders.FindIndex(h => h.ItemView == child);
     public virtual ViewHolder GetChildViewHolder(View child) => Holders.FirstOrDefault(h => h.ItemView == child);

@@ -340,6 +340,9 @@ namespace Google.Android.Material.Tabs
             public virtual string Text { get; private set; }
             public virtual View CustomView { get; private set; }
             public virtual bool IsSelected => parent.selected == this;
+            public virtual global::Google.Android.Material.Badge.BadgeDrawable Badge { get; private set; }
+            public virtual global::Google.Android.Material.Badge.BadgeDrawable OrCreateBadge => Badge ??= global::Google.Android.Material.Badge.BadgeDrawable.Create(parent.Context);
+            public virtual void RemoveBadge() => Badge = null;
             public virtual Tab SetText(string text) { Text = text; return this; }
             public virtual Tab SetCustomView(View view) { CustomView = view; if (view != null && view.Parent == null) parent.AddView(view); return this; }
             public virtual Tab SetCustomView(int layoutResId) => SetCustomView(global::Android.Views.LayoutInflater.From(parent.Context).Inflate(layoutResId, parent, false));

@@ -118,6 +118,7 @@ namespace PSPDFKit.UI.Overlay
     {
         public abstract IList<View> GetViewsForPage(Context context, IPdfDocument document, int pageIndex);
         public virtual void NotifyOverlayViewsChanged() { }
+        public virtual void NotifyOverlayViewsChanged(int pageIndex) { }
     }
 }
 namespace PSPDFKit.UI.Search
