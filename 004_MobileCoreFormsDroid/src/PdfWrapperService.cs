@@ -32,6 +32,7 @@ using PSPDFKit.UI.Overlay;
 using PSPDFKit.UI.SpecialMode.Manager;
 using PSPDFKit.UI.Toolbar;
 using static System.String;
+using FormOption = PSPDFKit.Forms.FormOption;
 
 namespace Mobile.Core.Forms.Droid
 {
