@@ -1,13 +1,10 @@
 using System.Globalization;
 using System.Runtime.CompilerServices;
-using Mobile.Core.Common.Utils;
 using Mobile.Core.Mvvm.Common.Collections;
 using CommunityToolkit.Mvvm.Input;
 using Mobile.Core.Mvvm.Common.Extensions;
 using Mobile.Core.Utilities;
-using Veltenex.Mobile.Core.Common.Bus;
 using Veltenex.Mobile.Core.Entities;
-using Veltenex.Mobile.Core.Enums;
 using Veltenex.Mobile.Core.Managers.Items;
 using Veltenex.Mobile.Core.Managers.SessionStorageManager;
 using Veltenex.Mobile.Core.Managers.Systems;
@@ -215,7 +212,7 @@ public abstract class BaseOrderItemDetailEditViewModel : SMBasePageViewModel
 		}
 	}
 
-	protected async Task InitSystems(Guid? selectedSystemId)
+	protected async Task InitSystems(Guid? selectedSystemId = null)
 	{
 		Systems = await GetSystems();
 
@@ -246,7 +243,7 @@ public abstract class BaseOrderItemDetailEditViewModel : SMBasePageViewModel
 		return string.IsNullOrWhiteSpace(title) ? number : $"{number} - {title}";
 	}
 
-	protected async Task InitJobs(Guid? selectedJobId)
+	protected async Task InitJobs(Guid? selectedJobId = null)
 	{
 		var shouldShowSelectedJob = CurrentOrder?.JobId is not null && CurrentOrder?.JobNumber is not null;
 		JobId = CurrentOrder?.JobId;
