@@ -32,6 +32,7 @@ using PSPDFKit.UI.Overlay;
 using PSPDFKit.UI.SpecialMode.Manager;
 using PSPDFKit.UI.Toolbar;
 using static System.String;
+using FormOption = PSPDFKit.Forms.FormOption;
 
 namespace Mobile.Core.Forms.Droid
 {
@@ -594,7 +595,7 @@ namespace Mobile.Core.Forms.Droid
         //
         // Summary:
         //     Fills the field value based on the actual field type
-        public void FillFieldValue(PDFObject pdfObject, ActualFieldValue actualFieldValue, FormElement formElement, bool updateCustomAnnotation, bool notify)
+        public void FillFieldValue(PDFObject pdfObject, ActualFieldValue actualFieldValue, FormElement formElement, bool updateCustomAnnotation, bool notify = true)
         {
             if (pdfObject.FieldType == "Text")
             {
