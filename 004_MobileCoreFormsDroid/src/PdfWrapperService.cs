@@ -32,7 +32,6 @@ using PSPDFKit.UI.Overlay;
 using PSPDFKit.UI.SpecialMode.Manager;
 using PSPDFKit.UI.Toolbar;
 using static System.String;
-using FormOption = PSPDFKit.Forms.FormOption;
 
 namespace Mobile.Core.Forms.Droid
 {
