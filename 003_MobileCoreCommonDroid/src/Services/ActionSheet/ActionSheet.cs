@@ -2,14 +2,13 @@ using System.Threading.Tasks;
 using Mobile.Core.Common.Droid.Services.ActionSheet.BottomSheets;
 using Mobile.Core.Common.Droid.Services.ActionSheet.Configuration;
 using Mobile.Core.Common.Droid.Services.alertSheet.BottomSheets;
-using Mobile.Core.DL.Exceptions;
 using Mobile.Core.Utilities;
 using Mobile.Core.Utilities.ActionSheet;
 using TinyIoC;
 
 namespace Mobile.Core.Common.Droid.Services.ActionSheet
 {
-    public class ActionSheet : IActionSheet
+    public partial class ActionSheet : IActionSheet
     {
         public Task<OptionalResult<TAction>> ShowActionSheetAsync<TAction>(string title,
             params ActionSheetItem<TAction>[] actionItems)
