@@ -92,12 +92,20 @@ public sealed class AppFixture : IDisposable
     /// <summary>
     /// Waits (at most 10 s) until the persistent client has sent every queued write.
     /// </summary>
-    public static async Task FlushedAsync()
+    public static Task FlushedAsync()
     {
         var client = Resolve<PersistentClient>();
-        for (var i = 0; i < 100 && (client.QueueCount > 0 || client.BusStatus == BusStatus.Running); i++)
+        return Until(() => client.QueueCount == 0 && client.BusStatus != BusStatus.Running);
+    }
+
+    /// <summary>
+    /// Waits (at most 10 s) until the condition holds.
+    /// </summary>
+    public static async Task Until(Func<bool> condition)
+    {
+        for (var i = 0; i < 100 && !condition(); i++)
             await Task.Delay(100);
-        Assert.Equal(0, client.QueueCount);
+        Assert.True(condition());
     }
 
     /// <summary>
@@ -118,7 +126,7 @@ public class AppCollection : ICollectionFixture<AppFixture>
 }
 
 /// <summary>
-/// Test double: calls are recorded; a call whose result is an optional value takes the next matching answer;
+/// Test double: calls are recorded; a Run… call runs the work it is handed; a call whose result is an optional value takes the next matching answer;
 /// other calls return defaults (true for bool); Save/Store calls keep their value for the Get/Retrieve calls with
 /// the same key, Remove drops it; paths lie under Root, and HTTP handlers are real.
 /// </summary>
@@ -142,6 +150,8 @@ public class Fake : DispatchProxy
     {
         lock (Calls)
             Calls.Add((method.Name, args));
+        if (method.Name.StartsWith("Run") && args.OfType<Delegate>().FirstOrDefault() is { } work)
+            return work.DynamicInvoke();
         object result = null;
         var key = args.Length > 0 ? args[0]?.ToString() : null;
         var type = method.ReturnType;

@@ -1,0 +1,65 @@
+using CommunityToolkit.Mvvm.Input;
+using Microsoft.Maui.ApplicationModel;
+using Veltenex.Mobile.Core.Services.ActionSheet.Enums;
+using Veltenex.Mobile.Core.ViewModels.Dashboard;
+using Veltenex.Mobile.Core.ViewModels.Dashboard.Home;
+using Veltenex.Mobile.Core.ViewModels.Dashboard.Home.Abstract;
+using Xunit;
+using static Veltenex.Tests.App.AppFixture;
+
+namespace Veltenex.Tests.App;
+
+// Jobs 3 and 4: the home work list of a chosen day in its three layouts, and calling or finding the customer from it.
+[Collection("App")]
+public class WorkListTests
+{
+    private static string[] Rows(HomeSubPageViewModel<HomeItemViewModel> page) => page.ItemsCollection.Select(item => item switch
+    {
+        PendingItemViewModel order => $"{order.ItemId} {order.StartTime}",
+        AppointmentItemViewModel appointment => appointment.Title,
+        HomeSectionItemViewModel section => section.SectionStringPresentation,
+        _ => "?"
+    }).ToArray();
+
+    [Fact]
+    public async Task WorkListShowsTheChosenDaysOrdersAndAppointmentsInEachLayout()
+    {
+        await LogInAsync();
+        var pendings = await Open<PendingsViewModel>();
+        var appointments = await Open<AppointmentsViewModel>();
+        var combined = await Open<CombinedLayoutHomeViewModel>();
+        using var home = await Open<HomeViewModel>();
+        await Until(() => combined.ItemsCollection.Count == 5);
+
+        Assert.Equal(["Pending (4)", "10231 09:00 AM", "Site meeting", "10232 01:00 PM", "5011 03:30 PM"], Rows(combined));
+        Assert.Equal(["Pending (3)", "10231 09:00 AM", "10232 01:00 PM", "5011 03:30 PM"], Rows(pendings));
+        Assert.Equal(["Site meeting"], Rows(appointments));
+        Assert.Equal(1, home.AppointmentsCount);
+
+        await ((IAsyncRelayCommand)home.ChangeDateCommand).ExecuteAsync(DateTime.Today.AddDays(1));
+
+        Assert.Equal(["Pending (1)", "10235 08:30 AM"], Rows(pendings));
+        Assert.Empty(appointments.ItemsCollection);
+        Assert.Equal(0, home.AppointmentsCount);
+        await ((IAsyncRelayCommand)home.ChangeDateCommand).ExecuteAsync(DateTime.Today);
+    }
+
+    [Fact]
+    public async Task KebabMenuCallsTheCustomerOrOpensDirections()
+    {
+        await LogInAsync();
+        var pendings = await Open<PendingsViewModel>();
+        using var home = await Open<HomeViewModel>();
+        await Until(() => pendings.ItemsCollection.Count > 1);
+        var order = pendings.ItemsCollection.OfType<PendingItemViewModel>().First();
+        Fake.Calls.Clear();
+
+        Fake.Answers.Enqueue(PendingItemActionType.Call);
+        await order.ShowKebabMenuCommand.ExecuteAsync(null);
+        Fake.Answers.Enqueue(PendingItemActionType.Direction);
+        await order.ShowKebabMenuCommand.ExecuteAsync(null);
+
+        Assert.Equal(["5035550124"], Fake.Calls.Where(c => c.Method == "MakeCallTo").Select(c => c.Args[0]));
+        Assert.Equal("http://maps.google.com/?daddr=220+Harbor+View+Dr%0ARiverton%2C+OR+97005", Launcher.Opened.Last().AbsoluteUri);
+    }
+}
