@@ -105,6 +105,16 @@ public sealed class AppFixture : IDisposable
     /// </summary>
     public static Guid Seeded(string tag) => Guid.Parse(Store.Tag(tag));
 
+    /// <summary>
+    /// Logs in and stores the seeded order "#tag" on the device as the work list does; returns its id.
+    /// </summary>
+    public static async Task<Guid> OrderOnDeviceAsync(string tag, string user = "TECH1", string password = "dana123")
+    {
+        await LogInAsync(user, password);
+        await Resolve<Veltenex.Mobile.Core.Managers.WorkOrder.IWorkOrderManager>().DownloadWorkOrdersDetailAsync([Seeded(tag)]);
+        return Seeded(tag);
+    }
+
     public void Dispose()
     {
         Resolve<PersistentClient>().Stop();
@@ -146,6 +156,8 @@ public class Fake : DispatchProxy
         var key = args.Length > 0 ? args[0]?.ToString() : null;
         var type = method.ReturnType;
         var inner = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Task<>) ? type.GenericTypeArguments[0] : type;
+        if (method.Name.StartsWith("Run") && args.OfType<Delegate>().FirstOrDefault() is { } run)
+            return run.DynamicInvoke(); // a loading or connectivity wrapper runs what it wraps
         if (method.Name is "GetPath" or "GetAbsolutePath")
             result = Directory.CreateDirectory(Path.Combine(Root, key)).FullName + (args.Length > 1 ? "/" + args[1] : "");
         else if (type == typeof(TimeoutHandler))
