@@ -166,8 +166,6 @@ public class Fake : DispatchProxy
         var key = args.Length > 0 ? args[0]?.ToString() : null;
         var type = method.ReturnType;
         var inner = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Task<>) ? type.GenericTypeArguments[0] : type;
-        if (method.Name.StartsWith("Run") && args.OfType<Delegate>().FirstOrDefault() is { } run)
-            return run.DynamicInvoke(); // a loading or connectivity wrapper runs what it wraps
         if (method.Name is "GetPath" or "GetAbsolutePath")
             result = Directory.CreateDirectory(Path.Combine(Root, key)).FullName + (args.Length > 1 ? "/" + args[1] : "");
         else if (type == typeof(TimeoutHandler))
