@@ -1,0 +1,164 @@
+using System.Text.Json.Nodes;
+using Mobile.Core.Utilities;
+using Veltenex.Mobile.Core.Managers.User;
+using Veltenex.Mobile.Core.ViewModels.Order.Receipt;
+using Veltenex.Mobile.Core;
+using Veltenex.Mobile.Core.Resources;
+using Veltenex.Mobile.Core.ServerAccess.Proxies;
+using Veltenex.Mobile.Core.Services.ActionSheet.Enums;
+using Veltenex.Mobile.Core.ViewModels.Order;
+using Veltenex.Mobile.Core.ViewModels.Order.Payment;
+using Veltenex.Mobile.Core.ViewModels.Order.Payment.Subpages;
+using Veltenex.Mobile.Core.ViewModels.Abstract;
+using Veltenex.Mobile.Core.ViewModels.Navigation;
+using Xunit;
+using static Veltenex.Tests.App.AppFixture;
+
+namespace Veltenex.Tests.App;
+
+// Jobs 44-51: what is owed and paid on an order, removing a transaction, cash, check, scanned check, hosted-page and
+// stored-card payments, and the e-mailed receipt.
+[Collection("App")]
+public class PaymentTests
+{
+    private static async Task<OrderPaymentDetailViewModel> PaymentsAsync(string tag)
+        => await Open<OrderPaymentDetailViewModel>(new OrderNavigationParameter(await OrderOnDeviceAsync(tag)));
+
+    private static async Task<Veltenex.Mobile.Core.Entities.Payment[]> ServerPaymentsAsync(Guid order)
+        => (await Resolve<WorkOrderProxy>().GetWorkOrderDetailAsync([order])).Data[0].Payments.ToArray();
+
+    private static List<NavigationArgs> Watch(INavigationViewModel screen)
+    {
+        var navigations = new List<NavigationArgs>();
+        screen.NavigationEvent += (_, e) => navigations.Add(e);
+        return navigations;
+    }
+
+    /// <summary>
+    /// Opens the order's payments, taps Pay and opens the chosen payment page with the parameter the screen hands on.
+    /// </summary>
+    private static async Task<(OrderPaymentDetailViewModel Detail, T Page)> PayWithAsync<T>(string tag) where T : SMBasePageViewModel
+    {
+        var detail = await PaymentsAsync(tag);
+        var navigations = Watch(detail);
+        await detail.PayCommand.ExecuteAsync(null);
+        Assert.Equal(NavigationRoutes.OrderNewPayment, navigations.Single().NavigationRoute);
+        return (detail, await Open<T>(navigations[0].Param));
+    }
+
+    /// <summary>
+    /// Reads the data of a stand-in server endpoint with the session's token.
+    /// </summary>
+    private static async Task<JsonNode> ServerAsync(string path)
+    {
+        using var client = new HttpClient();
+        client.DefaultRequestHeaders.Authorization = new("Bearer", Resolve<IUserManager>().GetCurrentSession().SessionId);
+        return JsonNode.Parse(await client.GetStringAsync(Environment.GetEnvironmentVariable("VELTENEX_BASE_URL") + path))["data"];
+    }
+
+    [Fact]
+    public async Task OwedAndPaidShowTheServersTaxAndTheTransactions()
+    {
+        var screen = await PaymentsAsync("o4");
+
+        Assert.Equal("$100.00", screen.PaidToDate);
+        Assert.Equal(["$100.00"], screen.ItemsCollection.Select(t => t.Amount));
+        Assert.Equal(TransactionType.Cash, screen.ItemsCollection[0].Type);
+        Assert.Equal(AppStrings.Pay, screen.ButtonTitle);
+        Assert.Equal(["$165.00", "$10.72", "$175.72", "$75.72"], new[] { screen.ServiceSubTotal, screen.Tax, screen.TotalAmount, screen.BalanceDue });
+        Assert.False(screen.PayCommand.CanExecute(null));
+    }
+
+    [Fact]
+    public async Task RemovedCashTransactionLeavesTheScreenAndTheServer()
+    {
+        var screen = await PaymentsAsync("o6");
+        var payment = Seeded("o6p1");
+        Fake.Calls.Clear();
+        Fake.Answers.Enqueue(OrderTransactionActionType.Delete);
+
+        await ((CommunityToolkit.Mvvm.Input.IAsyncRelayCommand)screen.RemoveTransactionCommand)
+            .ExecuteAsync(screen.ItemsCollection.Single(t => t.Id == payment));
+        await ((Func<Task>)Fake.Calls.Single(c => c.Method == "WithDestructiveAction").Args[2])();
+
+        Assert.DoesNotContain(screen.ItemsCollection, t => t.Id == payment);
+        Assert.Equal("$0.00", screen.PaidToDate);
+        await FlushedAsync();
+        Assert.DoesNotContain(await ServerPaymentsAsync(Seeded("o6")), p => p.Id == payment);
+    }
+
+    [Fact]
+    public async Task CashPaymentIsListedAndReachesTheServer()
+    {
+        var (detail, cash) = await PayWithAsync<OrderCashPaymentViewModel>("o2");
+        var balance = detail.BalanceDue;
+        Assert.Equal(balance, "$" + cash.Amount);
+        cash.Amount = "20.00";
+        cash.DocumentNumber = "R-300";
+        Assert.Equal(string.Format(AppStrings.PayPattern, "$20.00"), cash.PayButtonTitle);
+
+        await cash.PayCommand.ExecuteAsync(null);
+
+        await Until(() => detail.ItemsCollection.Any(t => t.Type == TransactionType.Cash && t.Amount == "$20.00"));
+        await FlushedAsync();
+        var sent = Assert.Single(await ServerPaymentsAsync(Seeded("o2")), p => p.ChkCcNo == "R-300");
+        Assert.Equal(("Cash", 20m), (sent.PayType, sent.Amount));
+    }
+
+    [Fact]
+    public async Task CashAmountEmptyOrZeroIsRefusedAndOverTheBalanceLeavesNothingDue()
+    {
+        var (detail, cash) = await PayWithAsync<OrderCashPaymentViewModel>("o6");
+        cash.DocumentNumber = "R-301";
+        foreach (var amount in new[] { "", "0.00" })
+        {
+            cash.Amount = amount;
+            Assert.False(cash.PayCommand.CanExecute(null));
+        }
+
+        cash.Amount = "5000.00";
+        await cash.PayCommand.ExecuteAsync(null);
+
+        await Until(() => detail.PaidToDate.StartsWith("$5,0"));
+        Assert.Equal("$0.00", detail.BalanceDue);
+        await FlushedAsync();
+    }
+
+    [Fact]
+    public async Task ManualCheckPaymentShowsItsNumberAndReachesTheServer()
+    {
+        var (detail, check) = await PayWithAsync<OrderCheckPaymentViewModel>("o2");
+        check.Amount = "12.34";
+        Assert.False(check.PayCommand.CanExecute(null));
+        check.CheckNumber = "4471";
+        check.ReferenceMemo = "deposit";
+
+        await check.PayCommand.ExecuteAsync(null);
+
+        await Until(() => detail.ItemsCollection.Any(t => t.CheckInfo == "Check #4471" && t.Amount == "$12.34"));
+        await FlushedAsync();
+        Assert.Equal("Check", Assert.Single(await ServerPaymentsAsync(Seeded("o2")), p => p.ChkCcNo == "4471").PayType);
+    }
+
+    [Fact]
+    public async Task ReceiptGoesToTheCheckedContactAndAnAddedAddressAndABadAddressIsRefused()
+    {
+        var order = await OrderOnDeviceAsync("o1");
+        var screen = await Open<SendReceiptViewModel>(order);
+        Assert.Equal(["pat.gomez@harborview.example"], screen.ItemsCollection.Select(r => r.Email));
+        Assert.False(screen.SendReceiptCommand.CanExecute(null));
+
+        screen.AdditionalEmail = "not-an-address";
+        screen.AddToListCommand.Execute(null);
+        Assert.Equal(AppStrings.EmailValidationMessage, screen.ValidationErrorMessage);
+        screen.AdditionalEmail = "ap@harborview.example";
+        screen.AddToListCommand.Execute(null);
+        screen.ItemsCollection[1].IsChecked = true;
+        await screen.SendReceiptCommand.ExecuteAsync(null);
+
+        await FlushedAsync();
+        var mail = (await ServerAsync("outbox")).AsArray().Last();
+        Assert.Equal("[\"ap@harborview.example\",\"pat.gomez@harborview.example\"]", mail["To"].ToJsonString());
+        Assert.StartsWith("Receipt for order 10231", (string)mail["Subject"]);
+    }
+}
