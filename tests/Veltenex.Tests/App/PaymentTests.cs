@@ -1,4 +1,5 @@
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using Mobile.Core.Utilities;
 using Veltenex.Mobile.Core.Managers.User;
 using Veltenex.Mobile.Core.ViewModels.Order.Receipt;
@@ -160,5 +161,78 @@ public class PaymentTests
         var mail = (await ServerAsync("outbox")).AsArray().Last();
         Assert.Equal("[\"ap@harborview.example\",\"pat.gomez@harborview.example\"]", mail["To"].ToJsonString());
         Assert.StartsWith("Receipt for order 10231", (string)mail["Subject"]);
+    }
+
+    /// <summary>
+    /// Fills the card page, opens the hosted page it gets and posts the card form as the page's web view would; returns
+    /// the payment screen, the detail screen and the page's answer.
+    /// </summary>
+    private static async Task<(WebViewPaymentViewModel Page, OrderPaymentDetailViewModel Detail, string Answer)> HostedPageAsync(string expiry)
+    {
+        var (detail, card) = await PayWithAsync<OrderCardPaymentViewModel>("o2");
+        (card.Amount, card.NameOnCard, card.BillingAddress, card.City, card.Zip) = ("30.00", "Robin Chen", "9 Maple St", "Riverton", "97003");
+        Assert.False(card.PayCommand.CanExecute(null));
+        card.StateDropdown.SelectedOption = "OR";
+        var navigations = Watch(card);
+        await card.PayCommand.ExecuteAsync(null);
+        Assert.Equal(NavigationRoutes.OrderCardPayment, navigations.Single().NavigationRoute);
+        var page = await Open<WebViewPaymentViewModel>(navigations[0].Param);
+
+        using var web = new HttpClient();
+        Assert.Contains("Pay 30.00", await web.GetStringAsync(page.Param.PaymentUrl));
+        var answer = await (await web.PostAsync(page.Param.PaymentUrl, new FormUrlEncodedContent(new Dictionary<string, string>
+            { ["name"] = "Robin Chen", ["number"] = "4111 1111 1111 1111", ["expiry"] = expiry, ["cvv"] = "123" }))).Content.ReadAsStringAsync();
+        return (page, detail, answer);
+    }
+
+    private static string CallbackMessage(string answer)
+        => Newtonsoft.Json.JsonConvert.SerializeObject(new { CallbackUrl = (string)JsonNode.Parse(Regex.Match(answer, "CallbackUrl:(\"[^\"]+\")").Groups[1].Value) });
+
+    [Fact]
+    public async Task CardPaidOnTheHostedPageIsRecordedOnceWithItsTransaction()
+    {
+        var (page, detail, answer) = await HostedPageAsync("12/39");
+        Assert.Contains("Approved", answer);
+
+        await page.HandleResponseCommand.ExecuteAsync(CallbackMessage(answer));
+        await Until(() => detail.ItemsCollection.Any(t => t.Type == TransactionType.Card && t.Amount == "$30.00"));
+        await FlushedAsync();
+        var id = detail.ItemsCollection.Single(t => t.Type == TransactionType.Card && t.Amount == "$30.00").Id;
+        Assert.StartsWith("HT-", Assert.Single(await ServerPaymentsAsync(Seeded("o2")), p => p.Id == id).Reference);
+    }
+
+    [Fact]
+    public async Task DeclinedCardRecordsNothingAndGoesBack()
+    {
+        var (page, detail, answer) = await HostedPageAsync("01/20");
+        Assert.Contains("Card expired", answer);
+        var (before, onServer) = (detail.ItemsCollection.Count, (await ServerPaymentsAsync(Seeded("o2"))).Length);
+        var navigations = Watch(page);
+
+        await page.HandleResponseCommand.ExecuteAsync(CallbackMessage(answer));
+
+        Assert.Equal([NavigationRoutes.Back], navigations.Select(n => n.NavigationRoute));
+        Assert.Equal(before, detail.ItemsCollection.Count);
+        await FlushedAsync();
+        Assert.Equal(onServer, (await ServerPaymentsAsync(Seeded("o2"))).Length);
+    }
+
+    [Fact]
+    public async Task StoredCardChosenFromTheSavedCardsIsCharged()
+    {
+        var (detail, card) = await PayWithAsync<OrderCardPaymentViewModel>("o1");
+        Assert.Equal("••••••••••••1111", card.CurrentSelectedCardItem.Number);
+        var navigations = Watch(card);
+        card.SelectCardCommand.Execute(null);
+        var cards = await Open<OrderSelectCardViewModel>(navigations.Single().Param);
+        Assert.True(cards.ItemsCollection.Single().IsSelected);
+        await cards.ItemSelectedCommand.ExecuteAsync(cards.ItemsCollection[0]);
+        card.Amount = "15.00";
+
+        await card.PayWithStoredCardCommand.ExecuteAsync(null);
+
+        await Until(() => detail.ItemsCollection.Any(t => t.Type == TransactionType.Card && t.Amount == "$15.00"));
+        var id = detail.ItemsCollection.Single(t => t.Type == TransactionType.Card && t.Amount == "$15.00").Id;
+        Assert.StartsWith("ST-", Assert.Single(await ServerPaymentsAsync(Seeded("o1")), p => p.Id == id).Reference);
     }
 }

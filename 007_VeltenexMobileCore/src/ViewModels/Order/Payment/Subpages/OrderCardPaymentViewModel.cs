@@ -152,6 +152,18 @@ public class OrderCardPaymentViewModel : SMBasePageViewModel, IPageParameter<Mak
 
     public readonly string ZipCodePattern;
 
+    public OrderCardPaymentViewModel()
+    {
+        ZipCodePattern = "^[0-9\\-]*$";
+        StateDropdown = new DropdownItemsCollection();
+        CurrentSelectedCardItem = new StoredCardItemViewModel();
+        PayCommand = new AsyncRelayCommand(PayAsync, CanPay);
+        PayWithStoredCardCommand = new AsyncRelayCommand(PayWithStoredCard, CanPayWithStoredCard);
+        EnterNewCardManuallyCommand = new RelayCommand(SwitchToManualInput);
+        SelectCardCommand = new RelayCommand(NavigateToCardSelection, HasSelectedCard);
+        StateDropdown.CurrentSelectionChanged += PayCommand.NotifyCanExecuteChanged;
+        BusManager.Subscribe<OrderSelectCardMessage>(this, OnCardSelected);
+    }
 
     public override async Task InitializeAsync()
     {
