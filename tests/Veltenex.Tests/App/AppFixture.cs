@@ -47,6 +47,7 @@ public sealed class AppFixture : IDisposable
         container.Register(Paths);
         foreach (var type in AndroidOnly)
             typeof(Fake).GetMethod(nameof(Fake.Register)).MakeGenericMethod(type).Invoke(null, []);
+        container.Register<ISupportInformation>(new global::Mobile.Core.Common.Droid.Services.SupportInformation()); // 003's, on the Android stand-in
         container.Resolve<IDatabaseManager>().CreateDatabaseAsync().Wait();
     }
 
@@ -58,7 +59,7 @@ public sealed class AppFixture : IDisposable
         typeof(ISecureStore), typeof(IPreference), typeof(IConnectivityStatus), typeof(IHttpClientHandlerFactory),
         typeof(IGeoLocation), typeof(global::Mobile.Core.Utilities.ActionSheet.IActionSheet),
         typeof(Veltenex.Mobile.Core.Services.ActionSheet.ITextModalSheet), typeof(Veltenex.Mobile.Core.Services.Permissions.ISMPermissionService),
-        typeof(IVideoCompressor), typeof(IAnalytics), typeof(IRayGun), typeof(ISupportInformation), typeof(IDialog),
+        typeof(IVideoCompressor), typeof(IAnalytics), typeof(IRayGun), typeof(IDialog),
         typeof(ICoreMediaPicker), typeof(IRunWithConnectivity), typeof(IToast), typeof(IUserContactUtils),
         typeof(global::Mobile.Core.Utilities.RadioButtonDialog.IRadioButtonDialog), typeof(global::Mobile.Core.Mvvm.Common.Services.IWebBrowser),
         typeof(global::Mobile.Core.Utilities.InAppNotification.IInAppNotificationService)
@@ -138,7 +139,7 @@ public class AppCollection : ICollectionFixture<AppFixture>
 /// <summary>
 /// Test double: calls are recorded; a Run… call runs the work it is handed; a call whose result is an optional value takes the next matching answer;
 /// other calls return defaults (true for bool); Save/Store calls keep their value for the Get/Retrieve calls with
-/// the same key, Remove drops it; paths lie under Root, and HTTP handlers are real.
+/// the same key, Remove drops it; paths lie under Root, files at given paths are real, and HTTP handlers are real.
 /// </summary>
 public class Fake : DispatchProxy
 {
@@ -168,6 +169,8 @@ public class Fake : DispatchProxy
         var inner = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Task<>) ? type.GenericTypeArguments[0] : type;
         if (method.Name is "GetPath" or "GetAbsolutePath")
             result = Directory.CreateDirectory(Path.Combine(Root, key)).FullName + (args.Length > 1 ? "/" + args[1] : "");
+        else if (Root != null && !args.OfType<DocumentPaths>().Any())
+            result = method.Invoke(new global::Mobile.Core.Common.Droid.PathUtility(), args); // file work on given paths: 003's Android implementation
         else if (type == typeof(TimeoutHandler))
             result = new TimeoutHandler { InnerHandler = new HttpClientHandler() };
         else if (method.Name.StartsWith("Save") || method.Name.StartsWith("Store"))

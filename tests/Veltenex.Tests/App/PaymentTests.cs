@@ -1,4 +1,8 @@
+using System.Text;
 using System.Text.Json.Nodes;
+using Mobile.Core.CheckScanner.Common.FTNI;
+using Veltenex.Mobile.Core.Managers.CheckScanner;
+using CheckFiles = Mobile.Core.CheckScanner.Common.Constants.Constants;
 using System.Text.RegularExpressions;
 using Mobile.Core.Utilities;
 using Veltenex.Mobile.Core.Managers.User;
@@ -234,5 +238,57 @@ public class PaymentTests
         await Until(() => detail.ItemsCollection.Any(t => t.Type == TransactionType.Card && t.Amount == "$15.00"));
         var id = detail.ItemsCollection.Single(t => t.Type == TransactionType.Card && t.Amount == "$15.00").Id;
         Assert.StartsWith("ST-", Assert.Single(await ServerPaymentsAsync(Seeded("o1")), p => p.Id == id).Reference);
+    }
+
+    [Fact]
+    public async Task ScannedCheckIsDepositedAndRecordedWithItsNumber()
+    {
+        var (detail, check) = await PayWithAsync<OrderCheckPaymentViewModel>("o2");
+        var navigations = Watch(check);
+        await check.ScanCheckCommand.ExecuteAsync(null);
+        var amount = Assert.IsType<CheckScannerParam>(navigations.Single(n => n.NavigationRoute == NavigationRoutes.OrderCheckScanner).Param).Amount;
+
+        var response = await ScanAsync($"MICR:123456780;000123456789;1042;{amount:0.00}", amount);
+        Assert.True(response.CheckSubmitSuccessful, response.FTNIError?.Message);
+        await Resolve<ScanningCallbacks>().NotifySuccessfulResponse(response);
+        Resolve<ScanningCallbacks>().NotifyCloseAfterSuccess();
+
+        await Until(() => detail.ItemsCollection.Any(t => t.Type == TransactionType.ScanCheck && t.CheckInfo == "Check #1042"));
+        await FlushedAsync();
+        Assert.Equal("ScannedCheck", Assert.Single(await ServerPaymentsAsync(Seeded("o2")), p => p.ChkCcNo == "1042").PayType);
+    }
+
+    /// <summary>
+    /// The check-scanner screen: the two photos the test made (the front carries the text the stand-in reads), then Process.
+    /// </summary>
+    private static Task<CheckProcessResponse> ScanAsync(string frontText, double amount)
+    {
+        var paths = Resolve<IPathUtility>();
+        paths.CreateFile(Encoding.Latin1.GetBytes($"front photo {new string('.', 64)} {frontText}"),
+            paths.GetAbsolutePath(DocumentPaths.PrivateDocuments, CheckFiles.CHECK_FRONT_FILENAME));
+        paths.CreateFile(new byte[100], paths.GetAbsolutePath(DocumentPaths.PrivateDocuments, CheckFiles.CHECK_BACK_FILENAME));
+        return Resolve<FTNIManager>().ProcessCheck(amount);
+    }
+
+    [Fact]
+    public async Task UnreadableMismatchedOrAlreadyDepositedChecksAreRefusedWithTheirMessages()
+    {
+        var order = await OrderOnDeviceAsync("o6");
+        Assert.True(await Resolve<ICheckScannerFacade>().TryStartScanningSession(order, default));
+        var before = (await ServerPaymentsAsync(order)).Length;
+
+        foreach (var (front, title, resolution) in new (string, string, ErrorResolution?)[]
+        {
+            ("no micr line", ScannerStrings.BackCheckErrorTitle, ErrorResolution.RetakeBack),
+            ("MICR:123456780;000555;77;9.99", ScannerStrings.MismatchAmountErrorTitle, ErrorResolution.Ok),
+            ("MICR:123456780;000555;77;5.00", null, null),
+            ("MICR:123456780;000555;77;5.00", ScannerStrings.UnknownErrorTitle, ErrorResolution.Ok),
+        })
+        {
+            var response = await ScanAsync(front, 5.00);
+            Assert.Equal((title, resolution), (response.FTNIError?.Description, response.FTNIError?.Resolution));
+        }
+        Assert.Equal(before, (await ServerPaymentsAsync(order)).Length);
+        Resolve<ICheckScannerFacade>().ResetSession();
     }
 }
