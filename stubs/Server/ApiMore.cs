@@ -149,14 +149,15 @@ public sealed partial class Api
         {
             var form = Form(c["id"]);
             var lines = new List<string> { S(form, "FormName"), $"Order {S(form, "WorkOrderNumber")}  Status {S(form, "Status")}  {S(form, "ModifiedDate")}", "" };
-            lines.AddRange(Objs(form["Data"]).SelectMany(p => Objs(p["PDFObjects"])).Select(f => $"{S(f, "DisplayName") ?? S(f, "FieldId")}: {S(f, "FieldValue")}"));
+            lines.AddRange(Objs(form["Data"]).SelectMany(p => Objs(p["PdfObjList"])).Select(f => $"{S(f, "DisplayName") ?? S(f, "FieldId")}: {S(f, "FieldValue")}"));
             return new Raw(Media.TextPdf(lines), "application/pdf");
         });
         Map("GET", "forms/file/{fileId}", c => new Raw(store.Files.GetValueOrDefault("forms/" + c["fileId"]) ?? throw new Fail(404, "No such file"), Media.Type(c["fileId"])));
         Map("POST", "forms/image", c =>
         {
             if (c.File == null || string.IsNullOrEmpty(c.Form.GetValueOrDefault("MobileGuid"))) throw new Fail(400, "File and MobileGuid");
-            store.Files["forms/" + c.FileName] = c.File;
+            // The form's field names the image "<MobileGuid>_<file name>".
+            store.Files[$"forms/{c.Form["MobileGuid"]}_{c.FileName}"] = c.File;
             return null;
         });
         Map("POST", "forms/prefill", c =>

@@ -331,6 +331,8 @@ public sealed class Store
                      "ExternalEntityType1", "ExternalEntityId1", "ExternalEntityType2", "ExternalEntityId2", "ExternalEntityType3", "ExternalEntityId3",
                      "ExternalEntityType4", "ExternalEntityId4", "ExternalEntityType5", "ExternalEntityId5" })
             o[key] = Clone(f[key]);
+        // The order's form list names the status (the form itself carries its number).
+        o["Status"] = new[] { "Draft", "InProgress", "OutForSignature", "Signed", "Complete", "Canceled", "Declined" }.ElementAtOrDefault((int)M(f, "Status")) ?? "Draft";
         return o;
     }
 
