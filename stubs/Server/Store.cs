@@ -34,6 +34,14 @@ public sealed class Store
         PurchaseOrders = Arr(seed, "PurchaseOrders"); FormTemplates = Arr(seed, "FormTemplates"); Forms = Arr(seed, "Forms");
         foreach (var order in Objs(Orders)) FillOrder(order, S(order, "CreatedBy"));
         foreach (var po in Objs(PurchaseOrders)) FillPurchaseOrder(po, po["PoHdr"].AsObject(), po["PoDets"].AsArray());
+        // A seeded form lists only its values: each field takes the rest of its definition from the form's template.
+        foreach (var form in Objs(Forms))
+        {
+            var definitions = Objs(Find(FormTemplates, "TemplateId", S(form, "TemplateId"))["Data"]).SelectMany(p => Objs(p["PdfObjList"])).ToList();
+            foreach (var field in Objs(form["Data"]).SelectMany(p => Objs(p["PdfObjList"])))
+                foreach (var (key, value) in definitions.FirstOrDefault(d => Same(S(d, "FieldId"), S(field, "FieldId"))) ?? [])
+                    field[key] ??= value?.DeepClone();
+        }
     }
 
     // Seed shorthand: "#tag" is a fixed GUID made from the tag, "@d" today+d as a date, "@d HH:mm" that local time in UTC.

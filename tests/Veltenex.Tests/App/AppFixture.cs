@@ -170,6 +170,16 @@ public class Fake : DispatchProxy
         var inner = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Task<>) ? type.GenericTypeArguments[0] : type;
         if (method.Name is "GetPath" or "GetAbsolutePath")
             result = Directory.CreateDirectory(Path.Combine(Root, key)).FullName + (args.Length > 1 ? "/" + args[1] : "");
+        else if (Root != null && args.Length == 3 && args[0] is not DocumentPaths && args[1] is DocumentPaths folder) // into a folder under Root
+        {
+            result = Path.Combine(Directory.CreateDirectory(Path.Combine(Root, folder.ToString())).FullName, (string)args[2]);
+            if (args[0] is string text && method.Name == "CreateFile")
+                File.WriteAllText((string)result, text);
+            else
+                typeof(IPathUtility).GetMethods().Single(m => m.Name == method.Name && m.GetParameters() is [var from, { ParameterType: var to }]
+                        && from.ParameterType.IsInstanceOfType(args[0]) && to == typeof(string))
+                    .Invoke(new global::Mobile.Core.Common.Droid.PathUtility(), [args[0], result]);
+        }
         else if (Root != null && !args.OfType<DocumentPaths>().Any())
             result = method.Invoke(new global::Mobile.Core.Common.Droid.PathUtility(), args); // file work on given paths: 003's Android implementation
         else if (type == typeof(TimeoutHandler))

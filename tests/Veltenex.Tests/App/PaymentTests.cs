@@ -54,7 +54,7 @@ public class PaymentTests
     /// <summary>
     /// Reads the data of a stand-in server endpoint with the session's token.
     /// </summary>
-    private static async Task<JsonNode> ServerAsync(string path)
+    public static async Task<JsonNode> ServerAsync(string path)
     {
         using var client = new HttpClient();
         client.DefaultRequestHeaders.Authorization = new("Bearer", Resolve<IUserManager>().GetCurrentSession().SessionId);
