@@ -211,8 +211,9 @@ public class FormTests
         Assert.True(send.Enabled);
         send.PerformClick();
 
+        // The completion message comes on the main queue once the e-mail is queued.
+        await Until(() => { RunMainQueue(); return Shown.Dialogs.Last() is Android.App.AlertDialog { IsShowing: true }; });
         await FlushedAsync();
-        await Until(() => Shown.Dialogs.Count(d => d.IsShowing) > 0);
         var mail = (await PaymentTests.ServerAsync("outbox")).AsArray().Last();
         Assert.Equal(("[\"ap@harborview.example\"]", "Service checklist"), (mail["To"].ToJsonString(), (string)mail["Subject"]));
         screen.Finish();
