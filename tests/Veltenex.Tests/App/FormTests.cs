@@ -42,6 +42,10 @@ public class FormTests
         Assert.True(row.IsViewable);
         Assert.False(row.IsDeletable);
         Assert.True(screen.IsReadOnlyAccessMode);
+        var routes = new List<NavigationRoutes>();
+        screen.NavigationEvent += (_, e) => routes.Add(e.NavigationRoute);
+        await screen.ItemSelectedCommand.ExecuteAsync(row);
+        Assert.Empty(routes);
     }
 
     /// <summary>
@@ -170,8 +174,9 @@ public class FormTests
     {
         var order = await OrderOnDeviceAsync("o8");
         var screen = await Open<OrderFormsViewModel>(new OrderNavigationParameter(order));
-        Assert.False(screen.ItemsCollection.Single(f => f.Entity.FormId == 504).IsDeletable);
         Fake.Calls.Clear();
+        await screen.LongPressCommand.ExecuteAsync(screen.ItemsCollection.Single(f => f.Entity.FormId == 504));
+        Assert.Empty(Fake.Calls);
         Fake.Answers.Enqueue(Veltenex.Mobile.Core.Services.ActionSheet.Enums.OrderFormsActionType.DeleteForm);
 
         await screen.LongPressCommand.ExecuteAsync(screen.ItemsCollection.Single(f => f.Entity.FormId == 503));
