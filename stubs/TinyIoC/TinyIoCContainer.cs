@@ -59,7 +59,7 @@ namespace TinyIoC
         {
             foreach (var property in input.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static))
             {
-                var target = property.GetMethod.IsStatic ? null : input;
+                var target = (property.GetMethod ?? property.SetMethod).IsStatic ? null : input;
                 if (!property.CanWrite || !property.IsDefined(typeof(InjectAttribute), true) || property.GetValue(target) != null
                     || (!IsRegistered(property.PropertyType) && (property.PropertyType.IsInterface || property.PropertyType.IsAbstract)))
                     continue;

@@ -3,13 +3,16 @@ using System.Net.Sockets;
 using System.Reflection;
 using Microsoft.AspNetCore.Builder;
 using Mobile.Core.DL;
+using Mobile.Core.Mvvm.Common.Navigation;
 using Mobile.Core.Mvvm.Common.ViewModels;
 using Mobile.Core.SAL;
 using Mobile.Core.Utilities;
 using TinyIoC;
 using Veltenex.Mobile.Core;
+using Veltenex.Mobile.Core.Entities;
 using Veltenex.Mobile.Core.Managers.Database;
 using Veltenex.Mobile.Core.Managers.User;
+using Veltenex.Mobile.Core.ServerAccess.Proxies;
 using Veltenex.StubServer;
 using Xunit;
 
@@ -74,7 +77,8 @@ public sealed class AppFixture : IDisposable
     {
         var viewModel = Resolve<T>();
         if (param != null)
-            typeof(T).GetProperty("Param").SetValue(viewModel, param);
+            (typeof(T).GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IPageParameter<>)
+                && i.GenericTypeArguments[0] == param.GetType()) ?? typeof(T)).GetProperty("Param").SetValue(viewModel, param);
         await viewModel.InitializeAsync();
         return viewModel;
     }
@@ -113,6 +117,25 @@ public sealed class AppFixture : IDisposable
         await LogInAsync(user, password);
         await Resolve<Veltenex.Mobile.Core.Managers.WorkOrder.IWorkOrderManager>().DownloadWorkOrdersDetailAsync([Seeded(tag)]);
         return Seeded(tag);
+    }
+
+    /// <summary>
+    /// The routes the screen asks to open, in order.
+    /// </summary>
+    public static List<Veltenex.Mobile.Core.ViewModels.Navigation.NavigationRoutes> Routes(Veltenex.Mobile.Core.ViewModels.Abstract.INavigationViewModel screen)
+    {
+        var routes = new List<Veltenex.Mobile.Core.ViewModels.Navigation.NavigationRoutes>();
+        screen.NavigationEvent += (_, e) => routes.Add(e.NavigationRoute);
+        return routes;
+    }
+
+    /// <summary>
+    /// The order as the server holds it once every queued write is sent.
+    /// </summary>
+    public static async Task<WorkOrderDetail> ServerOrderAsync(Guid orderId)
+    {
+        await FlushedAsync();
+        return (await Resolve<WorkOrderProxy>().GetWorkOrderDetailAsync([orderId])).Data.Single();
     }
 
     public void Dispose()

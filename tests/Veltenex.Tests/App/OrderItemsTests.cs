@@ -1,6 +1,8 @@
 using Veltenex.Mobile.Core.Resources;
 using Veltenex.Mobile.Core.ViewModels.Order;
+using Mobile.Core.Mvvm.Common.ViewModels;
 using Veltenex.Mobile.Core.Entities;
+using Veltenex.Mobile.Core.Managers.Items;
 using Veltenex.Mobile.Core.ViewModels.Common;
 using Veltenex.Mobile.Core.ViewModels.Navigation;
 using Veltenex.Mobile.Core.ViewModels.Order.Items;
@@ -34,8 +36,7 @@ public class OrderItemsTests
     {
         var order = await OrderOnDeviceAsync("o1");
         var screen = await Open<SearchForItemsViewModel>(order);
-        var routes = new List<NavigationRoutes>();
-        screen.NavigationEvent += (_, e) => routes.Add(e.NavigationRoute);
+        var routes = Routes(screen);
 
         screen.SearchQuery = "capacitor";
         await screen.SearchCommand.ExecuteAsync(null);
@@ -49,5 +50,31 @@ public class OrderItemsTests
 
         template.AddCommand.Execute(null);
         Assert.Equal([NavigationRoutes.AddNewTemplate], routes);
+    }
+
+    private static async Task<T> AddScreenAsync<T>(Guid order, string itemNo) where T : class, IBasePageViewModel
+    {
+        var found = (await Resolve<IItemsManager>().SearchAsync("itemNo", itemNo)).Single(i => i.ItemNo == itemNo);
+        return await Open<T>(new SearchAddDto(order, found, false));
+    }
+
+    [Fact]
+    public async Task StockItemIsAddedWithQuantityAndWarehouseAndReachesTheServer()
+    {
+        var order = await OrderOnDeviceAsync("o2");
+        var screen = await AddScreenAsync<AddNewItemViewModel>(order, "FLT-1620");
+        var routes = Routes(screen);
+
+        Assert.Equal("Air filter 16x20x1", screen.DescriptionValue);
+        Assert.Equal(12.5m, screen.PriceValue.Result);
+        screen.QtyValue = 3m;
+        screen.WarehouseDropdown.SelectionChangedCommand.Execute(screen.WarehouseDropdown.IndexOf("VAN1 - Truck 1 (Dana)"));
+        Assert.Equal("37.50", screen.ExtendedPriceValue);
+        await screen.AddToOrderCommand.ExecuteAsync(null);
+
+        Assert.Equal([NavigationRoutes.Back], routes);
+        var line = (await ServerOrderAsync(order)).Details.Single(d => d.ItemNo == "FLT-1620");
+        Assert.Equal((3d, 37.5m, "VAN1"), (line.QtyOrd, line.Extended, line.WhId));
+        Assert.Contains(await Resolve<IItemsManager>().GetItemsAsync(order), d => d.Id == line.Id);
     }
 }
