@@ -287,6 +287,7 @@ public sealed partial class Api
             return new JsonArray(found.Select(i =>
             {
                 var item = i.DeepClone().AsObject();
+                item["ChildItems"] ??= new JsonArray();
                 foreach (var child in Objs(item["ChildItems"])) child["CItem"] = Clone(Find(store.Items, "ItemNo", S(child, "CItemNo")));
                 return (JsonNode)item;
             }).ToArray());

@@ -64,7 +64,7 @@ public sealed class AppFixture : IDisposable
         typeof(IVideoCompressor), typeof(IAnalytics), typeof(IRayGun), typeof(ISupportInformation), typeof(IDialog),
         typeof(ICoreMediaPicker), typeof(IRunWithConnectivity), typeof(IToast), typeof(IUserContactUtils),
         typeof(global::Mobile.Core.Utilities.RadioButtonDialog.IRadioButtonDialog), typeof(global::Mobile.Core.Mvvm.Common.Services.IWebBrowser),
-        typeof(global::Mobile.Core.Utilities.InAppNotification.IInAppNotificationService)
+        typeof(global::Mobile.Core.Utilities.InAppNotification.IInAppNotificationService), typeof(IPickerDialog)
     ];
 
     public static T Resolve<T>() where T : class => TinyIoCContainer.Current.Resolve<T>();

@@ -77,4 +77,60 @@ public class OrderItemsTests
         Assert.Equal((3d, 37.5m, "VAN1"), (line.QtyOrd, line.Extended, line.WhId));
         Assert.Contains(await Resolve<IItemsManager>().GetItemsAsync(order), d => d.Id == line.Id);
     }
+
+    [Fact]
+    public async Task LabourIsAddedFromPickedTimesForTheSignedInTechnician()
+    {
+        var order = await OrderOnDeviceAsync("o2");
+        var screen = await AddScreenAsync<AddNewLaborViewModel>(order, "LAB-TECH");
+        var day = DateTime.Today;
+
+        Assert.Equal("Dana Ruiz", screen.EmployeeDropdown.SelectedOption);
+        Fake.Answers.Enqueue(day.AddHours(8.25));
+        await screen.OpenStartTimePickerCommand.ExecuteAsync(null);
+        Fake.Answers.Enqueue(day.AddHours(10.75));
+        await screen.OpenStopTimePickerCommand.ExecuteAsync(null);
+        Assert.Equal(2.5m, screen.BillableDurationValue.Result);
+        Assert.Equal("237.50", screen.ExtendedPriceValue);
+        await screen.AddToOrderCommand.ExecuteAsync(null);
+
+        var line = (await ServerOrderAsync(order)).Details.Single(d => d.ItemNo == "LAB-TECH");
+        Assert.Equal(("TECH1", 2.5, 237.5m), (line.EmpId, line.BillableDuration, line.Extended));
+        Assert.Equal(day.AddHours(8.25), line.StartDateTime?.ToLocalTime());
+    }
+
+    [Fact]
+    public async Task TemplateIsAddedWithTheChosenComponentsPricedFromThem()
+    {
+        var order = await OrderOnDeviceAsync("o2");
+        var screen = await AddScreenAsync<AddNewTemplateViewModel>(order, "TPL-CAPKIT");
+
+        Assert.Equal(["CAP-4505", "LAB-TECH"], screen.ItemsCollection.Select(c => c.ItemNumber));
+        screen.IncludeAllItems = true;
+        screen.ItemsCollection[1].IsSelected = false;
+        Assert.Equal("1 " + AppStrings.SelectedTitle, screen.IncludedSelectedItemsCountTitle);
+        screen.ItemsCollection[0].Quantity = 2m;
+        await screen.AddToQuoteCommand.ExecuteAsync(null);
+
+        var lines = (await ServerOrderAsync(order)).Details;
+        Assert.Equal(0m, lines.Single(d => d.ItemNo == "TPL-CAPKIT").Extended);
+        var component = lines.Single(d => d.ItemNo == "CAP-4505" && d.GroupId != null);
+        Assert.Equal((2d, 76m), (component.QtyOrd, component.Extended));
+        Assert.DoesNotContain(lines, d => d.ItemNo == "LAB-TECH" && d.GroupId == component.GroupId);
+    }
+
+    [Fact]
+    public async Task FlatRateIsAddedAtTheChosenTier()
+    {
+        var order = await OrderOnDeviceAsync("o2");
+        var screen = await AddScreenAsync<AddNewFlatRateViewModel>(order, "FR-TUNEUP");
+
+        Assert.Equal("Preferred Pricing 1:149", screen.FlatRatePriceDropdown.SelectedOption);
+        screen.FlatRatePriceDropdown.SelectionChangedCommand.Execute(4);
+        screen.FlatRateQtyValue = 2;
+        await screen.AddToOrderCommand.ExecuteAsync(null);
+
+        var line = (await ServerOrderAsync(order)).Details.Last(d => d.ItemNo == "FR-TUNEUP");
+        Assert.Equal((199m, 398m), (line.Price, line.Extended));
+    }
 }
