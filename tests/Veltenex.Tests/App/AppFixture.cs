@@ -105,6 +105,16 @@ public sealed class AppFixture : IDisposable
     }
 
     /// <summary>
+    /// Waits (at most 5 s) for what a screen does without awaiting it.
+    /// </summary>
+    public static async Task Until(Func<bool> condition)
+    {
+        for (var i = 0; i < 100 && !condition(); i++)
+            await Task.Delay(50);
+        Assert.True(condition());
+    }
+
+    /// <summary>
     /// The GUID the stand-in server's seed gives to "#tag".
     /// </summary>
     public static Guid Seeded(string tag) => Guid.Parse(Store.Tag(tag));
@@ -151,7 +161,7 @@ public class AppCollection : ICollectionFixture<AppFixture>
 }
 
 /// <summary>
-/// Test double: calls are recorded; a call whose result is an optional value takes the next matching answer;
+/// Test double: calls are recorded; a call whose result is an optional value or an enum takes the next matching answer;
 /// other calls return defaults (true for bool); Save/Store calls keep their value for the Get/Retrieve calls with
 /// the same key, Remove drops it; paths lie under Root, and HTTP handlers are real.
 /// </summary>
@@ -194,6 +204,8 @@ public class Fake : DispatchProxy
         else if (inner.IsGenericType && inner.GetGenericTypeDefinition() == typeof(OptionalResult<>)
                  && Answers.TryPeek(out var answer) && inner.GenericTypeArguments[0].IsInstanceOfType(answer))
             result = inner.GetMethod("Create").Invoke(null, [Answers.Dequeue()]);
+        else if (inner.IsEnum && Answers.TryPeek(out var choice) && inner.IsInstanceOfType(choice))
+            result = Answers.Dequeue();
 
         if (type == typeof(Task))
             return Task.CompletedTask;

@@ -1,11 +1,14 @@
 using Veltenex.Mobile.Core.Resources;
 using Veltenex.Mobile.Core.ViewModels.Order;
 using Mobile.Core.Mvvm.Common.ViewModels;
+using Mobile.Core.Utilities;
 using Veltenex.Mobile.Core.Entities;
+using Veltenex.Mobile.Core.Services.ActionSheet.Enums;
 using Veltenex.Mobile.Core.Managers.Items;
 using Veltenex.Mobile.Core.ViewModels.Common;
 using Veltenex.Mobile.Core.ViewModels.Navigation;
 using Veltenex.Mobile.Core.ViewModels.Order.Items;
+using Veltenex.Mobile.Core.ViewModels.Order.Items.Details;
 using Veltenex.Mobile.Core.ViewModels.Order.Items.SearchAndAdd;
 using Xunit;
 using static Veltenex.Tests.App.AppFixture;
@@ -132,5 +135,62 @@ public class OrderItemsTests
 
         var line = (await ServerOrderAsync(order)).Details.Last(d => d.ItemNo == "FR-TUNEUP");
         Assert.Equal((199m, 398m), (line.Price, line.Extended));
+    }
+
+    [Fact]
+    public async Task EditedQuantityTakesTheRecalculatedPriceAndTheOrderTotalFollows()
+    {
+        var order = await OrderOnDeviceAsync("o6");
+        var screen = await Open<OrderItemDetailEditViewModel>(new WorkOrderItemsDetailsParameter { WorkOrderId = order, DetailsId = Seeded("o6d1") });
+        var routes = Routes(screen);
+
+        Assert.Equal(("FLT-1620", 4m, "MAIN - Main warehouse"), (screen.ItemNumberValue, screen.QtyValue.Result, screen.WarehouseDropdown.SelectedOption));
+        Assert.False(screen.SaveCommand.CanExecute(null));
+        screen.QtyValue = 10m;
+        Assert.Equal("125.00", screen.ExtendedPriceValue);
+        Fake.Calls.Clear();
+        await screen.SaveCommand.ExecuteAsync(null);
+        var offer = Fake.Calls.Single(c => c.Method == "WithOkCancelButtons").Args;
+        Assert.Equal(string.Format(AppStrings.ChangePriceText, "12.50", "10.50"), offer[1]);
+        await ((Func<Task>)offer[2])();
+
+        Assert.Equal([NavigationRoutes.Back], routes);
+        Assert.Equal("105.00", screen.ExtendedPriceValue);
+        var server = await ServerOrderAsync(order);
+        Assert.Equal((10.5m, 105m), (server.Details.Single().Price, server.Details.Single().Extended));
+        Assert.Equal(105, server.Header.SubTotal);
+    }
+
+    [Fact]
+    public async Task LabourLineGetsAnotherTechnicianAndALaterStop()
+    {
+        var order = await OrderOnDeviceAsync("o3");
+        var screen = await Open<LaborItemDetailEditViewModel>(new WorkOrderItemsDetailsParameter { WorkOrderId = order, DetailsId = Seeded("o3d2") });
+
+        Assert.Equal(("Lee Park", 1m, "95.00"), (screen.EmployeeDropdown.SelectedOption, screen.BillableDurationValue.Result, screen.ExtendedPriceValue));
+        screen.EmployeeDropdown.SelectionChangedCommand.Execute(screen.EmployeeDropdown.IndexOf("Dana Ruiz"));
+        Fake.Answers.Enqueue(DateTime.Today.AddMinutes(11 * 60 + 35));
+        await screen.OpenStopTimePickerCommand.ExecuteAsync(null);
+        Assert.Equal("142.50", screen.ExtendedPriceValue);
+        await screen.SaveCommand.ExecuteAsync(null);
+
+        var line = (await ServerOrderAsync(order)).Details.Single(d => d.Id == Seeded("o3d2"));
+        Assert.Equal(("TECH1", 1.5, 1.5, 142.5m), (line.EmpId, line.BillableDuration, line.QtyOrd, line.Extended));
+    }
+
+    [Fact]
+    public async Task ItemRemovedAfterConfirmationLeavesTheListAndTheServer()
+    {
+        var order = await OrderOnDeviceAsync("o3");
+        var screen = await Open<OrderItemsViewModel>(new OrderNavigationParameter(order));
+        var row = screen.ItemsCollection.Single(i => i.Id == Seeded("o3d1"));
+
+        Fake.Answers.Enqueue(OrderItemsActionType.Delete);
+        Fake.Answers.Enqueue(DialogResult.Ok);
+        await screen.RemoveItemCommand.ExecuteAsync(row);
+
+        await Until(() => screen.ItemsCollection.All(i => i.Id != row.Id));
+        Assert.Contains(Fake.Calls, c => c.Method == "ShowToast" && (string)c.Args[0] == AppStrings.ItemDeleted);
+        Assert.DoesNotContain((await ServerOrderAsync(order)).Details, d => d.Id == row.Id);
     }
 }
