@@ -105,13 +105,14 @@ public sealed class AppFixture : IDisposable
     }
 
     /// <summary>
-    /// Waits (at most 5 s) for what a screen does without awaiting it.
+    /// Waits (at most 5 s) for what a screen does without awaiting it (a list it is still refilling reads as not yet).
     /// </summary>
     public static async Task Until(Func<bool> condition)
     {
-        for (var i = 0; i < 100 && !condition(); i++)
+        bool Met() { try { return condition(); } catch (InvalidOperationException) { return false; } }
+        for (var i = 0; i < 100 && !Met(); i++)
             await Task.Delay(50);
-        Assert.True(condition());
+        Assert.True(Met());
     }
 
     /// <summary>

@@ -140,11 +140,12 @@ public class OrderItemsTests
     [Fact]
     public async Task EditedQuantityTakesTheRecalculatedPriceAndTheOrderTotalFollows()
     {
+        // o6 is also edited by the declined-offer test below, so only what neither changes is asserted before the edit.
         var order = await OrderOnDeviceAsync("o6");
         var screen = await Open<OrderItemDetailEditViewModel>(new WorkOrderItemsDetailsParameter { WorkOrderId = order, DetailsId = Seeded("o6d1") });
         var routes = Routes(screen);
 
-        Assert.Equal(("FLT-1620", 4m, "MAIN - Main warehouse"), (screen.ItemNumberValue, screen.QtyValue.Result, screen.WarehouseDropdown.SelectedOption));
+        Assert.Equal(("FLT-1620", "MAIN - Main warehouse"), (screen.ItemNumberValue, screen.WarehouseDropdown.SelectedOption));
         Assert.False(screen.SaveCommand.CanExecute(null));
         screen.QtyValue = 10m;
         Assert.Equal("125.00", screen.ExtendedPriceValue);
@@ -192,5 +193,66 @@ public class OrderItemsTests
         await Until(() => screen.ItemsCollection.All(i => i.Id != row.Id));
         Assert.Contains(Fake.Calls, c => c.Method == "ShowToast" && (string)c.Args[0] == AppStrings.ItemDeleted);
         Assert.DoesNotContain((await ServerOrderAsync(order)).Details, d => d.Id == row.Id);
+    }
+
+    [Fact]
+    public async Task WarehouseStockShowsWhatIsAvailableAndThePickedWarehouseIsSaved()
+    {
+        var order = await OrderOnDeviceAsync("o1");
+        var item = await Open<OrderItemDetailEditViewModel>(new WorkOrderItemsDetailsParameter { WorkOrderId = order, DetailsId = Seeded("o1d2") });
+        NavigationArgs opened = null;
+        item.NavigationEvent += (_, e) => opened = e;
+
+        await item.ViewWarehouseInventoryCommand.ExecuteAsync(null);
+        Assert.Equal(NavigationRoutes.ItemDetailsEditViewWarehouseInventory, opened.NavigationRoute);
+        var stock = await Open<OrderWarehousesInventoryViewModel>(opened.Param);
+        Assert.Equal(["Truck 1 (Dana)", "Main warehouse"], stock.ItemsCollection.Select(w => w.Title));
+        Assert.Equal(string.Format(AppStrings.WareHouseAvailableQtyString, 1), stock.ItemsCollection[0].Description);
+        Assert.True(stock.ItemsCollection[0].IsSelected);
+        stock.ItemsCollection[1].SelectWarehouseCommand.Execute(null);
+
+        Assert.Equal("MAIN - Main warehouse", item.WarehouseDropdown.SelectedOption);
+        await item.SaveCommand.ExecuteAsync(null);
+        Assert.Equal("MAIN", (await ServerOrderAsync(order)).Details.Single(d => d.Id == Seeded("o1d2")).WhId);
+    }
+
+    [Fact]
+    public async Task ItemsOfACompletedOrderCannotBeOpenedOrRemovedAndACancelledRemovalKeepsTheItem()
+    {
+        var completed = await Open<OrderItemsViewModel>(new OrderNavigationParameter(await OrderOnDeviceAsync("o4")));
+        var routes = Routes(completed);
+        Fake.Calls.Clear();
+        await completed.ItemSelectedCommand.ExecuteAsync(completed.ItemsCollection[0]);
+        await completed.RemoveItemCommand.ExecuteAsync(completed.ItemsCollection[0]);
+        Assert.Empty(routes);
+        Assert.DoesNotContain(Fake.Calls, c => c.Method == "ShowActionSheetAsync");
+
+        var open = await Open<OrderItemsViewModel>(new OrderNavigationParameter(await OrderOnDeviceAsync("o2")));
+        Fake.Answers.Enqueue(OrderItemsActionType.Delete);
+        Fake.Answers.Enqueue(DialogResult.Negative);
+        await open.RemoveItemCommand.ExecuteAsync(open.ItemsCollection.Single(i => i.Id == Seeded("o2d1")));
+        Assert.Contains(await Resolve<IItemsManager>().GetItemsAsync(Seeded("o2")), d => d.Id == Seeded("o2d1"));
+    }
+
+    [Fact]
+    public async Task AnItemLineWithoutPriceOrOverTheLimitCannotBeSavedAndADeclinedPriceOfferKeepsTheTypedPrice()
+    {
+        var order = await OrderOnDeviceAsync("o6");
+        var screen = await Open<OrderItemDetailEditViewModel>(new WorkOrderItemsDetailsParameter { WorkOrderId = order, DetailsId = Seeded("o6d1") });
+
+        screen.QtyValue = 10_000_000_000m;
+        Assert.NotNull(screen.ExtendedPriceValue);
+        Assert.Equal(string.Format(AppStrings.ExtendedPriceErrorMessage, "9,999,999,999.99"), screen.ExtendedPriceErrorMessage);
+        Assert.False(screen.SaveCommand.CanExecute(null));
+        screen.QtyValue = 20m;
+        screen.PriceValue = default;
+        Assert.False(screen.SaveCommand.CanExecute(null));
+
+        screen.PriceValue = 12.5m;
+        Fake.Calls.Clear();
+        await screen.SaveCommand.ExecuteAsync(null);
+        await ((Func<Task>)Fake.Calls.Single(c => c.Method == "WithOkCancelButtons").Args[3])();
+        var line = (await ServerOrderAsync(order)).Details.Single();
+        Assert.Equal((20d, 12.5m, 250m), (line.QtyOrd, line.Price, line.Extended));
     }
 }
