@@ -334,6 +334,7 @@ public sealed partial class Api
         {
             var order = OrderOf(c["orderId"]);
             var note = c.Body.AsObject();
+            if (string.IsNullOrWhiteSpace(S(note, "Notes"))) throw new Fail(400, "Empty note");
             store.FillNote(note, order, c.Emp);
             Upsert(Arr(order, "Notes"), note);
             store.OrderChanged(order, c.Emp);
