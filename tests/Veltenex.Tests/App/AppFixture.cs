@@ -50,6 +50,7 @@ public sealed class AppFixture : IDisposable
         container.Register(Paths);
         foreach (var type in AndroidOnly)
             typeof(Fake).GetMethod(nameof(Fake.Register)).MakeGenericMethod(type).Invoke(null, []);
+        container.Register<ICoreMediaPicker>(new global::Mobile.Core.Common.Droid.Services.CoreDroidMediaPicker()); // Android's own; picks what the test queues
         container.Resolve<IDatabaseManager>().CreateDatabaseAsync().Wait();
     }
 
@@ -64,7 +65,7 @@ public sealed class AppFixture : IDisposable
         typeof(IVideoCompressor), typeof(IAnalytics), typeof(IRayGun), typeof(ISupportInformation), typeof(IDialog),
         typeof(ICoreMediaPicker), typeof(IRunWithConnectivity), typeof(IToast), typeof(IUserContactUtils),
         typeof(global::Mobile.Core.Utilities.RadioButtonDialog.IRadioButtonDialog), typeof(global::Mobile.Core.Mvvm.Common.Services.IWebBrowser),
-        typeof(global::Mobile.Core.Utilities.InAppNotification.IInAppNotificationService), typeof(IPickerDialog)
+        typeof(global::Mobile.Core.Utilities.InAppNotification.IInAppNotificationService), typeof(IPickerDialog), typeof(ICoreFileInfoService)
     ];
 
     public static T Resolve<T>() where T : class => TinyIoCContainer.Current.Resolve<T>();
