@@ -35,6 +35,15 @@ public class OrderItemsTests
     }
 
     [Fact]
+    public async Task WithoutPriceDisplayNeitherPricesNorPriceSortsAreOffered()
+    {
+        var screen = await Open<OrderItemsViewModel>(new OrderNavigationParameter(await OrderOnDeviceAsync("o3", "TECH2", "lee123")));
+
+        Assert.False(screen.ItemsCollection[0].DisplayPrice);
+        Assert.DoesNotContain(screen.SortItems, s => s.Order is OrderItemsSortOrder.Price or OrderItemsSortOrder.ExtendedPrice);
+    }
+
+    [Fact]
     public async Task PriceBookSearchByDescriptionAndTypeOpensTheMatchingAddScreen()
     {
         var order = await OrderOnDeviceAsync("o1");
