@@ -10,6 +10,11 @@ using TinyIoC;
 using Veltenex.Mobile.Core;
 using Veltenex.Mobile.Core.Managers.Database;
 using Veltenex.Mobile.Core.Managers.User;
+using Veltenex.Mobile.Core.ViewModels.Abstract;
+using Veltenex.Mobile.Core.ViewModels.Dashboard;
+using Veltenex.Mobile.Core.ViewModels.Dashboard.Home;
+using Veltenex.Mobile.Core.ViewModels.Dashboard.Home.Abstract;
+using Veltenex.Mobile.Core.ViewModels.Navigation;
 using Veltenex.StubServer;
 using Xunit;
 
@@ -87,6 +92,29 @@ public sealed class AppFixture : IDisposable
         if (Resolve<IUserManager>().GetCurrentSession()?.Username == user)
             return;
         Assert.True((await Resolve<ILoginFacade>().LoginAsync("100", user, password)).Success);
+    }
+
+    /// <summary>
+    /// A home tab as the technician sees it after the home screen has loaded today's work list.
+    /// </summary>
+    public static async Task<T> WorkListAsync<T>() where T : HomeSubPageViewModel<HomeItemViewModel>
+    {
+        await LogInAsync();
+        var page = await Open<T>();
+        using (await Open<HomeViewModel>())
+            await Until(() => page.ItemsCollection.Count > 1);
+        return page;
+    }
+
+    /// <summary>
+    /// Taps a list item and returns where the list asks to navigate.
+    /// </summary>
+    public static async Task<NavigationArgs> SelectAsync<T>(SMBaseFeedViewModel<T> page, T item) where T : SMFeedItemViewModel
+    {
+        NavigationArgs navigation = null;
+        page.NavigationEvent += (_, e) => navigation = e;
+        await page.ItemSelectedCommand.ExecuteAsync(item);
+        return navigation;
     }
 
     /// <summary>

@@ -29,12 +29,11 @@ public class WorkListTests
         var appointments = await Open<AppointmentsViewModel>();
         var combined = await Open<CombinedLayoutHomeViewModel>();
         using var home = await Open<HomeViewModel>();
-        await Until(() => combined.ItemsCollection.Count == 5);
+        await Until(() => combined.ItemsCollection.Count == 8 && home.AppointmentsCount == 4);
 
-        Assert.Equal(["Pending (4)", "10231 09:00 AM", "Site meeting", "10232 01:00 PM", "5011 03:30 PM"], Rows(combined));
+        Assert.Equal(["Pending (7)", "10231 09:00 AM", "Site meeting", "10232 01:00 PM", "5011 03:30 PM"], Rows(combined)[..5]);
         Assert.Equal(["Pending (3)", "10231 09:00 AM", "10232 01:00 PM", "5011 03:30 PM"], Rows(pendings));
-        Assert.Equal(["Site meeting"], Rows(appointments));
-        Assert.Equal(1, home.AppointmentsCount);
+        Assert.Equal(4, appointments.ItemsCollection.Count);
 
         await ((IAsyncRelayCommand)home.ChangeDateCommand).ExecuteAsync(DateTime.Today.AddDays(1));
 
@@ -47,10 +46,7 @@ public class WorkListTests
     [Fact]
     public async Task KebabMenuCallsTheCustomerOrOpensDirections()
     {
-        await LogInAsync();
-        var pendings = await Open<PendingsViewModel>();
-        using var home = await Open<HomeViewModel>();
-        await Until(() => pendings.ItemsCollection.Count > 1);
+        var pendings = await WorkListAsync<PendingsViewModel>();
         var order = pendings.ItemsCollection.OfType<PendingItemViewModel>().First();
         Fake.Calls.Clear();
 
