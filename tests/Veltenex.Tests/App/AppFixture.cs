@@ -160,7 +160,7 @@ public class AppCollection : ICollectionFixture<AppFixture>
 /// </summary>
 public class Fake : DispatchProxy
 {
-    public static readonly List<(string Method, object[] Args)> Calls = new();
+    private static readonly List<(string Method, object[] Args)> Calls = new();
     public static readonly Queue<object> Answers = new();
     private readonly Dictionary<string, object> Values = new();
     private string Root;
@@ -173,6 +173,21 @@ public class Fake : DispatchProxy
     }
 
     public static void Register<T>() where T : class => TinyIoCContainer.Current.Register(Of<T>());
+
+    /// <summary>
+    /// The arguments of each recorded call of the method, oldest first.
+    /// </summary>
+    public static object[][] Called(string method)
+    {
+        lock (Calls)
+            return Calls.Where(c => c.Method == method).Select(c => c.Args).ToArray();
+    }
+
+    public static void ClearCalls()
+    {
+        lock (Calls)
+            Calls.Clear();
+    }
 
     protected override object Invoke(MethodInfo method, object[] args)
     {

@@ -79,9 +79,9 @@ public class LoginTests
 
         foreach (var choice in new[] { 3, 2 })
         {
-            Fake.Calls.Clear();
+            Fake.ClearCalls();
             var login = screen.LoginCommand.ExecuteAsync(null);
-            var warning = Fake.Calls.Single(c => c.Method == "WithOkCancelButtons").Args;
+            var warning = Fake.Called("WithOkCancelButtons").Single();
             Assert.Equal(string.Format(AppStrings.LoginWarningMessage, 1, "TECH1", "100"), warning[1]);
             await ((Func<Task>)warning[choice])();
             await login;
