@@ -130,6 +130,7 @@ public sealed partial class Api
             if (S(status, "Type") != S(order["Header"], "Type")) throw new Fail(400, "Status of the other order type");
             order["Header"]["StatusId"] = S(status, "Id");
             order["Header"]["Status"] = S(status, "Status");
+            if (B(status, "Labor")) store.LogLabor(order, c.Emp, T(c.Body, "StatusDateTime") ?? DateTime.UtcNow);
             store.OrderChanged(order, c.Emp);
             return null;
         });

@@ -166,6 +166,22 @@ public sealed class Store
         d["Extended"] ??= Math.Round(M(d, "Price") * M(d, "QtyOrd"), 2);
     }
 
+    // A labor status clocks the technician in on the order, or out of the labor line they left open.
+    public void LogLabor(JsonObject order, string emp, DateTime at)
+    {
+        var open = Objs(order["Details"]).FirstOrDefault(d => S(d, "Type") == "Labor" && Same(S(d, "EmpId"), emp) && d["StopDateTime"] == null);
+        if (open == null)
+        {
+            var line = new JsonObject { ["ItemNo"] = S(Objs(Items).First(i => S(i, "Type") == "Labor"), "ItemNo"), ["QtyOrd"] = 0, ["EmpId"] = emp, ["StartDateTime"] = Iso(at) };
+            FillDetail(line, order);
+            Arr(order, "Details").Add(line);
+            return;
+        }
+        var hours = Math.Round((decimal)(at - T(open, "StartDateTime").Value).TotalHours, 2);
+        (open["StopDateTime"], open["TotalTime"], open["BillableDuration"], open["QtyOrd"]) = (Iso(at), hours, hours, hours);
+        open["Extended"] = Math.Round(M(open, "Price") * hours, 2);
+    }
+
     public void FillContact(JsonObject c, JsonObject order)
     {
         c["Id"] ??= NewId();

@@ -3,6 +3,7 @@ using CommunityToolkit.Mvvm.Input;
 using Mobile.Core.Mvvm.Common.ViewModels;
 using Veltenex.Mobile.Core;
 using Veltenex.Mobile.Core.Entities;
+using Veltenex.Mobile.Core.Managers.WorkOrder;
 using Veltenex.Mobile.Core.Resources;
 using Veltenex.Mobile.Core.ServerAccess.Proxies;
 using Veltenex.Mobile.Core.Services.ActionSheet.Enums;
@@ -11,6 +12,7 @@ using Veltenex.Mobile.Core.ViewModels.Dashboard.Home;
 using Veltenex.Mobile.Core.ViewModels.Navigation;
 using Veltenex.Mobile.Core.ViewModels.Order;
 using Veltenex.Mobile.Core.ViewModels.Order.Summary;
+using Veltenex.Mobile.Core.ViewModels.ServiceHistory;
 using Xunit;
 using static Veltenex.Tests.App.AppFixture;
 
@@ -56,6 +58,11 @@ public class OrderSummaryTests
         Assert.True(summary.HasHandlingNote && summary.HasRequest && summary.HasContractInformation);
         Assert.Equal([AppStrings.Items, AppStrings.Notes, AppStrings.Systems, AppStrings.Documents, AppStrings.Forms, AppStrings.Signatures, AppStrings.Payments],
             summary.ActionsCollection.Select(a => a.Title));
+
+        // The work list prefetched the customer's service history, so the kebab menu opens it.
+        await Until(() => Resolve<IServiceHistoryManager>().HasRecordsForClient(Seeded("c1")));
+        Fake.Answers.Enqueue(OrderDetailsActionType.ServiceHistory);
+        await FollowAsync<ServiceHistoryListViewModel>(summary, () => summary.ShowKebabMenuCommand.ExecuteAsync(null), NavigationRoutes.ServiceHistoryList);
     }
 
     [Fact]
@@ -71,6 +78,7 @@ public class OrderSummaryTests
         Assert.Contains(AppStrings.LaborItemLogged, Fake.Called("ShowToast").Select(a => a[0]));
         var saved = await OnServerAsync("o2");
         Assert.Equal(("In Progress", Seeded("s3")), (saved.Header.Status, saved.Header.StatusId));
+        Assert.Contains(saved.Details, d => d.IsLabor() && d.EmpId == "TECH1" && d.StopDateTime == null);
     }
 
     [Fact]
