@@ -29,10 +29,6 @@ namespace Veltenex.Tests.App;
 /// </summary>
 public sealed class AppFixture : IDisposable
 {
-    public string Root { get; } = Directory.CreateTempSubdirectory("veltenex-app").FullName;
-
-    public IPathUtility Paths { get; }
-
     private readonly WebApplication Server;
 
     public AppFixture()
@@ -48,8 +44,7 @@ public sealed class AppFixture : IDisposable
 
         Bootstrap.RegisterInjections();
         var container = TinyIoCContainer.Current;
-        Paths = Fake.Of<IPathUtility>(Root);
-        container.Register(Paths);
+        container.Register(Fake.Of<IPathUtility>(Directory.CreateTempSubdirectory("veltenex-app").FullName));
         foreach (var type in AndroidOnly)
             typeof(Fake).GetMethod(nameof(Fake.Register)).MakeGenericMethod(type).Invoke(null, []);
         container.Resolve<IDatabaseManager>().CreateDatabaseAsync().Wait();

@@ -1,11 +1,8 @@
 using System.Collections;
 using System.Reflection;
-using Mobile.Core.DL;
-using Mobile.Core.Utilities;
 using TinyIoC;
 using Veltenex.Mobile.Core;
 using Veltenex.Mobile.Core.Entities;
-using Veltenex.Mobile.Core.Managers.Appointment;
 using Veltenex.Mobile.Core.Managers.WorkOrder;
 using Veltenex.Mobile.Core.Utils;
 using Xunit;
@@ -13,7 +10,7 @@ using Xunit;
 namespace Veltenex.Tests.App;
 
 [Collection("App")]
-public class ManagersTests(AppFixture app)
+public class ManagersTests
 {
     private static T Resolve<T>() where T : class => TinyIoCContainer.Current.Resolve<T>();
 
