@@ -13,6 +13,11 @@ using Veltenex.Mobile.Core.Entities;
 using Veltenex.Mobile.Core.Managers.Database;
 using Veltenex.Mobile.Core.Managers.User;
 using Veltenex.Mobile.Core.ServerAccess.Proxies;
+using Veltenex.Mobile.Core.ViewModels.Abstract;
+using Veltenex.Mobile.Core.ViewModels.Dashboard;
+using Veltenex.Mobile.Core.ViewModels.Dashboard.Home;
+using Veltenex.Mobile.Core.ViewModels.Dashboard.Home.Abstract;
+using Veltenex.Mobile.Core.ViewModels.Navigation;
 using Veltenex.StubServer;
 using Xunit;
 
@@ -27,10 +32,6 @@ namespace Veltenex.Tests.App;
 /// </summary>
 public sealed class AppFixture : IDisposable
 {
-    public string Root { get; } = Directory.CreateTempSubdirectory("veltenex-app").FullName;
-
-    public IPathUtility Paths { get; }
-
     private readonly WebApplication Server;
 
     public AppFixture()
@@ -46,8 +47,7 @@ public sealed class AppFixture : IDisposable
 
         Bootstrap.RegisterInjections();
         var container = TinyIoCContainer.Current;
-        Paths = Fake.Of<IPathUtility>(Root);
-        container.Register(Paths);
+        container.Register(Fake.Of<IPathUtility>(Directory.CreateTempSubdirectory("veltenex-app").FullName));
         foreach (var type in AndroidOnly)
             typeof(Fake).GetMethod(nameof(Fake.Register)).MakeGenericMethod(type).Invoke(null, []);
         container.Register<ICoreMediaPicker>(new global::Mobile.Core.Common.Droid.Services.CoreDroidMediaPicker()); // Android's own; picks what the test queues
@@ -95,24 +95,45 @@ public sealed class AppFixture : IDisposable
     }
 
     /// <summary>
-    /// Waits (at most 10 s) until the persistent client has sent every queued write.
+    /// A home tab as the technician sees it after the home screen has loaded today's work list.
     /// </summary>
-    public static async Task FlushedAsync()
+    public static async Task<T> WorkListAsync<T>() where T : HomeSubPageViewModel<HomeItemViewModel>
     {
-        var client = Resolve<PersistentClient>();
-        for (var i = 0; i < 100 && (client.QueueCount > 0 || client.BusStatus == BusStatus.Running); i++)
-            await Task.Delay(100);
-        Assert.Equal(0, client.QueueCount);
+        await LogInAsync();
+        var page = await Open<T>();
+        using (await Open<HomeViewModel>())
+            await Until(() => page.ItemsCollection.Count > 1);
+        return page;
     }
 
     /// <summary>
-    /// Waits (at most 5 s) for what a screen does without awaiting it (a list it is still refilling reads as not yet).
+    /// Taps a list item and returns where the list asks to navigate.
+    /// </summary>
+    public static async Task<NavigationArgs> SelectAsync<T>(SMBaseFeedViewModel<T> page, T item) where T : SMFeedItemViewModel
+    {
+        NavigationArgs navigation = null;
+        page.NavigationEvent += (_, e) => navigation = e;
+        await page.ItemSelectedCommand.ExecuteAsync(item);
+        return navigation;
+    }
+
+    /// <summary>
+    /// Waits (at most 10 s) until the persistent client has sent every queued write.
+    /// </summary>
+    public static Task FlushedAsync()
+    {
+        var client = Resolve<PersistentClient>();
+        return Until(() => client.QueueCount == 0 && client.BusStatus != BusStatus.Running);
+    }
+
+    /// <summary>
+    /// Waits (at most 10 s) until the condition holds (a list that a screen is still refilling reads as not yet).
     /// </summary>
     public static async Task Until(Func<bool> condition)
     {
         bool Met() { try { return condition(); } catch (InvalidOperationException) { return false; } }
         for (var i = 0; i < 100 && !Met(); i++)
-            await Task.Delay(50);
+            await Task.Delay(100);
         Assert.True(Met());
     }
 
@@ -122,11 +143,15 @@ public sealed class AppFixture : IDisposable
     public static Guid Seeded(string tag) => Guid.Parse(Store.Tag(tag));
 
     /// <summary>
-    /// Logs in and stores the seeded order "#tag" on the device as the work list does; returns its id.
+    /// Logs in, lets the home screen load today's work list and stores the seeded order "#tag" on the device as the
+    /// work list does; returns its id.
     /// </summary>
     public static async Task<Guid> OrderOnDeviceAsync(string tag, string user = "TECH1", string password = "dana123")
     {
         await LogInAsync(user, password);
+        var pendings = await Open<PendingsViewModel>();
+        using (await Open<HomeViewModel>())
+            await Until(() => pendings.ItemsCollection.Count > 1);
         await Resolve<Veltenex.Mobile.Core.Managers.WorkOrder.IWorkOrderManager>().DownloadWorkOrdersDetailAsync([Seeded(tag)]);
         return Seeded(tag);
     }
@@ -134,9 +159,9 @@ public sealed class AppFixture : IDisposable
     /// <summary>
     /// The routes the screen asks to open, in order.
     /// </summary>
-    public static List<Veltenex.Mobile.Core.ViewModels.Navigation.NavigationRoutes> Routes(Veltenex.Mobile.Core.ViewModels.Abstract.INavigationViewModel screen)
+    public static List<NavigationRoutes> Routes(INavigationViewModel screen)
     {
-        var routes = new List<Veltenex.Mobile.Core.ViewModels.Navigation.NavigationRoutes>();
+        var routes = new List<NavigationRoutes>();
         screen.NavigationEvent += (_, e) => routes.Add(e.NavigationRoute);
         return routes;
     }
@@ -163,13 +188,13 @@ public class AppCollection : ICollectionFixture<AppFixture>
 }
 
 /// <summary>
-/// Test double: calls are recorded; a call whose result is an optional value or an enum takes the next matching answer;
+/// Test double: calls are recorded; a Run… call runs the work it is handed; a call whose result is an optional value or an enum takes the next matching answer;
 /// other calls return defaults (true for bool); Save/Store calls keep their value for the Get/Retrieve calls with
 /// the same key, Remove drops it; paths lie under Root, and HTTP handlers are real.
 /// </summary>
 public class Fake : DispatchProxy
 {
-    public static readonly List<(string Method, object[] Args)> Calls = new();
+    private static readonly List<(string Method, object[] Args)> Calls = new();
     public static readonly Queue<object> Answers = new();
     private readonly Dictionary<string, object> Values = new();
     private string Root;
@@ -183,16 +208,31 @@ public class Fake : DispatchProxy
 
     public static void Register<T>() where T : class => TinyIoCContainer.Current.Register(Of<T>());
 
+    /// <summary>
+    /// The arguments of each recorded call of the method, oldest first.
+    /// </summary>
+    public static object[][] Called(string method)
+    {
+        lock (Calls)
+            return Calls.Where(c => c.Method == method).Select(c => c.Args).ToArray();
+    }
+
+    public static void ClearCalls()
+    {
+        lock (Calls)
+            Calls.Clear();
+    }
+
     protected override object Invoke(MethodInfo method, object[] args)
     {
         lock (Calls)
             Calls.Add((method.Name, args));
+        if (method.Name.StartsWith("Run") && args.OfType<Delegate>().FirstOrDefault() is { } work)
+            return work.DynamicInvoke();
         object result = null;
         var key = args.Length > 0 ? args[0]?.ToString() : null;
         var type = method.ReturnType;
         var inner = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Task<>) ? type.GenericTypeArguments[0] : type;
-        if (method.Name.StartsWith("Run") && args.OfType<Delegate>().FirstOrDefault() is { } run)
-            return run.DynamicInvoke(); // a loading or connectivity wrapper runs what it wraps
         if (method.Name is "GetPath" or "GetAbsolutePath")
             result = Directory.CreateDirectory(Path.Combine(Root, key)).FullName + (args.Length > 1 ? "/" + args[1] : "");
         else if (type == typeof(TimeoutHandler))

@@ -36,7 +36,7 @@ public class OrderDocumentsTests
         var document = await DownloadedAsync(screen, "roof-access.txt");
         Assert.StartsWith("Roof hatch is on the 6th floor", File.ReadAllText(document.LocalFilePath));
         await screen.ItemSelectedCommand.ExecuteAsync(document);
-        Assert.Contains(Fake.Calls, c => c.Method == "TryPreviewFile" && (string)c.Args[0] == document.LocalFilePath);
+        Assert.Contains(Fake.Called("TryPreviewFile"), a => (string)a[0] == document.LocalFilePath);
     }
 
     [Fact]
@@ -111,9 +111,9 @@ public class OrderDocumentsTests
         var documents = await DocumentsAsync("o6");
         var document = await DownloadedAsync(documents, "filter-sizes.txt");
         Fake.Answers.Enqueue(OrderDocumentActionType.Delete);
-        Fake.Calls.Clear();
+        Fake.ClearCalls();
         await documents.LongPressCommand.ExecuteAsync(document);
-        await ((Func<Task>)Fake.Calls.Single(c => c.Method == "WithDestructiveAction").Args[2])();
+        await ((Func<Task>)Fake.Called("WithDestructiveAction").Single()[2])();
 
         await Until(() => documents.ItemsCollection.Count == 0);
         Assert.False(File.Exists(document.LocalFilePath));

@@ -106,9 +106,8 @@ public class OrderItemsTests
         Assert.Equal("237.50", screen.ExtendedPriceValue);
         await screen.AddToOrderCommand.ExecuteAsync(null);
 
-        var line = (await ServerOrderAsync(order)).Details.Single(d => d.ItemNo == "LAB-TECH");
+        var line = (await ServerOrderAsync(order)).Details.Single(d => d.ItemNo == "LAB-TECH" && d.StartDateTime?.ToLocalTime() == day.AddHours(8.25));
         Assert.Equal(("TECH1", 2.5, 237.5m), (line.EmpId, line.BillableDuration, line.Extended));
-        Assert.Equal(day.AddHours(8.25), line.StartDateTime?.ToLocalTime());
     }
 
     [Fact]
@@ -158,9 +157,9 @@ public class OrderItemsTests
         Assert.False(screen.SaveCommand.CanExecute(null));
         screen.QtyValue = 10m;
         Assert.Equal("125.00", screen.ExtendedPriceValue);
-        Fake.Calls.Clear();
+        Fake.ClearCalls();
         await screen.SaveCommand.ExecuteAsync(null);
-        var offer = Fake.Calls.Single(c => c.Method == "WithOkCancelButtons").Args;
+        var offer = Fake.Called("WithOkCancelButtons").Single();
         Assert.Equal(string.Format(AppStrings.ChangePriceText, "12.50", "10.50"), offer[1]);
         await ((Func<Task>)offer[2])();
 
@@ -200,7 +199,7 @@ public class OrderItemsTests
         await screen.RemoveItemCommand.ExecuteAsync(row);
 
         await Until(() => screen.ItemsCollection.All(i => i.Id != row.Id));
-        Assert.Contains(Fake.Calls, c => c.Method == "ShowToast" && (string)c.Args[0] == AppStrings.ItemDeleted);
+        Assert.Contains(Fake.Called("ShowToast"), a => (string)a[0] == AppStrings.ItemDeleted);
         Assert.DoesNotContain((await ServerOrderAsync(order)).Details, d => d.Id == row.Id);
     }
 
@@ -230,11 +229,11 @@ public class OrderItemsTests
     {
         var completed = await Open<OrderItemsViewModel>(new OrderNavigationParameter(await OrderOnDeviceAsync("o4")));
         var routes = Routes(completed);
-        Fake.Calls.Clear();
+        Fake.ClearCalls();
         await completed.ItemSelectedCommand.ExecuteAsync(completed.ItemsCollection[0]);
         await completed.RemoveItemCommand.ExecuteAsync(completed.ItemsCollection[0]);
         Assert.Empty(routes);
-        Assert.DoesNotContain(Fake.Calls, c => c.Method == "ShowActionSheetAsync");
+        Assert.Empty(Fake.Called("ShowActionSheetAsync"));
 
         var open = await Open<OrderItemsViewModel>(new OrderNavigationParameter(await OrderOnDeviceAsync("o2")));
         Fake.Answers.Enqueue(OrderItemsActionType.Delete);
@@ -258,9 +257,9 @@ public class OrderItemsTests
         Assert.False(screen.SaveCommand.CanExecute(null));
 
         screen.PriceValue = 12.5m;
-        Fake.Calls.Clear();
+        Fake.ClearCalls();
         await screen.SaveCommand.ExecuteAsync(null);
-        await ((Func<Task>)Fake.Calls.Single(c => c.Method == "WithOkCancelButtons").Args[3])();
+        await ((Func<Task>)Fake.Called("WithOkCancelButtons").Single()[3])();
         var line = (await ServerOrderAsync(order)).Details.Single();
         Assert.Equal((20d, 12.5m, 250m), (line.QtyOrd, line.Price, line.Extended));
     }

@@ -26,7 +26,7 @@ public class OrderSystemsTests
         await screen.LongPressCommand.ExecuteAsync(system);
 
         Assert.Empty(screen.ItemsCollection);
-        Assert.Contains(Fake.Calls, c => c.Method == "ShowToast" && (string)c.Args[0] == AppStrings.SystemUnlinked);
+        Assert.Contains(Fake.Called("ShowToast"), a => (string)a[0] == AppStrings.SystemUnlinked);
         Assert.Empty((await ServerOrderAsync(Seeded("o6"))).Systems);
     }
 
