@@ -9,7 +9,6 @@ using Mobile.Core.Interfaces;
 using Mobile.Core.Common.Droid.Utility.Extensions;
 using MGF = Mobile.Core.Utilities.InAppNotification;
 using Android.Widget;
-using Mobile.Core.Common.UserNotificationController;
 using _Microsoft.Android.Resource.Designer;
 
 #pragma warning disable 4014
@@ -21,7 +20,7 @@ namespace Mobile.Core.Common.Droid
 	/// Runs work behind a progress dialog or full-screen animation, with an offline fallback and
 	/// error messages.
 	/// </summary>
-	public class AndroidRunWithConnectivity : IRunWithConnectivity
+	public partial class AndroidRunWithConnectivity : IRunWithConnectivity
 	{
 		public ICommonStrings CommonStrings = TinyIoCContainer.Current.Resolve<ICommonStrings>();
 		public MGF.IInAppNotificationService InAppNotificationService = TinyIoCContainer.Current.Resolve<MGF.IInAppNotificationService>();
