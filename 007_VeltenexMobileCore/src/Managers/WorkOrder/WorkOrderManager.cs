@@ -273,6 +273,7 @@ public class WorkOrderManager : SMBaseManager, IWorkOrderManager
         await DbProxy.SaveWithChildrenAsync(order);
 
         await WorkOrderProxy.CreateOrderQuote(order);
+        BusManager.Publish(new OrderUpdatedMessage(this, order.Id));
         return order.Id;
     }
 
