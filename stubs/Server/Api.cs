@@ -108,6 +108,7 @@ public sealed partial class Api
             var isQuote = S(h, "Type") == "QUO";
             var sameType = Objs(store.Orders).Where(o => (S(o["Header"], "Type") == "QUO") == isQuote);
             h["OrderNo"] = (sameType.Select(o => int.TryParse(store.OrderNo(o), out var n) ? n : 0).DefaultIfEmpty(0).Max() + 1).ToString(Inv);
+            if (Find(store.Lookup("Departments"), "Id", S(h, "DeptId")) is { } department) h["DeptId"] = S(department, "Code");
             if (store.Status(S(h, "StatusId")) == null) h["StatusId"] = S(Objs(store.Lookup("OrdSts")).First(st => (S(st, "Type") == "QUO") == isQuote), "Id");
             var reference = Objs(store.Orders).FirstOrDefault(o => Same(store.OrderNo(o), S(h, "RefOrder")));
             var order = new JsonObject
@@ -258,7 +259,8 @@ public sealed partial class Api
             ["OrderId"] = S(h, "Id"), ["OrderNo"] = S(h, "OrderNo"), ["OrderType"] = S(h, "Type"), ["IsQuote"] = S(h, "Type") == "QUO",
             ["OrderDate"] = S(h, "DatetimeIn"), ["LastScheduledDate"] = Objs(order["Schedules"]).Select(s => S(s, "StartTime")).Max(),
             ["OrderStatus"] = S(h, "Status"), ["OrderStatusId"] = S(h, "StatusId"), ["OrderRequest"] = S(h, "Request"),
-            ["DeptId"] = S(h, "DeptId"), ["DeptDesc"] = S(h, "DeptDesc"), ["WorkTypeId"] = S(h, "WorkType"), ["WorkTypeDesc"] = S(h, "WorkTypeDesc"),
+            ["DeptId"] = S(Find(store.Lookup("Departments"), "Code", S(h, "DeptId")), "Id"), ["DeptDesc"] = S(h, "DeptDesc"),
+            ["WorkTypeId"] = S(Find(store.Lookup("WorkTypes"), "Code", S(h, "WorkType")), "Id"), ["WorkTypeDesc"] = S(h, "WorkTypeDesc"),
             ["JobId"] = S(h["Job"], "Id"), ["JobDesc"] = S(h["Job"], "JobId"),
         };
     }

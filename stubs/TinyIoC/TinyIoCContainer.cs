@@ -59,8 +59,10 @@ namespace TinyIoC
         {
             foreach (var property in input.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static))
             {
+                if (!property.CanWrite || !property.CanRead || !property.IsDefined(typeof(InjectAttribute), true))
+                    continue;
                 var target = property.GetMethod.IsStatic ? null : input;
-                if (!property.CanWrite || !property.IsDefined(typeof(InjectAttribute), true) || property.GetValue(target) != null
+                if (property.GetValue(target) != null
                     || (!IsRegistered(property.PropertyType) && (property.PropertyType.IsInterface || property.PropertyType.IsAbstract)))
                     continue;
                 try

@@ -10,6 +10,8 @@ using TinyIoC;
 using Veltenex.Mobile.Core;
 using Veltenex.Mobile.Core.Managers.Database;
 using Veltenex.Mobile.Core.Managers.User;
+using Veltenex.Mobile.Core.ViewModels.Abstract;
+using Veltenex.Mobile.Core.ViewModels.Navigation;
 using Veltenex.StubServer;
 using Xunit;
 
@@ -65,6 +67,22 @@ public sealed class AppFixture : IDisposable
     ];
 
     public static T Resolve<T>() where T : class => TinyIoCContainer.Current.Resolve<T>();
+
+    /// <summary>
+    /// Runs a screen's action and returns the last navigation it asked for (null for none).
+    /// </summary>
+    public static async Task<NavigationArgs> NavigatedAsync(INavigationViewModel screen, Func<Task> action)
+    {
+        NavigationArgs navigation = null;
+        EventHandler<NavigationArgs> handler = (_, e) => navigation = e;
+        screen.NavigationEvent += handler;
+        try { await action(); }
+        finally { screen.NavigationEvent -= handler; }
+        return navigation;
+    }
+
+    public static Task<NavigationArgs> NavigatedAsync(INavigationViewModel screen, Action action)
+        => NavigatedAsync(screen, () => { action(); return Task.CompletedTask; });
 
     /// <summary>
     /// Opens a screen's view model as the page base does: resolved (its constructor builds it up), Param set from

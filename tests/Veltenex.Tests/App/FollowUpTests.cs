@@ -41,7 +41,8 @@ public class FollowUpTests
         Assert.Equal("10231", (await Resolve<IWorkOrderManager>().GetWorkOrderAsync(id)).RefOrder);
         await FlushedAsync();
         var created = Assert.Single((await Resolve<WorkOrderProxy>().GetWorkOrderDetailAsync([id])).Data);
-        Assert.Equal(("Replace the contactor", "10231", "Open"), (created.Header.Request, created.Header.RefOrder, created.Header.Status));
+        Assert.Equal(("Replace the contactor", "10231", "Open", "Heating & cooling"),
+            (created.Header.Request, created.Header.RefOrder, created.Header.Status, created.Header.DeptDesc));
         Assert.Equal(screen.ItemsCollection.Skip(1).Select(i => i.ItemNumber), created.Details.Select(d => d.ItemNo));
         Assert.Equal(DateTime.Today.AddDays(1).AddHours(9).ToUniversalTime(), Assert.Single(created.Schedules).StartTime);
     }
