@@ -3,13 +3,16 @@ using System.Net.Sockets;
 using System.Reflection;
 using Microsoft.AspNetCore.Builder;
 using Mobile.Core.DL;
+using Mobile.Core.Mvvm.Common.Navigation;
 using Mobile.Core.Mvvm.Common.ViewModels;
 using Mobile.Core.SAL;
 using Mobile.Core.Utilities;
 using TinyIoC;
 using Veltenex.Mobile.Core;
+using Veltenex.Mobile.Core.Entities;
 using Veltenex.Mobile.Core.Managers.Database;
 using Veltenex.Mobile.Core.Managers.User;
+using Veltenex.Mobile.Core.ServerAccess.Proxies;
 using Veltenex.Mobile.Core.ViewModels.Abstract;
 using Veltenex.Mobile.Core.ViewModels.Navigation;
 using Veltenex.StubServer;
@@ -63,7 +66,7 @@ public sealed class AppFixture : IDisposable
         typeof(IVideoCompressor), typeof(IAnalytics), typeof(IRayGun), typeof(ISupportInformation), typeof(IDialog),
         typeof(ICoreMediaPicker), typeof(IRunWithConnectivity), typeof(IToast), typeof(IUserContactUtils),
         typeof(global::Mobile.Core.Utilities.RadioButtonDialog.IRadioButtonDialog), typeof(global::Mobile.Core.Mvvm.Common.Services.IWebBrowser),
-        typeof(global::Mobile.Core.Utilities.InAppNotification.IInAppNotificationService)
+        typeof(global::Mobile.Core.Utilities.InAppNotification.IInAppNotificationService), typeof(IPickerDialog)
     ];
 
     public static T Resolve<T>() where T : class => TinyIoCContainer.Current.Resolve<T>();
@@ -92,7 +95,8 @@ public sealed class AppFixture : IDisposable
     {
         var viewModel = Resolve<T>();
         if (param != null)
-            typeof(T).GetProperty("Param").SetValue(viewModel, param);
+            (typeof(T).GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IPageParameter<>)
+                && i.GenericTypeArguments[0] == param.GetType()) ?? typeof(T)).GetProperty("Param").SetValue(viewModel, param);
         await viewModel.InitializeAsync();
         return viewModel;
     }
@@ -131,6 +135,35 @@ public sealed class AppFixture : IDisposable
     /// </summary>
     public static Guid Seeded(string tag) => Guid.Parse(Store.Tag(tag));
 
+    /// <summary>
+    /// Logs in and stores the seeded order "#tag" on the device as the work list does; returns its id.
+    /// </summary>
+    public static async Task<Guid> OrderOnDeviceAsync(string tag, string user = "TECH1", string password = "dana123")
+    {
+        await LogInAsync(user, password);
+        await Resolve<Veltenex.Mobile.Core.Managers.WorkOrder.IWorkOrderManager>().DownloadWorkOrdersDetailAsync([Seeded(tag)]);
+        return Seeded(tag);
+    }
+
+    /// <summary>
+    /// The routes the screen asks to open, in order.
+    /// </summary>
+    public static List<Veltenex.Mobile.Core.ViewModels.Navigation.NavigationRoutes> Routes(Veltenex.Mobile.Core.ViewModels.Abstract.INavigationViewModel screen)
+    {
+        var routes = new List<Veltenex.Mobile.Core.ViewModels.Navigation.NavigationRoutes>();
+        screen.NavigationEvent += (_, e) => routes.Add(e.NavigationRoute);
+        return routes;
+    }
+
+    /// <summary>
+    /// The order as the server holds it once every queued write is sent.
+    /// </summary>
+    public static async Task<WorkOrderDetail> ServerOrderAsync(Guid orderId)
+    {
+        await FlushedAsync();
+        return (await Resolve<WorkOrderProxy>().GetWorkOrderDetailAsync([orderId])).Data.Single();
+    }
+
     public void Dispose()
     {
         Resolve<PersistentClient>().Stop();
@@ -144,7 +177,7 @@ public class AppCollection : ICollectionFixture<AppFixture>
 }
 
 /// <summary>
-/// Test double: calls are recorded; a Run… call runs the work it is handed; a call whose result is an optional value takes the next matching answer;
+/// Test double: calls are recorded; a Run… call runs the work it is handed; a call whose result is an optional value or an enum takes the next matching answer;
 /// other calls return defaults (true for bool); Save/Store calls keep their value for the Get/Retrieve calls with
 /// the same key, Remove drops it; paths lie under Root, and HTTP handlers are real.
 /// </summary>
@@ -187,6 +220,8 @@ public class Fake : DispatchProxy
         else if (inner.IsGenericType && inner.GetGenericTypeDefinition() == typeof(OptionalResult<>)
                  && Answers.TryPeek(out var answer) && inner.GenericTypeArguments[0].IsInstanceOfType(answer))
             result = inner.GetMethod("Create").Invoke(null, [Answers.Dequeue()]);
+        else if (inner.IsEnum && Answers.TryPeek(out var choice) && inner.IsInstanceOfType(choice))
+            result = Answers.Dequeue();
 
         if (type == typeof(Task))
             return Task.CompletedTask;
