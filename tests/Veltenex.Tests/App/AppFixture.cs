@@ -14,6 +14,9 @@ using Veltenex.Mobile.Core.Managers.Database;
 using Veltenex.Mobile.Core.Managers.User;
 using Veltenex.Mobile.Core.ServerAccess.Proxies;
 using Veltenex.Mobile.Core.ViewModels.Abstract;
+using Veltenex.Mobile.Core.ViewModels.Dashboard;
+using Veltenex.Mobile.Core.ViewModels.Dashboard.Home;
+using Veltenex.Mobile.Core.ViewModels.Dashboard.Home.Abstract;
 using Veltenex.Mobile.Core.ViewModels.Navigation;
 using Veltenex.StubServer;
 using Xunit;
@@ -112,6 +115,29 @@ public sealed class AppFixture : IDisposable
     }
 
     /// <summary>
+    /// A home tab as the technician sees it after the home screen has loaded today's work list.
+    /// </summary>
+    public static async Task<T> WorkListAsync<T>() where T : HomeSubPageViewModel<HomeItemViewModel>
+    {
+        await LogInAsync();
+        var page = await Open<T>();
+        using (await Open<HomeViewModel>())
+            await Until(() => page.ItemsCollection.Count > 1);
+        return page;
+    }
+
+    /// <summary>
+    /// Taps a list item and returns where the list asks to navigate.
+    /// </summary>
+    public static async Task<NavigationArgs> SelectAsync<T>(SMBaseFeedViewModel<T> page, T item) where T : SMFeedItemViewModel
+    {
+        NavigationArgs navigation = null;
+        page.NavigationEvent += (_, e) => navigation = e;
+        await page.ItemSelectedCommand.ExecuteAsync(item);
+        return navigation;
+    }
+
+    /// <summary>
     /// Waits (at most 10 s) until the persistent client has sent every queued write.
     /// </summary>
     public static Task FlushedAsync()
@@ -136,11 +162,15 @@ public sealed class AppFixture : IDisposable
     public static Guid Seeded(string tag) => Guid.Parse(Store.Tag(tag));
 
     /// <summary>
-    /// Logs in and stores the seeded order "#tag" on the device as the work list does; returns its id.
+    /// Logs in, lets the home screen load today's work list and stores the seeded order "#tag" on the device as the
+    /// work list does; returns its id.
     /// </summary>
     public static async Task<Guid> OrderOnDeviceAsync(string tag, string user = "TECH1", string password = "dana123")
     {
         await LogInAsync(user, password);
+        var pendings = await Open<PendingsViewModel>();
+        using (await Open<HomeViewModel>())
+            await Until(() => pendings.ItemsCollection.Count > 1);
         await Resolve<Veltenex.Mobile.Core.Managers.WorkOrder.IWorkOrderManager>().DownloadWorkOrdersDetailAsync([Seeded(tag)]);
         return Seeded(tag);
     }
@@ -183,7 +213,7 @@ public class AppCollection : ICollectionFixture<AppFixture>
 /// </summary>
 public class Fake : DispatchProxy
 {
-    public static readonly List<(string Method, object[] Args)> Calls = new();
+    private static readonly List<(string Method, object[] Args)> Calls = new();
     public static readonly Queue<object> Answers = new();
     private readonly Dictionary<string, object> Values = new();
     private string Root;
@@ -196,6 +226,21 @@ public class Fake : DispatchProxy
     }
 
     public static void Register<T>() where T : class => TinyIoCContainer.Current.Register(Of<T>());
+
+    /// <summary>
+    /// The arguments of each recorded call of the method, oldest first.
+    /// </summary>
+    public static object[][] Called(string method)
+    {
+        lock (Calls)
+            return Calls.Where(c => c.Method == method).Select(c => c.Args).ToArray();
+    }
+
+    public static void ClearCalls()
+    {
+        lock (Calls)
+            Calls.Clear();
+    }
 
     protected override object Invoke(MethodInfo method, object[] args)
     {

@@ -13,17 +13,10 @@ namespace Veltenex.Tests.App;
 [Collection("App")]
 public class FollowUpTests
 {
-    internal static async Task<Guid> OnDeviceAsync(string tag)
-    {
-        await LogInAsync();
-        await Resolve<IWorkOrderManager>().DownloadWorkOrdersDetailAsync([Seeded(tag)]);
-        return Seeded(tag);
-    }
-
     [Fact]
     public async Task FollowUpOrderWithTheTickedItemsAndAScheduleReachesTheServer()
     {
-        var order = await OnDeviceAsync("o1");
+        var order = await OrderOnDeviceAsync("o1");
         var screen = await Open<OrderCreateFollowUpViewModel>(order);
         NavigationArgs opened = null;
         screen.NavigationEvent += (_, e) => opened = e;
@@ -50,8 +43,8 @@ public class FollowUpTests
     [Fact]
     public async Task LinkedQuotesListsTheOrdersQuotesAndOpensThem()
     {
-        var order = await OnDeviceAsync("o1");
-        await OnDeviceAsync("q1");
+        var order = await OrderOnDeviceAsync("o1");
+        await OrderOnDeviceAsync("q1");
         using var screen = await Open<OrderLinkedQuotesViewModel>(order);
         var routes = new List<NavigationArgs>();
         screen.NavigationEvent += (_, e) => routes.Add(e);
@@ -70,7 +63,7 @@ public class FollowUpTests
     [Fact]
     public async Task LinkedQuoteIsCreatedShownInTheListAndReachesTheServer()
     {
-        var order = await OnDeviceAsync("o2");
+        var order = await OrderOnDeviceAsync("o2");
         using var list = await Open<OrderLinkedQuotesViewModel>(order);
         var screen = await Open<OrderCreateQuoteViewModel>(order);
         NavigationArgs opened = null;

@@ -148,9 +148,9 @@ public class OrderItemsTests
         Assert.False(screen.SaveCommand.CanExecute(null));
         screen.QtyValue = 10m;
         Assert.Equal("125.00", screen.ExtendedPriceValue);
-        Fake.Calls.Clear();
+        Fake.ClearCalls();
         await screen.SaveCommand.ExecuteAsync(null);
-        var offer = Fake.Calls.Single(c => c.Method == "WithOkCancelButtons").Args;
+        var offer = Fake.Called("WithOkCancelButtons").Single();
         Assert.Equal(string.Format(AppStrings.ChangePriceText, "12.50", "10.50"), offer[1]);
         await ((Func<Task>)offer[2])();
 
@@ -190,7 +190,7 @@ public class OrderItemsTests
         await screen.RemoveItemCommand.ExecuteAsync(row);
 
         await Until(() => screen.ItemsCollection.All(i => i.Id != row.Id));
-        Assert.Contains(Fake.Calls, c => c.Method == "ShowToast" && (string)c.Args[0] == AppStrings.ItemDeleted);
+        Assert.Contains(Fake.Called("ShowToast"), a => (string)a[0] == AppStrings.ItemDeleted);
         Assert.DoesNotContain((await ServerOrderAsync(order)).Details, d => d.Id == row.Id);
     }
 }

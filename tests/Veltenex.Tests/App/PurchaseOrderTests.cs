@@ -1,3 +1,4 @@
+using Veltenex.Mobile.Core.ViewModels.Dashboard.Home;
 using Veltenex.Mobile.Core.ViewModels.Dashboard.PurchaseOrders;
 using Veltenex.Mobile.Core.ViewModels.Navigation;
 using Veltenex.Mobile.Core.ViewModels.PurchaseOrders.Parameters;
@@ -16,10 +17,10 @@ public class PurchaseOrderTests
     [Fact]
     public async Task PurchaseOrdersTabShowsTheDaysOrdersAndOpensOne()
     {
-        await LogInAsync();
+        await WorkListAsync<PendingsViewModel>();
         using var tab = await Open<PurchaseOrdersViewModel>();
 
-        Assert.Equal(["#7001 Metro HVAC Supply $80.00 Ordered Order #10231"], Rows(tab));
+        Assert.Equal(["#7001 Metro HVAC Supply $80.00 Ordered Harbor View Apartments"], Rows(tab));
         var opened = await NavigatedAsync(tab, () => tab.ItemSelectedCommand.ExecuteAsync(tab.ItemsCollection[0]));
 
         Assert.Equal(NavigationRoutes.EditPurchaseOrder, opened.NavigationRoute);

@@ -38,9 +38,11 @@ public class ServiceHistoryTests
     {
         var list = await HistoryOfOrderAsync("o1");
 
-        Assert.Equal(["Quote #5011 Quote Open", "Order #10231 Dispatched", "Order #10228 Completed", "Order #10237 Dispatched",
-            "Order #9870 Completed", "Order #9702 Completed"], Rows(list));
-        Assert.Equal("Showing 6 of 6 records", list.RecordsCounter);
+        // Newest first; orders that other tests create for this customer come on top.
+        string[] seeded = ["Quote #5011 Quote Open", "Order #10231 Dispatched", "Order #10228 Completed", "Order #10237 Dispatched",
+            "Order #9870 Completed", "Order #9702 Completed"];
+        Assert.Equal(seeded, Rows(list)[^6..]);
+        Assert.Equal($"Showing {Rows(list).Length} of {Rows(list).Length} records", list.RecordsCounter);
         Assert.False(list.HasFilter);
     }
 
