@@ -19,14 +19,15 @@ namespace Veltenex.StubServer
 {
     public static class ServerHost
     {
-        // Starts the server on 127.0.0.1:port with data seeded from dataFile (default: seed.json beside the server).
+        // Starts the server on 127.0.0.1:port with data seeded from dataFile (default: seed.json beside the server); its Store is a service.
         public static WebApplication Start(int port, string dataFile = null)
         {
             var builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
             builder.WebHost.UseUrls($"http://127.0.0.1:{port}");
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
-            var app = builder.Build();
             var store = new Store(dataFile ?? Path.Combine(AppContext.BaseDirectory, "seed.json"));
+            builder.Services.AddSingleton(store);
+            var app = builder.Build();
             new Api(app, store).MapAll();
             app.StartAsync().GetAwaiter().GetResult();
             return app;

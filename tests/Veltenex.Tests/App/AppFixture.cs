@@ -38,6 +38,11 @@ public sealed class AppFixture : IDisposable
 
     private readonly WebApplication Server;
 
+    /// <summary>
+    /// The stand-in server's data, for what the app sends but never reads back (lock it while reading).
+    /// </summary>
+    public static Store ServerData { get; private set; }
+
     public AppFixture()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -45,6 +50,7 @@ public sealed class AppFixture : IDisposable
         var port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
         Server = ServerHost.Start(port);
+        ServerData = (Store)Server.Services.GetService(typeof(Store));
         Environment.SetEnvironmentVariable("VELTENEX_BASE_URL", $"http://127.0.0.1:{port}/");
         Environment.SetEnvironmentVariable("VELTENEX_CBM_URL", $"http://127.0.0.1:{port}");
         Environment.SetEnvironmentVariable("VELTENEX_FTNI_URL", $"http://127.0.0.1:{port}");
@@ -55,6 +61,8 @@ public sealed class AppFixture : IDisposable
         container.Register(Paths);
         foreach (var type in AndroidOnly)
             typeof(Fake).GetMethod(nameof(Fake.Register)).MakeGenericMethod(type).Invoke(null, []);
+        // The Android media picker (003) hands over the files queued in the Maui stand-in's FilePicker.Queued.
+        container.Register<ICoreMediaPicker>(new global::Mobile.Core.Common.Droid.Services.CoreDroidMediaPicker());
         container.Resolve<IDatabaseManager>().CreateDatabaseAsync().Wait();
     }
 

@@ -4,6 +4,10 @@ using Veltenex.Mobile.Core.ServerAccess.Proxies;
 using Veltenex.Mobile.Core.ViewModels.Navigation;
 using Veltenex.Mobile.Core.ViewModels.PurchaseOrders;
 using Veltenex.Mobile.Core.ViewModels.PurchaseOrders.Parameters;
+using System.Text.Json.Nodes;
+using Microsoft.Maui.Storage;
+using Veltenex.Mobile.Core.Services.ActionSheet.Enums;
+using Veltenex.StubServer;
 using Xunit;
 using static Veltenex.Tests.App.AppFixture;
 
@@ -70,5 +74,50 @@ public class PurchaseOrderTests
         Assert.Equal(("SUP01", "Open", "HVAC", "Spare capacitors for the van", "TECH1"),
             (created.PoHdr.VendorId, created.PoHdr.Status, created.PoHdr.DeptId, created.PoHdr.Request, created.PoHdr.EnteredBy));
         Assert.Equal(("CAP-4505", 1m, 14m), (created.PoDets.Single().ItemNo, created.PoDets.Single().QtyOrd, created.PoDets.Single().Cost));
+    }
+
+    // A purchase order of the day opened from the purchase orders tab.
+    private static async Task<EditPurchaseOrderViewModel> EditAsync(string tag)
+    {
+        await WorkListAsync<PendingsViewModel>();
+        using (await Open<PurchaseOrdersViewModel>())
+            return await Open<EditPurchaseOrderViewModel>(new EditPoParameter { PoId = Seeded(tag), NavSource = EditPoParameter.EditSource.ViewPoFromList });
+    }
+
+    private static JsonObject ServerPurchaseOrder(string tag)
+        => ServerData.PurchaseOrders.OfType<JsonObject>().Single(p => Store.S(p["PoHdr"], "Id") == Seeded(tag).ToString());
+
+    private static byte[] Picked(string name)
+    {
+        var path = Path.Combine(Directory.CreateTempSubdirectory().FullName, name);
+        File.WriteAllBytes(path, System.Text.Encoding.UTF8.GetBytes(name));
+        FilePicker.Queued.Enqueue(path);
+        return File.ReadAllBytes(path);
+    }
+
+    [Fact]
+    public async Task PhotoTakenThenReplacedInItsPreviewIsUploadedWithThePurchaseOrder()
+    {
+        using var edit = await EditAsync("po1");
+        Picked("shelf.jpg");
+        Fake.Answers.Enqueue(PurchaseOrderDocumentActionType.TakePhoto);
+        await edit.AddOrPreviewPhotoCommand.ExecuteAsync(null);
+        Assert.Equal("View photo", edit.AddPhotoText);
+
+        var opened = await NavigatedAsync(edit, () => edit.AddOrPreviewPhotoCommand.ExecuteAsync(null));
+        Assert.Equal(NavigationRoutes.PreviewPurchaseOrderPhoto, opened.NavigationRoute);
+        using var preview = await Open<PreviewPurchaseOrderPhotoViewModel>(opened.Param);
+        Assert.Equal("JPG image", preview.Title);
+        var replacement = Picked("label.png");
+        Fake.Answers.Enqueue(PurchaseOrderDocumentActionType.PickFromGallery);
+        await preview.ReplaceImageCommand.ExecuteAsync(null);
+        Assert.Equal("PNG image", preview.Title);
+        await edit.SavePoCommand.ExecuteAsync(null);
+
+        await FlushedAsync();
+        lock (ServerData)
+            Assert.Equal(replacement, ServerData.Files[Store.S(ServerPurchaseOrder("po1"), "Photo")]);
+        using var reopened = await Open<EditPurchaseOrderViewModel>(new EditPoParameter { PoId = Seeded("po1") });
+        Assert.True(reopened.HasPhoto);
     }
 }
