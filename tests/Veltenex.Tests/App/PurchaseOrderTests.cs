@@ -2,6 +2,8 @@ using Veltenex.Mobile.Core.ViewModels.Dashboard.Home;
 using Veltenex.Mobile.Core.ViewModels.Dashboard.PurchaseOrders;
 using Veltenex.Mobile.Core.ServerAccess.Proxies;
 using Veltenex.Mobile.Core.ViewModels.Navigation;
+using Veltenex.Mobile.Core.ViewModels.Order.Items;
+using Veltenex.Mobile.Core.ViewModels.Order.Items.Details;
 using Veltenex.Mobile.Core.ViewModels.PurchaseOrders;
 using Veltenex.Mobile.Core.ViewModels.PurchaseOrders.Parameters;
 using System.Text.Json.Nodes;
@@ -119,5 +121,83 @@ public class PurchaseOrderTests
             Assert.Equal(replacement, ServerData.Files[Store.S(ServerPurchaseOrder("po1"), "Photo")]);
         using var reopened = await Open<EditPurchaseOrderViewModel>(new EditPoParameter { PoId = Seeded("po1") });
         Assert.True(reopened.HasPhoto);
+    }
+
+    [Fact]
+    public async Task EditedHeaderQuantityAndRemovedLineReachTheServer()
+    {
+        using var edit = await EditAsync("po3");
+        Assert.Equal(("#7002", "Items to order (2)"), (edit.Title, edit.ItemsTitle));
+        Assert.False(edit.SavePoCommand.CanExecute(null));
+
+        edit.PoStatusDropdown.CurrentSelection = edit.PoStatusDropdown.IndexOf("Ordered");
+        edit.ItemsCollection.Single(i => i.ItemNumber == "FLT-1620").Quantity = 8m;
+        Fake.Answers.Enqueue(OrderItemsActionType.Delete);
+        await edit.RemoveItemCommand.ExecuteAsync(edit.ItemsCollection.Single(i => i.ItemNumber == "CAP-4505"));
+        Fake.Answers.Enqueue("Filters for the truck");
+        await edit.AddSummaryCommand.ExecuteAsync(null);
+        Assert.Equal(("Items to order (1)", "$41.60"), (edit.ItemsTitle, edit.TotalAmount));
+        Fake.ClearCalls();
+        var back = await NavigatedAsync(edit, () => edit.SavePoCommand.ExecuteAsync(null));
+
+        Assert.Equal(NavigationRoutes.Back, back.NavigationRoute);
+        Assert.Equal("Purchase order updated", Fake.Called("ShowToast").Single()[0]);
+        await FlushedAsync();
+        var saved = await Resolve<PurchaseOrdersProxy>().GetPurchaseOrderDetailsAsync(Seeded("po3"));
+        Assert.Equal(("Ordered", "Filters for the truck"), (saved.PoHdr.Status, saved.PoHdr.Request));
+        Assert.Equal(("FLT-1620", 8m), (saved.PoDets.Single().ItemNo, saved.PoDets.Single().QtyOrd));
+    }
+
+    // A work-order line's detail screen, linked through its purchase order sheet ("create new" or "link to existing").
+    private static async Task<(OrderItemDetailEditViewModel Item, NavigationArgs Next)> LinkLineAsync(string line, LinkItemToPurchaseOrderActionType choice)
+    {
+        var order = await OrderOnDeviceAsync("j4o1");
+        var item = await Open<OrderItemDetailEditViewModel>(new WorkOrderItemsDetailsParameter { WorkOrderId = order, DetailsId = Seeded(line) });
+        Assert.False(item.IsLinkedToPo);
+        Fake.Answers.Enqueue(choice);
+        return (item, await NavigatedAsync(item, () => item.LinkToPoCommand.ExecuteAsync(null)));
+    }
+
+    [Fact]
+    public async Task PartOrderedForAWorkOrderLineOnANewPurchaseOrderIsLinkedToIt()
+    {
+        var (item, opened) = await LinkLineAsync("j4o1d1", LinkItemToPurchaseOrderActionType.CreateNew);
+        Assert.Equal(NavigationRoutes.PrepareItemForNewPurchaseOrder, opened.NavigationRoute);
+        using var prepare = await Open<PrepareItemForNewPurchaseOrderViewModel>(opened.Param);
+        prepare.QtyValue = 3m;
+        opened = await NavigatedAsync(prepare, () => prepare.SaveCommand.ExecuteAsync(null));
+        Assert.Equal(NavigationRoutes.CreateNewPurchaseOrder, opened.NavigationRoute);
+        using var create = await Open<CreatePurchaseOrderViewModel>(opened.Param);
+        create.VendorsDropdown.CurrentSelection = create.VendorsDropdown.IndexOf("Metro HVAC Supply");
+        Assert.Equal(("Items to order (1)", "$114.00"), (create.ItemsTitle, create.TotalAmount)); // at the line's price
+
+        var done = await NavigatedAsync(create, () => create.SavePoCommand.ExecuteAsync(null));
+
+        Assert.Equal(NavigationRoutes.ItemDetailsAfterPoChanges, done.NavigationRoute);
+        await Until(() => item.IsLinkedToPo);
+        var line = (await ServerOrderAsync(Seeded("j4o1"))).Details.Single(d => d.Id == Seeded("j4o1d1"));
+        var po = await Resolve<PurchaseOrdersProxy>().GetPurchaseOrderDetailsAsync(line.PoHdrGuid.Value);
+        Assert.Equal(line.PoNo, po.PoHdr.PoNo);
+        Assert.Equal((Seeded("j4o1"), Seeded("j4o1d1"), 3m), (po.PoDets.Single().OrderId, po.PoDets.Single().OrderDetId, po.PoDets.Single().QtyOrd));
+    }
+
+    [Fact]
+    public async Task WorkOrderLineLinkedToAnExistingPurchaseOrderIsAddedToItOnTheServer()
+    {
+        var (item, opened) = await LinkLineAsync("j4o1d2", LinkItemToPurchaseOrderActionType.LinkToExistingPo);
+        Assert.Equal(NavigationRoutes.SelectPurchaseOrderToLinkItem, opened.NavigationRoute);
+        using var select = await Open<SelectPurchaseOrderToLinkItemViewModel>(opened.Param);
+        opened = await NavigatedAsync(select, () => select.ItemSelectedCommand.ExecuteAsync(select.ItemsCollection.Single(p => p.ItemId == "#7002")));
+        Assert.Equal(NavigationRoutes.EditPurchaseOrder, opened.NavigationRoute);
+        using var edit = await Open<EditPurchaseOrderViewModel>(opened.Param);
+        Assert.True(edit.ItemsCollection[0].DisplayNewLabel);
+        Assert.Equal("FLT-1620", edit.ItemsCollection[0].ItemNumber);
+
+        var done = await NavigatedAsync(edit, () => edit.SavePoCommand.ExecuteAsync(null));
+
+        Assert.Equal(NavigationRoutes.ItemDetailsAfterPoChanges, done.NavigationRoute);
+        await Until(() => item.LinkedToPoNumber == "#7002");
+        Assert.Equal("7002", (await ServerOrderAsync(Seeded("j4o1"))).Details.Single(d => d.Id == Seeded("j4o1d2")).PoNo);
+        Assert.Contains((await Resolve<PurchaseOrdersProxy>().GetPurchaseOrderDetailsAsync(Seeded("po3"))).PoDets, l => l.OrderDetId == Seeded("j4o1d2"));
     }
 }
