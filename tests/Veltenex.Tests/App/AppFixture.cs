@@ -34,6 +34,11 @@ public sealed class AppFixture : IDisposable
 {
     private readonly WebApplication Server;
 
+    /// <summary>
+    /// The stand-in server's data, for what the app sends but never reads back (lock it while reading).
+    /// </summary>
+    public static Store ServerData { get; private set; }
+
     public AppFixture()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -41,6 +46,7 @@ public sealed class AppFixture : IDisposable
         var port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
         Server = ServerHost.Start(port);
+        ServerData = (Store)Server.Services.GetService(typeof(Store));
         Environment.SetEnvironmentVariable("VELTENEX_BASE_URL", $"http://127.0.0.1:{port}/");
         Environment.SetEnvironmentVariable("VELTENEX_CBM_URL", $"http://127.0.0.1:{port}");
         Environment.SetEnvironmentVariable("VELTENEX_FTNI_URL", $"http://127.0.0.1:{port}");
@@ -71,6 +77,22 @@ public sealed class AppFixture : IDisposable
     ];
 
     public static T Resolve<T>() where T : class => TinyIoCContainer.Current.Resolve<T>();
+
+    /// <summary>
+    /// Runs a screen's action and returns the last navigation it asked for (null for none).
+    /// </summary>
+    public static async Task<NavigationArgs> NavigatedAsync(INavigationViewModel screen, Func<Task> action)
+    {
+        NavigationArgs navigation = null;
+        EventHandler<NavigationArgs> handler = (_, e) => navigation = e;
+        screen.NavigationEvent += handler;
+        try { await action(); }
+        finally { screen.NavigationEvent -= handler; }
+        return navigation;
+    }
+
+    public static Task<NavigationArgs> NavigatedAsync(INavigationViewModel screen, Action action)
+        => NavigatedAsync(screen, () => { action(); return Task.CompletedTask; });
 
     /// <summary>
     /// Opens a screen's view model as the page base does: resolved (its constructor builds it up), Param set from

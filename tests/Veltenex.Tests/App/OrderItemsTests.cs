@@ -206,22 +206,22 @@ public class OrderItemsTests
     [Fact]
     public async Task WarehouseStockShowsWhatIsAvailableAndThePickedWarehouseIsSaved()
     {
-        var order = await OrderOnDeviceAsync("o1");
-        var item = await Open<OrderItemDetailEditViewModel>(new WorkOrderItemsDetailsParameter { WorkOrderId = order, DetailsId = Seeded("o1d2") });
+        var order = await OrderOnDeviceAsync("o8");
+        var item = await Open<OrderItemDetailEditViewModel>(new WorkOrderItemsDetailsParameter { WorkOrderId = order, DetailsId = Seeded("o8d1") });
         NavigationArgs opened = null;
         item.NavigationEvent += (_, e) => opened = e;
 
         await item.ViewWarehouseInventoryCommand.ExecuteAsync(null);
         Assert.Equal(NavigationRoutes.ItemDetailsEditViewWarehouseInventory, opened.NavigationRoute);
         var stock = await Open<OrderWarehousesInventoryViewModel>(opened.Param);
-        Assert.Equal(["Truck 1 (Dana)", "Main warehouse"], stock.ItemsCollection.Select(w => w.Title));
-        Assert.Equal(string.Format(AppStrings.WareHouseAvailableQtyString, 1), stock.ItemsCollection[0].Description);
+        Assert.Equal(["Truck 2 (Lee)", "Main warehouse"], stock.ItemsCollection.Select(w => w.Title));
+        Assert.Equal(string.Format(AppStrings.WareHouseAvailableQtyString, 60), stock.ItemsCollection[1].Description);
         Assert.True(stock.ItemsCollection[0].IsSelected);
         stock.ItemsCollection[1].SelectWarehouseCommand.Execute(null);
 
         Assert.Equal("MAIN - Main warehouse", item.WarehouseDropdown.SelectedOption);
         await item.SaveCommand.ExecuteAsync(null);
-        Assert.Equal("MAIN", (await ServerOrderAsync(order)).Details.Single(d => d.Id == Seeded("o1d2")).WhId);
+        Assert.Equal("MAIN", (await ServerOrderAsync(order)).Details.Single(d => d.Id == Seeded("o8d1")).WhId);
     }
 
     [Fact]

@@ -51,7 +51,7 @@ public class OrderSystemsTests
     [Fact]
     public async Task SystemIsCreatedOnTheOrderAndAnExistingOneEdited()
     {
-        var list = await SystemsAsync("o2");
+        var list = await SystemsAsync("u1");
         NavigationArgs opened = null;
         list.NavigationEvent += (_, e) => opened = e;
         list.CreateSystemCommand.Execute(null);
@@ -61,8 +61,8 @@ public class OrderSystemsTests
         editor.ManufacturerDropdown.SelectedOption = "Coldline";
         (editor.Description, editor.SerialNumber, editor.ModelNumber, editor.Location) = ("Booster heater", "CL-900", "BH-9", "Dish room");
         await editor.AddNewSystemCommand.ExecuteAsync(null);
-        await Until(() => list.ItemsCollection.Count == 2);
-        var created = (await ServerOrderAsync(Seeded("o2"))).Systems.Single(s => s.SerialNo == "CL-900");
+        await Until(() => list.ItemsCollection.Count == 1);
+        var created = (await ServerOrderAsync(Seeded("u1"))).Systems.Single();
         Assert.Equal(("WH", "Coldline", "Dish room"), (created.Type, created.Manufact, created.Location));
 
         list = await SystemsAsync("o1");
