@@ -1,6 +1,5 @@
 using Microsoft.Maui.Storage;
 using SkiaSharp;
-using Veltenex.Mobile.Core.Managers.Document;
 using Veltenex.Mobile.Core.Resources;
 using Veltenex.Mobile.Core.ServerAccess.Proxies;
 using Veltenex.Mobile.Core.Services.ActionSheet.Enums;
