@@ -3,13 +3,21 @@ using System.Net.Sockets;
 using System.Reflection;
 using Microsoft.AspNetCore.Builder;
 using Mobile.Core.DL;
+using Mobile.Core.Mvvm.Common.Navigation;
 using Mobile.Core.Mvvm.Common.ViewModels;
 using Mobile.Core.SAL;
 using Mobile.Core.Utilities;
 using TinyIoC;
 using Veltenex.Mobile.Core;
+using Veltenex.Mobile.Core.Entities;
 using Veltenex.Mobile.Core.Managers.Database;
 using Veltenex.Mobile.Core.Managers.User;
+using Veltenex.Mobile.Core.ServerAccess.Proxies;
+using Veltenex.Mobile.Core.ViewModels.Abstract;
+using Veltenex.Mobile.Core.ViewModels.Dashboard;
+using Veltenex.Mobile.Core.ViewModels.Dashboard.Home;
+using Veltenex.Mobile.Core.ViewModels.Dashboard.Home.Abstract;
+using Veltenex.Mobile.Core.ViewModels.Navigation;
 using Veltenex.StubServer;
 using Xunit;
 
@@ -24,11 +32,12 @@ namespace Veltenex.Tests.App;
 /// </summary>
 public sealed class AppFixture : IDisposable
 {
-    public string Root { get; } = Directory.CreateTempSubdirectory("veltenex-app").FullName;
-
-    public IPathUtility Paths { get; }
-
     private readonly WebApplication Server;
+
+    /// <summary>
+    /// The stand-in server's data, for what the app sends but never reads back (lock it while reading).
+    /// </summary>
+    public static Store ServerData { get; private set; }
 
     public AppFixture()
     {
@@ -37,17 +46,18 @@ public sealed class AppFixture : IDisposable
         var port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
         Server = ServerHost.Start(port);
+        ServerData = (Store)Server.Services.GetService(typeof(Store));
         Environment.SetEnvironmentVariable("VELTENEX_BASE_URL", $"http://127.0.0.1:{port}/");
         Environment.SetEnvironmentVariable("VELTENEX_CBM_URL", $"http://127.0.0.1:{port}");
         Environment.SetEnvironmentVariable("VELTENEX_FTNI_URL", $"http://127.0.0.1:{port}");
 
         Bootstrap.RegisterInjections();
         var container = TinyIoCContainer.Current;
-        Paths = Fake.Of<IPathUtility>(Root);
-        container.Register(Paths);
+        container.Register(Fake.Of<IPathUtility>(Directory.CreateTempSubdirectory("veltenex-app").FullName));
         foreach (var type in AndroidOnly)
             typeof(Fake).GetMethod(nameof(Fake.Register)).MakeGenericMethod(type).Invoke(null, []);
         container.Register<ISupportInformation>(new global::Mobile.Core.Common.Droid.Services.SupportInformation()); // 003's, on the Android stand-in
+        container.Register<ICoreMediaPicker>(new global::Mobile.Core.Common.Droid.Services.CoreDroidMediaPicker()); // Android's own; picks what the test queues
         container.Resolve<IDatabaseManager>().CreateDatabaseAsync().Wait();
     }
 
@@ -62,11 +72,27 @@ public sealed class AppFixture : IDisposable
         typeof(IVideoCompressor), typeof(IAnalytics), typeof(IRayGun), typeof(IDialog),
         typeof(ICoreMediaPicker), typeof(IRunWithConnectivity), typeof(IToast), typeof(IUserContactUtils),
         typeof(global::Mobile.Core.Utilities.RadioButtonDialog.IRadioButtonDialog), typeof(global::Mobile.Core.Mvvm.Common.Services.IWebBrowser),
-        typeof(global::Mobile.Core.Utilities.InAppNotification.IInAppNotificationService),
+        typeof(global::Mobile.Core.Utilities.InAppNotification.IInAppNotificationService), typeof(IPickerDialog), typeof(ICoreFileInfoService),
         typeof(Veltenex.Mobile.Core.ViewModels.Order.Signatures.ISignaturePreviewService)
     ];
 
     public static T Resolve<T>() where T : class => TinyIoCContainer.Current.Resolve<T>();
+
+    /// <summary>
+    /// Runs a screen's action and returns the last navigation it asked for (null for none).
+    /// </summary>
+    public static async Task<NavigationArgs> NavigatedAsync(INavigationViewModel screen, Func<Task> action)
+    {
+        NavigationArgs navigation = null;
+        EventHandler<NavigationArgs> handler = (_, e) => navigation = e;
+        screen.NavigationEvent += handler;
+        try { await action(); }
+        finally { screen.NavigationEvent -= handler; }
+        return navigation;
+    }
+
+    public static Task<NavigationArgs> NavigatedAsync(INavigationViewModel screen, Action action)
+        => NavigatedAsync(screen, () => { action(); return Task.CompletedTask; });
 
     /// <summary>
     /// Opens a screen's view model as the page base does: resolved (its constructor builds it up), Param set from
@@ -76,7 +102,8 @@ public sealed class AppFixture : IDisposable
     {
         var viewModel = Resolve<T>();
         if (param != null)
-            typeof(T).GetProperty("Param").SetValue(viewModel, param);
+            (typeof(T).GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IPageParameter<>)
+                && i.GenericTypeArguments[0] == param.GetType()) ?? typeof(T)).GetProperty("Param").SetValue(viewModel, param);
         await viewModel.InitializeAsync();
         return viewModel;
     }
@@ -92,6 +119,29 @@ public sealed class AppFixture : IDisposable
     }
 
     /// <summary>
+    /// A home tab as the technician sees it after the home screen has loaded today's work list.
+    /// </summary>
+    public static async Task<T> WorkListAsync<T>() where T : HomeSubPageViewModel<HomeItemViewModel>
+    {
+        await LogInAsync();
+        var page = await Open<T>();
+        using (await Open<HomeViewModel>())
+            await Until(() => page.ItemsCollection.Count > 1);
+        return page;
+    }
+
+    /// <summary>
+    /// Taps a list item and returns where the list asks to navigate.
+    /// </summary>
+    public static async Task<NavigationArgs> SelectAsync<T>(SMBaseFeedViewModel<T> page, T item) where T : SMFeedItemViewModel
+    {
+        NavigationArgs navigation = null;
+        page.NavigationEvent += (_, e) => navigation = e;
+        await page.ItemSelectedCommand.ExecuteAsync(item);
+        return navigation;
+    }
+
+    /// <summary>
     /// Waits (at most 10 s) until the persistent client has sent every queued write.
     /// </summary>
     public static Task FlushedAsync()
@@ -101,13 +151,14 @@ public sealed class AppFixture : IDisposable
     }
 
     /// <summary>
-    /// Waits (at most 10 s) until the condition holds.
+    /// Waits (at most 10 s) until the condition holds (a list that a screen is still refilling reads as not yet).
     /// </summary>
     public static async Task Until(Func<bool> condition)
     {
-        for (var i = 0; i < 100 && !condition(); i++)
+        bool Met() { try { return condition(); } catch (InvalidOperationException) { return false; } }
+        for (var i = 0; i < 100 && !Met(); i++)
             await Task.Delay(100);
-        Assert.True(condition());
+        Assert.True(Met());
     }
 
     /// <summary>
@@ -116,13 +167,36 @@ public sealed class AppFixture : IDisposable
     public static Guid Seeded(string tag) => Guid.Parse(Store.Tag(tag));
 
     /// <summary>
-    /// Logs in and stores the seeded order "#tag" on the device as the work list does; returns its id.
+    /// Logs in, lets the home screen load today's work list and stores the seeded order "#tag" on the device as the
+    /// work list does; returns its id.
     /// </summary>
     public static async Task<Guid> OrderOnDeviceAsync(string tag, string user = "TECH1", string password = "dana123")
     {
         await LogInAsync(user, password);
+        var pendings = await Open<PendingsViewModel>();
+        using (await Open<HomeViewModel>())
+            await Until(() => pendings.ItemsCollection.Count > 1);
         await Resolve<Veltenex.Mobile.Core.Managers.WorkOrder.IWorkOrderManager>().DownloadWorkOrdersDetailAsync([Seeded(tag)]);
         return Seeded(tag);
+    }
+
+    /// <summary>
+    /// The routes the screen asks to open, in order.
+    /// </summary>
+    public static List<NavigationRoutes> Routes(INavigationViewModel screen)
+    {
+        var routes = new List<NavigationRoutes>();
+        screen.NavigationEvent += (_, e) => routes.Add(e.NavigationRoute);
+        return routes;
+    }
+
+    /// <summary>
+    /// The order as the server holds it once every queued write is sent.
+    /// </summary>
+    public static async Task<WorkOrderDetail> ServerOrderAsync(Guid orderId)
+    {
+        await FlushedAsync();
+        return (await Resolve<WorkOrderProxy>().GetWorkOrderDetailAsync([orderId])).Data.Single();
     }
 
     public void Dispose()
@@ -138,13 +212,13 @@ public class AppCollection : ICollectionFixture<AppFixture>
 }
 
 /// <summary>
-/// Test double: calls are recorded; a Run… call runs the work it is handed; a call whose result is an optional value takes the next matching answer;
+/// Test double: calls are recorded; a Run… call runs the work it is handed; a call whose result is an optional value or an enum takes the next matching answer;
 /// other calls return defaults (true for bool); Save/Store calls keep their value for the Get/Retrieve calls with
 /// the same key, Remove drops it; paths lie under Root, files at given paths are real, and HTTP handlers are real.
 /// </summary>
 public class Fake : DispatchProxy
 {
-    public static readonly List<(string Method, object[] Args)> Calls = new();
+    private static readonly List<(string Method, object[] Args)> Calls = new();
     public static readonly Queue<object> Answers = new();
     private readonly Dictionary<string, object> Values = new();
     private string Root;
@@ -157,6 +231,21 @@ public class Fake : DispatchProxy
     }
 
     public static void Register<T>() where T : class => TinyIoCContainer.Current.Register(Of<T>());
+
+    /// <summary>
+    /// The arguments of each recorded call of the method, oldest first.
+    /// </summary>
+    public static object[][] Called(string method)
+    {
+        lock (Calls)
+            return Calls.Where(c => c.Method == method).Select(c => c.Args).ToArray();
+    }
+
+    public static void ClearCalls()
+    {
+        lock (Calls)
+            Calls.Clear();
+    }
 
     protected override object Invoke(MethodInfo method, object[] args)
     {
@@ -193,6 +282,8 @@ public class Fake : DispatchProxy
         else if (inner.IsGenericType && inner.GetGenericTypeDefinition() == typeof(OptionalResult<>)
                  && Answers.TryPeek(out var answer) && inner.GenericTypeArguments[0].IsInstanceOfType(answer))
             result = inner.GetMethod("Create").Invoke(null, [Answers.Dequeue()]);
+        else if (inner.IsEnum && Answers.TryPeek(out var choice) && inner.IsInstanceOfType(choice))
+            result = Answers.Dequeue();
 
         if (type == typeof(Task))
             return Task.CompletedTask;

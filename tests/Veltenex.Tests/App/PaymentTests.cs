@@ -79,12 +79,12 @@ public class PaymentTests
     {
         var screen = await PaymentsAsync("o6");
         var payment = Seeded("o6p1");
-        Fake.Calls.Clear();
+        Fake.ClearCalls();
         Fake.Answers.Enqueue(OrderTransactionActionType.Delete);
 
         await ((CommunityToolkit.Mvvm.Input.IAsyncRelayCommand)screen.RemoveTransactionCommand)
             .ExecuteAsync(screen.ItemsCollection.Single(t => t.Id == payment));
-        await ((Func<Task>)Fake.Calls.Single(c => c.Method == "WithDestructiveAction").Args[2])();
+        await ((Func<Task>)Fake.Called("WithDestructiveAction").Single()[2])();
 
         Assert.DoesNotContain(screen.ItemsCollection, t => t.Id == payment);
         Assert.Equal("$0.00", screen.PaidToDate);
