@@ -50,7 +50,7 @@ public sealed partial class Api
         }, Auth.Optional);
         Map("POST", "support/log", c =>
         {
-            var bytes = Convert.FromBase64String(S(c.Body, "FileBytes") ?? throw new Fail(400, "FileBytes"));
+            var bytes = c.Body["FileBytes"] is JsonArray numbers ? numbers.Select(n => (byte)n).ToArray() : Convert.FromBase64String(S(c.Body, "FileBytes") ?? throw new Fail(400, "FileBytes"));
             store.SupportLogs.Add(new JsonObject { ["EmpId"] = c.Emp, ["FileName"] = $"{S(c.Body, "FileName")}.{S(c.Body, "Extension")}", ["Size"] = bytes.Length, ["Received"] = Now });
             return null;
         });

@@ -40,7 +40,7 @@ public class ClickStreakMachine
         clickStreak++;
         lastClickedAt = currentDateTime;
 
-        if (clickStreak == requiredClicksCount)
+        if (clickStreak > requiredClicksCount)
         {
             action?.Invoke();
             // Reset after firing so the next tap begins a fresh streak.
