@@ -131,6 +131,8 @@ public sealed partial class Api
             if (S(status, "Type") != S(order["Header"], "Type")) throw new Fail(400, "Status of the other order type");
             order["Header"]["StatusId"] = S(status, "Id");
             order["Header"]["Status"] = S(status, "Status");
+            Arr(order, "StatusLog").Add(new JsonObject { ["StatusId"] = S(status, "Id"), ["EmpId"] = c.Emp, ["At"] = S(c.Body, "StatusDateTime"),
+                ["Lat"] = S(c.Body, "Lat"), ["Long"] = S(c.Body, "Long"), ["GeoAcc"] = S(c.Body, "GeoAcc") });
             store.OrderChanged(order, c.Emp);
             return null;
         });

@@ -67,6 +67,7 @@ namespace Veltenex.StubServer
             app.MapMethods(pattern, [method], async (HttpContext ctx) =>
             {
                 var call = new Call { Http = ctx, Base = $"{ctx.Request.Scheme}://{ctx.Request.Host}/" };
+                if (store.Unavailable) { ctx.Response.StatusCode = 503; return; }
                 ctx.Response.Headers["veltenex_back_office"] = "stand-in 1.0";
                 if (ctx.Request.HasFormContentType)
                 {

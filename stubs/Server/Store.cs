@@ -22,6 +22,8 @@ public sealed class Store
     public readonly List<JsonObject> Messages = new();
     public readonly byte[] Secret = RandomNumberGenerator.GetBytes(32);
     long lastMessageId;
+    // While set, every request is answered 503, as the gateway does while the backend is down.
+    public volatile bool Unavailable;
 
     public Store(string seedFile)
     {

@@ -43,6 +43,16 @@ public sealed class AppFixture : IDisposable
     /// </summary>
     public static Store ServerData { get; private set; }
 
+    /// <summary>
+    /// Runs what the user does while the stand-in server is unavailable (it answers 503 meanwhile).
+    /// </summary>
+    public static async Task WhileServerDownAsync(Func<Task> action)
+    {
+        ServerData.Unavailable = true;
+        try { await action(); }
+        finally { ServerData.Unavailable = false; }
+    }
+
     public AppFixture()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -217,7 +227,7 @@ public class AppCollection : ICollectionFixture<AppFixture>
 }
 
 /// <summary>
-/// Test double: calls are recorded; a Run… call runs the work it is handed; a call whose result is an optional value or an enum takes the next matching answer;
+/// Test double: calls are recorded; a Run… call runs the work it is handed; a call whose result is an optional value, an enum or a class takes the next answer of that type;
 /// other calls return defaults (true for bool); Save/Store calls keep their value for the Get/Retrieve calls with
 /// the same key, Remove drops it; paths lie under Root, files at given paths are real, and HTTP handlers are real.
 /// </summary>
@@ -272,6 +282,8 @@ public class Fake : DispatchProxy
             Values[key] = args[1];
         else if (method.Name.StartsWith("Remove") && key != null)
             Values.Remove(key);
+        else if (inner.IsClass && inner != typeof(string) && Answers.TryPeek(out var given) && given.GetType() == inner)
+            result = Answers.Dequeue();
         else if (key != null && (method.Name.StartsWith("Get") || method.Name.StartsWith("Retrieve")))
             result = Values.TryGetValue(key, out var value) ? value : args.Length > 1 ? args[1] : null;
         else if (inner.IsGenericType && inner.GetGenericTypeDefinition() == typeof(OptionalResult<>)
