@@ -1,7 +1,14 @@
+using Mobile.Core.SAL;
 using Veltenex.Mobile.Core.Managers.Preferences;
+using Veltenex.Mobile.Core.Managers.PurchaseOrders;
+using Veltenex.Mobile.Core.Managers.User;
+using Veltenex.Mobile.Core.ServerAccess.Proxies;
 using Veltenex.Mobile.Core.ViewModels.Dashboard;
 using Veltenex.Mobile.Core.ViewModels.Dashboard.Home;
+using Veltenex.Mobile.Core.ViewModels.Dashboard.PurchaseOrders;
 using Veltenex.Mobile.Core.ViewModels.Navigation;
+using Veltenex.Mobile.Core.ViewModels.PurchaseOrders;
+using Veltenex.Mobile.Core.ViewModels.PurchaseOrders.Parameters;
 using Veltenex.Mobile.Core.ViewModels.Settings;
 using Veltenex.StubServer;
 using Xunit;
@@ -74,5 +81,32 @@ public class MenuTests
         await FlushedAsync();
         lock (ServerData)
             Assert.Equal(sent + 1, ServerData.SupportLogs.Count);
+    }
+
+    [Fact]
+    public async Task LogoutShowsTheLoginScreenWipesTheDeviceAndKeepsUnsentWorkForTheNextLogin()
+    {
+        await WorkListAsync<PendingsViewModel>();
+        using (await Open<PurchaseOrdersViewModel>()) { }
+        var queue = Resolve<PersistentClient>();
+        NavigationArgs opened = null;
+
+        await WhileServerDownAsync(async () =>
+        {
+            using var edit = await Open<EditPurchaseOrderViewModel>(new EditPoParameter { PoId = Seeded("po3"), NavSource = EditPoParameter.EditSource.ViewPoFromList });
+            Fake.Answers.Enqueue("Kept through the logout");
+            await edit.AddSummaryCommand.ExecuteAsync(null);
+            await edit.SavePoCommand.ExecuteAsync(null);
+            var menu = await Open<MenuViewModel>();
+            opened = await NavigatedAsync(menu, () => menu.LogoutCommand.ExecuteAsync(null));
+        });
+
+        Assert.Equal(NavigationRoutes.Login, opened.NavigationRoute);
+        Assert.False(Resolve<IUserManager>().HasCurrentSession());
+        Assert.Null(await Resolve<IPurchaseOrdersManager>().GetPurchaseOrderAsync(Seeded("po3")));
+        Assert.Equal(1, queue.PendingMessagesCount);
+        await LogInAsync();
+        await FlushedAsync();
+        Assert.Equal("Kept through the logout", (await Resolve<PurchaseOrdersProxy>().GetPurchaseOrderDetailsAsync(Seeded("po3"))).PoHdr.Request);
     }
 }
