@@ -2,6 +2,7 @@ using System.Text.Json.Nodes;
 using Mobile.Core.SAL;
 using Mobile.Core.Utilities;
 using Veltenex.Mobile.Core.Entities.MobileModels;
+using Veltenex.Mobile.Core.Managers.PurchaseOrders;
 using Veltenex.Mobile.Core.Managers.PushNotification;
 using Veltenex.Mobile.Core.Managers.User;
 using Veltenex.Mobile.Core.Managers.WorkOrder;
@@ -94,5 +95,24 @@ public class BackgroundTests
             var logged = (JsonObject)ServerData.Order(order.ToString())["StatusLog"].AsArray().Last();
             Assert.Equal(("45.52", "-122.68", "8"), (Store.S(logged, "Lat"), Store.S(logged, "Long"), Store.S(logged, "GeoAcc")));
         }
+    }
+
+    [Fact]
+    public async Task DeletedOrderAndChangedPurchaseOrderMessagesUpdateTheDevice()
+    {
+        var order = await OrderOnDeviceAsync("j4o1");
+        using (await Open<PurchaseOrdersViewModel>()) { }
+        lock (ServerData)
+        {
+            ServerData.PurchaseOrders.OfType<JsonObject>().Single(p => Store.S(p["PoHdr"], "Id") == Seeded("po3").ToString())["PoHdr"]["Request"] = "Changed at the office";
+            ServerData.Notify("purchase_order", "Update", Seeded("po3").ToString(), ["TECH1"]);
+            ServerData.Notify("order", "Delete", order.ToString(), ["TECH1"]);
+        }
+
+        await Resolve<IPushNotificationManager>().PushMessageTriggerAsync(
+            new PushNotificationDataMessage { SessionId = Resolve<IUserManager>().GetCurrentSession().SessionId, Time = DateTime.UtcNow });
+
+        Assert.Null(await Resolve<IWorkOrderManager>().GetWorkOrderAsync(order));
+        Assert.Equal("Changed at the office", (await Resolve<IPurchaseOrdersManager>().GetPurchaseOrderAsync(Seeded("po3"))).Request);
     }
 }

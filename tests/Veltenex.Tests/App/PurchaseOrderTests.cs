@@ -200,4 +200,18 @@ public class PurchaseOrderTests
         Assert.Equal("7002", (await ServerOrderAsync(Seeded("j4o1"))).Details.Single(d => d.Id == Seeded("j4o1d2")).PoNo);
         Assert.Contains((await Resolve<PurchaseOrdersProxy>().GetPurchaseOrderDetailsAsync(Seeded("po3"))).PoDets, l => l.OrderDetId == Seeded("j4o1d2"));
     }
+
+    [Fact]
+    public async Task LeavingAnEditedPurchaseOrderAsksFirstAndAnUnchangedOneLeavesAtOnce()
+    {
+        using var edit = await EditAsync("po1");
+        Assert.Equal(NavigationRoutes.Back, (await NavigatedAsync(edit, () => edit.GoBackCommand.Execute(null))).NavigationRoute);
+        edit.ItemsCollection[0].Quantity = 99m;
+        Fake.ClearCalls();
+
+        Assert.Null(await NavigatedAsync(edit, () => edit.GoBackCommand.Execute(null)));
+        var ask = Fake.Called("WithDestructiveAction").Single();
+        Assert.Equal("Unsaved changes", ask[0]);
+        Assert.Equal(NavigationRoutes.Back, (await NavigatedAsync(edit, () => ((Func<Task>)ask[2])())).NavigationRoute);
+    }
 }

@@ -26,7 +26,7 @@ public class ServiceHistoryTests
         var pendings = await Open<PendingsViewModel>();
         using (await Open<HomeViewModel>())
             await Until(() => Resolve<IServiceHistoryManager>().HasRecordsForClient(Seeded("c1")));
-        var summary = await Open<OrderSummaryViewModel>(new OrderNavigationParameter(Seeded(tag)));
+        using var summary = await Open<OrderSummaryViewModel>(new OrderNavigationParameter(Seeded(tag)));
         Fake.Answers.Enqueue(OrderDetailsActionType.ServiceHistory);
         var opened = await NavigatedAsync(summary, () => summary.ShowKebabMenuCommand.ExecuteAsync(null));
         Assert.Equal(NavigationRoutes.ServiceHistoryList, opened.NavigationRoute);
@@ -36,7 +36,7 @@ public class ServiceHistoryTests
     [Fact]
     public async Task KebabMenuOpensTheCustomersPrefetchedServiceHistory()
     {
-        var list = await HistoryOfOrderAsync("o1");
+        using var list = await HistoryOfOrderAsync("o1");
 
         // Newest first; orders that other tests create for this customer come on top.
         string[] seeded = ["Quote #5011 Quote Open", "Order #10231 Dispatched", "Order #10228 Completed", "Order #10237 Dispatched",
@@ -49,12 +49,12 @@ public class ServiceHistoryTests
     [Fact]
     public async Task DepartmentAndSameSystemsFilterAsksTheServerAndShowsItsRecords()
     {
-        var list = await HistoryOfOrderAsync("o1");
+        using var list = await HistoryOfOrderAsync("o1");
         var opened = await NavigatedAsync(list, () => list.OpenFiltersCommand.Execute(null));
-        var filters = await Open<ServiceHistoryFiltersViewModel>(opened.Param);
+        using var filters = await Open<ServiceHistoryFiltersViewModel>(opened.Param);
         opened = await NavigatedAsync(filters, () => filters.SelectDepartmentCommand.Execute(null));
         Assert.Equal(NavigationRoutes.ServiceHistoryFilterOptions, opened.NavigationRoute);
-        var options = await Open<FilterOptionsListViewModel>(opened.Param);
+        using var options = await Open<FilterOptionsListViewModel>(opened.Param);
         Assert.Equal(["All departments", "Heating & cooling", "Plumbing"], options.ItemsCollection.Select(o => o.Text));
 
         await options.ItemSelectedCommand.ExecuteAsync(options.ItemsCollection[1]);
@@ -69,16 +69,37 @@ public class ServiceHistoryTests
     [Fact]
     public async Task PastOrderOpensReadOnlyFromTheServerWithoutBeingStored()
     {
-        var list = await HistoryOfOrderAsync("o1");
+        using var list = await HistoryOfOrderAsync("o1");
         var record = list.ItemsCollection.OfType<ServiceHistoryRecordItemViewModel>().Single(r => r.OrderNumber == "Order #9702");
 
         var opened = await NavigatedAsync(list, () => list.ItemSelectedCommand.ExecuteAsync(record));
         Assert.Equal(NavigationRoutes.OrderHistoricalViewSummary, opened.NavigationRoute);
-        var summary = await Open<OrderSummaryViewModel>(opened.Param);
+        using var summary = await Open<OrderSummaryViewModel>(opened.Param);
 
         Assert.Equal(("9702", "Completed", "Replace a leaking valve in the boiler room."), (summary.Title, summary.Status, summary.Request));
         Assert.True(summary.IsReadOnlyAccessMode);
         Assert.False(summary.AddScheduleDateCommand.CanExecute(DateTime.Now));
         Assert.Null(await Resolve<IWorkOrderManager>().GetWorkOrderAsync(Seeded("h2")));
+    }
+
+    [Fact]
+    public async Task FilterTheServerCannotAnswerShowsTheErrorAndKeepsTheUnfilteredList()
+    {
+        using var list = await HistoryOfOrderAsync("o1");
+        var rows = Rows(list);
+        var opened = await NavigatedAsync(list, () => list.OpenFiltersCommand.Execute(null));
+        using var filters = await Open<ServiceHistoryFiltersViewModel>(opened.Param);
+        filters.ToggleAssignedToMeCommand.Execute(null);
+        Fake.ClearCalls();
+
+        await WhileServerDownAsync(async () =>
+        {
+            filters.ApplyFiltersCommand.Execute(null);
+            await Until(() => Fake.Called("SetInAppNotificationError").Any());
+        });
+
+        Assert.Equal("Filtering took too long. Please try again.", Fake.Called("SetInAppNotificationError").Single()[0]);
+        Assert.False(list.HasFilter);
+        Assert.Equal(rows, Rows(list));
     }
 }
