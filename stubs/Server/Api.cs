@@ -133,6 +133,7 @@ public sealed partial class Api
             order["Header"]["Status"] = S(status, "Status");
             Arr(order, "StatusLog").Add(new JsonObject { ["StatusId"] = S(status, "Id"), ["EmpId"] = c.Emp, ["At"] = S(c.Body, "StatusDateTime"),
                 ["Lat"] = S(c.Body, "Lat"), ["Long"] = S(c.Body, "Long"), ["GeoAcc"] = S(c.Body, "GeoAcc") });
+            if (B(status, "Labor")) store.LogLabor(order, c.Emp, T(c.Body, "StatusDateTime") ?? DateTime.UtcNow);
             store.OrderChanged(order, c.Emp);
             return null;
         });

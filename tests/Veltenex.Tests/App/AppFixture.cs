@@ -32,10 +32,6 @@ namespace Veltenex.Tests.App;
 /// </summary>
 public sealed class AppFixture : IDisposable
 {
-    public string Root { get; } = Directory.CreateTempSubdirectory("veltenex-app").FullName;
-
-    public IPathUtility Paths { get; }
-
     private readonly WebApplication Server;
 
     /// <summary>
@@ -67,8 +63,7 @@ public sealed class AppFixture : IDisposable
 
         Bootstrap.RegisterInjections();
         var container = TinyIoCContainer.Current;
-        Paths = Fake.Of<IPathUtility>(Root);
-        container.Register(Paths);
+        container.Register(Fake.Of<IPathUtility>(Directory.CreateTempSubdirectory("veltenex-app").FullName));
         foreach (var type in AndroidOnly)
             typeof(Fake).GetMethod(nameof(Fake.Register)).MakeGenericMethod(type).Invoke(null, []);
         // The Android media picker (003) hands over the files queued in the Maui stand-in's FilePicker.Queued.
