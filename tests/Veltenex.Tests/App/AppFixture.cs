@@ -66,9 +66,8 @@ public sealed class AppFixture : IDisposable
         container.Register(Fake.Of<IPathUtility>(Directory.CreateTempSubdirectory("veltenex-app").FullName));
         foreach (var type in AndroidOnly)
             typeof(Fake).GetMethod(nameof(Fake.Register)).MakeGenericMethod(type).Invoke(null, []);
-        // The Android media picker (003) hands over the files queued in the Maui stand-in's FilePicker.Queued.
-        container.Register<ICoreMediaPicker>(new global::Mobile.Core.Common.Droid.Services.CoreDroidMediaPicker());
         container.Register<ISupportInformation>(new global::Mobile.Core.Common.Droid.Services.SupportInformation()); // 003's, on the Android stand-in
+        container.Register<ICoreMediaPicker>(new global::Mobile.Core.Common.Droid.Services.CoreDroidMediaPicker()); // Android's own; picks what the test queues
         container.Resolve<IDatabaseManager>().CreateDatabaseAsync().Wait();
     }
 
@@ -83,7 +82,7 @@ public sealed class AppFixture : IDisposable
         typeof(IVideoCompressor), typeof(IAnalytics), typeof(IRayGun), typeof(IDialog),
         typeof(ICoreMediaPicker), typeof(IRunWithConnectivity), typeof(IToast), typeof(IUserContactUtils),
         typeof(global::Mobile.Core.Utilities.RadioButtonDialog.IRadioButtonDialog), typeof(global::Mobile.Core.Mvvm.Common.Services.IWebBrowser),
-        typeof(global::Mobile.Core.Utilities.InAppNotification.IInAppNotificationService), typeof(IPickerDialog),
+        typeof(global::Mobile.Core.Utilities.InAppNotification.IInAppNotificationService), typeof(IPickerDialog), typeof(ICoreFileInfoService),
         typeof(Veltenex.Mobile.Core.ViewModels.Order.Signatures.ISignaturePreviewService)
     ];
 
@@ -162,13 +161,14 @@ public sealed class AppFixture : IDisposable
     }
 
     /// <summary>
-    /// Waits (at most 10 s) until the condition holds.
+    /// Waits (at most 10 s) until the condition holds (a list that a screen is still refilling reads as not yet).
     /// </summary>
     public static async Task Until(Func<bool> condition)
     {
-        for (var i = 0; i < 100 && !condition(); i++)
+        bool Met() { try { return condition(); } catch (InvalidOperationException) { return false; } }
+        for (var i = 0; i < 100 && !Met(); i++)
             await Task.Delay(100);
-        Assert.True(condition());
+        Assert.True(Met());
     }
 
     /// <summary>
@@ -193,9 +193,9 @@ public sealed class AppFixture : IDisposable
     /// <summary>
     /// The routes the screen asks to open, in order.
     /// </summary>
-    public static List<Veltenex.Mobile.Core.ViewModels.Navigation.NavigationRoutes> Routes(Veltenex.Mobile.Core.ViewModels.Abstract.INavigationViewModel screen)
+    public static List<NavigationRoutes> Routes(INavigationViewModel screen)
     {
-        var routes = new List<Veltenex.Mobile.Core.ViewModels.Navigation.NavigationRoutes>();
+        var routes = new List<NavigationRoutes>();
         screen.NavigationEvent += (_, e) => routes.Add(e.NavigationRoute);
         return routes;
     }

@@ -25,11 +25,11 @@ public class SignatureTests
         var screen = await Open<OrderSignaturesViewModel>(new OrderNavigationParameter(await OrderOnDeviceAsync("o4")));
         var row = Assert.Single(screen.ItemsCollection);
         Assert.Equal(("Customer", AppStrings.SignedBy + " Pat Gomez"), (row.Title, row.Author));
-        Fake.Calls.Clear();
+        Fake.ClearCalls();
 
         await screen.ItemSelectedCommand.ExecuteAsync(row);
 
-        var preview = Fake.Calls.Single(c => c.Method == "PreviewSignature").Args;
+        var preview = Fake.Called("PreviewSignature").Single();
         Assert.Equal(row.Author, preview[0]);
         Assert.True(DarkPixels((byte[])preview[2]) > 100);
     }
@@ -83,10 +83,10 @@ public class SignatureTests
 
         screen.ClearImageData();
         Assert.False(screen.SaveButtonCommand.CanExecute(null));
-        Fake.Calls.Clear();
+        Fake.ClearCalls();
         screen.GoBackCommand.Execute(null);
         Assert.Empty(routes);
-        await ((Func<Task>)Fake.Calls.Single(c => c.Method == "WithDestructiveAction").Args[2])();
+        await ((Func<Task>)Fake.Called("WithDestructiveAction").Single()[2])();
         Assert.Equal([NavigationRoutes.Back], routes);
     }
 }
