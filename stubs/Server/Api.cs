@@ -179,8 +179,6 @@ public sealed partial class Api
             Mail(c, to, $"Receipt for order {store.OrderNo(order)}", $"{S(h, "Company")}: total {total:0.00}, paid {paid:0.00}, balance {total - paid:0.00}");
             return null;
         });
-        // The e-mail the signed-in employee had the servers send (receipts, forms), oldest first.
-        Map("GET", "outbox", c => new JsonArray(Objs(store.Outbox).Where(m => Same(S(m, "From"), c.Emp)).Select(m => m.DeepClone()).ToArray()));
         Map("POST", "mobile/schedule", c =>
         {
             var order = OrderOf(S(c.Body, "WoId"));

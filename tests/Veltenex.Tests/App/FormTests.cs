@@ -42,10 +42,7 @@ public class FormTests
         Assert.True(row.IsViewable);
         Assert.False(row.IsDeletable);
         Assert.True(screen.IsReadOnlyAccessMode);
-        var routes = new List<NavigationRoutes>();
-        screen.NavigationEvent += (_, e) => routes.Add(e.NavigationRoute);
-        await screen.ItemSelectedCommand.ExecuteAsync(row);
-        Assert.Empty(routes);
+        Assert.Null(await NavigatedAsync(screen, () => screen.ItemSelectedCommand.ExecuteAsync(row)));
     }
 
     /// <summary>
@@ -84,9 +81,7 @@ public class FormTests
     {
         var order = await OrderOnDeviceAsync("o1");
         var screen = await Open<OrderFormsViewModel>(new OrderNavigationParameter(order));
-        NavigationArgs opened = null;
-        screen.NavigationEvent += (_, e) => opened = e;
-        await screen.CreateNewFormCommand.ExecuteAsync(null);
+        var opened = await NavigatedAsync(screen, () => screen.CreateNewFormCommand.ExecuteAsync(null));
         Assert.Equal(NavigationRoutes.OrderFormsTemplates, opened.NavigationRoute);
         var forms = Resolve<IFormsManager>();
         var template = (await forms.GetTemplatesAsync()).Single(t => t.TemplateFormName == "Service checklist");
@@ -107,8 +102,7 @@ public class FormTests
         Assert.True(dialog.Window.DecorView.FindViewById<ListView>(Resource.Id.lv_items).PerformItemClick(null, 1, 1));
 
         await Until(() => screen.ItemsCollection.Count(f => f.Title == "Service checklist") > 0);
-        await FlushedAsync();
-        var saved = (await Resolve<WorkOrderProxy>().GetWorkOrderDetailAsync([order])).Data[0].OrderForms.Single();
+        var saved = (await ServerOrderAsync(order)).OrderForms.Single();
         var values = (await Resolve<FormsProxy>().GetFormAsync(saved.FormId)).Data.Single().PdfObjList.ToDictionary(f => f.FieldId, f => f.FieldValue);
         Assert.Equal(("Draft", "true", "Good", "10231"), (saved.Status, values["FiltersChanged"], values["Condition"], values["OrderNumber"]));
     }
@@ -118,9 +112,7 @@ public class FormTests
     {
         var order = await OrderOnDeviceAsync("o8");
         var screen = await Open<OrderFormsViewModel>(new OrderNavigationParameter(order));
-        NavigationArgs opened = null;
-        screen.NavigationEvent += (_, e) => opened = e;
-        await screen.ItemSelectedCommand.ExecuteAsync(screen.ItemsCollection.Single(f => f.Entity.FormId == 502));
+        var opened = await NavigatedAsync(screen, () => screen.ItemSelectedCommand.ExecuteAsync(screen.ItemsCollection.Single(f => f.Entity.FormId == 502)));
         Assert.Equal(NavigationRoutes.OrderFormsOpenForm, opened.NavigationRoute);
 
         var (editor, sdk, document) = OpenEditor(await Resolve<IFormsManager>().GetFormAsync(((OrderOpenFormNavigationParameter)opened.Param).Form), false);
@@ -139,8 +131,7 @@ public class FormTests
 
         await Until(() => OrderFormEditor.Completed.Form == OrderFormEditor.Form.MobileGuid);
         Assert.True(File.Exists(OrderFormEditor.Completed.Pdf));
-        await FlushedAsync();
-        var saved = (await Resolve<WorkOrderProxy>().GetWorkOrderDetailAsync([order])).Data[0].OrderForms.Single(f => f.FormId == 502);
+        var saved = (await ServerOrderAsync(order)).OrderForms.Single(f => f.FormId == 502);
         var values = (await Resolve<FormsProxy>().GetFormAsync(502)).Data.Single().PdfObjList.ToDictionary(f => f.FieldId, f => f.FieldValue);
         Assert.Equal(("Complete", "Fair"), (saved.Status, values["Condition"]));
         Assert.Equal(File.ReadAllBytes(signature).Length, (await Resolve<FormsProxy>().DownloadImage(values["TechSignature"])).Length);
@@ -174,18 +165,17 @@ public class FormTests
     {
         var order = await OrderOnDeviceAsync("o8");
         var screen = await Open<OrderFormsViewModel>(new OrderNavigationParameter(order));
-        Fake.Calls.Clear();
+        Fake.ClearCalls();
         await screen.LongPressCommand.ExecuteAsync(screen.ItemsCollection.Single(f => f.Entity.FormId == 504));
-        Assert.Empty(Fake.Calls);
+        Assert.Empty(Fake.Called("ShowActionSheetAsync"));
         Fake.Answers.Enqueue(Veltenex.Mobile.Core.Services.ActionSheet.Enums.OrderFormsActionType.DeleteForm);
 
         await screen.LongPressCommand.ExecuteAsync(screen.ItemsCollection.Single(f => f.Entity.FormId == 503));
-        await ((Func<Task>)Fake.Calls.Single(c => c.Method == "WithDestructiveAction").Args[2])();
+        await ((Func<Task>)Fake.Called("WithDestructiveAction").Single()[2])();
 
         Assert.DoesNotContain(screen.ItemsCollection, f => f.Entity.FormId == 503);
-        Assert.Contains(Fake.Calls, c => c.Method == "ShowToast" && (string)c.Args[0] == AppStrings.FormDeleted);
-        await FlushedAsync();
-        Assert.DoesNotContain((await Resolve<WorkOrderProxy>().GetWorkOrderDetailAsync([order])).Data[0].OrderForms, f => f.FormId == 503);
+        Assert.Contains(Fake.Called("ShowToast"), args => (string)args[0] == AppStrings.FormDeleted);
+        Assert.DoesNotContain((await ServerOrderAsync(order)).OrderForms, f => f.FormId == 503);
     }
 
     [Fact]
@@ -219,7 +209,7 @@ public class FormTests
         // The completion message comes on the main queue once the e-mail is queued.
         await Until(() => { RunMainQueue(); return Shown.Dialogs.Last() is Android.App.AlertDialog { IsShowing: true }; });
         await FlushedAsync();
-        var mail = (await PaymentTests.ServerAsync("outbox")).AsArray().Last();
+        var mail = PaymentTests.LastMail();
         Assert.Equal(("[\"ap@harborview.example\"]", "Service checklist"), (mail["To"].ToJsonString(), (string)mail["Subject"]));
         screen.Finish();
         RunMainQueue();

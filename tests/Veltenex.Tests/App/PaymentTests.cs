@@ -9,7 +9,6 @@ using Veltenex.Mobile.Core.Managers.User;
 using Veltenex.Mobile.Core.ViewModels.Order.Receipt;
 using Veltenex.Mobile.Core;
 using Veltenex.Mobile.Core.Resources;
-using Veltenex.Mobile.Core.ServerAccess.Proxies;
 using Veltenex.Mobile.Core.Services.ActionSheet.Enums;
 using Veltenex.Mobile.Core.ViewModels.Order;
 using Veltenex.Mobile.Core.ViewModels.Order.Payment;
@@ -29,15 +28,7 @@ public class PaymentTests
     private static async Task<OrderPaymentDetailViewModel> PaymentsAsync(string tag)
         => await Open<OrderPaymentDetailViewModel>(new OrderNavigationParameter(await OrderOnDeviceAsync(tag)));
 
-    private static async Task<Veltenex.Mobile.Core.Entities.Payment[]> ServerPaymentsAsync(Guid order)
-        => (await Resolve<WorkOrderProxy>().GetWorkOrderDetailAsync([order])).Data[0].Payments.ToArray();
-
-    private static List<NavigationArgs> Watch(INavigationViewModel screen)
-    {
-        var navigations = new List<NavigationArgs>();
-        screen.NavigationEvent += (_, e) => navigations.Add(e);
-        return navigations;
-    }
+    private static async Task<List<Veltenex.Mobile.Core.Entities.Payment>> ServerPaymentsAsync(Guid order) => (await ServerOrderAsync(order)).Payments;
 
     /// <summary>
     /// Opens the order's payments, taps Pay and opens the chosen payment page with the parameter the screen hands on.
@@ -45,20 +36,18 @@ public class PaymentTests
     private static async Task<(OrderPaymentDetailViewModel Detail, T Page)> PayWithAsync<T>(string tag) where T : SMBasePageViewModel
     {
         var detail = await PaymentsAsync(tag);
-        var navigations = Watch(detail);
-        await detail.PayCommand.ExecuteAsync(null);
-        Assert.Equal(NavigationRoutes.OrderNewPayment, navigations.Single().NavigationRoute);
-        return (detail, await Open<T>(navigations[0].Param));
+        var pay = await NavigatedAsync(detail, () => detail.PayCommand.ExecuteAsync(null));
+        Assert.Equal(NavigationRoutes.OrderNewPayment, pay.NavigationRoute);
+        return (detail, await Open<T>(pay.Param));
     }
 
     /// <summary>
-    /// Reads the data of a stand-in server endpoint with the session's token.
+    /// The last e-mail the stand-in servers sent.
     /// </summary>
-    public static async Task<JsonNode> ServerAsync(string path)
+    public static JsonNode LastMail()
     {
-        using var client = new HttpClient();
-        client.DefaultRequestHeaders.Authorization = new("Bearer", Resolve<IUserManager>().GetCurrentSession().SessionId);
-        return JsonNode.Parse(await client.GetStringAsync(Environment.GetEnvironmentVariable("VELTENEX_BASE_URL") + path))["data"];
+        lock (ServerData)
+            return ServerData.Outbox.Last().DeepClone();
     }
 
     [Fact]
@@ -88,7 +77,6 @@ public class PaymentTests
 
         Assert.DoesNotContain(screen.ItemsCollection, t => t.Id == payment);
         Assert.Equal("$0.00", screen.PaidToDate);
-        await FlushedAsync();
         Assert.DoesNotContain(await ServerPaymentsAsync(Seeded("o6")), p => p.Id == payment);
     }
 
@@ -105,7 +93,6 @@ public class PaymentTests
         await cash.PayCommand.ExecuteAsync(null);
 
         await Until(() => detail.ItemsCollection.Any(t => t.Type == TransactionType.Cash && t.Amount == "$20.00"));
-        await FlushedAsync();
         var sent = Assert.Single(await ServerPaymentsAsync(Seeded("o2")), p => p.ChkCcNo == "R-300");
         Assert.Equal(("Cash", 20m), (sent.PayType, sent.Amount));
     }
@@ -141,7 +128,6 @@ public class PaymentTests
         await check.PayCommand.ExecuteAsync(null);
 
         await Until(() => detail.ItemsCollection.Any(t => t.CheckInfo == "Check #4471" && t.Amount == "$12.34"));
-        await FlushedAsync();
         Assert.Equal("Check", Assert.Single(await ServerPaymentsAsync(Seeded("o2")), p => p.ChkCcNo == "4471").PayType);
     }
 
@@ -162,7 +148,7 @@ public class PaymentTests
         await screen.SendReceiptCommand.ExecuteAsync(null);
 
         await FlushedAsync();
-        var mail = (await ServerAsync("outbox")).AsArray().Last();
+        var mail = LastMail();
         Assert.Equal("[\"ap@harborview.example\",\"pat.gomez@harborview.example\"]", mail["To"].ToJsonString());
         Assert.StartsWith("Receipt for order 10231", (string)mail["Subject"]);
     }
@@ -177,10 +163,9 @@ public class PaymentTests
         (card.Amount, card.NameOnCard, card.BillingAddress, card.City, card.Zip) = ("30.00", "Robin Chen", "9 Maple St", "Riverton", "97003");
         Assert.False(card.PayCommand.CanExecute(null));
         card.StateDropdown.SelectedOption = "OR";
-        var navigations = Watch(card);
-        await card.PayCommand.ExecuteAsync(null);
-        Assert.Equal(NavigationRoutes.OrderCardPayment, navigations.Single().NavigationRoute);
-        var page = await Open<WebViewPaymentViewModel>(navigations[0].Param);
+        var hosted = await NavigatedAsync(card, () => card.PayCommand.ExecuteAsync(null));
+        Assert.Equal(NavigationRoutes.OrderCardPayment, hosted.NavigationRoute);
+        var page = await Open<WebViewPaymentViewModel>(hosted.Param);
 
         using var web = new HttpClient();
         Assert.Contains("Pay 30.00", await web.GetStringAsync(page.Param.PaymentUrl));
@@ -200,7 +185,6 @@ public class PaymentTests
 
         await page.HandleResponseCommand.ExecuteAsync(CallbackMessage(answer));
         await Until(() => detail.ItemsCollection.Any(t => t.Type == TransactionType.Card && t.Amount == "$30.00"));
-        await FlushedAsync();
         var id = detail.ItemsCollection.Single(t => t.Type == TransactionType.Card && t.Amount == "$30.00").Id;
         Assert.StartsWith("HT-", Assert.Single(await ServerPaymentsAsync(Seeded("o2")), p => p.Id == id).Reference);
     }
@@ -210,15 +194,14 @@ public class PaymentTests
     {
         var (page, detail, answer) = await HostedPageAsync("01/20");
         Assert.Contains("Card expired", answer);
-        var (before, onServer) = (detail.ItemsCollection.Count, (await ServerPaymentsAsync(Seeded("o2"))).Length);
-        var navigations = Watch(page);
+        var (before, onServer) = (detail.ItemsCollection.Count, (await ServerPaymentsAsync(Seeded("o2"))).Count);
+        var routes = Routes(page);
 
         await page.HandleResponseCommand.ExecuteAsync(CallbackMessage(answer));
 
-        Assert.Equal([NavigationRoutes.Back], navigations.Select(n => n.NavigationRoute));
+        Assert.Equal([NavigationRoutes.Back], routes);
         Assert.Equal(before, detail.ItemsCollection.Count);
-        await FlushedAsync();
-        Assert.Equal(onServer, (await ServerPaymentsAsync(Seeded("o2"))).Length);
+        Assert.Equal(onServer, (await ServerPaymentsAsync(Seeded("o2"))).Count);
     }
 
     [Fact]
@@ -226,9 +209,7 @@ public class PaymentTests
     {
         var (detail, card) = await PayWithAsync<OrderCardPaymentViewModel>("o1");
         Assert.Equal("••••••••••••1111", card.CurrentSelectedCardItem.Number);
-        var navigations = Watch(card);
-        card.SelectCardCommand.Execute(null);
-        var cards = await Open<OrderSelectCardViewModel>(navigations.Single().Param);
+        var cards = await Open<OrderSelectCardViewModel>((await NavigatedAsync(card, () => card.SelectCardCommand.Execute(null))).Param);
         Assert.True(cards.ItemsCollection.Single().IsSelected);
         await cards.ItemSelectedCommand.ExecuteAsync(cards.ItemsCollection[0]);
         card.Amount = "15.00";
@@ -244,9 +225,9 @@ public class PaymentTests
     public async Task ScannedCheckIsDepositedAndRecordedWithItsNumber()
     {
         var (detail, check) = await PayWithAsync<OrderCheckPaymentViewModel>("o2");
-        var navigations = Watch(check);
-        await check.ScanCheckCommand.ExecuteAsync(null);
-        var amount = Assert.IsType<CheckScannerParam>(navigations.Single(n => n.NavigationRoute == NavigationRoutes.OrderCheckScanner).Param).Amount;
+        var scanner = await NavigatedAsync(check, () => check.ScanCheckCommand.ExecuteAsync(null));
+        Assert.Equal(NavigationRoutes.OrderCheckScanner, scanner.NavigationRoute);
+        var amount = ((CheckScannerParam)scanner.Param).Amount;
 
         var response = await ScanAsync($"MICR:123456780;000123456789;1042;{amount:0.00}", amount);
         Assert.True(response.CheckSubmitSuccessful, response.FTNIError?.Message);
@@ -254,7 +235,6 @@ public class PaymentTests
         Resolve<ScanningCallbacks>().NotifyCloseAfterSuccess();
 
         await Until(() => detail.ItemsCollection.Any(t => t.Type == TransactionType.ScanCheck && t.CheckInfo == "Check #1042"));
-        await FlushedAsync();
         Assert.Equal("ScannedCheck", Assert.Single(await ServerPaymentsAsync(Seeded("o2")), p => p.ChkCcNo == "1042").PayType);
     }
 
@@ -275,7 +255,7 @@ public class PaymentTests
     {
         var order = await OrderOnDeviceAsync("o6");
         Assert.True(await Resolve<ICheckScannerFacade>().TryStartScanningSession(order, default));
-        var before = (await ServerPaymentsAsync(order)).Length;
+        var before = (await ServerPaymentsAsync(order)).Count;
 
         foreach (var (front, title, resolution) in new (string, string, ErrorResolution?)[]
         {
@@ -288,7 +268,7 @@ public class PaymentTests
             var response = await ScanAsync(front, 5.00);
             Assert.Equal((title, resolution), (response.FTNIError?.Description, response.FTNIError?.Resolution));
         }
-        Assert.Equal(before, (await ServerPaymentsAsync(order)).Length);
+        Assert.Equal(before, (await ServerPaymentsAsync(order)).Count);
         Resolve<ICheckScannerFacade>().ResetSession();
     }
 }

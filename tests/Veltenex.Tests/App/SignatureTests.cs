@@ -39,10 +39,8 @@ public class SignatureTests
     {
         var order = await OrderOnDeviceAsync("o1");
         var list = await Open<OrderSignaturesViewModel>(new OrderNavigationParameter(order));
-        NavigationArgs opened = null;
-        list.NavigationEvent += (_, e) => opened = e;
         Fake.Answers.Enqueue(1);
-        await list.CreateNewSignatureCommand.ExecuteAsync(null);
+        var opened = await NavigatedAsync(list, () => list.CreateNewSignatureCommand.ExecuteAsync(null));
         Assert.Equal(NavigationRoutes.OrderSignaturesCreate, opened.NavigationRoute);
         var screen = await Open<CreateSignatureViewModel>(opened.Param);
         Assert.Equal(("Technician", "Work completed as described."), (screen.SelectedType, screen.Disclaimer));
@@ -64,8 +62,7 @@ public class SignatureTests
         await screen.SaveButtonCommand.ExecuteAsync(null);
 
         await Until(() => list.ItemsCollection.Any(s => s.Author == AppStrings.SignedBy + " Dana Ruiz"));
-        await FlushedAsync();
-        var saved = (await Resolve<WorkOrderProxy>().GetWorkOrderDetailAsync([order])).Data[0].Signatures.Single(s => s.Signer == "Dana Ruiz");
+        var saved = (await ServerOrderAsync(order)).Signatures.Single(s => s.Signer == "Dana Ruiz");
         Assert.Equal("TECH", saved.SigType);
         Assert.True(DarkPixels(await Resolve<SignatureProxy>().LoadSignature(saved.Id)) > 100);
     }
@@ -75,8 +72,7 @@ public class SignatureTests
     {
         var types = await Resolve<Veltenex.Mobile.Core.Managers.Signature.ISignaturesManager>().GetSignatureTypes();
         var screen = await Open<CreateSignatureViewModel>(new CreateSignatureParameter(await OrderOnDeviceAsync("o1"), types[0]));
-        var routes = new List<NavigationRoutes>();
-        screen.NavigationEvent += (_, e) => routes.Add(e.NavigationRoute);
+        var routes = Routes(screen);
         screen.AuthorName = "Pat Gomez";
         screen.UpdateImageData([1, 2, 3], [new Point(5, 5)]);
         Assert.True(screen.SaveButtonCommand.CanExecute(null));
