@@ -3,13 +3,16 @@ using System.Net.Sockets;
 using System.Reflection;
 using Microsoft.AspNetCore.Builder;
 using Mobile.Core.DL;
+using Mobile.Core.Mvvm.Common.Navigation;
 using Mobile.Core.Mvvm.Common.ViewModels;
 using Mobile.Core.SAL;
 using Mobile.Core.Utilities;
 using TinyIoC;
 using Veltenex.Mobile.Core;
+using Veltenex.Mobile.Core.Entities;
 using Veltenex.Mobile.Core.Managers.Database;
 using Veltenex.Mobile.Core.Managers.User;
+using Veltenex.Mobile.Core.ServerAccess.Proxies;
 using Veltenex.Mobile.Core.ViewModels.Abstract;
 using Veltenex.Mobile.Core.ViewModels.Dashboard;
 using Veltenex.Mobile.Core.ViewModels.Dashboard.Home;
@@ -31,6 +34,11 @@ public sealed class AppFixture : IDisposable
 {
     private readonly WebApplication Server;
 
+    /// <summary>
+    /// The stand-in server's data, for what the app sends but never reads back (lock it while reading).
+    /// </summary>
+    public static Store ServerData { get; private set; }
+
     public AppFixture()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -38,6 +46,7 @@ public sealed class AppFixture : IDisposable
         var port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
         Server = ServerHost.Start(port);
+        ServerData = (Store)Server.Services.GetService(typeof(Store));
         Environment.SetEnvironmentVariable("VELTENEX_BASE_URL", $"http://127.0.0.1:{port}/");
         Environment.SetEnvironmentVariable("VELTENEX_CBM_URL", $"http://127.0.0.1:{port}");
         Environment.SetEnvironmentVariable("VELTENEX_FTNI_URL", $"http://127.0.0.1:{port}");
@@ -47,6 +56,8 @@ public sealed class AppFixture : IDisposable
         container.Register(Fake.Of<IPathUtility>(Directory.CreateTempSubdirectory("veltenex-app").FullName));
         foreach (var type in AndroidOnly)
             typeof(Fake).GetMethod(nameof(Fake.Register)).MakeGenericMethod(type).Invoke(null, []);
+        container.Register<ISupportInformation>(new global::Mobile.Core.Common.Droid.Services.SupportInformation()); // 003's, on the Android stand-in
+        container.Register<ICoreMediaPicker>(new global::Mobile.Core.Common.Droid.Services.CoreDroidMediaPicker()); // Android's own; picks what the test queues
         container.Resolve<IDatabaseManager>().CreateDatabaseAsync().Wait();
     }
 
@@ -58,13 +69,30 @@ public sealed class AppFixture : IDisposable
         typeof(ISecureStore), typeof(IPreference), typeof(IConnectivityStatus), typeof(IHttpClientHandlerFactory),
         typeof(IGeoLocation), typeof(global::Mobile.Core.Utilities.ActionSheet.IActionSheet),
         typeof(Veltenex.Mobile.Core.Services.ActionSheet.ITextModalSheet), typeof(Veltenex.Mobile.Core.Services.Permissions.ISMPermissionService),
-        typeof(IVideoCompressor), typeof(IAnalytics), typeof(IRayGun), typeof(ISupportInformation), typeof(IDialog),
+        typeof(IVideoCompressor), typeof(IAnalytics), typeof(IRayGun), typeof(IDialog),
         typeof(ICoreMediaPicker), typeof(IRunWithConnectivity), typeof(IToast), typeof(IUserContactUtils),
         typeof(global::Mobile.Core.Utilities.RadioButtonDialog.IRadioButtonDialog), typeof(global::Mobile.Core.Mvvm.Common.Services.IWebBrowser),
-        typeof(global::Mobile.Core.Utilities.InAppNotification.IInAppNotificationService)
+        typeof(global::Mobile.Core.Utilities.InAppNotification.IInAppNotificationService), typeof(IPickerDialog), typeof(ICoreFileInfoService),
+        typeof(Veltenex.Mobile.Core.ViewModels.Order.Signatures.ISignaturePreviewService)
     ];
 
     public static T Resolve<T>() where T : class => TinyIoCContainer.Current.Resolve<T>();
+
+    /// <summary>
+    /// Runs a screen's action and returns the last navigation it asked for (null for none).
+    /// </summary>
+    public static async Task<NavigationArgs> NavigatedAsync(INavigationViewModel screen, Func<Task> action)
+    {
+        NavigationArgs navigation = null;
+        EventHandler<NavigationArgs> handler = (_, e) => navigation = e;
+        screen.NavigationEvent += handler;
+        try { await action(); }
+        finally { screen.NavigationEvent -= handler; }
+        return navigation;
+    }
+
+    public static Task<NavigationArgs> NavigatedAsync(INavigationViewModel screen, Action action)
+        => NavigatedAsync(screen, () => { action(); return Task.CompletedTask; });
 
     /// <summary>
     /// Opens a screen's view model as the page base does: resolved (its constructor builds it up), Param set from
@@ -74,7 +102,8 @@ public sealed class AppFixture : IDisposable
     {
         var viewModel = Resolve<T>();
         if (param != null)
-            typeof(T).GetProperty("Param").SetValue(viewModel, param);
+            (typeof(T).GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IPageParameter<>)
+                && i.GenericTypeArguments[0] == param.GetType()) ?? typeof(T)).GetProperty("Param").SetValue(viewModel, param);
         await viewModel.InitializeAsync();
         return viewModel;
     }
@@ -122,19 +151,53 @@ public sealed class AppFixture : IDisposable
     }
 
     /// <summary>
-    /// Waits (at most 10 s) until the condition holds.
+    /// Waits (at most 10 s) until the condition holds (a list that a screen is still refilling reads as not yet).
     /// </summary>
     public static async Task Until(Func<bool> condition)
     {
-        for (var i = 0; i < 100 && !condition(); i++)
+        bool Met() { try { return condition(); } catch (InvalidOperationException) { return false; } }
+        for (var i = 0; i < 100 && !Met(); i++)
             await Task.Delay(100);
-        Assert.True(condition());
+        Assert.True(Met());
     }
 
     /// <summary>
     /// The GUID the stand-in server's seed gives to "#tag".
     /// </summary>
     public static Guid Seeded(string tag) => Guid.Parse(Store.Tag(tag));
+
+    /// <summary>
+    /// Logs in, lets the home screen load today's work list and stores the seeded order "#tag" on the device as the
+    /// work list does; returns its id.
+    /// </summary>
+    public static async Task<Guid> OrderOnDeviceAsync(string tag, string user = "TECH1", string password = "dana123")
+    {
+        await LogInAsync(user, password);
+        var pendings = await Open<PendingsViewModel>();
+        using (await Open<HomeViewModel>())
+            await Until(() => pendings.ItemsCollection.Count > 1);
+        await Resolve<Veltenex.Mobile.Core.Managers.WorkOrder.IWorkOrderManager>().DownloadWorkOrdersDetailAsync([Seeded(tag)]);
+        return Seeded(tag);
+    }
+
+    /// <summary>
+    /// The routes the screen asks to open, in order.
+    /// </summary>
+    public static List<NavigationRoutes> Routes(INavigationViewModel screen)
+    {
+        var routes = new List<NavigationRoutes>();
+        screen.NavigationEvent += (_, e) => routes.Add(e.NavigationRoute);
+        return routes;
+    }
+
+    /// <summary>
+    /// The order as the server holds it once every queued write is sent.
+    /// </summary>
+    public static async Task<WorkOrderDetail> ServerOrderAsync(Guid orderId)
+    {
+        await FlushedAsync();
+        return (await Resolve<WorkOrderProxy>().GetWorkOrderDetailAsync([orderId])).Data.Single();
+    }
 
     public void Dispose()
     {
@@ -149,9 +212,9 @@ public class AppCollection : ICollectionFixture<AppFixture>
 }
 
 /// <summary>
-/// Test double: calls are recorded; a Run… call runs the work it is handed; a call whose result is an optional value takes the next matching answer;
+/// Test double: calls are recorded; a Run… call runs the work it is handed; a call whose result is an optional value or an enum takes the next matching answer;
 /// other calls return defaults (true for bool); Save/Store calls keep their value for the Get/Retrieve calls with
-/// the same key, Remove drops it; paths lie under Root, and HTTP handlers are real.
+/// the same key, Remove drops it; paths lie under Root, files at given paths are real, and HTTP handlers are real.
 /// </summary>
 public class Fake : DispatchProxy
 {
@@ -196,6 +259,8 @@ public class Fake : DispatchProxy
         var inner = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Task<>) ? type.GenericTypeArguments[0] : type;
         if (method.Name is "GetPath" or "GetAbsolutePath")
             result = Directory.CreateDirectory(Path.Combine(Root, key)).FullName + (args.Length > 1 ? "/" + args[1] : "");
+        else if (Root != null && !args.OfType<DocumentPaths>().Any())
+            result = method.Invoke(new global::Mobile.Core.Common.Droid.PathUtility(), args); // file work on given paths: 003's Android implementation
         else if (type == typeof(TimeoutHandler))
             result = new TimeoutHandler { InnerHandler = new HttpClientHandler() };
         else if (method.Name.StartsWith("Save") || method.Name.StartsWith("Store"))
@@ -207,6 +272,8 @@ public class Fake : DispatchProxy
         else if (inner.IsGenericType && inner.GetGenericTypeDefinition() == typeof(OptionalResult<>)
                  && Answers.TryPeek(out var answer) && inner.GenericTypeArguments[0].IsInstanceOfType(answer))
             result = inner.GetMethod("Create").Invoke(null, [Answers.Dequeue()]);
+        else if (inner.IsEnum && Answers.TryPeek(out var choice) && inner.IsInstanceOfType(choice))
+            result = Answers.Dequeue();
 
         if (type == typeof(Task))
             return Task.CompletedTask;
