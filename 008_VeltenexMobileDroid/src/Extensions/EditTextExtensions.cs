@@ -12,7 +12,7 @@ public static class EditTextExtensions
     /// Starts a decimal formatter using PaymentCulture and returns it so the caller can keep or
     /// remove it.
     /// </summary>
-    public static SmEditTextDecimalFormatController FormatAsDecimal(this EditText editText, int maxWholeDigits, int maxDecimalDigits, bool allowSigns)
+    public static SmEditTextDecimalFormatController FormatAsDecimal(this EditText editText, int maxWholeDigits, int maxDecimalDigits = 5, bool allowSigns = false)
     {
         var formatController = new SmEditTextDecimalFormatController(editText, maxWholeDigits, maxDecimalDigits, allowSigns, Veltenex.Mobile.Core.Constants.PaymentCulture);
         formatController.Activate();

@@ -97,7 +97,7 @@ namespace Veltenex.Mobile.Droid.ViewHolders.PurchaseOrders
             // The quantity allows up to 6 whole and 5 decimal digits, for example 123456.12345,
             // and is reformatted as the user types. If the input layout is missing, the controller
             // is null.
-            QuantityController = itemComponentInputLayout?.EditText.FormatAsDecimal(MaxNumberOfWholeDigits: 6, MaxNumberOfDecimalDigits: 5, FormatOnChange: true);
+            QuantityController = itemComponentInputLayout?.EditText.FormatAsDecimal(maxWholeDigits: 6, maxDecimalDigits: 5);
         }
 
         protected override void DoBind(BindingDescriptionSet<BaseItemViewHolder<PoDetailFeedItemViewModel>, PoDetailFeedItemViewModel> bindingSet)

@@ -61,7 +61,7 @@ namespace Veltenex.Mobile.Droid.Views.Fragments.Order.Items.SearchAndAdd
 
             // Digit input is capped at six characters, so the bound quantity stays within 0 to
             // 999999 and cannot overflow an int.
-            QuantityController = addNewTemplateInputLayout?.EditText.FormatAsInt(maxLength: 6);
+            QuantityController = addNewTemplateInputLayout?.EditText.FormatAsInt(maxDigits: 6);
 
             // The adapter must exist before DoBind runs, because the bindings for Items and
             // SelectionChangedCommand target this instance.
