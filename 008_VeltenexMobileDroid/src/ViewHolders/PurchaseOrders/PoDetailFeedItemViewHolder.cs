@@ -20,7 +20,6 @@ using Mobile.Core.Utilities.Texts;
 using Veltenex.Mobile.Core.ViewModels.PurchaseOrders;
 using Veltenex.Mobile.Droid.Extensions;
 using Veltenex.Mobile.Droid.Utilities.FormatControllers;
-using Veltenex.Mobile.Droid.Utilities.Spans;
 
 namespace Veltenex.Mobile.Droid.ViewHolders.PurchaseOrders
 {

@@ -7,7 +7,6 @@ using AndroidX.AppCompat.Widget;
 using AndroidX.Transitions;
 using Mobile.Core.Mvvm.Droid.Views.Abstract;
 using Veltenex.Mobile.Core.ViewModels.Abstract;
-using Veltenex.Mobile.Droid.Animations;
 
 namespace Veltenex.Mobile.Droid.Views.Abstract
 {

@@ -11,7 +11,6 @@ using Mobile.Core.Mvvm.Droid.Collections;
 using Mobile.Core.Mvvm.Droid.Views.Fragments;
 using Veltenex.Mobile.Core.ViewModels.Order.Summary;
 using Veltenex.Mobile.Droid.Extensions;
-using Veltenex.Mobile.Droid.Resources;
 using Veltenex.Mobile.Droid.Views.Abstract;
 
 namespace Veltenex.Mobile.Droid.Views.Fragments

@@ -12,7 +12,6 @@ using Veltenex.Mobile.Droid.Adapters;
 using Veltenex.Mobile.Droid.Decorations;
 using Veltenex.Mobile.Droid.Views.Abstract;
 using Veltenex.Mobile.Droid.Views.Activities;
-using Veltenex.Mobile.Droid.Views.UserControls;
 
 namespace Veltenex.Mobile.Droid.Views.Fragments.Dashboard.Settings;
 

@@ -18,8 +18,6 @@ using Veltenex.Mobile.Core.ViewModels.Order;
 using Veltenex.Mobile.Core.ViewModels.Order.Abstract;
 using Veltenex.Mobile.Core.ViewModels.Order.Items;
 using Veltenex.Mobile.Droid.Adapters;
-using Veltenex.Mobile.Droid.Common.ApplicationComponents;
-using Veltenex.Mobile.Droid.Common.Extensions;
 using Veltenex.Mobile.Droid.Extensions;
 using Veltenex.Mobile.Droid.Views.Abstract;
 using Veltenex.Mobile.Droid.Views.Fragments.Order.Items.Details;

@@ -14,7 +14,6 @@ using Veltenex.Mobile.Core.ViewModels.Order.LinkedQuotes;
 using Veltenex.Mobile.Droid.Adapters;
 using Veltenex.Mobile.Droid.Decorations;
 using Veltenex.Mobile.Droid.Extensions;
-using Veltenex.Mobile.Droid.Resources;
 using Veltenex.Mobile.Droid.Views.Abstract;
 using Veltenex.Mobile.Droid.Views.Activities;
 using AndroidX.AppCompat.Widget;

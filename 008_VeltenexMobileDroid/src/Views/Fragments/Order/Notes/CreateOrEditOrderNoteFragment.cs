@@ -8,7 +8,6 @@ using Google.Android.Material.TextField;
 using Mobile.Core.Mvvm.Droid.Bindings.Extensions;
 using Mobile.Core.Mvvm.Droid.Collections;
 using Mobile.Core.Mvvm.Droid.Views.Fragments;
-using Veltenex.Mobile.Core.Droid.UI;
 using Veltenex.Mobile.Core.ViewModels.Order.Notes;
 using Veltenex.Mobile.Droid.Extensions;
 

@@ -11,7 +11,6 @@ using Veltenex.Mobile.Core.ViewModels.Order.Notes;
 using Veltenex.Mobile.Droid.Adapters;
 using Veltenex.Mobile.Droid.Decorations;
 using Veltenex.Mobile.Droid.Extensions;
-using Veltenex.Mobile.Droid.Resources;
 using Veltenex.Mobile.Droid.Views.Abstract;
 using AndroidX.RecyclerView.Widget;
 using AndroidX.Fragment.App;

@@ -5,7 +5,6 @@ using AndroidX.AppCompat.Widget;
 using AndroidX.RecyclerView.Widget;
 using Mobile.Core.Mvvm.Droid.Bindings.Extensions;
 using Mobile.Core.Mvvm.Droid.Views.Fragments;
-using Veltenex.Mobile.Core.Droid.UI;
 using Veltenex.Mobile.Core.Extensions;
 using Veltenex.Mobile.Core.ViewModels.Navigation;
 using Veltenex.Mobile.Core.ViewModels.Order.Payment.Subpages;

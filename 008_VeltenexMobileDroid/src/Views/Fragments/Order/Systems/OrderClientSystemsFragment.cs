@@ -16,7 +16,6 @@ using Mobile.Core.Mvvm.Droid.Views.Fragments;
 using Veltenex.Mobile.Core.ViewModels.Navigation;
 using Veltenex.Mobile.Core.ViewModels.Order.Systems;
 
-using Veltenex.Mobile.Droid.Bindings.ClearableEditTexts;
 using Veltenex.Mobile.Droid.Adapters;
 using Veltenex.Mobile.Droid.Decorations;
 using Veltenex.Mobile.Droid.Views.Abstract;

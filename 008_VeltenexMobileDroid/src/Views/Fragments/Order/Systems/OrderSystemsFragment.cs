@@ -21,10 +21,8 @@ using Veltenex.Mobile.Core.ViewModels.Navigation;
 using Veltenex.Mobile.Core.ViewModels.Order;
 using Veltenex.Mobile.Core.ViewModels.Order.Systems;
 using Veltenex.Mobile.Droid.Adapters;
-using Veltenex.Mobile.Droid.Bindings.ClearableEditTexts;
 using Veltenex.Mobile.Droid.Decorations;
 using Veltenex.Mobile.Droid.Views.Abstract;
-using Veltenex.Mobile.Droid.Widgets;
 
 namespace Veltenex.Mobile.Droid.Views.Fragments.Order.Systems;
 

@@ -12,7 +12,6 @@ using Veltenex.Mobile.Core;
 using Veltenex.Mobile.Core.ViewModels.Order.Items.SearchAndAdd;
 using Veltenex.Mobile.Droid.Adapters;
 using Veltenex.Mobile.Droid.Extensions;
-using Veltenex.Mobile.Droid.Utility;
 using Veltenex.Mobile.Droid.Views.Fragments.Order.Items.SearchAndAdd.Abstract;
 
 namespace Veltenex.Mobile.Droid.Views.Fragments.Order.Items.SearchAndAdd
