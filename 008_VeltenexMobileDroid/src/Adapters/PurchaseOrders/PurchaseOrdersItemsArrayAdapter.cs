@@ -17,7 +17,10 @@ public class PurchaseOrdersItemsArrayAdapter(Context context, int resource, PoWo
         set
         {
             Clear();
-            AddAll(value?.ToList() ?? new List<PoWorkOrder>());
+            foreach (var workOrder in value ?? [])
+            {
+                Add(workOrder);
+            }
         }
     }
 

@@ -52,14 +52,8 @@ public class HomeFragment : DrawerAwareBaseFragment<HomeViewModel>
 
     public int AppointmentsCount
     {
-        get => tabLayout.GetTabAt(1)?.Badge?.Number ?? 0;
-        set
-        {
-            if (tabLayout.GetTabAt(1) is { } appointmentsTab)
-            {
-                appointmentsTab.OrCreateBadge.Number = value;
-            }
-        }
+        get => tabLayout.GetTabAt(1).OrCreateBadge.Number;
+        set => tabLayout.GetTabAt(1).OrCreateBadge.Number = value;
     }
 
     public void SelectFirstTab() => tabLayout.SelectTab(tabLayout.GetTabAt(0));
@@ -71,6 +65,8 @@ public class HomeFragment : DrawerAwareBaseFragment<HomeViewModel>
         ViewPager = View.FindViewById<ViewPager2>(Resource.Id.homeViewPager);
         ViewPager.UserInputEnabled = false;
         tabLayout = View.FindViewById<TabLayout>(Resource.Id.homeTabLayout);
+        tabLayout.AddTab(tabLayout.NewTab().SetText(ViewModel.PendingTabTitle));
+        tabLayout.AddTab(tabLayout.NewTab().SetText(ViewModel.AppointmentsTabTitle));
         tabLayout.TabSelected += (sender, args) => ViewPager.SetCurrentItem(args.Tab.Position, false);
         dateTextView = View.FindViewById<TextView>(Resource.Id.homeDateTextView);
         dateTextView.AddClickHandler(SelectDate);
@@ -90,14 +86,7 @@ public class HomeFragment : DrawerAwareBaseFragment<HomeViewModel>
         var adapter = new HomePagerAdapter(ChildFragmentManager, Lifecycle, layoutType);
         ViewPager.Adapter = adapter;
         ViewPager.OffscreenPageLimit = adapter.ItemCount;
-
-        tabLayout.RemoveAllTabs();
-        if (adapter.ItemCount > 1)
-        {
-            tabLayout.AddTab(tabLayout.NewTab().SetText(ViewModel.PendingTabTitle));
-            tabLayout.AddTab(tabLayout.NewTab().SetText(ViewModel.AppointmentsTabTitle));
-        }
-
+        SelectFirstTab();
         tabLayout.Visibility = adapter.ItemCount > 1 ? ViewStates.Visible : ViewStates.Gone;
     }
 
