@@ -21,7 +21,6 @@ using Veltenex.Mobile.Core.Services.Permissions;
 using Veltenex.Mobile.Core.ViewModels.Order.Signatures;
 using Veltenex.Mobile.Droid.Services;
 using Veltenex.Mobile.Droid.Services.ActionSheet;
-using Veltenex.Mobile.Droid.Services.Permissions;
 
 namespace Veltenex.Mobile.Droid;
 

@@ -5,7 +5,6 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.CardView.Widget;
 using Google.Android.Material.TextField;
-using Mobile.Core.Extensions;
 using Mobile.Core.Mvvm.Common.Bindings.Base;
 using Mobile.Core.Mvvm.Droid.Bindings;
 using Mobile.Core.Mvvm.Droid.Bindings.Extensions;

@@ -3,7 +3,6 @@ using Android.Graphics;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using Mobile.Core.Extensions;
 using Mobile.Core.Mvvm.Droid.Bindings;
 using Mobile.Core.Mvvm.Droid.Bindings.Extensions;
 using Mobile.Core.Mvvm.Droid.Collections;

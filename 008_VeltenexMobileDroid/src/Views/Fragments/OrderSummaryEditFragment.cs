@@ -8,7 +8,6 @@ using Mobile.Core.Mvvm.Common.Collections;
 using Mobile.Core.Mvvm.Droid.Bindings.Extensions;
 using Mobile.Core.Mvvm.Droid.Collections;
 using Veltenex.Mobile.Core;
-using Veltenex.Mobile.Core.ViewModels.Base;
 using Veltenex.Mobile.Core.ViewModels.Order.Summary;
 using Veltenex.Mobile.Droid.Extensions;
 using Veltenex.Mobile.Droid.Views.Abstract;

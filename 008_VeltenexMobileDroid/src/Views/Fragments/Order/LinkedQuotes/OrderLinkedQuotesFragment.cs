@@ -8,7 +8,6 @@ using AndroidX.RecyclerView.Widget;
 using Mobile.Core.Mvvm.Droid.Bindings.Extensions;
 using Mobile.Core.Mvvm.Droid.Extensions;
 using Mobile.Core.Mvvm.Droid.Views.Fragments;
-using Veltenex.Mobile.Core.Enums.FormType;
 using Veltenex.Mobile.Core.ViewModels.Navigation;
 using Veltenex.Mobile.Core.ViewModels.Order.LinkedQuotes;
 using Veltenex.Mobile.Droid.Adapters;

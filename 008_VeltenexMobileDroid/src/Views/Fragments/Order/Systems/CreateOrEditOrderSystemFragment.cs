@@ -42,7 +42,7 @@ namespace Veltenex.Mobile.Droid.Views.Fragments.Order.Systems
 			InitDropdowns();
 		}
 
-		protected override void DoBind(BaseBindingDescriptionSet<Mobile.Core.Mvvm.Droid.Views.Fragments.BaseFragment<CreateOrEditOrderSystemViewModel>, CreateOrEditOrderSystemViewModel> bindingSet)
+		protected override void DoBind(BaseBindingDescriptionSet<global::Mobile.Core.Mvvm.Droid.Views.Fragments.BaseFragment<CreateOrEditOrderSystemViewModel>, CreateOrEditOrderSystemViewModel> bindingSet)
 		{
 			base.DoBind(bindingSet);
 

@@ -4,7 +4,7 @@ using Mobile.Core.Utilities;
 using TinyIoC;
 using Veltenex.Mobile.Core.Services.Permissions;
 
-namespace Veltenex.Mobile.Droid.Services.Permissions;
+namespace Veltenex.Mobile.Droid.Services;
 
 /// <summary>
 /// Android permission flows (notifications, camera, microphone, photos, location) through the
