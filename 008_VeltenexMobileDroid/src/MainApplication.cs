@@ -13,7 +13,12 @@ using Mobile.Core.Mvvm.Common.Interfaces;
 using Mobile.Core.Mvvm.Common.Services;
 using Mobile.Core.Mvvm.Droid.Bindings.Services;
 using Mobile.Core.Mvvm.Droid.Services;
+using Mobile.Core.DL;
 using Mobile.Core.Utilities;
+using Mobile.Core.Utilities.ActionSheet;
+using Mobile.Core.Utilities.Biometric;
+using Mobile.Core.Utilities.InAppNotification;
+using Mobile.Core.Utilities.RadioButtonDialog;
 using TinyIoC;
 using Veltenex.Mobile.Core;
 using Veltenex.Mobile.Core.Services.ActionSheet;
@@ -21,6 +26,7 @@ using Veltenex.Mobile.Core.Services.Permissions;
 using Veltenex.Mobile.Core.ViewModels.Order.Signatures;
 using Veltenex.Mobile.Droid.Services;
 using Veltenex.Mobile.Droid.Services.ActionSheet;
+using Dialog = Mobile.Core.Common.Droid.Utility.Dialog;
 
 namespace Veltenex.Mobile.Droid;
 

@@ -1,7 +1,9 @@
 using Android.App;
+using Mobile.Core.DL;
 using Mobile.Core.Forms.Common;
 using Mobile.Core.Forms.Droid;
 using TinyIoC;
+using Veltenex.Mobile.Core.Managers.Form.Entities.Templates;
 using Veltenex.Mobile.Core.Managers.LookUp;
 using Veltenex.Mobile.Core.ServerAccess.Proxies;
 
@@ -9,12 +11,14 @@ namespace Veltenex.Mobile.Droid.Utilities.Form;
 
 /// <summary>
 /// The form templates of the company: a tapped template starts a new form for the order, the
-/// bookmark icon adds or removes the template from the user's favourites.
+/// bookmark icon adds or removes the template from the user's favourites (shown in its section the
+/// next time the list is shown).
 /// </summary>
 [Activity]
 public class FormTemplates : BaseFormTemplates
 {
     [Inject] public FormsProxy FormsProxy { get; set; }
+    [Inject] public DatabaseProxy DbProxy { get; set; }
     [Inject] public ILookUpManager LookUpManager { get; set; }
 
     public override async void OnTemplateItemClick(CommonFormManagerTemplate arg)
@@ -26,11 +30,17 @@ public class FormTemplates : BaseFormTemplates
     public override async void OnBookmarkIconClick(CommonFormManagerTemplate arg)
     {
         arg.IsBookmarked = !arg.IsBookmarked;
-        RefreshTemplatesList();
+        var template = (await DbProxy.AllWithChildrenAsync<FormManagerTemplate>()).FirstOrDefault(t => t.TemplateId.ToString() == arg.TemplateId);
+        if (template != null)
+        {
+            template.IsBookmarked = arg.IsBookmarked;
+            await DbProxy.SaveWithChildrenAsync(template);
+        }
+
         var employee = await LookUpManager.GetLoggedEmployeesAsync();
         await FormsProxy.UpsertBookmarkedTemplates(int.Parse(arg.TemplateId), arg.IsBookmarked, employee?.EmpId);
     }
 
     public override int GetBookmarkIcon(bool arg) =>
-        arg ? Android.Resource.Drawable.StarBigOn : Android.Resource.Drawable.StarBigOff;
+        arg ? Resource.Drawable.ic_bookmark_on : Resource.Drawable.ic_bookmark_off;
 }

@@ -36,7 +36,7 @@ public class FormUtil(BaseCoreCompatActivity activity, Guid orderId)
     public async Task StartActivityFormTemplates(Guid clientId)
     {
         var templates = await DbProxy.AllWithChildrenAsync<FormManagerTemplate>();
-        WriteJson(BaseFormTemplates.PDF_TEMPLATES_LIST_FILENAME, FormManagerConverter.Convert(templates));
+        WriteJson(BaseFormTemplates.PDF_TEMPLATES_LIST_FILENAME, FormManagerConverter.Convert(templates.ToList()));
 
         var intent = new Intent(activity, typeof(FormTemplates));
         intent.PutExtra(OrderIdKey, orderId.ToString());

@@ -279,7 +279,7 @@ public abstract class OrderCreateBaseFragment<TViewModel> : SMBaseClosableFragme
         addScheduleButton = View.FindViewById<Button>(Resource.Id.order_create_fragment_add_schedule_date_button)!;
         // The 1000 ms throttle ignores repeat taps within a second, so a quick double tap does not
         // open two picker chains.
-        addScheduleButton.AddClickHandler(HandleScheduleAddButtonClicked, throttleDurationInMilliseconds: 1000);
+        addScheduleButton.AddClickHandler(HandleScheduleAddButtonClicked, delayMs: 1000);
 
         clearScheduleButton = View.FindViewById<Button>(Resource.Id.order_create_fragment_clear_schedule_button)!;
         allItemsLayout = View.FindViewById<View>(Resource.Id.order_create_fragment_all_items_layout)!;

@@ -1,6 +1,7 @@
 using Android.App;
 using Android.OS;
 using AndroidX.Fragment.App;
+using Mobile.Core.Mvvm.Droid.Views.Abstract;
 using Mobile.Core.Mvvm.Droid.Views.Activities;
 using Veltenex.Mobile.Core.ViewModels.Login;
 using Veltenex.Mobile.Core.ViewModels.Navigation;

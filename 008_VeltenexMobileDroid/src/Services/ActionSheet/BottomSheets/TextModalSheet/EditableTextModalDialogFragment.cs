@@ -137,8 +137,8 @@ public class EditableTextModalDialogFragment : BaseSheetDialogFragment<string>
                 Dismiss();
 
                 return Task.CompletedTask;
-            }, null, actionTitle: DeleteAlertActionTitle, cancelTitle: "Cancel");
-        }, interval: 1000);
+            }, null, rightButtonText: DeleteAlertActionTitle, leftButtonText: "Cancel");
+        }, delayMs: 1000);
     }
 
     private void InitSaveButton()
@@ -149,7 +149,7 @@ public class EditableTextModalDialogFragment : BaseSheetDialogFragment<string>
         {
             Result = NoteTextView.Text;
             Dismiss();
-        }, interval: 1000);
+        }, delayMs: 1000);
         // Save starts disabled and is enabled only once the text differs from the original Text.
         saveButton.Enabled = false;
 
