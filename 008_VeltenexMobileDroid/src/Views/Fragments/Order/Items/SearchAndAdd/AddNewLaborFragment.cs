@@ -71,7 +71,7 @@ namespace Veltenex.Mobile.Droid.Views.Fragments.Order.Items.SearchAndAdd
         /// </summary>
         protected override void ResolveNavigationArguments()
         {
-            if (FragmentExtensions.TryGetNavigationParam(this, typeof(SearchAddDto), out var resolvedParam) && resolvedParam != null)
+            if (Droid.Extensions.FragmentExtensions.TryGetNavigationParam(this, typeof(SearchAddDto), out var resolvedParam) && resolvedParam != null)
             {
                 ((IPageParameter<SearchAddDto>)ViewModel).Param = resolvedParam as SearchAddDto;
             }

@@ -238,7 +238,7 @@ namespace Veltenex.Mobile.Droid.Views.Fragments.Order.Items.SearchAndAdd
             // px.
             int marginBottom = (int)Resources.GetDimension(Resource.Dimension.padding_micro);
 
-            chipsItemsRecyclerView.AddItemDecoration(new SpacesItemDecoration(space: 0, marginBottom));
+            chipsItemsRecyclerView.AddItemDecoration(new SpacesItemDecoration(verticalPadding: 0, marginBottom));
         }
 
         /// <summary>
