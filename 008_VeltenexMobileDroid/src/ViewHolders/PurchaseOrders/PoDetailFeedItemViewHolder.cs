@@ -11,7 +11,6 @@ using Mobile.Core.Mvvm.Common.Bindings;
 using Mobile.Core.Mvvm.Droid.Bindings;
 using Mobile.Core.Mvvm.Droid.Bindings.Converters;
 using Mobile.Core.Mvvm.Droid.Bindings.Extensions;
-using Mobile.Core.Mvvm.Droid.Bindings.Helpers;
 using Mobile.Core.Mvvm.Droid.Collections;
 using Mobile.Core.Utilities;
 using Veltenex.Mobile.Core.ViewModels.PurchaseOrders;

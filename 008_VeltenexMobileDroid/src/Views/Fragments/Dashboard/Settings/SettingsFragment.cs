@@ -4,7 +4,6 @@ using AndroidX.AppCompat.Widget;
 using AndroidX.RecyclerView.Widget;
 using Mobile.Core.Common.Droid;
 using Mobile.Core.Mvvm.Common.Bindings.Base;
-using Mobile.Core.Mvvm.Droid.Disposing;
 using Mobile.Core.Mvvm.Droid.Views.Fragments;
 using Veltenex.Mobile.Core.ViewModels.Navigation;
 using Veltenex.Mobile.Core.ViewModels.Settings;

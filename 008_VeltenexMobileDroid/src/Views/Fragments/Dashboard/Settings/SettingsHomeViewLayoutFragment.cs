@@ -1,7 +1,6 @@
 using Android.Util;
 using Android.Views;
 using Mobile.Core.Mvvm.Droid.Bindings.Extensions;
-using Mobile.Core.Mvvm.Droid.Disposing;
 using Mobile.Core.Mvvm.Droid.Views.Fragments;
 using Veltenex.Mobile.Core.ViewModels.Settings;
 using Veltenex.Mobile.Droid.Views.Abstract;
