@@ -186,6 +186,7 @@ public class View : Object
     public virtual void StartAnimation(Animation animation) => animation?.Run();
     public virtual void ClearAnimation() { }
     public virtual void Invalidate() { }
+    public virtual void SetWillNotDraw(bool willNotDraw) { }
     public virtual void RequestLayout() { }
     public virtual void JumpDrawablesToCurrentState() { }
     public virtual void ScrollTo(int x, int y) { }
@@ -322,6 +323,7 @@ public class LayoutInflater : Object
             return root;
         }
         var view = Create(xml);
+        if (root != null) view.LayoutParameters = LayoutParamsOf(xml);
         if (attachToRoot && root != null) { root.AddView(view); return root; }
         return view;
     }
@@ -362,8 +364,20 @@ public class LayoutInflater : Object
                 if (child.Attribute(XName.Get("id", AndroidNs)) is { } includeId && group.ChildCount == before + 1) group.GetChildAt(before).Id = IdOf(includeId.Value);
             }
             else if (child.Name.LocalName is "requestFocus" or "tag") { }
-            else group.AddView(Create(child));
+            else group.AddView(Create(child), LayoutParamsOf(child));
         }
+    }
+
+    /// <summary>layout_width/layout_height (match_parent, wrap_content or a dimension) as the parent gives them.</summary>
+    static ViewGroup.MarginLayoutParams LayoutParamsOf(XElement e)
+    {
+        int Size(string name) => (string)e.Attribute(XName.Get(name, AndroidNs)) switch
+        {
+            null or "wrap_content" => ViewGroup.LayoutParams.WrapContent,
+            "match_parent" or "fill_parent" => ViewGroup.LayoutParams.MatchParent,
+            var d => (int)ResourceTable.ParseDimension(d, new DisplayMetrics()),
+        };
+        return new ViewGroup.MarginLayoutParams(Size("layout_width"), Size("layout_height"));
     }
 
     static int IdOf(string value)
@@ -380,7 +394,7 @@ public class LayoutInflater : Object
         return (View)(type.GetConstructor(new[] { typeof(Context) }) ?? throw new InflateException("No view constructor on " + type)).Invoke(new object[] { Context });
     }
 
-    /// <summary>C# full names first (app views), then Java names mapped to their C# namespaces.</summary>
+    /// <summary>C# full names first (app views), then Java names mapped to their C# namespaces (matched ignoring case: androidx.recyclerview → AndroidX.RecyclerView).</summary>
     static Type ViewType(string name)
     {
         lock (types)
@@ -405,11 +419,11 @@ public class LayoutInflater : Object
     static Type Find(string fullName)
     {
         foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-            if (asm.GetType(fullName) is { } t) return t;
+            if (asm.GetType(fullName, false, true) is { } t) return t;
         var dot = fullName.LastIndexOf('.');
         for (var ns = dot < 0 ? "" : fullName[..dot]; ns.Length > 0; ns = ns.Contains('.') ? ns[..ns.LastIndexOf('.')] : "")
         {
-            try { if (Assembly.Load(ns).GetType(fullName) is { } t) return t; }
+            try { if (Assembly.Load(ns).GetType(fullName, false, true) is { } t) return t; }
             catch (IOException) { }
         }
         return null;
