@@ -10,6 +10,14 @@ namespace Veltenex.Mobile.Core.ViewModels.Order.Payment
         Check,
         Card,
         Eft,
-        ScanCheck
+        ScanCheck,
+        RefundPayment,
+        AdjustmentPayment,
+        Charge,
+        VoidedPayment,
+
+        // The Android transaction rows name the card paid in the app and the scanned check so.
+        AppPayment = Card,
+        CheckPayment = ScanCheck
     }
 }
