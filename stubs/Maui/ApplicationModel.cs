@@ -51,7 +51,23 @@ namespace Microsoft.Maui.ApplicationModel
         {
         }
 
+        public class Camera : BasePermission
+        {
+        }
+
+        public class LocationWhenInUse : BasePermission
+        {
+        }
+
         public class Microphone : BasePermission
+        {
+        }
+
+        public class Photos : BasePermission
+        {
+        }
+
+        public class PostNotifications : BasePermission
         {
         }
 
