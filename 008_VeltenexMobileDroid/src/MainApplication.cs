@@ -49,7 +49,9 @@ public class MainApplication : Application
         var container = TinyIoCContainer.Current;
         container.Register<IMvvmStrings, MvvmStrings>().AsSingleton();
         container.Register<BaseTargetBindingsFactory, AndroidTargetBindingsFactory>().AsSingleton();
-        container.Register<IDialog>(new Dialog(container.Resolve<ILogger>(), 0));
+        container.Register<IRayGun, RayGunUtil>().AsSingleton();
+        container.Register<IHttpClientHandlerFactory, AndroidHttpClientHandlerFactory>().AsSingleton();
+        container.Register<IVideoCompressor, VideoCompressor>().AsSingleton();
         container.Register<IToast, AndroidToast>().AsSingleton();
         container.Register<IPathUtility, PathUtility>().AsSingleton();
         container.Register<IConnectivityStatus, AndroidConnectivityStatus>().AsSingleton();
@@ -60,7 +62,7 @@ public class MainApplication : Application
         container.Register<IActionSheetIconResolver, ActionSheetIconResolver>().AsSingleton();
         container.Register<IHapticService, HapticService>().AsSingleton();
         container.Register<IPreference, SPreferences>().AsSingleton();
-        container.Register<ISecureStore, KeystoreWrapper>().AsSingleton();
+        container.Register<ISecureStore>(new KeystoreWrapper(this));
         container.Register<ISupportInformation, SupportInformation>().AsSingleton();
         container.Register<IUserContactUtils, UserContactUtil>().AsSingleton();
         container.Register<IVideoUtility, VideoUtility>().AsSingleton();
@@ -77,5 +79,6 @@ public class MainApplication : Application
         container.Register<ITextModalSheet, TextModalSheet>().AsSingleton();
         container.Register<ISMPermissionService, SmPermissionService>().AsSingleton();
         container.Register<ISignaturePreviewService, SignaturePreviewService>().AsSingleton();
+        container.Register<IDialog>(new Dialog(container.Resolve<ILogger>(), 0));
     }
 }
