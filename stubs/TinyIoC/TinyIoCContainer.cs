@@ -54,17 +54,20 @@ namespace TinyIoC
 
         public T Resolve<T>() where T : class => (T)Resolve(typeof(T));
 
-        /// <summary>Fills the null public [Inject] properties (static ones too) that can be built: registered types and unregistered classes, as TinyIoC does; unregistered interfaces stay null.</summary>
+        /// <summary>Fills the null public [Inject] properties (static ones too) that can be built; an interface or abstract type without registration stays null.</summary>
         public void BuildUp(object input)
         {
             foreach (var property in input.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static))
             {
-                if (!property.CanWrite || !property.IsDefined(typeof(InjectAttribute), true) || (!IsRegistered(property.PropertyType) && (property.PropertyType.IsInterface || property.PropertyType.IsAbstract))
-                    || property.GetValue(property.GetMethod.IsStatic ? null : input) != null)
+                if (!property.CanWrite || !property.CanRead || !property.IsDefined(typeof(InjectAttribute), true))
+                    continue;
+                var target = property.GetMethod.IsStatic ? null : input;
+                if (property.GetValue(target) != null
+                    || (!IsRegistered(property.PropertyType) && (property.PropertyType.IsInterface || property.PropertyType.IsAbstract)))
                     continue;
                 try
                 {
-                    property.SetValue(property.SetMethod.IsStatic ? null : input, Resolve(property.PropertyType));
+                    property.SetValue(target, Resolve(property.PropertyType));
                 }
                 catch (InvalidOperationException)
                 {

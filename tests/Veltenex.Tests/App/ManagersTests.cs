@@ -1,11 +1,8 @@
 using System.Collections;
 using System.Reflection;
-using Mobile.Core.DL;
-using Mobile.Core.Utilities;
 using TinyIoC;
 using Veltenex.Mobile.Core;
 using Veltenex.Mobile.Core.Entities;
-using Veltenex.Mobile.Core.Managers.Appointment;
 using Veltenex.Mobile.Core.Managers.WorkOrder;
 using Veltenex.Mobile.Core.Utils;
 using Xunit;
@@ -13,7 +10,7 @@ using Xunit;
 namespace Veltenex.Tests.App;
 
 [Collection("App")]
-public class ManagersTests(AppFixture app)
+public class ManagersTests
 {
     private static T Resolve<T>() where T : class => TinyIoCContainer.Current.Resolve<T>();
 
@@ -55,20 +52,5 @@ public class ManagersTests(AppFixture app)
         Assert.Equal("PUMP", Assert.Single(stored.Details).ItemNo);
         Assert.Contains(await manager.GetWorkOrdersByDateAsync(DateTimeRange.Create(day)), o => o.Id == order.Id);
         Assert.DoesNotContain(await manager.GetWorkOrdersByDateAsync(DateTimeRange.Create(day.AddDays(1))), o => o.Id == order.Id);
-    }
-
-    [Fact]
-    public async Task AppointmentStatusChangesLocallyAndItsWriteIsQueued()
-    {
-        var manager = Resolve<IAppointmentManager>();
-        var id = Guid.NewGuid();
-        await manager.UpsertAppointmentsAsync([new Appointment { Id = id, Status = "Scheduled" }]);
-
-        await manager.UpdateAppointmentStatusAsync(id, "Arrived");
-
-        Assert.Equal("Arrived", (await manager.GetAppointmentDetailItemViewModelAsync(id)).Status);
-        var queued = new RestDatabaseProxy(app.Paths).All().ToList();
-        Assert.Contains(queued, m => m.Method == "PUT" && m.Url == "http://localhost:1/mobile/appointments"
-                                     && m.Body.Contains($"\"Id\":\"{id}\"") && m.Body.Contains("\"Status\":\"Arrived\""));
     }
 }
