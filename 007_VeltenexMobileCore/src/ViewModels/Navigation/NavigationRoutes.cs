@@ -20,7 +20,6 @@ public enum NavigationRoutes
     OrderHistoricalViewSummary,
     OrderNewQuote,
     OrderFollowUpSummary,
-    PopOrderSummaryModal,
     OrderNotes,
     OrderNoteEdit,
     CreateNote,
@@ -70,7 +69,6 @@ public enum NavigationRoutes
     PrepareItemForNewPurchaseOrder,
     CreateNewPurchaseOrder,
     SearchItemsForPurchaseOrder,
-    CloseSearchItemsForPurchaseOrder,
     PreviewPurchaseOrderPhoto,
     EditPurchaseOrderItem,
 
@@ -118,5 +116,7 @@ public enum NavigationRoutes
     PrepareItemForNewPo = PrepareItemForNewPurchaseOrder,
     CloseCreatePurchaseOrder = CreateNewPurchaseOrder,
     OpenSearchItemsForPurchaseOrder = SearchItemsForPurchaseOrder,
-    PreviewPhoto = PreviewPurchaseOrderPhoto
+    PreviewPhoto = PreviewPurchaseOrderPhoto,
+    PopOrderSummaryModal = OrderQuoteDetails,
+    CloseSearchItemsForPurchaseOrder = ItemDetailsAfterPoChanges
 }
