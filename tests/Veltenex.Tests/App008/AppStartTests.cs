@@ -70,6 +70,7 @@ public sealed class AppStartTests : IDisposable
 
     public void Dispose()
     {
+        MainThread.Context = null;
         TinyIoCContainer.Current.Resolve<PersistentClient>().Stop();
         Task.Run(() => server.StopAsync()).Wait();
     }
