@@ -7,20 +7,15 @@ using AndroidX.CardView.Widget;
 using AndroidX.Core.Content;
 using Google.Android.Material.ProgressIndicator;
 using Google.Android.Material.TextField;
-using Mobile.Core.Common.Extensions;
-using Mobile.Core.Extensions;
 using Mobile.Core.Mvvm.Common.Bindings;
 using Mobile.Core.Mvvm.Droid.Bindings;
 using Mobile.Core.Mvvm.Droid.Bindings.Converters;
 using Mobile.Core.Mvvm.Droid.Bindings.Extensions;
-using Mobile.Core.Mvvm.Droid.Bindings.Helpers;
 using Mobile.Core.Mvvm.Droid.Collections;
 using Mobile.Core.Utilities;
-using Mobile.Core.Utilities.Texts;
 using Veltenex.Mobile.Core.ViewModels.PurchaseOrders;
 using Veltenex.Mobile.Droid.Extensions;
 using Veltenex.Mobile.Droid.Utilities.FormatControllers;
-using Veltenex.Mobile.Droid.Utilities.Spans;
 
 namespace Veltenex.Mobile.Droid.ViewHolders.PurchaseOrders
 {
@@ -97,7 +92,7 @@ namespace Veltenex.Mobile.Droid.ViewHolders.PurchaseOrders
             // The quantity allows up to 6 whole and 5 decimal digits, for example 123456.12345,
             // and is reformatted as the user types. If the input layout is missing, the controller
             // is null.
-            QuantityController = itemComponentInputLayout?.EditText.FormatAsDecimal(MaxNumberOfWholeDigits: 6, MaxNumberOfDecimalDigits: 5, FormatOnChange: true);
+            QuantityController = itemComponentInputLayout?.EditText.FormatAsDecimal(maxWholeDigits: 6, maxDecimalDigits: 5);
         }
 
         protected override void DoBind(BindingDescriptionSet<BaseItemViewHolder<PoDetailFeedItemViewModel>, PoDetailFeedItemViewModel> bindingSet)

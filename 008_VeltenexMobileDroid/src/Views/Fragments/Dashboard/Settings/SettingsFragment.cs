@@ -4,7 +4,6 @@ using AndroidX.AppCompat.Widget;
 using AndroidX.RecyclerView.Widget;
 using Mobile.Core.Common.Droid;
 using Mobile.Core.Mvvm.Common.Bindings.Base;
-using Mobile.Core.Mvvm.Droid.Disposing;
 using Mobile.Core.Mvvm.Droid.Views.Fragments;
 using Veltenex.Mobile.Core.ViewModels.Navigation;
 using Veltenex.Mobile.Core.ViewModels.Settings;
@@ -12,7 +11,6 @@ using Veltenex.Mobile.Droid.Adapters;
 using Veltenex.Mobile.Droid.Decorations;
 using Veltenex.Mobile.Droid.Views.Abstract;
 using Veltenex.Mobile.Droid.Views.Activities;
-using Veltenex.Mobile.Droid.Views.UserControls;
 
 namespace Veltenex.Mobile.Droid.Views.Fragments.Dashboard.Settings;
 
