@@ -345,6 +345,7 @@ public class LayoutInflater : Object
                 case "hint" when view is global::Android.Widget.TextView t: t.Hint = ResourceTable.Text(value); break;
                 case "hint" when view is global::Google.Android.Material.TextField.TextInputLayout l: l.Hint = ResourceTable.Text(value); break;
                 case "checked" when view is global::Android.Widget.CompoundButton c: c.Checked = value == "true"; break;
+                case "animateLayoutChanges" when view is ViewGroup g && value == "true": g.LayoutTransition = new LayoutTransition(); break;
             }
         }
         if (view is ViewGroup group) AddChildren(e, group);
