@@ -137,8 +137,8 @@ public sealed class Store
             h[to] ??= S(client, from) ?? "";
         h["Contact"] ??= S(Objs(order["OrderContacts"]).FirstOrDefault(c => S(c, "Fromord") == "Y"), "FullName") ?? S(client, "Contact");
         h["Status"] = S(Status(S(h, "StatusId")), "Status");
-        h["WorkTypeDesc"] = S(Find(Lookup("WorkType"), "Code", S(h, "WorkType")), "Desc");
-        h["DeptDesc"] = S(Find(Lookup("Department"), "Code", S(h, "DeptId")), "Desc");
+        h["WorkTypeDesc"] = S(Find(Lookup("WorkTypes"), "Code", S(h, "WorkType")), "Desc");
+        h["DeptDesc"] = S(Find(Lookup("Departments"), "Code", S(h, "DeptId")), "Desc");
         h["DatetimeIn"] ??= Now;
         h["ModifiedDate"] ??= S(h, "DatetimeIn");
         foreach (var d in Objs(order["Details"])) FillDetail(d, order);
@@ -150,7 +150,7 @@ public sealed class Store
         {
             var bytes = Encoding.UTF8.GetBytes(S(doc, "Content"));
             doc.Remove("Content");
-            AddDocument(order, doc, S(doc, "FileName"), Find(Lookup("DocumentType"), "Type", S(doc, "DocType")), bytes);
+            AddDocument(order, doc, S(doc, "FileName"), Find(Lookup("DocumentTypes"), "Type", S(doc, "DocType")), bytes);
         }
         FillTotals(order);
     }
@@ -164,6 +164,22 @@ public sealed class Store
         d["Type"] ??= S(item, "Type");
         if (d["Price"] == null && item != null) d["Price"] = UnitPrice(item, (double)M(d, "QtyOrd"), Client(order));
         d["Extended"] ??= Math.Round(M(d, "Price") * M(d, "QtyOrd"), 2);
+    }
+
+    // A labor status clocks the technician in on the order, or out of the labor line they left open.
+    public void LogLabor(JsonObject order, string emp, DateTime at)
+    {
+        var open = Objs(order["Details"]).FirstOrDefault(d => S(d, "Type") == "Labor" && Same(S(d, "EmpId"), emp) && d["StopDateTime"] == null);
+        if (open == null)
+        {
+            var line = new JsonObject { ["ItemNo"] = S(Objs(Items).First(i => S(i, "Type") == "Labor"), "ItemNo"), ["QtyOrd"] = 0, ["EmpId"] = emp, ["StartDateTime"] = Iso(at) };
+            FillDetail(line, order);
+            Arr(order, "Details").Add(line);
+            return;
+        }
+        var hours = Math.Round((decimal)(at - T(open, "StartDateTime").Value).TotalHours, 2);
+        (open["StopDateTime"], open["TotalTime"], open["BillableDuration"], open["QtyOrd"]) = (Iso(at), hours, hours, hours);
+        open["Extended"] = Math.Round(M(open, "Price") * hours, 2);
     }
 
     public void FillContact(JsonObject c, JsonObject order)
@@ -183,7 +199,7 @@ public sealed class Store
         n["User"] = S(user, "EmpId");
         n["UserFirstName"] = S(user, "First");
         n["UserLastName"] = S(user, "Last");
-        var types = Lookup(S(order["Header"], "Type") == "QUO" ? "QuoteNoteType" : "OrderNoteType");
+        var types = Lookup(S(order["Header"], "Type") == "QUO" ? "QuoteNoteTypes" : "OrderNoteTypes");
         n["TypeDesc"] = S(Find(types, "Code", S(n, "Type")), "Desc") ?? S(n, "TypeDesc");
     }
 
@@ -192,7 +208,7 @@ public sealed class Store
         var date = T(s, "Date") ?? DateTime.UtcNow;
         s["Date"] = Iso(date);
         s["Time"] = date.ToLocalTime().ToString("HH:mm", Inv);
-        s["SigDesc"] ??= S(Find(Lookup("SignatureType"), "SigType", S(s, "SigType")), "SigDesc");
+        s["SigDesc"] ??= S(Find(Lookup("SignatureTypes"), "SigType", S(s, "SigType")), "SigDesc");
     }
 
     public static void FillSchedule(JsonObject s)
@@ -315,7 +331,7 @@ public sealed class Store
         return new JsonObject
         {
             ["Id"] = S(a, "Id"), ["Status"] = S(a, "Status"), ["Note"] = S(a, "Note"), ["ActivityCode"] = S(a, "ActivityCode"),
-            ["ActivityDesc"] = S(Find(Lookup("AppointmentType"), "Code", S(a, "ActivityCode")), "Desc"),
+            ["ActivityDesc"] = S(Find(Lookup("AppTypes"), "Code", S(a, "ActivityCode")), "Desc"),
             ["Contact"] = S(a, "Contact"), ["Phone"] = S(a, "Phone"), ["Address"] = AddressOf(Find(Clients, "Id", S(a, "ClientId"))),
             ["StartTime"] = Iso(start), ["EndTime"] = Iso(start.AddHours((double)M(schedule, "Duration"))),
             ["Schedule"] = schedule, ["Attendees"] = Clone(a["Attendees"]),
@@ -337,7 +353,7 @@ public sealed class Store
     // ---- purchase orders ----
     public void FillPurchaseOrder(JsonObject po, JsonObject h, JsonArray lines)
     {
-        var vendor = Find(Lookup("Vendor"), "VendorId", S(h, "VendorId"));
+        var vendor = Find(Lookup("Vendors"), "VendorId", S(h, "VendorId"));
         h["Id"] ??= NewId();
         h["PoId"] = S(h, "PoNo");
         foreach (var (to, from) in new[] { ("Company", "Name"), ("Address1", "Address1"), ("City", "City"), ("State", "State"), ("Zip", "Zip"), ("Phone1", "Phone") })
