@@ -24,6 +24,7 @@ public static class Program
     const int SettleMillis = 20000;
     static int activeRequests;
     static MeterListener requests;
+    static int busyBefore;
 
     public static int Main(string[] args)
     {
@@ -32,13 +33,17 @@ public static class Program
             Console.Error.WriteLine("usage: Veltenex.Host <data folder>");
             return 2;
         }
-        return Run(args[0], Console.In, Console.Out);
+        // The app's own console lines are its log (logcat): they go to standard error, the screen to standard output.
+        var screen = Console.Out;
+        Console.SetOut(Console.Error);
+        return Run(args[0], Console.In, screen);
     }
 
     /// <summary>Starts the app with its data in dataFolder and runs the input lines until `quit`, the end of input or a crash.</summary>
     public static int Run(string dataFolder, TextReader input, TextWriter output)
     {
         WatchHttpRequests();
+        busyBefore = BusyThreads();
         Context.DataDirectory = Path.GetFullPath(dataFolder);
         // On Android the MyDocuments folder is the app's files directory.
         Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Application.Context.FilesDir.AbsolutePath);
@@ -124,17 +129,17 @@ public static class Program
         {
             var ran = MainQueue.RunPending();
             var idle = MainQueue.RunUntilIdle((int)Math.Max(0, end - Environment.TickCount64)) && ran == 0
-                && Volatile.Read(ref activeRequests) == 0 && ThreadPool.PendingWorkItemCount == 0 && BusyWorkers() <= 0;
+                && Volatile.Read(ref activeRequests) == 0 && ThreadPool.PendingWorkItemCount == 0 && BusyThreads() <= busyBefore;
             quiet = idle ? quiet + 1 : 0;
         }
     }
 
-    /// <summary>Thread-pool threads running work now, the caller aside.</summary>
-    static int BusyWorkers()
+    /// <summary>Thread-pool threads running work now (those busy before the app started, a test runner's, are busyBefore).</summary>
+    static int BusyThreads()
     {
         ThreadPool.GetMaxThreads(out var max, out _);
         ThreadPool.GetAvailableThreads(out var available, out _);
-        return max - available - (Thread.CurrentThread.IsThreadPoolThread ? 1 : 0);
+        return max - available;
     }
 
     static IEnumerable<Dialog> Dialogs() { lock (Shown.Dialogs) return Shown.Dialogs.Where(d => d.IsShowing).Reverse().ToList(); }
