@@ -50,7 +50,7 @@ public sealed partial class Api
         }, Auth.Optional);
         Map("POST", "support/log", c =>
         {
-            var bytes = Convert.FromBase64String(S(c.Body, "FileBytes") ?? throw new Fail(400, "FileBytes"));
+            var bytes = c.Body["FileBytes"] is JsonArray numbers ? numbers.Select(n => (byte)n).ToArray() : Convert.FromBase64String(S(c.Body, "FileBytes") ?? throw new Fail(400, "FileBytes"));
             store.SupportLogs.Add(new JsonObject { ["EmpId"] = c.Emp, ["FileName"] = $"{S(c.Body, "FileName")}.{S(c.Body, "Extension")}", ["Size"] = bytes.Length, ["Received"] = Now });
             return null;
         });
@@ -131,6 +131,8 @@ public sealed partial class Api
             if (S(status, "Type") != S(order["Header"], "Type")) throw new Fail(400, "Status of the other order type");
             order["Header"]["StatusId"] = S(status, "Id");
             order["Header"]["Status"] = S(status, "Status");
+            Arr(order, "StatusLog").Add(new JsonObject { ["StatusId"] = S(status, "Id"), ["EmpId"] = c.Emp, ["At"] = S(c.Body, "StatusDateTime"),
+                ["Lat"] = S(c.Body, "Lat"), ["Long"] = S(c.Body, "Long"), ["GeoAcc"] = S(c.Body, "GeoAcc") });
             if (B(status, "Labor")) store.LogLabor(order, c.Emp, T(c.Body, "StatusDateTime") ?? DateTime.UtcNow);
             store.OrderChanged(order, c.Emp);
             return null;
