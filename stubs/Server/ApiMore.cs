@@ -241,7 +241,7 @@ public sealed partial class Api
 
     void FormOrderChanged(Call c, JsonObject form)
     {
-        if (store.Order(S(form, "ExternalEntityId4")) is { } order) store.OrderChanged(order, c.Emp);
+        if (store.Order(FormOrderId(form)) is { } order) store.OrderChanged(order, c.Emp);
     }
 
     static JsonObject Pick(JsonObject from, params string[] keys)

@@ -329,7 +329,7 @@ public sealed class Store
             ["Systems"] = new JsonArray(order["SystemIds"].AsArray().Select(s => Clone(Find(Systems, "Id", (string)s))).Where(s => s != null).ToArray()),
             ["Payments"] = Clone(order["Payments"]), ["Signatures"] = signatures, ["Notes"] = Clone(order["Notes"]),
             ["Client"] = new JsonArray(ClientOut(Client(order))), ["Documents"] = Clone(order["Documents"]), ["Schedules"] = Clone(order["Schedules"]),
-            ["OrderForms"] = new JsonArray(Objs(Forms).Where(f => Same(S(f, "ExternalEntityId4"), id)).Select(FormSummary).ToArray()),
+            ["OrderForms"] = new JsonArray(Objs(Forms).Where(f => Same(FormOrderId(f), id)).Select(FormSummary).ToArray()),
         };
     }
 
@@ -349,6 +349,10 @@ public sealed class Store
     }
 
     public static IEnumerable<string> AppointmentPeople(JsonObject a) => Arr(a, "Attendees").Select(x => (string)x).Append(S(a["Schedule"], "empId"));
+
+    // A form names its order in whichever of its five external-entity pairs has the type "order".
+    public static string FormOrderId(JsonObject f)
+        => Enumerable.Range(1, 5).Where(i => S(f, $"ExternalEntityType{i}") == "order").Select(i => S(f, $"ExternalEntityId{i}")).FirstOrDefault();
 
     public static JsonObject FormSummary(JsonObject f)
     {

@@ -61,6 +61,8 @@ public sealed class AppFixture : IDisposable
         Environment.SetEnvironmentVariable("VELTENEX_CBM_URL", $"http://127.0.0.1:{port}");
         Environment.SetEnvironmentVariable("VELTENEX_FTNI_URL", $"http://127.0.0.1:{port}");
 
+        // A static injected property keeps the manager of the app an earlier test started; this container fills it again.
+        Veltenex.Mobile.Core.Managers.PushNotification.PushNotificationManager.ClientBoundMessageManager = null;
         Bootstrap.RegisterInjections();
         var container = TinyIoCContainer.Current;
         container.Register(Fake.Of<IPathUtility>(Directory.CreateTempSubdirectory("veltenex-app").FullName));

@@ -8,13 +8,13 @@ using Mobile.Core.Forms.Common.Interfaces;
 using Mobile.Core.Utilities;
 using SkiaSharp;
 using Mobile.Core.Forms.Droid;
-using Newtonsoft.Json;
 using PSPDFKit.Annotations;
 using PSPDFKit.Document;
 using PSPDFKit.Forms;
-using PSPDFKit.UI;
-using Veltenex.Mobile.Core.Managers.Form;
-using Veltenex.Mobile.Core.Managers.Form.Entities.Forms;
+using Mobile.Core.Common.Droid;
+using Mobile.Core.DL;
+using Veltenex.Mobile.Core.Managers.Form.Entities.Templates;
+using Veltenex.Mobile.Droid.Utilities.Form;
 using Android.Views;
 using Android.Widget;
 using Veltenex.Mobile.Core.Resources;
@@ -22,8 +22,10 @@ using Veltenex.Mobile.Core.ServerAccess.Proxies;
 using Veltenex.Mobile.Core.ViewModels.Navigation;
 using Veltenex.Mobile.Core.ViewModels.Order;
 using Veltenex.Mobile.Core.ViewModels.Order.Forms;
+using Veltenex.StubServer;
 using Xunit;
 using static Veltenex.Tests.App.AppFixture;
+using Resource = _Microsoft.Android.Resource.Designer.Resource;
 
 namespace Veltenex.Tests.App;
 
@@ -46,34 +48,38 @@ public class FormTests
     }
 
     /// <summary>
-    /// The form editor: the form's values and PDF handed over as FormUtil hands them. The PDF SDK refuses its licence, so
-    /// the editor closes; past that check the SDK's calls into the app's listeners (the returned stand-in for the SDK)
-    /// load a stand-in document with the service checklist's fields.
+    /// Waits for the form editor the app starts. The PDF SDK refuses its licence, so the editor closes; past that check the
+    /// SDK's calls into the app's listeners (the returned stand-in for the SDK) load a stand-in document with the service
+    /// checklist's fields.
     /// </summary>
-    private static (OrderFormEditor Editor, PdfWrapperListeners Sdk, PdfDocument Document) OpenEditor(FormWrapper wrapper, bool isNew)
+    private static async Task<(FormEditor Editor, PdfWrapperListeners Sdk, PdfDocument Document)> EditorAsync()
     {
-        TinyIoC.TinyIoCContainer.Current.Register<global::Mobile.Core.Utilities.IHapticService, HapticService>().AsSingleton(); // as MainApplication
+        await Until(() => { RunMainQueue(); return SeenFormEditor.Last != null; });
+        var editor = SeenFormEditor.Last;
+        SeenFormEditor.Last = null;
+        Assert.Equal([editor.IsFinishing, true], [true, Shown.Toasts.Contains(Resolve<IFormsStrings>().PdfLicenseIsNotValid)]);
         WidgetAnnotation Widget(int i) => new(0, new RectF(200, 700 - 40 * i, 450, 720 - 40 * i));
-        OrderFormEditor.Form = wrapper.FormManagerFormData;
-        var document = new PdfDocument(wrapper.PdfFilePath, 1,
+        var document = new PdfDocument(editor.Intent.GetStringExtra(BaseFormEditor.PDF_PATH), 1,
         [
             new FormField("CustomerName", [new TextFormElement(Widget(0))]), new FormField("OrderNumber", [new TextFormElement(Widget(1))]),
             new FormField("FiltersChanged", [new CheckBoxFormElement(Widget(2))]),
             new FormField("Condition", [new ComboBoxFormElement(Widget(3), [new FormOption("Good", "Good"), new FormOption("Fair", "Fair"), new FormOption("Poor", "Poor")])]),
             new FormField("TechSignature", [new SignatureFormElement(Widget(4))]),
         ]);
-        File.WriteAllText(BaseFormEditor.PDF_FORM_DATA_FILENAME, JsonConvert.SerializeObject(FormManagerConverter.Convert(wrapper.FormManagerFormData)));
-        var intent = new Intent(Application.Context, typeof(OrderFormEditor));
-        intent.PutExtra(BaseFormEditor.PDF_PATH, wrapper.PdfFilePath);
-        intent.PutExtra(BaseFormEditor.TECH_ROLE, "[\"Technician\"]");
-        intent.PutExtra(BaseFormEditor.IS_NEW_FORM, isNew);
-        Application.Context.StartActivity(intent);
-        RunMainQueue();
-        var editor = OrderFormEditor.Opened;
-        Assert.Equal([editor.IsFinishing, true], [true, Shown.Toasts.Contains(Resolve<IFormsStrings>().PdfLicenseIsNotValid)]);
         var sdk = new PdfWrapperListeners(editor.PdfWrapperService);
         sdk.OnDocumentLoaded(document);
         return (editor, sdk, document);
+    }
+
+    /// <summary>
+    /// The templates screen as the order's forms screen opens it (FormUtil, once the templates are on the device).
+    /// </summary>
+    private static async Task<FormTemplates> TemplatesAsync(OrderFormsOpenTemplatesNavigationParameter param)
+    {
+        await Until(() => Resolve<DatabaseProxy>().AllWithChildrenAsync<FormManagerTemplate>().Result.Any());
+        await new FormUtil(new FormsHost(), param.OrderId).StartActivityFormTemplates(param.ClientId);
+        RunMainQueue();
+        return (FormTemplates)ActivityThread.Current;
     }
 
     [Fact]
@@ -83,10 +89,10 @@ public class FormTests
         var screen = await Open<OrderFormsViewModel>(new OrderNavigationParameter(order));
         var opened = await NavigatedAsync(screen, () => screen.CreateNewFormCommand.ExecuteAsync(null));
         Assert.Equal(NavigationRoutes.OrderFormsTemplates, opened.NavigationRoute);
-        var forms = Resolve<IFormsManager>();
-        var template = (await forms.GetTemplatesAsync()).Single(t => t.TemplateFormName == "Service checklist");
+        var templates = await TemplatesAsync((OrderFormsOpenTemplatesNavigationParameter)opened.Param);
 
-        var (editor, sdk, document) = OpenEditor(await forms.CreateFormAsync(((OrderFormsOpenTemplatesNavigationParameter)opened.Param).OrderId, int.Parse(template.TemplateId)), true);
+        templates.OnTemplateItemClick(templates.AllFormManagerTemplate.Single(t => t.TemplateFormName == "Service checklist"));
+        var (editor, sdk, document) = await EditorAsync();
         FillingOutFormArgs progress = null;
         editor.PdfWrapperService.OnFormFillingOut += args => progress = args;
 
@@ -101,8 +107,11 @@ public class FormTests
         var dialog = Shown.Dialogs.Last();
         Assert.True(dialog.Window.DecorView.FindViewById<ListView>(Resource.Id.lv_items).PerformItemClick(null, 1, 1));
 
-        await Until(() => screen.ItemsCollection.Count(f => f.Title == "Service checklist") > 0);
+        await Until(() => { lock (ServerData) return ServerData.Forms.Any(f => Store.FormOrderId(f.AsObject()) == order.ToString()); });
         var saved = (await ServerOrderAsync(order)).OrderForms.Single();
+        Assert.Equal("Service checklist", Assert.Single((await Open<OrderFormsViewModel>(new OrderNavigationParameter(order))).ItemsCollection).Title);
+        templates.Finish();
+        RunMainQueue();
         var values = (await Resolve<FormsProxy>().GetFormAsync(saved.FormId)).Data.Single().PdfObjList.ToDictionary(f => f.FieldId, f => f.FieldValue);
         Assert.Equal(("Draft", "true", "Good", "10231"), (saved.Status, values["FiltersChanged"], values["Condition"], values["OrderNumber"]));
     }
@@ -115,7 +124,8 @@ public class FormTests
         var opened = await NavigatedAsync(screen, () => screen.ItemSelectedCommand.ExecuteAsync(screen.ItemsCollection.Single(f => f.Entity.FormId == 502)));
         Assert.Equal(NavigationRoutes.OrderFormsOpenForm, opened.NavigationRoute);
 
-        var (editor, sdk, document) = OpenEditor(await Resolve<IFormsManager>().GetFormAsync(((OrderOpenFormNavigationParameter)opened.Param).Form), false);
+        await new FormUtil(new FormsHost(), order).GetAndOpenForm(((OrderOpenFormNavigationParameter)opened.Param).Form);
+        var (editor, sdk, document) = await EditorAsync();
         var start = editor.FindViewById<Button>(Resource.Id.StartEditMode);
         Assert.Equal(Resolve<IFormsStrings>().EditDraft, start.Text);
         start.PerformClick();
@@ -129,8 +139,11 @@ public class FormTests
         editor.FindViewById<Button>(Resource.Id.ButtonComplete).PerformClick();
         ((AndroidX.AppCompat.App.AlertDialog)Shown.Dialogs.Last()).GetButton(-1).PerformClick();
 
-        await Until(() => OrderFormEditor.Completed.Form == OrderFormEditor.Form.MobileGuid);
-        Assert.True(File.Exists(OrderFormEditor.Completed.Pdf));
+        await Until(() => { RunMainQueue(); return ActivityThread.Current is FormComplete; });
+        var complete = (FormComplete)ActivityThread.Current;
+        Assert.True(File.Exists(complete.Intent.GetStringExtra(BaseFormComplete.PDFPATH)));
+        complete.Finish();
+        RunMainQueue();
         var saved = (await ServerOrderAsync(order)).OrderForms.Single(f => f.FormId == 502);
         var values = (await Resolve<FormsProxy>().GetFormAsync(502)).Data.Single().PdfObjList.ToDictionary(f => f.FieldId, f => f.FieldValue);
         Assert.Equal(("Complete", "Fair"), (saved.Status, values["Condition"]));
@@ -140,21 +153,16 @@ public class FormTests
     [Fact]
     public async Task BookmarkedTemplateShowsUnderBookmarksAndTheServerKeepsItUntilUnbookmarked()
     {
-        await OrderOnDeviceAsync("o1");
-        var templates = (await Resolve<IFormsManager>().GetTemplatesAsync()).Where(t => !t.IsBookmarked).ToList();
-        Resolve<IPathUtility>().CreateFile(System.Text.Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(templates)), BaseFormTemplates.PDF_TEMPLATES_LIST_FILENAME);
-        Application.Context.StartActivity(new Intent(Application.Context, typeof(OrderFormTemplates)));
-        RunMainQueue();
-        var screen = (OrderFormTemplates)ActivityThread.Current;
+        var order = await OrderOnDeviceAsync("o1");
+        var screen = await TemplatesAsync(new OrderFormsOpenTemplatesNavigationParameter(order, Seeded("c1")));
         var bookmarks = screen.FindViewById(Resource.Id.FavoriteSection);
         Assert.Equal(ViewStates.Gone, bookmarks.Visibility);
 
         foreach (var bookmarked in new[] { true, false })
         {
             screen.OnBookmarkIconClick(screen.AllFormManagerTemplate.Single(t => t.TemplateFormName == "Service checklist"));
-            await Until(() => bookmarks.Visibility == (bookmarked ? ViewStates.Visible : ViewStates.Gone));
-            await FlushedAsync();
-            Assert.Equal(bookmarked, (await Resolve<FormsProxy>().GetTemplatesAsync()).Single(t => t.TemplateId == 1).IsBookmarked);
+            Assert.Equal(bookmarked ? ViewStates.Visible : ViewStates.Gone, bookmarks.Visibility);
+            await Until(() => { lock (ServerData) return ServerData.Bookmarks.Contains("1/TECH1") == bookmarked; });
         }
         screen.Finish();
         RunMainQueue();
@@ -184,12 +192,12 @@ public class FormTests
         await OrderOnDeviceAsync("o8");
         var pdf = System.IO.Path.Combine(Resolve<IPathUtility>().GetPath(DocumentPaths.FormFlattenPDFFolder), "504.pdf");
         File.WriteAllBytes(pdf, await Resolve<FormsProxy>().GetCompletedForm("504"));
-        var intent = new Intent(Application.Context, typeof(Veltenex.Mobile.Droid.Utilities.Form.FormComplete));
+        var intent = new Intent(Application.Context, typeof(FormComplete));
         intent.PutExtra(BaseFormComplete.GUID, Seeded("f4").ToString());
         intent.PutExtra(BaseFormComplete.PDFPATH, pdf);
         intent.PutExtra(BaseFormComplete.FORMNAME, "Service checklist");
         intent.PutExtra(BaseFormComplete.TEMPLATENAME, "Service checklist");
-        intent.PutExtra(Veltenex.Mobile.Droid.Utilities.Form.FormComplete.FORM_ID, "504");
+        intent.PutExtra(FormComplete.FORM_ID, "504");
         Application.Context.StartActivity(intent);
         RunMainQueue();
         var screen = (BaseFormComplete)ActivityThread.Current;
@@ -220,6 +228,7 @@ public class FormTests
     /// </summary>
     private static void RunMainQueue()
     {
+        TinyIoC.TinyIoCContainer.Current.Register<IHapticService, HapticService>().AsSingleton(); // as MainApplication
         var context = SynchronizationContext.Current;
         MainQueue.RunUntilIdle();
         SynchronizationContext.SetSynchronizationContext(context);
@@ -230,42 +239,38 @@ public class FormTests
 }
 
 /// <summary>
-/// Test double for the app's form templates activity (the 008 subclass of 004's BaseFormTemplates is not written yet):
-/// a bookmark tap goes through FormsManager, as that subclass would.
+/// Test double for the activity the order's screens live in: the form screens it starts are the app's own, the editor and
+/// the templates screen as subclasses that only keep hold of the editor past the PDF SDK's licence check.
 /// </summary>
-public class OrderFormTemplates : BaseFormTemplates
+public class FormsHost : BaseCoreCompatActivity
 {
-    public override async void OnBookmarkIconClick(CommonFormManagerTemplate template)
-        => UpdateTemplatesList(await Resolve<IFormsManager>().BookmarkTemplateAsync(template));
+    protected override int LayoutResource => 0;
+    protected override int ToolbarResource => 0;
 
-    public override void OnTemplateItemClick(CommonFormManagerTemplate template) { }
-    public override int GetBookmarkIcon(bool bookmarked) => 0;
+    public override void StartActivity(Intent intent) => base.StartActivity(Seen(intent));
+
+    public static Intent Seen(Intent intent)
+    {
+        if (intent.ComponentType == typeof(FormEditor))
+            intent.ComponentType = typeof(SeenFormEditor);
+        else if (intent.ComponentType == typeof(FormTemplates))
+            intent.ComponentType = typeof(SeenFormTemplates);
+        return intent;
+    }
 }
 
-/// <summary>
-/// Test double for the app's form editor activity (the 008 subclass of 004's BaseFormEditor is not written yet): it
-/// saves through FormsManager, as that subclass would, and opens on a stand-in document holding the template's fields.
-/// </summary>
-public class OrderFormEditor : BaseFormEditor
+public class SeenFormTemplates : FormTemplates
 {
-    public static FormManagerFormData Form;
+    public override void StartActivity(Intent intent) => base.StartActivity(FormsHost.Seen(intent));
+}
 
-    public static OrderFormEditor Opened;
-
-    public static (Guid Form, string Pdf) Completed;
+public class SeenFormEditor : FormEditor
+{
+    public static SeenFormEditor Last;
 
     protected override void OnCreate(Bundle savedInstanceState)
     {
-        Opened = this;
+        Last = this;
         base.OnCreate(savedInstanceState);
     }
-
-    public override Task<Guid> Save(FormStatus formStatus)
-        => Resolve<IFormsManager>().SaveFormAsync(Form, PdfWrapperService.FormDetail, formStatus, PdfWrapperService.ImageNeedToBeUploaded);
-
-    public override Task<string> GetOrDownloadImage(string fileName, bool isLocationPicture = false) => Task.FromResult<string>(null);
-    public override void FormStatusCompleteActivity(Guid guid, string pdfFlattened) => Completed = (guid, pdfFlattened);
-    public override Type GetFormNextActivity() => typeof(Activity);
-    public override Task SaveAndSendNotifications(List<CommonFormEmployee> employees, bool toCustomer = false) => Task.CompletedTask;
-    public override void DialogImageChoice() { }
 }
