@@ -174,6 +174,18 @@ public sealed class AppFixture : IDisposable
     }
 
     /// <summary>
+    /// Runs the Android stand-in's main queue (activities start and close there) with the services MainApplication adds;
+    /// the test thread then goes on as a test.
+    /// </summary>
+    public static void RunMainQueue()
+    {
+        TinyIoCContainer.Current.Register<IHapticService, global::Mobile.Core.Common.Droid.Utility.HapticService>().AsSingleton();
+        var context = SynchronizationContext.Current;
+        Android.OS.MainQueue.RunUntilIdle();
+        SynchronizationContext.SetSynchronizationContext(context);
+    }
+
+    /// <summary>
     /// The GUID the stand-in server's seed gives to "#tag".
     /// </summary>
     public static Guid Seeded(string tag) => Guid.Parse(Store.Tag(tag));

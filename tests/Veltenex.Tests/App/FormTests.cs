@@ -223,17 +223,6 @@ public class FormTests
         RunMainQueue();
     }
 
-    /// <summary>
-    /// Runs the Android stand-in's main queue (activities start and close there); the test thread then goes on as a test.
-    /// </summary>
-    private static void RunMainQueue()
-    {
-        TinyIoC.TinyIoCContainer.Current.Register<IHapticService, HapticService>().AsSingleton(); // as MainApplication
-        var context = SynchronizationContext.Current;
-        MainQueue.RunUntilIdle();
-        SynchronizationContext.SetSynchronizationContext(context);
-    }
-
     private static IEnumerable<View> Views(View view)
         => view is ViewGroup group ? Enumerable.Range(0, group.ChildCount).SelectMany(i => Views(group.GetChildAt(i))).Prepend(view) : [view];
 }

@@ -1,4 +1,10 @@
 using System.Text;
+using Android.App;
+using Android.Content;
+using Microsoft.Maui.Storage;
+using SkiaSharp;
+using Veltenex.Mobile.Droid.Views.Activities;
+using Resource = _Microsoft.Android.Resource.Designer.Resource;
 using System.Text.Json.Nodes;
 using Mobile.Core.CheckScanner.Common.FTNI;
 using Veltenex.Mobile.Core.Managers.CheckScanner;
@@ -226,14 +232,27 @@ public class PaymentTests
     {
         var (detail, check) = await PayWithAsync<OrderCheckPaymentViewModel>("o2");
         var scanner = await NavigatedAsync(check, () => check.ScanCheckCommand.ExecuteAsync(null));
-        Assert.Equal(NavigationRoutes.OrderCheckScanner, scanner.NavigationRoute);
-        var amount = ((CheckScannerParam)scanner.Param).Amount;
+        Assert.Equal(NavigationRoutes.ProcessCheck, scanner.NavigationRoute);
 
-        var response = await ScanAsync($"MICR:123456780;000123456789;1042;{amount:0.00}", amount);
-        Assert.True(response.CheckSubmitSuccessful, response.FTNIError?.Message);
-        await Resolve<ScanningCallbacks>().NotifySuccessfulResponse(response);
-        Resolve<ScanningCallbacks>().NotifyCloseAfterSuccess();
+        // OrderCheckPaymentFragment starts the check scanner with the balance due; the camera hands over photos the test made.
+        var intent = new Intent(Application.Context, typeof(ProcessCheckActivity));
+        intent.PutExtra(ExtraId.BalanceDueKey, (double)check.Param.BalanceDue);
+        Application.Context.StartActivity(intent);
+        RunMainQueue();
+        var screen = (ProcessCheckActivity)ActivityThread.Current;
+        foreach (var (side, text) in new[] { (Resource.Id.processCheckFrontButton, $"MICR:123456780;000123456789;1042;{check.Param.BalanceDue:0.00}"), (Resource.Id.processCheckBackButton, "") })
+        {
+            var photo = Path.Combine(Resolve<IPathUtility>().GetPath(DocumentPaths.Temp), $"photo{side}.png");
+            using (var image = new SKBitmap(64, 32)) File.WriteAllBytes(photo, [.. image.Encode(SKEncodedImageFormat.Png, 100).ToArray(), .. Encoding.Latin1.GetBytes(text)]);
+            FilePicker.Queued.Enqueue(photo);
+            screen.FindViewById(side).PerformClick();
+            await Until(() => FilePicker.Queued.Count == 0);
+        }
+        var process = screen.FindViewById(Resource.Id.processCheckButton);
+        await Until(() => process.Enabled);
+        process.PerformClick();
 
+        await Until(() => { RunMainQueue(); return screen.IsFinishing; });
         await Until(() => detail.ItemsCollection.Any(t => t.Type == TransactionType.ScanCheck && t.CheckInfo == "Check #1042"));
         Assert.Equal("ScannedCheck", Assert.Single(await ServerPaymentsAsync(Seeded("o2")), p => p.ChkCcNo == "1042").PayType);
     }

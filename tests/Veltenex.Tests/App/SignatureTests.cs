@@ -1,7 +1,13 @@
-using System.Drawing;
+using Android.App;
+using Android.Content;
+using Android.OS;
 using Android.Views;
+using AndroidX.AppCompat.App;
+using Google.Android.Material.TextField;
+using Veltenex.Mobile.Droid.Extensions;
+using Veltenex.Mobile.Droid.Views.Fragments;
+using Resource = _Microsoft.Android.Resource.Designer.Resource;
 using Mobile.Core.Common.Droid.Services.SignaturePad.SignatureViews;
-using Mobile.Core.Utilities.SignaturePad.Utils;
 using SkiaSharp;
 using Veltenex.Mobile.Core.Resources;
 using Veltenex.Mobile.Core.ServerAccess.Proxies;
@@ -42,23 +48,33 @@ public class SignatureTests
         Fake.Answers.Enqueue(1);
         var opened = await NavigatedAsync(list, () => list.CreateNewSignatureCommand.ExecuteAsync(null));
         Assert.Equal(NavigationRoutes.OrderSignaturesCreate, opened.NavigationRoute);
-        var screen = await Open<CreateSignatureViewModel>(opened.Param);
+        // OrderSignaturesFragment opens CreateSignatureFragment with the parameter; its pad is 003's SignaturePadView.
+        Application.Context.StartActivity(new Intent(Application.Context, typeof(AppCompatActivity)));
+        RunMainQueue();
+        var host = (AppCompatActivity)ActivityThread.Current;
+        var fragment = new CreateSignatureFragment();
+        fragment.AddNavigationParam(opened.Param);
+        host.SupportFragmentManager.BeginTransaction().Add(Android.Resource.Id.Content, fragment).Commit();
+        RunMainQueue();
+        var screen = fragment.ViewModel;
         Assert.Equal(("Technician", "Work completed as described."), (screen.SelectedType, screen.Disclaimer));
 
-        // CreateSignatureFragment: after each stroke the pad's PNG and its points go to the view model.
-        var pad = new SignaturePadView(Android.App.Application.Context);
+        var pad = (SignaturePadView)fragment.View.FindViewById<ViewGroup>(Resource.Id.createSignature_signatureContainer_frameLayout).GetChildAt(0);
+        var imagesHandedOver = 0;
+        screen.SaveButtonCommand.CanExecuteChanged += (_, _) => imagesHandedOver++;
         foreach (var stroke in new[] { new[] { (20f, 20f), (60f, 90f), (100f, 20f) }, [(30f, 60f), (90f, 60f)] })
-        {
             foreach (var (x, y, i) in stroke.Select((p, i) => (p.Item1, p.Item2, i)))
-                pad.OnTouchEvent(MotionEvent.Obtain(0, 0, i == 0 ? MotionEventActions.Down : i == stroke.Length - 1 ? MotionEventActions.Up : MotionEventActions.Move, x, y, 0));
-            var image = new MemoryStream();
-            await (await pad.GetImageStreamAsync(SignatureImageFormat.Png)).CopyToAsync(image);
-            screen.UpdateImageData(image.ToArray(), pad.Points.Select(p => new Point((int)p.X, (int)p.Y)).ToArray());
-        }
+                MainQueue.Post(() => pad.DispatchTouchEvent(MotionEvent.Obtain(0, 0, i == 0 ? MotionEventActions.Down : i == stroke.Length - 1 ? MotionEventActions.Up : MotionEventActions.Move, x, y, 0)));
+        // After each stroke the screen hands the pad's image and points to the view model.
+        await Until(() => { RunMainQueue(); return imagesHandedOver == 2; });
         Assert.True(screen.ClearButtonVisible);
         Assert.False(screen.SaveButtonCommand.CanExecute(null));
-        screen.AuthorName = "Dana Ruiz";
+        fragment.View.FindViewById<TextInputLayout>(Resource.Id.createSignature_authorName_inputLayout).EditText.Text = "Dana Ruiz";
+        await Until(() => { RunMainQueue(); return screen.SaveButtonCommand.CanExecute(null); });
 
+        // Saved as the toolbar's save button does; the screen is closed first, as its way back needs the app's main activity.
+        host.Finish();
+        RunMainQueue();
         await screen.SaveButtonCommand.ExecuteAsync(null);
 
         await Until(() => list.ItemsCollection.Any(s => s.Author == AppStrings.SignedBy + " Dana Ruiz"));
@@ -74,7 +90,7 @@ public class SignatureTests
         var screen = await Open<CreateSignatureViewModel>(new CreateSignatureParameter(await OrderOnDeviceAsync("o1"), types[0]));
         var routes = Routes(screen);
         screen.AuthorName = "Pat Gomez";
-        screen.UpdateImageData([1, 2, 3], [new Point(5, 5)]);
+        screen.UpdateImageData([1, 2, 3], [new System.Drawing.Point(5, 5)]);
         Assert.True(screen.SaveButtonCommand.CanExecute(null));
 
         screen.ClearImageData();
