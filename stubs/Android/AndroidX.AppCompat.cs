@@ -57,6 +57,8 @@ namespace AndroidX.AppCompat.Widget
         global::Android.Widget.ImageButton navigation;
         internal Func<IMenuItem, bool> ActionBarItemSelected;
         internal Action NavigationFallback;
+        /// <summary>A listener set later replaces the NavigationClick handlers, as setNavigationOnClickListener does.</summary>
+        internal void SetNavigationOnClick(Action listener) { NavigationClick = null; NavigationFallback = listener; }
         public Toolbar(Context context) : base(context) { }
         public Toolbar(Context context, IAttributeSet attrs) : base(context) { }
         public Toolbar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context) { }
@@ -259,7 +261,7 @@ namespace AndroidX.AppCompat.App
         {
             drawer = drawerLayout;
             toolbar.ShowNavigation(true);
-            toolbar.NavigationFallback = Toggle;
+            toolbar.SetNavigationOnClick(Toggle);
         }
         public virtual bool DrawerIndicatorEnabled { get; set; } = true;
         void Toggle() { if (drawer.IsOpen) drawer.CloseDrawers(); else drawer.OpenDrawer((int)global::Android.Views.GravityFlags.Start); }

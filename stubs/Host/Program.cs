@@ -147,7 +147,7 @@ public static class Program
     /// <summary>A visible view, or a menu item or tab (Item: its text and state; Tap: what a tap on it does).</summary>
     record Entry(string Name, View View, string Item = null, Action Tap = null);
 
-    /// <summary>The visible views, named by id; rows of a list as list[n]/id; menu items as owner/item; tabs as owner[n].</summary>
+    /// <summary>The visible views, named by id; rows of a list as list[n]/id; menu items as owner/item; tabs as owner[n]; repeated names as id#n.</summary>
     static List<Entry> Screen()
     {
         var found = new List<Entry>();
@@ -157,7 +157,9 @@ public static class Program
             fragmentViews = activity is FragmentActivity host ? FragmentViews(host.SupportFragmentManager, new HashSet<View>()) : new HashSet<View>();
             Walk(activity.Window.DecorView, "", found);
         }
-        return found;
+        // A name seen again (one item layout used several times) gets its count: id#2, id#3.
+        var seen = new Dictionary<string, int>();
+        return found.Select(e => e.Name != null && (seen[e.Name] = seen.GetValueOrDefault(e.Name) + 1) > 1 ? e with { Name = $"{e.Name}#{seen[e.Name]}" } : e).ToList();
     }
 
     static HashSet<View> fragmentViews;
