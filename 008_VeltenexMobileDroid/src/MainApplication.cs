@@ -21,6 +21,7 @@ using Mobile.Core.Utilities.InAppNotification;
 using Mobile.Core.Utilities.RadioButtonDialog;
 using TinyIoC;
 using Veltenex.Mobile.Core;
+using Veltenex.Mobile.Core.Managers.User;
 using Veltenex.Mobile.Core.Services.ActionSheet;
 using Veltenex.Mobile.Core.Services.Permissions;
 using Veltenex.Mobile.Core.ViewModels.Order.Signatures;
@@ -80,5 +81,7 @@ public class MainApplication : Application
         container.Register<ISMPermissionService, SmPermissionService>().AsSingleton();
         container.Register<ISignaturePreviewService, SignaturePreviewService>().AsSingleton();
         container.Register<IDialog>(new Dialog(container.Resolve<ILogger>(), 0));
+        // Crash reports use the Android key and carry the last logged-in employee.
+        container.Resolve<IRayGun>().Init(container.Resolve<IConfiguration>().RayGunKeyAndroid, () => container.Resolve<IUserManager>().GetLastLoggedInUser()?.Username);
     }
 }
