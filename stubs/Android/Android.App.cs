@@ -10,6 +10,7 @@ using Context = global::Android.Content.Context;
 using ContextThemeWrapper = global::Android.Views.ContextThemeWrapper;
 using ContextWrapper = global::Android.Content.ContextWrapper;
 using DatePicker = global::Android.Widget.DatePicker;
+using EditText = global::Android.Widget.EditText;
 using DialogClickEventArgs = global::Android.Content.DialogClickEventArgs;
 using IDialogInterface = global::Android.Content.IDialogInterface;
 using IDialogInterfaceOnCancelListener = global::Android.Content.IDialogInterfaceOnCancelListener;
@@ -427,18 +428,27 @@ public class AlertDialog : Dialog
         public virtual AlertDialog Show() { var d = Create(); d.Show(); return d; }
     }
 }
-public class TimePickerDialog : AlertDialog
+/// <summary>As on Android, the dialog is its buttons' listener: OK reports the time.</summary>
+public class TimePickerDialog : AlertDialog, IDialogInterfaceOnClickListener
 {
     public TimePickerDialog(Context context, EventHandler<TimeSetEventArgs> callBack, int hourOfDay, int minute, bool is24HourView) : base(context)
     {
-        (HourOfDay, Minute) = (hourOfDay, minute);
-        Alert.SetButton(-1, "OK", (d, w) => callBack?.Invoke(this, new TimeSetEventArgs(HourOfDay, Minute)));
-        Alert.SetButton(-2, "Cancel", null);
+        var row = new LinearLayout(context);
+        row.AddView(hour = new EditText(context) { Id = LayoutInflater.AndroidIds["input_hour"] });
+        row.AddView(minutes = new EditText(context) { Id = LayoutInflater.AndroidIds["input_minute"] });
+        SetView(row);
+        UpdateTime(hourOfDay, minute);
+        this.callBack = callBack;
+        Alert.SetButton(-1, "OK", OnClick);
+        Alert.SetButton(-2, "Cancel", OnClick);
     }
-    /// <summary>The time shown, which OK reports.</summary>
-    public int HourOfDay { get; private set; }
-    public int Minute { get; private set; }
-    public virtual void UpdateTime(int hourOfDay, int minuteOfHour) => (HourOfDay, Minute) = (hourOfDay, minuteOfHour);
+    readonly EventHandler<TimeSetEventArgs> callBack;
+    public virtual void OnClick(IDialogInterface dialog, int which) { if (which == -1) callBack?.Invoke(this, new TimeSetEventArgs(HourOfDay, Minute)); }
+    readonly EditText hour, minutes;
+    /// <summary>The time shown in the text-input mode's fields (android:id/input_hour, input_minute; hour 0–23), which OK reports.</summary>
+    public int HourOfDay => int.Parse(hour.Text);
+    public int Minute => int.Parse(minutes.Text);
+    public virtual void UpdateTime(int hourOfDay, int minuteOfHour) => (hour.Text, minutes.Text) = (hourOfDay.ToString(), minuteOfHour.ToString("00"));
     public class TimeSetEventArgs : EventArgs
     {
         public TimeSetEventArgs(int hourOfDay, int minute) { HourOfDay = hourOfDay; Minute = minute; }
@@ -446,16 +456,20 @@ public class TimePickerDialog : AlertDialog
         public int Minute { get; }
     }
 }
-public class DatePickerDialog : AlertDialog
+/// <summary>As on Android, the dialog is its buttons' listener: OK reports the date.</summary>
+public class DatePickerDialog : AlertDialog, IDialogInterfaceOnClickListener
 {
     public DatePickerDialog(Context context, IOnDateSetListener listener, int year, int month, int dayOfMonth) : base(context)
     {
         DatePicker = new DatePicker(context);
         DatePicker.UpdateDate(year, month, dayOfMonth);
         SetView(DatePicker);
-        Alert.SetButton(-1, "OK", (d, w) => listener?.OnDateSet(DatePicker, DatePicker.Year, DatePicker.Month, DatePicker.DayOfMonth));
-        Alert.SetButton(-2, "Cancel", null);
+        this.listener = listener;
+        Alert.SetButton(-1, "OK", OnClick);
+        Alert.SetButton(-2, "Cancel", OnClick);
     }
+    readonly IOnDateSetListener listener;
+    public virtual void OnClick(IDialogInterface dialog, int which) { if (which == -1) listener?.OnDateSet(DatePicker, DatePicker.Year, DatePicker.Month, DatePicker.DayOfMonth); }
     public virtual DatePicker DatePicker { get; }
     public virtual void UpdateDate(int year, int month, int dayOfMonth) => DatePicker.UpdateDate(year, month, dayOfMonth);
     public interface IOnDateSetListener : global::Android.Runtime.IJavaObject

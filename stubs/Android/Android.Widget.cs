@@ -360,15 +360,23 @@ public class RadioGroup : LinearLayout
         public LayoutParams(int width, int height) : base(width, height) { }
     }
 }
+/// <summary>In spinner mode: day, month (1–12) and year fields (android:id/day, month, year) that can be typed into.</summary>
 public class DatePicker : FrameLayout
 {
-    public DatePicker(Context context) : base(context) { }
+    readonly EditText day, month, year;
+    public DatePicker(Context context) : base(context)
+    {
+        var row = new LinearLayout(context);
+        foreach (var field in new[] { day = new EditText(context), month = new EditText(context), year = new EditText(context) }) row.AddView(field);
+        (day.Id, month.Id, year.Id) = (LayoutInflater.AndroidIds["day"], LayoutInflater.AndroidIds["month"], LayoutInflater.AndroidIds["year"]);
+        AddView(row);
+    }
     public virtual long MinDate { get; set; }
     public virtual long MaxDate { get; set; }
-    public virtual int Year { get; private set; }
-    public virtual int Month { get; private set; }
-    public virtual int DayOfMonth { get; private set; }
-    public virtual void UpdateDate(int year, int month, int dayOfMonth) { Year = year; Month = month; DayOfMonth = dayOfMonth; }
+    public virtual int Year => int.Parse(year.Text);
+    public virtual int Month => int.Parse(month.Text) - 1;
+    public virtual int DayOfMonth => int.Parse(day.Text);
+    public virtual void UpdateDate(int year, int month, int dayOfMonth) => (this.year.Text, this.month.Text, day.Text) = (year.ToString(), (month + 1).ToString(), dayOfMonth.ToString());
 }
 public class Toast : Object
 {
