@@ -42,9 +42,10 @@ public static class Shown
     public static readonly List<string> Toasts = new();
     public static readonly List<string> Snackbars = new();
     public static readonly List<Dialog> Dialogs = new();
+    public static readonly List<global::Android.Widget.ListPopupWindow> Popups = new();
     /// <summary>Intents for other apps (dialer, maps, browser, mail …): they are the result.</summary>
     public static readonly List<Intent> Intents = new();
-    public static void Clear() { Toasts.Clear(); Snackbars.Clear(); Dialogs.Clear(); Intents.Clear(); }
+    public static void Clear() { Toasts.Clear(); Snackbars.Clear(); Dialogs.Clear(); Popups.Clear(); Intents.Clear(); }
 }
 
 /// <summary>The activity stack: starts activities for explicit intents and runs their lifecycle.</summary>

@@ -417,8 +417,9 @@ public class ListPopupWindow : Object
     public virtual bool IsShowing { get; private set; }
     public IListAdapter Adapter { get; private set; }
     public virtual void SetAdapter(IListAdapter adapter) => Adapter = adapter;
-    public virtual void Show() => IsShowing = true;
-    public virtual void Dismiss() => IsShowing = false;
+    /// <summary>Recorded in Shown.Popups while showing.</summary>
+    public virtual void Show() { IsShowing = true; lock (global::Android.App.Shown.Popups) global::Android.App.Shown.Popups.Add(this); }
+    public virtual void Dismiss() { IsShowing = false; lock (global::Android.App.Shown.Popups) global::Android.App.Shown.Popups.Remove(this); }
     public virtual bool PerformItemClick(int position)
     {
         if (!IsShowing) return false;

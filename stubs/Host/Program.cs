@@ -1,6 +1,6 @@
 // Stands in for Android starting the app: reads 008's AndroidManifest.xml, creates the application class and the launcher
 // activity, runs the main-thread queue, prints the screen as text and feeds it taps, typing and the back key from input lines.
-// Usage: Veltenex.Host <data folder>; then lines `tap <id>`, `type <id> <text>`, `back`, `screen`, `quit`.
+// Usage: Veltenex.Host <data folder>; then lines `tap <id>`, `hold <id>` (long press), `type <id> <text>`, `back`, `screen`, `quit`.
 using System.Diagnostics.Metrics;
 using System.Xml.Linq;
 using Android.App;
@@ -71,11 +71,12 @@ public static class Program
                 var done = parts switch
                 {
                     ["tap", var id] => Tap(id),
+                    ["hold", var id] => Hold(id),
                     ["type", var id, var text] => TypeInto(id, text),
                     ["type", var id] => TypeInto(id, ""),
                     ["back"] => Back(),
                     ["screen"] => true,
-                    _ => Say(output, "commands: tap <id>, type <id> <text>, back, screen, quit"),
+                    _ => Say(output, "commands: tap <id>, hold <id>, type <id> <text>, back, screen, quit"),
                 };
                 if (!done) output.WriteLine("no such view on the screen: " + parts.ElementAtOrDefault(1));
                 Settle();
@@ -144,6 +145,8 @@ public static class Program
 
     static IEnumerable<Dialog> Dialogs() { lock (Shown.Dialogs) return Shown.Dialogs.Where(d => d.IsShowing).Reverse().ToList(); }
 
+    static ListPopupWindow Popup() { lock (Shown.Popups) return Shown.Popups.LastOrDefault(); }
+
     /// <summary>A visible view, or a menu item or tab (Item: its text and state; Tap: what a tap on it does).</summary>
     record Entry(string Name, View View, string Item = null, Action Tap = null);
 
@@ -151,6 +154,14 @@ public static class Program
     static List<Entry> Screen()
     {
         var found = new List<Entry>();
+        // An open popup list shows its rows as popup[n] above everything.
+        if (Popup() is { } popup)
+            for (var i = 0; i < popup.Adapter.Count; i++)
+            {
+                var position = i;
+                var row = popup.Adapter.GetView(i, null, null);
+                found.Add(new($"popup[{i}]", row, $"\"{Texts(row)}\"", () => popup.PerformItemClick(position)));
+            }
         foreach (var dialog in Dialogs()) Walk(dialog.Window.DecorView, "", found);
         if (ActivityThread.Current is { } activity)
         {
@@ -276,10 +287,23 @@ public static class Program
         return true;
     }
 
-    /// <summary>The back key goes to the top dialog, else to the current activity.</summary>
+    /// <summary>A long press goes to the view, else up to the nearest parent that takes it; a list row without its own handler is the list's item long click.</summary>
+    static bool Hold(string name)
+    {
+        if (Find(name)?.View is not { } view) return false;
+        for (var v = view; v != null && v.Enabled; v = v.Parent as View)
+        {
+            if (v.PerformLongClick()) return true;
+            if (v.Parent is AdapterView list) return list.PerformItemLongClick(list.IndexOfChild(v)) || true;
+        }
+        return true;
+    }
+
+    /// <summary>The back key closes an open popup list, else goes to the top dialog, else to the current activity.</summary>
     static bool Back()
     {
-        if (Dialogs().FirstOrDefault() is { } dialog) dialog.OnBackPressed();
+        if (Popup() is { } popup) popup.Dismiss();
+        else if (Dialogs().FirstOrDefault() is { } dialog) dialog.OnBackPressed();
         else ActivityThread.Current?.OnBackPressed();
         return true;
     }
