@@ -372,7 +372,7 @@ sealed class AlertController
         if (Message != null) root.AddView(new TextView(context) { Id = 16908299, Text = Message });
         if (Items != null)
         {
-            ListView = new ListView(context);
+            ListView = new ListView(context) { Id = 16908298 };
             ListView.Adapter = new global::Android.Widget.ArrayAdapter<string>(context, global::Android.Resource.Layout.SimpleListItem1, Items);
             ListView.ItemClick += (s, e) => { if (CheckedItem > -2) CheckedItem = e.Position; ItemsHandler?.Invoke(dialog, e.Position); if (CheckedItem == -2) dialog.Dismiss(); };
             root.AddView(ListView);

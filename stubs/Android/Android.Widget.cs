@@ -187,9 +187,18 @@ public class AutoCompleteTextView : EditText
     public event EventHandler<AdapterView.ItemClickEventArgs> ItemClick;
     public virtual IListAdapter Adapter { get; set; }
     public virtual int Threshold { get; set; } = 2;
-    public virtual bool IsPopupShowing { get; private set; }
-    public virtual void ShowDropDown() => IsPopupShowing = true;
-    public virtual void DismissDropDown() => IsPopupShowing = false;
+    ListPopupWindow popup;
+    public virtual bool IsPopupShowing => popup?.IsShowing == true;
+    /// <summary>The drop-down is a ListPopupWindow over the adapter, anchored to this field.</summary>
+    public virtual void ShowDropDown()
+    {
+        if (popup == null) { popup = new ListPopupWindow(Context) { AnchorView = this }; popup.ItemClick += (s, e) => PerformItemClick(e.Position); }
+        popup.SetAdapter(Adapter);
+        if (!popup.IsShowing) popup.Show();
+    }
+    public virtual void DismissDropDown() { if (IsPopupShowing) popup.Dismiss(); }
+    /// <summary>A tap on a field with a drop-down list opens the list (Material's exposed drop-down menu).</summary>
+    public override bool PerformClick() { base.PerformClick(); if (Adapter?.Count > 0) ShowDropDown(); return true; }
     public virtual void SetDropDownBackgroundDrawable(Drawable d) { }
     public virtual void SetText(string text, bool filter) => Text = text;
     /// <summary>A tap on a row of the drop-down: a row with its own click handler takes it; else the text becomes the item's and ItemClick is raised.</summary>

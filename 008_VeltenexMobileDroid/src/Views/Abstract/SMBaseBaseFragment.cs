@@ -45,13 +45,14 @@ public abstract class SMBaseBaseFragment<TViewModel> : BaseFragment<TViewModel>,
     }
 
     /// <summary>
-    /// Opens a full-screen closable screen over everything, on the activity's back stack.
+    /// Opens a full-screen closable screen over everything (the activity's top layer, above the item
+    /// screens' container), on the activity's back stack.
     /// </summary>
     protected void NavigateToClosableFragment(Fragment fragment, object navigationParam = null)
     {
         fragment.AddNavigationParam(navigationParam);
         MainActivity.Instance.SupportFragmentManager.BeginTransaction()
-            .Add(Resource.Id.contentFrame, fragment)
+            .Add(Resource.Id.dialogLayer, fragment)
             .AddToBackStack(fragment.GetType().Name)
             .Commit();
     }
