@@ -432,14 +432,19 @@ public class TimePickerDialog : AlertDialog
 {
     public TimePickerDialog(Context context, EventHandler<TimeSetEventArgs> callBack, int hourOfDay, int minute, bool is24HourView) : base(context)
     {
-        (HourOfDay, Minute) = (hourOfDay, minute);
+        // The picker's keyboard input mode: one field (android:id/input) holding HH:mm.
+        input = new global::Android.Widget.EditText(context) { Id = 16908297 };
+        input.AfterTextChanged += (s, e) => { if (TimeSpan.TryParse(input.Text, out var t)) (HourOfDay, Minute) = (t.Hours, t.Minutes); };
+        UpdateTime(hourOfDay, minute);
+        SetView(input);
         Alert.SetButton(-1, "OK", (d, w) => callBack?.Invoke(this, new TimeSetEventArgs(HourOfDay, Minute)));
         Alert.SetButton(-2, "Cancel", null);
     }
+    readonly global::Android.Widget.EditText input;
     /// <summary>The time shown, which OK reports.</summary>
     public int HourOfDay { get; private set; }
     public int Minute { get; private set; }
-    public virtual void UpdateTime(int hourOfDay, int minuteOfHour) => (HourOfDay, Minute) = (hourOfDay, minuteOfHour);
+    public virtual void UpdateTime(int hourOfDay, int minuteOfHour) => input.Text = $"{hourOfDay:00}:{minuteOfHour:00}";
     public class TimeSetEventArgs : EventArgs
     {
         public TimeSetEventArgs(int hourOfDay, int minute) { HourOfDay = hourOfDay; Minute = minute; }

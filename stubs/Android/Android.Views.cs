@@ -307,7 +307,7 @@ public class LayoutInflater : Object
     const string AndroidNs = "http://schemas.android.com/apk/res/android";
     static readonly Dictionary<string, Type> types = new();
     /// <summary>The framework ids (android:id/…) that layouts and the stand-in's own views use.</summary>
-    public static readonly IReadOnlyDictionary<string, int> AndroidIds = new Dictionary<string, int>() { ["content"] = 16908290, ["text1"] = 16908308, ["text2"] = 16908309, ["list"] = 16908298, ["empty"] = 16908292, ["home"] = 16908332, ["title"] = 16908310, ["icon"] = 16908294, ["button1"] = 16908313, ["button2"] = 16908314, ["button3"] = 16908315, ["message"] = 16908299, ["progress"] = 16908301 };
+    public static readonly IReadOnlyDictionary<string, int> AndroidIds = new Dictionary<string, int>() { ["content"] = 16908290, ["input"] = 16908297, ["text1"] = 16908308, ["text2"] = 16908309, ["list"] = 16908298, ["empty"] = 16908292, ["home"] = 16908332, ["title"] = 16908310, ["icon"] = 16908294, ["button1"] = 16908313, ["button2"] = 16908314, ["button3"] = 16908315, ["message"] = 16908299, ["progress"] = 16908301 };
     protected LayoutInflater(Context context) { Context = context; }
     public Context Context { get; }
     public static LayoutInflater From(Context context) => new LayoutInflater(context);

@@ -371,13 +371,23 @@ public class RadioGroup : LinearLayout
 }
 public class DatePicker : FrameLayout
 {
-    public DatePicker(Context context) : base(context) { }
+    // The picker's keyboard input mode: one field (android:id/input) holding yyyy-MM-dd.
+    readonly EditText input;
+    public DatePicker(Context context) : base(context)
+    {
+        input = new EditText(context) { Id = 16908297 };
+        input.AfterTextChanged += (s, e) =>
+        {
+            if (DateTime.TryParseExact(input.Text, "yyyy-MM-dd", null, System.Globalization.DateTimeStyles.None, out var d)) (Year, Month, DayOfMonth) = (d.Year, d.Month - 1, d.Day);
+        };
+        AddView(input);
+    }
     public virtual long MinDate { get; set; }
     public virtual long MaxDate { get; set; }
     public virtual int Year { get; private set; }
     public virtual int Month { get; private set; }
     public virtual int DayOfMonth { get; private set; }
-    public virtual void UpdateDate(int year, int month, int dayOfMonth) { Year = year; Month = month; DayOfMonth = dayOfMonth; }
+    public virtual void UpdateDate(int year, int month, int dayOfMonth) => input.Text = $"{year:0000}-{month + 1:00}-{dayOfMonth:00}";
 }
 public class Toast : Object
 {
