@@ -154,7 +154,7 @@ namespace Veltenex.Mobile.Core.ViewModels.Order.Items.Details
 
             // This sets the backing field directly rather than through QtyValue, so the extended
             // price update gets false instead of true.
-            SetPropertyAndUpdateSaveButton(ref qtyValue, InitialQtyValue);
+            SetPropertyAndUpdateSaveButton(ref qtyValue, InitialQtyValue, nameof(QtyValue));
             OnExtendedPriceChanged(false);
         }
 
