@@ -1,6 +1,7 @@
 // Stands in for Android starting the app: reads 008's AndroidManifest.xml, creates the application class and the launcher
 // activity, runs the main-thread queue, prints the screen as text and feeds it taps, typing and the back key from input lines.
-// Usage: Veltenex.Host <data folder>; then lines `tap <id>`, `hold <id>` (long press), `type <id> <text>`, `back`, `screen`, `quit`.
+// Usage: Veltenex.Host <data folder>; then lines `tap <id>`, `hold <id>` (long press), `type <id> <text>`, `back`, `screen`, `quit`
+// (a view whose name is already on the screen is <id>#2, #3, …).
 using System.Diagnostics.Metrics;
 using System.Xml.Linq;
 using Android.App;
@@ -168,7 +169,9 @@ public static class Program
             fragmentViews = activity is FragmentActivity host ? FragmentViews(host.SupportFragmentManager, new HashSet<View>()) : new HashSet<View>();
             Walk(activity.Window.DecorView, "", found);
         }
-        return found;
+        // A name seen again (the rows of a sheet built from one layout) is told apart as name#2, name#3, …
+        var seen = new Dictionary<string, int>();
+        return found.Select(e => e.Name == null ? e : (seen[e.Name] = seen.GetValueOrDefault(e.Name) + 1) is var n and > 1 ? e with { Name = $"{e.Name}#{n}" } : e).ToList();
     }
 
     static HashSet<View> fragmentViews;

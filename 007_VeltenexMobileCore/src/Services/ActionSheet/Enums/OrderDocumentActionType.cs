@@ -1,8 +1,10 @@
+using Mobile.Core.Utilities.ActionSheet;
+
 namespace Veltenex.Mobile.Core.Services.ActionSheet.Enums;
 
 public enum OrderDocumentActionType
 {
-    Edit,
-    Delete,
-    Download
+    [ActionSheetItem("ic_edit")] Edit,
+    [ActionSheetItem("ic_delete")] Delete,
+    [ActionSheetItem("ic_download")] Download
 }

@@ -1,6 +1,8 @@
+using Mobile.Core.Utilities.ActionSheet;
+
 namespace Veltenex.Mobile.Core.Services.ActionSheet.Enums;
 
 public enum OrderNoteActionType
 {
-    Delete
+    [ActionSheetItem("ic_delete")] Delete
 }

@@ -1,7 +1,9 @@
+using Mobile.Core.Utilities.ActionSheet;
+
 namespace Veltenex.Mobile.Core.Services.ActionSheet.Enums;
 
 public enum OrderSystemsActionType
 {
-    Attach,
-    Detach
+    [ActionSheetItem("ic_attach")] Attach,
+    [ActionSheetItem("ic_detach")] Detach
 }
