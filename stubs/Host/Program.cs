@@ -1,7 +1,7 @@
 // Stands in for Android starting the app: reads 008's AndroidManifest.xml, creates the application class and the launcher
 // activity, runs the main-thread queue, prints the screen as text and feeds it taps, typing and the back key from input lines.
-// Usage: Veltenex.Host <data folder>; then lines `tap <id>`, `hold <id>` (long press), `type <id> <text>`, `back`, `screen`, `quit`
-// (a view whose name is already on the screen is <id>#2, #3, …).
+// Usage: Veltenex.Host <data folder>; then lines `tap <id>`, `hold <id>` (long press), `type <id> <text>`, `back`, `wait <seconds>`
+// (timers such as a minimum loading time run meanwhile), `screen`, `quit` (a view whose name is already on the screen is <id>#2, #3, …).
 using System.Diagnostics.Metrics;
 using System.Xml.Linq;
 using Android.App;
@@ -73,11 +73,12 @@ public static class Program
                 {
                     ["tap", var id] => Tap(id),
                     ["hold", var id] => Hold(id),
+                    ["wait", var seconds] when double.TryParse(seconds, System.Globalization.CultureInfo.InvariantCulture, out var s) => Wait(s),
                     ["type", var id, var text] => TypeInto(id, text),
                     ["type", var id] => TypeInto(id, ""),
                     ["back"] => Back(),
                     ["screen"] => true,
-                    _ => Say(output, "commands: tap <id>, hold <id>, type <id> <text>, back, screen, quit"),
+                    _ => Say(output, "commands: tap <id>, hold <id>, type <id> <text>, back, wait <seconds>, screen, quit"),
                 };
                 if (!done) output.WriteLine("no such view on the screen: " + parts.ElementAtOrDefault(1));
                 Settle();
@@ -299,6 +300,13 @@ public static class Program
             if (v.PerformLongClick()) return true;
             if (v.Parent is AdapterView list) return list.PerformItemLongClick(list.IndexOfChild(v)) || true;
         }
+        return true;
+    }
+
+    /// <summary>Lets the given time pass with the main queue running, as a user waiting on the screen.</summary>
+    static bool Wait(double seconds)
+    {
+        for (var end = Environment.TickCount64 + (long)(seconds * 1000); Environment.TickCount64 < end; Thread.Sleep(20)) MainQueue.RunPending();
         return true;
     }
 
