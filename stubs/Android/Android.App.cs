@@ -446,15 +446,22 @@ public class TimePickerDialog : AlertDialog
         public int Minute { get; }
     }
 }
-public class DatePickerDialog : AlertDialog
+/// <summary>The dialog is its own buttons' listener (as on Android): a button set with it keeps OK reporting the date.</summary>
+public class DatePickerDialog : AlertDialog, IDialogInterfaceOnClickListener
 {
+    readonly IOnDateSetListener listener;
     public DatePickerDialog(Context context, IOnDateSetListener listener, int year, int month, int dayOfMonth) : base(context)
     {
+        this.listener = listener;
         DatePicker = new DatePicker(context);
         DatePicker.UpdateDate(year, month, dayOfMonth);
         SetView(DatePicker);
-        Alert.SetButton(-1, "OK", (d, w) => listener?.OnDateSet(DatePicker, DatePicker.Year, DatePicker.Month, DatePicker.DayOfMonth));
-        Alert.SetButton(-2, "Cancel", null);
+        SetButton(-1, "OK", this);
+        SetButton(-2, "Cancel", this);
+    }
+    public virtual void OnClick(IDialogInterface dialog, int which)
+    {
+        if (which == -1) listener?.OnDateSet(DatePicker, DatePicker.Year, DatePicker.Month, DatePicker.DayOfMonth);
     }
     public virtual DatePicker DatePicker { get; }
     public virtual void UpdateDate(int year, int month, int dayOfMonth) => DatePicker.UpdateDate(year, month, dayOfMonth);

@@ -49,7 +49,9 @@ public class View : Object
     public View(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this(context) { }
     protected View(IntPtr javaReference, JniHandleOwnership transfer) : this(global::Android.App.Application.Context) { }
 
-    public event EventHandler Click;
+    EventHandler click;
+    /// <summary>As on Android, a click handler makes the view clickable.</summary>
+    public event EventHandler Click { add { click += value; Clickable = true; } remove => click -= value; }
     public event EventHandler<LongClickEventArgs> LongClick;
     public event EventHandler<FocusChangeEventArgs> FocusChange;
     public event EventHandler<TouchEventArgs> Touch;
@@ -121,9 +123,9 @@ public class View : Object
     /// <summary>Runs the click listener and Click handlers, as a tap does; false when there is none.</summary>
     public virtual bool PerformClick()
     {
-        var handled = clickListener != null || Click != null;
+        var handled = clickListener != null || click != null;
         clickListener?.OnClick(this);
-        Click?.Invoke(this, EventArgs.Empty);
+        click?.Invoke(this, EventArgs.Empty);
         return handled;
     }
     public virtual bool PerformLongClick()

@@ -157,7 +157,9 @@ public static class Program
             fragmentViews = activity is FragmentActivity host ? FragmentViews(host.SupportFragmentManager, new HashSet<View>()) : new HashSet<View>();
             Walk(activity.Window.DecorView, "", found);
         }
-        return found;
+        // A name seen again on the screen (rows of a sheet share their ids) is told apart as name#2, name#3, …
+        var seen = new Dictionary<string, int>();
+        return found.Select(e => e.Name == null || (seen[e.Name] = seen.GetValueOrDefault(e.Name) + 1) == 1 ? e : e with { Name = $"{e.Name}#{seen[e.Name]}" }).ToList();
     }
 
     static HashSet<View> fragmentViews;

@@ -1,3 +1,5 @@
+using Mobile.Core.Utilities.ActionSheet;
+
 namespace Veltenex.Mobile.Core.Services.ActionSheet.Enums;
 
 /// <summary>
@@ -5,6 +7,8 @@ namespace Veltenex.Mobile.Core.Services.ActionSheet.Enums;
 /// </summary>
 public enum OrderFormsActionType
 {
+    [ActionSheetItem("ic_delete")]
     Delete,
+    [ActionSheetItem("ic_delete")]
     DeleteForm = Delete
 }

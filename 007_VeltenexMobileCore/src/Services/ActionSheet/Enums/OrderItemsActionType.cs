@@ -1,6 +1,9 @@
+using Mobile.Core.Utilities.ActionSheet;
+
 namespace Veltenex.Mobile.Core.Services.ActionSheet.Enums;
 
 public enum OrderItemsActionType
 {
+    [ActionSheetItem("ic_delete")]
     Delete
 }
