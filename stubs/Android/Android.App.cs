@@ -42,9 +42,10 @@ public static class Shown
     public static readonly List<string> Toasts = new();
     public static readonly List<string> Snackbars = new();
     public static readonly List<Dialog> Dialogs = new();
+    public static readonly List<global::Android.Widget.ListPopupWindow> Popups = new();
     /// <summary>Intents for other apps (dialer, maps, browser, mail …): they are the result.</summary>
     public static readonly List<Intent> Intents = new();
-    public static void Clear() { Toasts.Clear(); Snackbars.Clear(); Dialogs.Clear(); Intents.Clear(); }
+    public static void Clear() { Toasts.Clear(); Snackbars.Clear(); Dialogs.Clear(); Popups.Clear(); Intents.Clear(); }
 }
 
 /// <summary>The activity stack: starts activities for explicit intents and runs their lifecycle.</summary>
@@ -371,7 +372,7 @@ sealed class AlertController
         if (Message != null) root.AddView(new TextView(context) { Id = 16908299, Text = Message });
         if (Items != null)
         {
-            ListView = new ListView(context);
+            ListView = new ListView(context) { Id = 16908298 };
             ListView.Adapter = new global::Android.Widget.ArrayAdapter<string>(context, global::Android.Resource.Layout.SimpleListItem1, Items);
             ListView.ItemClick += (s, e) => { if (CheckedItem > -2) CheckedItem = e.Position; ItemsHandler?.Invoke(dialog, e.Position); if (CheckedItem == -2) dialog.Dismiss(); };
             root.AddView(ListView);
@@ -431,14 +432,19 @@ public class TimePickerDialog : AlertDialog
 {
     public TimePickerDialog(Context context, EventHandler<TimeSetEventArgs> callBack, int hourOfDay, int minute, bool is24HourView) : base(context)
     {
-        (HourOfDay, Minute) = (hourOfDay, minute);
+        // The picker's keyboard input mode: one field (android:id/input) holding HH:mm.
+        input = new global::Android.Widget.EditText(context) { Id = 16908297 };
+        input.AfterTextChanged += (s, e) => { if (TimeSpan.TryParse(input.Text, out var t)) (HourOfDay, Minute) = (t.Hours, t.Minutes); };
+        UpdateTime(hourOfDay, minute);
+        SetView(input);
         Alert.SetButton(-1, "OK", (d, w) => callBack?.Invoke(this, new TimeSetEventArgs(HourOfDay, Minute)));
         Alert.SetButton(-2, "Cancel", null);
     }
+    readonly global::Android.Widget.EditText input;
     /// <summary>The time shown, which OK reports.</summary>
     public int HourOfDay { get; private set; }
     public int Minute { get; private set; }
-    public virtual void UpdateTime(int hourOfDay, int minuteOfHour) => (HourOfDay, Minute) = (hourOfDay, minuteOfHour);
+    public virtual void UpdateTime(int hourOfDay, int minuteOfHour) => input.Text = $"{hourOfDay:00}:{minuteOfHour:00}";
     public class TimeSetEventArgs : EventArgs
     {
         public TimeSetEventArgs(int hourOfDay, int minute) { HourOfDay = hourOfDay; Minute = minute; }
@@ -446,7 +452,7 @@ public class TimePickerDialog : AlertDialog
         public int Minute { get; }
     }
 }
-/// <summary>The dialog is its own buttons' listener (as on Android): a button set with it keeps OK reporting the date.</summary>
+/// <summary>As on Android, the dialog is its buttons' listener: positive reports the picked date.</summary>
 public class DatePickerDialog : AlertDialog, IDialogInterfaceOnClickListener
 {
     readonly IOnDateSetListener listener;
@@ -457,7 +463,7 @@ public class DatePickerDialog : AlertDialog, IDialogInterfaceOnClickListener
         DatePicker.UpdateDate(year, month, dayOfMonth);
         SetView(DatePicker);
         SetButton(-1, "OK", this);
-        SetButton(-2, "Cancel", this);
+        Alert.SetButton(-2, "Cancel", null);
     }
     public virtual void OnClick(IDialogInterface dialog, int which)
     {

@@ -4,6 +4,5 @@ namespace Veltenex.Mobile.Core.Services.ActionSheet.Enums;
 
 public enum AppointmentDetailsActionType
 {
-    [ActionSheetItem("ic_edit")]
-    Edit
+    [ActionSheetItem("ic_edit")] Edit
 }

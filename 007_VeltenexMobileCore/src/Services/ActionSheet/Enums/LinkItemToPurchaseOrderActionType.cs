@@ -4,8 +4,6 @@ namespace Veltenex.Mobile.Core.Services.ActionSheet.Enums;
 
 public enum LinkItemToPurchaseOrderActionType
 {
-    [ActionSheetItem("ic_add")]
-    CreateNew,
-    [ActionSheetItem("ic_link")]
-    LinkToExistingPo
+    [ActionSheetItem("ic_add")] CreateNew,
+    [ActionSheetItem("ic_link")] LinkToExistingPo
 }

@@ -7,8 +7,6 @@ namespace Veltenex.Mobile.Core.Services.ActionSheet.Enums;
 /// </summary>
 public enum OrderFormsActionType
 {
-    [ActionSheetItem("ic_delete")]
-    Delete,
-    [ActionSheetItem("ic_delete")]
-    DeleteForm = Delete
+    [ActionSheetItem("ic_delete")] Delete,
+    [ActionSheetItem("ic_delete")] DeleteForm = Delete
 }

@@ -4,6 +4,5 @@ namespace Veltenex.Mobile.Core.Services.ActionSheet.Enums;
 
 public enum OrderNoteActionType
 {
-    [ActionSheetItem("ic_delete")]
-    Delete
+    [ActionSheetItem("ic_delete")] Delete
 }

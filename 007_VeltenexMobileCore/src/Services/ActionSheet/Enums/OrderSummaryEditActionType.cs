@@ -4,8 +4,6 @@ namespace Veltenex.Mobile.Core.Services.ActionSheet.Enums;
 
 public enum OrderSummaryEditActionType
 {
-    [ActionSheetItem("ic_contact")]
-    Contact,
-    [ActionSheetItem("ic_edit")]
-    Summary
+    [ActionSheetItem("ic_contact")] Contact,
+    [ActionSheetItem("ic_edit")] Summary
 }

@@ -4,8 +4,6 @@ namespace Veltenex.Mobile.Core.Services.ActionSheet.Enums;
 
 public enum OrderSystemsActionType
 {
-    [ActionSheetItem("ic_attach")]
-    Attach,
-    [ActionSheetItem("ic_detach")]
-    Detach
+    [ActionSheetItem("ic_attach")] Attach,
+    [ActionSheetItem("ic_detach")] Detach
 }

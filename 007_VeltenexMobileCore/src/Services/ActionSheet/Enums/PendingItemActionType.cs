@@ -4,8 +4,6 @@ namespace Veltenex.Mobile.Core.Services.ActionSheet.Enums;
 
 public enum PendingItemActionType
 {
-    [ActionSheetItem("ic_phone")]
-    Call,
-    [ActionSheetItem("ic_directions")]
-    Direction
+    [ActionSheetItem("ic_phone")] Call,
+    [ActionSheetItem("ic_directions")] Direction
 }

@@ -4,8 +4,6 @@ namespace Veltenex.Mobile.Core.Services.ActionSheet.Enums;
 
 public enum PurchaseOrderDocumentActionType
 {
-    [ActionSheetItem("ic_camera")]
-    TakePhoto,
-    [ActionSheetItem("ic_image")]
-    PickFromGallery
+    [ActionSheetItem("ic_camera")] TakePhoto,
+    [ActionSheetItem("ic_image")] PickFromGallery
 }
