@@ -1,7 +1,9 @@
+using Mobile.Core.Utilities.ActionSheet;
+
 namespace Veltenex.Mobile.Core.Services.ActionSheet.Enums;
 
 public enum LinkItemToPurchaseOrderActionType
 {
-    CreateNew,
-    LinkToExistingPo
+    [ActionSheetItem("ic_add")] CreateNew,
+    [ActionSheetItem("ic_link")] LinkToExistingPo
 }

@@ -1,7 +1,9 @@
+using Mobile.Core.Utilities.ActionSheet;
+
 namespace Veltenex.Mobile.Core.Services.ActionSheet.Enums;
 
 public enum PendingItemActionType
 {
-    Call,
-    Direction
+    [ActionSheetItem("ic_phone")] Call,
+    [ActionSheetItem("ic_directions")] Direction
 }
