@@ -10,7 +10,6 @@ using Context = global::Android.Content.Context;
 using ContextThemeWrapper = global::Android.Views.ContextThemeWrapper;
 using ContextWrapper = global::Android.Content.ContextWrapper;
 using DatePicker = global::Android.Widget.DatePicker;
-using EditText = global::Android.Widget.EditText;
 using DialogClickEventArgs = global::Android.Content.DialogClickEventArgs;
 using IDialogInterface = global::Android.Content.IDialogInterface;
 using IDialogInterfaceOnCancelListener = global::Android.Content.IDialogInterfaceOnCancelListener;
@@ -43,9 +42,10 @@ public static class Shown
     public static readonly List<string> Toasts = new();
     public static readonly List<string> Snackbars = new();
     public static readonly List<Dialog> Dialogs = new();
+    public static readonly List<global::Android.Widget.ListPopupWindow> Popups = new();
     /// <summary>Intents for other apps (dialer, maps, browser, mail …): they are the result.</summary>
     public static readonly List<Intent> Intents = new();
-    public static void Clear() { Toasts.Clear(); Snackbars.Clear(); Dialogs.Clear(); Intents.Clear(); }
+    public static void Clear() { Toasts.Clear(); Snackbars.Clear(); Dialogs.Clear(); Popups.Clear(); Intents.Clear(); }
 }
 
 /// <summary>The activity stack: starts activities for explicit intents and runs their lifecycle.</summary>
@@ -372,7 +372,7 @@ sealed class AlertController
         if (Message != null) root.AddView(new TextView(context) { Id = 16908299, Text = Message });
         if (Items != null)
         {
-            ListView = new ListView(context);
+            ListView = new ListView(context) { Id = 16908298 };
             ListView.Adapter = new global::Android.Widget.ArrayAdapter<string>(context, global::Android.Resource.Layout.SimpleListItem1, Items);
             ListView.ItemClick += (s, e) => { if (CheckedItem > -2) CheckedItem = e.Position; ItemsHandler?.Invoke(dialog, e.Position); if (CheckedItem == -2) dialog.Dismiss(); };
             root.AddView(ListView);
@@ -428,27 +428,23 @@ public class AlertDialog : Dialog
         public virtual AlertDialog Show() { var d = Create(); d.Show(); return d; }
     }
 }
-/// <summary>As on Android, the dialog is its buttons' listener: OK reports the time.</summary>
-public class TimePickerDialog : AlertDialog, IDialogInterfaceOnClickListener
+public class TimePickerDialog : AlertDialog
 {
     public TimePickerDialog(Context context, EventHandler<TimeSetEventArgs> callBack, int hourOfDay, int minute, bool is24HourView) : base(context)
     {
-        var row = new LinearLayout(context);
-        row.AddView(hour = new EditText(context) { Id = LayoutInflater.AndroidIds["input_hour"] });
-        row.AddView(minutes = new EditText(context) { Id = LayoutInflater.AndroidIds["input_minute"] });
-        SetView(row);
+        // The picker's keyboard input mode: one field (android:id/input) holding HH:mm.
+        input = new global::Android.Widget.EditText(context) { Id = 16908297 };
+        input.AfterTextChanged += (s, e) => { if (TimeSpan.TryParse(input.Text, out var t)) (HourOfDay, Minute) = (t.Hours, t.Minutes); };
         UpdateTime(hourOfDay, minute);
-        this.callBack = callBack;
-        Alert.SetButton(-1, "OK", OnClick);
-        Alert.SetButton(-2, "Cancel", OnClick);
+        SetView(input);
+        Alert.SetButton(-1, "OK", (d, w) => callBack?.Invoke(this, new TimeSetEventArgs(HourOfDay, Minute)));
+        Alert.SetButton(-2, "Cancel", null);
     }
-    readonly EventHandler<TimeSetEventArgs> callBack;
-    public virtual void OnClick(IDialogInterface dialog, int which) { if (which == -1) callBack?.Invoke(this, new TimeSetEventArgs(HourOfDay, Minute)); }
-    readonly EditText hour, minutes;
-    /// <summary>The time shown in the text-input mode's fields (android:id/input_hour, input_minute; hour 0–23), which OK reports.</summary>
-    public int HourOfDay => int.Parse(hour.Text);
-    public int Minute => int.Parse(minutes.Text);
-    public virtual void UpdateTime(int hourOfDay, int minuteOfHour) => (hour.Text, minutes.Text) = (hourOfDay.ToString(), minuteOfHour.ToString("00"));
+    readonly global::Android.Widget.EditText input;
+    /// <summary>The time shown, which OK reports.</summary>
+    public int HourOfDay { get; private set; }
+    public int Minute { get; private set; }
+    public virtual void UpdateTime(int hourOfDay, int minuteOfHour) => input.Text = $"{hourOfDay:00}:{minuteOfHour:00}";
     public class TimeSetEventArgs : EventArgs
     {
         public TimeSetEventArgs(int hourOfDay, int minute) { HourOfDay = hourOfDay; Minute = minute; }
@@ -456,20 +452,23 @@ public class TimePickerDialog : AlertDialog, IDialogInterfaceOnClickListener
         public int Minute { get; }
     }
 }
-/// <summary>As on Android, the dialog is its buttons' listener: OK reports the date.</summary>
+/// <summary>As on Android, the dialog is its buttons' listener: positive reports the picked date.</summary>
 public class DatePickerDialog : AlertDialog, IDialogInterfaceOnClickListener
 {
+    readonly IOnDateSetListener listener;
     public DatePickerDialog(Context context, IOnDateSetListener listener, int year, int month, int dayOfMonth) : base(context)
     {
+        this.listener = listener;
         DatePicker = new DatePicker(context);
         DatePicker.UpdateDate(year, month, dayOfMonth);
         SetView(DatePicker);
-        this.listener = listener;
-        Alert.SetButton(-1, "OK", OnClick);
-        Alert.SetButton(-2, "Cancel", OnClick);
+        SetButton(-1, "OK", this);
+        Alert.SetButton(-2, "Cancel", null);
     }
-    readonly IOnDateSetListener listener;
-    public virtual void OnClick(IDialogInterface dialog, int which) { if (which == -1) listener?.OnDateSet(DatePicker, DatePicker.Year, DatePicker.Month, DatePicker.DayOfMonth); }
+    public virtual void OnClick(IDialogInterface dialog, int which)
+    {
+        if (which == -1) listener?.OnDateSet(DatePicker, DatePicker.Year, DatePicker.Month, DatePicker.DayOfMonth);
+    }
     public virtual DatePicker DatePicker { get; }
     public virtual void UpdateDate(int year, int month, int dayOfMonth) => DatePicker.UpdateDate(year, month, dayOfMonth);
     public interface IOnDateSetListener : global::Android.Runtime.IJavaObject

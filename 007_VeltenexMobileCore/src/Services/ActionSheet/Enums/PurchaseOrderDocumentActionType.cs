@@ -1,7 +1,9 @@
+using Mobile.Core.Utilities.ActionSheet;
+
 namespace Veltenex.Mobile.Core.Services.ActionSheet.Enums;
 
 public enum PurchaseOrderDocumentActionType
 {
-    TakePhoto,
-    PickFromGallery
+    [ActionSheetItem("ic_camera")] TakePhoto,
+    [ActionSheetItem("ic_image")] PickFromGallery
 }
