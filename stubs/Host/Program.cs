@@ -17,6 +17,7 @@ using AndroidX.RecyclerView.Widget;
 using Google.Android.Material.Navigation;
 using Google.Android.Material.Tabs;
 using Google.Android.Material.TextField;
+using Microsoft.Maui.ApplicationModel;
 
 namespace Veltenex.Host;
 
@@ -255,6 +256,9 @@ public static class Program
         }
         lock (Shown.Toasts) { foreach (var t in Shown.Toasts) output.WriteLine($"toast \"{t}\""); Shown.Toasts.Clear(); }
         lock (Shown.Snackbars) { foreach (var s in Shown.Snackbars) output.WriteLine($"snackbar \"{s}\""); Shown.Snackbars.Clear(); }
+        // Other apps started (dialer, maps, mail …) are the result of their action.
+        lock (Shown.Intents) { foreach (var i in Shown.Intents) output.WriteLine($"intent {i.Action} {i.Data}"); Shown.Intents.Clear(); }
+        lock (Launcher.Opened) { foreach (var u in Launcher.Opened) output.WriteLine($"open {u}"); Launcher.Opened.Clear(); }
         lock (Shown.Dialogs) Shown.Dialogs.RemoveAll(d => !d.IsShowing);
         output.Flush();
     }
