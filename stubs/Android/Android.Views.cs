@@ -49,7 +49,9 @@ public class View : Object
     public View(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this(context) { }
     protected View(IntPtr javaReference, JniHandleOwnership transfer) : this(global::Android.App.Application.Context) { }
 
-    public event EventHandler Click;
+    EventHandler click;
+    /// <summary>As on Android, a click handler makes the view clickable.</summary>
+    public event EventHandler Click { add { click += value; Clickable = true; } remove => click -= value; }
     public event EventHandler<LongClickEventArgs> LongClick;
     public event EventHandler<FocusChangeEventArgs> FocusChange;
     public event EventHandler<TouchEventArgs> Touch;
@@ -121,9 +123,9 @@ public class View : Object
     /// <summary>Runs the click listener and Click handlers, as a tap does; false when there is none.</summary>
     public virtual bool PerformClick()
     {
-        var handled = clickListener != null || Click != null;
+        var handled = clickListener != null || click != null;
         clickListener?.OnClick(this);
-        Click?.Invoke(this, EventArgs.Empty);
+        click?.Invoke(this, EventArgs.Empty);
         return handled;
     }
     public virtual bool PerformLongClick()
@@ -307,7 +309,7 @@ public class LayoutInflater : Object
     const string AndroidNs = "http://schemas.android.com/apk/res/android";
     static readonly Dictionary<string, Type> types = new();
     /// <summary>The framework ids (android:id/…) that layouts and the stand-in's own views use.</summary>
-    public static readonly IReadOnlyDictionary<string, int> AndroidIds = new Dictionary<string, int>() { ["content"] = 16908290, ["text1"] = 16908308, ["text2"] = 16908309, ["list"] = 16908298, ["empty"] = 16908292, ["home"] = 16908332, ["title"] = 16908310, ["icon"] = 16908294, ["button1"] = 16908313, ["button2"] = 16908314, ["button3"] = 16908315, ["message"] = 16908299, ["progress"] = 16908301 };
+    public static readonly IReadOnlyDictionary<string, int> AndroidIds = new Dictionary<string, int>() { ["content"] = 16908290, ["input"] = 16908297, ["text1"] = 16908308, ["text2"] = 16908309, ["list"] = 16908298, ["empty"] = 16908292, ["home"] = 16908332, ["title"] = 16908310, ["icon"] = 16908294, ["button1"] = 16908313, ["button2"] = 16908314, ["button3"] = 16908315, ["message"] = 16908299, ["progress"] = 16908301 };
     protected LayoutInflater(Context context) { Context = context; }
     public Context Context { get; }
     public static LayoutInflater From(Context context) => new LayoutInflater(context);

@@ -187,9 +187,18 @@ public class AutoCompleteTextView : EditText
     public event EventHandler<AdapterView.ItemClickEventArgs> ItemClick;
     public virtual IListAdapter Adapter { get; set; }
     public virtual int Threshold { get; set; } = 2;
-    public virtual bool IsPopupShowing { get; private set; }
-    public virtual void ShowDropDown() => IsPopupShowing = true;
-    public virtual void DismissDropDown() => IsPopupShowing = false;
+    ListPopupWindow popup;
+    public virtual bool IsPopupShowing => popup?.IsShowing == true;
+    /// <summary>The drop-down is a ListPopupWindow over the adapter, anchored to this field.</summary>
+    public virtual void ShowDropDown()
+    {
+        if (popup == null) { popup = new ListPopupWindow(Context) { AnchorView = this }; popup.ItemClick += (s, e) => PerformItemClick(e.Position); }
+        popup.SetAdapter(Adapter);
+        if (!popup.IsShowing) popup.Show();
+    }
+    public virtual void DismissDropDown() { if (IsPopupShowing) popup.Dismiss(); }
+    /// <summary>A tap on a field with a drop-down list opens the list (Material's exposed drop-down menu).</summary>
+    public override bool PerformClick() { base.PerformClick(); if (Adapter?.Count > 0) ShowDropDown(); return true; }
     public virtual void SetDropDownBackgroundDrawable(Drawable d) { }
     public virtual void SetText(string text, bool filter) => Text = text;
     /// <summary>A tap on a row of the drop-down: a row with its own click handler takes it; else the text becomes the item's and ItemClick is raised.</summary>
@@ -362,13 +371,23 @@ public class RadioGroup : LinearLayout
 }
 public class DatePicker : FrameLayout
 {
-    public DatePicker(Context context) : base(context) { }
+    // The picker's keyboard input mode: one field (android:id/input) holding yyyy-MM-dd.
+    readonly EditText input;
+    public DatePicker(Context context) : base(context)
+    {
+        input = new EditText(context) { Id = 16908297 };
+        input.AfterTextChanged += (s, e) =>
+        {
+            if (DateTime.TryParseExact(input.Text, "yyyy-MM-dd", null, System.Globalization.DateTimeStyles.None, out var d)) (Year, Month, DayOfMonth) = (d.Year, d.Month - 1, d.Day);
+        };
+        AddView(input);
+    }
     public virtual long MinDate { get; set; }
     public virtual long MaxDate { get; set; }
     public virtual int Year { get; private set; }
     public virtual int Month { get; private set; }
     public virtual int DayOfMonth { get; private set; }
-    public virtual void UpdateDate(int year, int month, int dayOfMonth) { Year = year; Month = month; DayOfMonth = dayOfMonth; }
+    public virtual void UpdateDate(int year, int month, int dayOfMonth) => input.Text = $"{year:0000}-{month + 1:00}-{dayOfMonth:00}";
 }
 public class Toast : Object
 {
@@ -417,8 +436,9 @@ public class ListPopupWindow : Object
     public virtual bool IsShowing { get; private set; }
     public IListAdapter Adapter { get; private set; }
     public virtual void SetAdapter(IListAdapter adapter) => Adapter = adapter;
-    public virtual void Show() => IsShowing = true;
-    public virtual void Dismiss() => IsShowing = false;
+    /// <summary>Recorded in Shown.Popups while showing.</summary>
+    public virtual void Show() { IsShowing = true; lock (global::Android.App.Shown.Popups) global::Android.App.Shown.Popups.Add(this); }
+    public virtual void Dismiss() { IsShowing = false; lock (global::Android.App.Shown.Popups) global::Android.App.Shown.Popups.Remove(this); }
     public virtual bool PerformItemClick(int position)
     {
         if (!IsShowing) return false;

@@ -1,9 +1,11 @@
+using Mobile.Core.Utilities.ActionSheet;
+
 namespace Veltenex.Mobile.Core.Services.ActionSheet.Enums;
 
 public enum OrderDetailsActionType
 {
-    Mail,
-    LinkedQuotes,
-    FollowUp,
-    ServiceHistory
+    [ActionSheetItem("ic_email")] Mail,
+    [ActionSheetItem("ic_quote")] LinkedQuotes,
+    [ActionSheetItem("ic_follow_up")] FollowUp,
+    [ActionSheetItem("ic_history")] ServiceHistory
 }

@@ -1,7 +1,9 @@
+using Mobile.Core.Utilities.ActionSheet;
+
 namespace Veltenex.Mobile.Core.Services.ActionSheet.Enums;
 
 public enum OrderSummaryEditActionType
 {
-    Contact,
-    Summary
+    [ActionSheetItem("ic_contact")] Contact,
+    [ActionSheetItem("ic_edit")] Summary
 }
