@@ -10,10 +10,28 @@ namespace Mobile.Core.Mvvm.Droid.Bindings.Targets
         public const string Click = "Click";
 
         private IDisposable subscription;
+        private ICommand command;
 
         protected override void OnSetTarget()
         {
             subscription = Target.WeakSubscribe<View, EventArgs>(Click, OnViewClick);
+        }
+
+        /// <summary>
+        /// The view is enabled while its command can run (a save button follows its CanExecute).
+        /// </summary>
+        protected override void OnSetValue()
+        {
+            if (command != null) command.CanExecuteChanged -= OnCanExecuteChanged;
+            command = Value;
+            if (command == null) return;
+            command.CanExecuteChanged += OnCanExecuteChanged;
+            OnCanExecuteChanged(null, EventArgs.Empty);
+        }
+
+        private void OnCanExecuteChanged(object sender, EventArgs e)
+        {
+            if (Target != null && command != null) Target.Enabled = command.CanExecute(null);
         }
 
         /// <summary>
@@ -35,6 +53,8 @@ namespace Mobile.Core.Mvvm.Droid.Bindings.Targets
             {
                 subscription?.Dispose();
                 subscription = null;
+                if (command != null) command.CanExecuteChanged -= OnCanExecuteChanged;
+                command = null;
             }
 
             base.Dispose(isDisposing);
