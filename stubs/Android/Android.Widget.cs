@@ -62,6 +62,13 @@ public class TextView : View
     public virtual InputTypes InputType { get; set; } = InputTypes.ClassText;
     public virtual IKeyListener KeyListener { get; set; }
     public virtual IMovementMethod MovementMethod { get; set; }
+    /// <summary>With LinkMovementMethod, a tap on the text lands on its (first) link, whose span takes the click.</summary>
+    public override bool PerformClick()
+    {
+        if (MovementMethod is global::Android.Text.Method.LinkMovementMethod && formatted is global::Android.Text.SpannableStringBuilder spanned
+            && spanned.GetSpans<global::Android.Text.Style.ClickableSpan>().FirstOrDefault() is { } link) { link.OnClick(this); return true; }
+        return base.PerformClick();
+    }
     public virtual GravityFlags Gravity { get; set; }
     public virtual float TextSize { get; set; } = 14;
     public virtual Typeface Typeface { get; set; } = Typeface.Default;
