@@ -75,6 +75,7 @@ public class MainApplication : Application
         container.Register<IInAppNotificationService, InAppNotificationService>().AsSingleton();
         container.Register<IBiometric, Biometric>().AsSingleton();
         container.Register<ICoreFileInfoService, CoreFileInfoService>().AsSingleton();
+        container.Register<IThumbnailService, ThumbnailService>().AsSingleton();
         container.Register<IWebBrowser, WebBrowser>().AsSingleton();
         container.Register<ITextModalSheet, TextModalSheet>().AsSingleton();
         container.Register<ISMPermissionService, SmPermissionService>().AsSingleton();
