@@ -255,6 +255,8 @@ public static class Program
         }
         lock (Shown.Toasts) { foreach (var t in Shown.Toasts) output.WriteLine($"toast \"{t}\""); Shown.Toasts.Clear(); }
         lock (Shown.Snackbars) { foreach (var s in Shown.Snackbars) output.WriteLine($"snackbar \"{s}\""); Shown.Snackbars.Clear(); }
+        // What was handed to other apps (viewer, dialer, maps, mail …).
+        lock (Shown.Intents) { foreach (var i in Shown.Intents) output.WriteLine($"intent {i.Action} {i.Data} {i.Type}".TrimEnd()); Shown.Intents.Clear(); }
         lock (Shown.Dialogs) Shown.Dialogs.RemoveAll(d => !d.IsShowing);
         output.Flush();
     }
