@@ -122,11 +122,35 @@ namespace Android.Media
             public abstract int RowStride { get; }
         }
     }
-    /// <summary>No media decoder: a video's data source cannot be read.</summary>
+    /// <summary>Reads an MP4 (ISO media) file's headers: duration, the video track's size and frame count, the overall bitrate;
+    /// other files cannot be read (no media decoder).</summary>
     public class MediaMetadataRetriever : global::Java.Lang.Object
     {
-        public virtual void SetDataSource(global::Android.Content.Context context, global::Android.Net.Uri uri) => throw new global::Java.Lang.RuntimeException("setDataSource failed: no media decoder");
-        public virtual string ExtractMetadata(MetadataKey keyCode) => null;
+        readonly Dictionary<MetadataKey, long> values = new();
+        public virtual void SetDataSource(global::Android.Content.Context context, global::Android.Net.Uri uri)
+        {
+            var data = System.IO.File.ReadAllBytes(uri.Path);
+            Boxes(data, 0, data.Length, false);
+            if (!values.ContainsKey(MetadataKey.Duration) || !values.ContainsKey(MetadataKey.VideoWidth)) throw new global::Java.Lang.RuntimeException("setDataSource failed: no media decoder");
+            values[MetadataKey.Bitrate] = values[MetadataKey.Duration] > 0 ? data.Length * 8000L / values[MetadataKey.Duration] : 0;
+        }
+        void Boxes(byte[] d, int start, int end, bool video)
+        {
+            long U(int at, int n) { long v = 0; for (var i = 0; i < n; i++) v = v << 8 | d[at + i]; return v; }
+            for (int at = start, size; at + 8 <= end; at += size)
+            {
+                size = (int)U(at, 4);
+                if (size < 8 || at + size > end) return;
+                var type = System.Text.Encoding.ASCII.GetString(d, at + 4, 4);
+                int body = at + 8, v1 = d[body] == 1 ? 1 : 0;
+                if (type is "moov" or "mdia" or "minf" or "stbl") Boxes(d, body, at + size, video);
+                else if (type == "trak") Boxes(d, body, at + size, System.Text.Encoding.ASCII.GetString(d, body, size - 8).Contains("vide"));
+                else if (type == "mvhd") values[MetadataKey.Duration] = U(body + 16 + v1 * 8, 4 + v1 * 4) * 1000 / Math.Max(1, U(body + 12 + v1 * 8, 4));
+                else if (type == "tkhd" && video) (values[MetadataKey.VideoWidth], values[MetadataKey.VideoHeight]) = (U(body + 76 + v1 * 12, 2), U(body + 80 + v1 * 12, 2));
+                else if (type == "stsz" && video) values[MetadataKey.VideoFrameCount] = U(body + 8, 4);
+            }
+        }
+        public virtual string ExtractMetadata(MetadataKey keyCode) => values.TryGetValue(keyCode, out var v) ? v.ToString() : null;
         public virtual void Release() { }
     }
     public enum MetadataKey { Duration = 9, VideoWidth = 18, VideoHeight = 19, Bitrate = 20, VideoFrameCount = 32 }

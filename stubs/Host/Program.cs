@@ -1,7 +1,8 @@
 // Stands in for Android starting the app: reads 008's AndroidManifest.xml, creates the application class and the launcher
 // activity, runs the main-thread queue, prints the screen as text and feeds it taps, typing and the back key from input lines.
 // Usage: Veltenex.Host <data folder>; then lines `tap <id>`, `hold <id>` (long press), `type <id> <text>`, `back`, `wait <seconds>`
-// (timers such as a minimum loading time run meanwhile), `screen`, `quit` (a view whose name is already on the screen is <id>#2, #3, …).
+// (timers such as a minimum loading time run meanwhile), `pick <file>` (the file the next camera, gallery or file pick hands over),
+// `screen`, `quit` (a view whose name is already on the screen is <id>#2, #3, …).
 using System.Diagnostics.Metrics;
 using System.Xml.Linq;
 using Android.App;
@@ -73,12 +74,13 @@ public static class Program
                 {
                     ["tap", var id] => Tap(id),
                     ["hold", var id] => Hold(id),
+                    ["pick", .. var path] when path.Length > 0 => Pick(output, string.Join(' ', path)),
                     ["wait", var seconds] when double.TryParse(seconds, System.Globalization.CultureInfo.InvariantCulture, out var s) => Wait(s),
                     ["type", var id, var text] => TypeInto(id, text),
                     ["type", var id] => TypeInto(id, ""),
                     ["back"] => Back(),
                     ["screen"] => true,
-                    _ => Say(output, "commands: tap <id>, hold <id>, type <id> <text>, back, wait <seconds>, screen, quit"),
+                    _ => Say(output, "commands: tap <id>, hold <id>, type <id> <text>, back, wait <seconds>, pick <file>, screen, quit"),
                 };
                 if (!done) output.WriteLine("no such view on the screen: " + parts.ElementAtOrDefault(1));
                 Settle();
@@ -302,6 +304,14 @@ public static class Program
             if (v.PerformLongClick()) return true;
             if (v.Parent is AdapterView list) return list.PerformItemLongClick(list.IndexOfChild(v)) || true;
         }
+        return true;
+    }
+
+    /// <summary>Queues a file of this machine for the next photo, video, gallery or file pick (the pickers' stand-in takes queued paths).</summary>
+    static bool Pick(TextWriter output, string path)
+    {
+        if (!File.Exists(path)) return Say(output, "no such file: " + path);
+        lock (Microsoft.Maui.Storage.FilePicker.Queued) Microsoft.Maui.Storage.FilePicker.Queued.Enqueue(Path.GetFullPath(path));
         return true;
     }
 
