@@ -18,6 +18,7 @@ using AndroidX.RecyclerView.Widget;
 using Google.Android.Material.Navigation;
 using Google.Android.Material.Tabs;
 using Google.Android.Material.TextField;
+using Microsoft.Maui.ApplicationModel;
 
 namespace Veltenex.Host;
 
@@ -257,8 +258,9 @@ public static class Program
         }
         lock (Shown.Toasts) { foreach (var t in Shown.Toasts) output.WriteLine($"toast \"{t}\""); Shown.Toasts.Clear(); }
         lock (Shown.Snackbars) { foreach (var s in Shown.Snackbars) output.WriteLine($"snackbar \"{s}\""); Shown.Snackbars.Clear(); }
-        // What was handed to other apps (viewer, dialer, maps, mail …).
+        // Other apps started (viewer, dialer, maps, mail …) are the result of their action.
         lock (Shown.Intents) { foreach (var i in Shown.Intents) output.WriteLine($"intent {i.Action} {i.Data} {i.Type}".TrimEnd()); Shown.Intents.Clear(); }
+        lock (Launcher.Opened) { foreach (var u in Launcher.Opened) output.WriteLine($"open {u}"); Launcher.Opened.Clear(); }
         lock (Shown.Dialogs) Shown.Dialogs.RemoveAll(d => !d.IsShowing);
         output.Flush();
     }
