@@ -1,7 +1,7 @@
 // Stands in for Android starting the app: reads 008's AndroidManifest.xml, creates the application class and the launcher
 // activity, runs the main-thread queue, prints the screen as text and feeds it taps, typing and the back key from input lines.
 // Usage: Veltenex.Host <data folder>; then lines `tap <id>`, `hold <id>` (long press), `type <id> <text>`, `back`, `wait <seconds>`
-// (timers such as a minimum loading time run meanwhile), `screen`, `quit` (a view whose name is already on the screen is <id>#2, #3, …).
+// (timers such as a minimum loading time run meanwhile), `pick <file>` (the next camera or picker hands it over), `screen`, `quit` (a view whose name is already on the screen is <id>#2, #3, …).
 using System.Diagnostics.Metrics;
 using System.Xml.Linq;
 using Android.App;
@@ -77,8 +77,9 @@ public static class Program
                     ["type", var id, var text] => TypeInto(id, text),
                     ["type", var id] => TypeInto(id, ""),
                     ["back"] => Back(),
+                    ["pick", ..] => Pick(line.Trim()[5..]),
                     ["screen"] => true,
-                    _ => Say(output, "commands: tap <id>, hold <id>, type <id> <text>, back, wait <seconds>, screen, quit"),
+                    _ => Say(output, "commands: tap <id>, hold <id>, type <id> <text>, back, pick <file>, wait <seconds>, screen, quit"),
                 };
                 if (!done) output.WriteLine("no such view on the screen: " + parts.ElementAtOrDefault(1));
                 Settle();
@@ -307,6 +308,13 @@ public static class Program
     static bool Wait(double seconds)
     {
         for (var end = Environment.TickCount64 + (long)(seconds * 1000); Environment.TickCount64 < end; Thread.Sleep(20)) MainQueue.RunPending();
+        return true;
+    }
+
+    /// <summary>The next camera capture or picker (gallery, files) hands over this file, as the person's choice would.</summary>
+    static bool Pick(string path)
+    {
+        lock (Microsoft.Maui.Storage.FilePicker.Queued) Microsoft.Maui.Storage.FilePicker.Queued.Enqueue(Path.GetFullPath(path.Trim()));
         return true;
     }
 
