@@ -194,7 +194,8 @@ public static class Program
     {
         if (view.Visibility != ViewStates.Visible) return;
         var name = IdName(view.Id);
-        var label = row ?? (name == null ? null : scope + name);
+        // A text field made in code without an id (a dialog's input) is "edit".
+        var label = row ?? (name == null ? (view is EditText ? scope + "edit" : null) : scope + name);
         // Plain layouts are not listed; rows, lists, fields, texts, images and clickable views are.
         if (row != null || Text(view) != null || label != null && (view is not ViewGroup || view.Clickable || view is AdapterView or RecyclerView or TextInputLayout)) found.Add(new(label, view));
         if (view is Toolbar or NavigationBarView or NavigationView)
@@ -205,6 +206,8 @@ public static class Program
                     found.Add(new($"{label}/{IdName(item.ItemId)}", view, $"\"{item.TitleFormatted}\"" + (item.IsEnabled ? "" : " (disabled)") + ((view as NavigationBarView)?.SelectedItemId == item.ItemId ? " [x]" : ""),
                         () => menu.PerformIdentifierAction(item.ItemId, 0)));
         }
+        // A drawer's header (app:headerLayout) has no id of its own: it is owner/header.
+        if (view is NavigationView { HeaderCount: > 0 } navigation) found.Add(new($"{label}/header", navigation, "(header)", () => navigation.GetHeaderView(0).PerformClick()));
         if (view is TabLayout tabs)
         {
             for (var i = 0; i < tabs.TabCount; i++)
@@ -248,7 +251,7 @@ public static class Program
             if (item != null) { output.WriteLine(name + " " + item); continue; }
             var line = (name ?? "") + " " + view.GetType().Name;
             if (Text(view) is { } text) line += $" \"{text.ReplaceLineEndings(" | ")}\"";
-            if (view switch { EditText { Text.Length: 0 } e => e.Hint, TextInputLayout { EditText.Text.Length: 0 } l => l.Hint, _ => null } is { } hint) line += $" (hint \"{hint}\")";
+            if (view switch { EditText { Text.Length: 0 } e => e.Hint, TextInputLayout { EditText.Text.Length: 0 } l => l.Hint, _ => null } is { Length: > 0 } hint) line += $" (hint \"{hint}\")";
             if (view switch { TextView t => t.Error, TextInputLayout l => l.Error, _ => null } is { Length: > 0 } error) line += $" (error \"{error}\")";
             if (view is CompoundButton c) line += c.Checked ? " [x]" : " [ ]";
             if (!view.Enabled) line += " (disabled)";

@@ -95,7 +95,7 @@ namespace Veltenex.Mobile.Droid.Views.Fragments.Dashboard
             navigationView?.GetHeaderView(0).AddClickHandler(() =>
             {
                 ViewModel.TriggerClicksCountCalculationCommand.Execute(null);
-            });
+            }, 0);
             // The cast assumes the drawer background is a MaterialShapeDrawable. Only the
             // right-hand corners are rounded, because the drawer opens from the left.
             var materialShapeDrawable = (MaterialShapeDrawable)navigationView?.Background;
