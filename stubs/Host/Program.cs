@@ -1,7 +1,8 @@
 // Stands in for Android starting the app: reads 008's AndroidManifest.xml, creates the application class and the launcher
 // activity, runs the main-thread queue, prints the screen as text and feeds it taps, typing and the back key from input lines.
 // Usage: Veltenex.Host <data folder>; then lines `tap <id>`, `hold <id>` (long press), `type <id> <text>`, `back`, `wait <seconds>`
-// (timers such as a minimum loading time run meanwhile), `screen`, `quit` (a view whose name is already on the screen is <id>#2, #3, …).
+// (timers such as a minimum loading time run meanwhile), `pick <file>` (the file the next camera, gallery or file pick hands over),
+// `screen`, `quit` (a view whose name is already on the screen is <id>#2, #3, …).
 using System.Diagnostics.Metrics;
 using System.Xml.Linq;
 using Android.App;
@@ -74,12 +75,13 @@ public static class Program
                 {
                     ["tap", var id] => Tap(id),
                     ["hold", var id] => Hold(id),
+                    ["pick", .. var path] when path.Length > 0 => Pick(output, string.Join(' ', path)),
                     ["wait", var seconds] when double.TryParse(seconds, System.Globalization.CultureInfo.InvariantCulture, out var s) => Wait(s),
                     ["type", var id, var text] => TypeInto(id, text),
                     ["type", var id] => TypeInto(id, ""),
                     ["back"] => Back(),
                     ["screen"] => true,
-                    _ => Say(output, "commands: tap <id>, hold <id>, type <id> <text>, back, wait <seconds>, screen, quit"),
+                    _ => Say(output, "commands: tap <id>, hold <id>, type <id> <text>, back, wait <seconds>, pick <file>, screen, quit"),
                 };
                 if (!done) output.WriteLine("no such view on the screen: " + parts.ElementAtOrDefault(1));
                 Settle();
@@ -194,7 +196,8 @@ public static class Program
     {
         if (view.Visibility != ViewStates.Visible) return;
         var name = IdName(view.Id);
-        var label = row ?? (name == null ? null : scope + name);
+        // A text field made in code without an id (a dialog's input) is "edit".
+        var label = row ?? (name == null ? (view is EditText ? scope + "edit" : null) : scope + name);
         // Plain layouts are not listed; rows, lists, fields, texts, images and clickable views are.
         if (row != null || Text(view) != null || label != null && (view is not ViewGroup || view.Clickable || view is AdapterView or RecyclerView or TextInputLayout)) found.Add(new(label, view));
         if (view is Toolbar or NavigationBarView or NavigationView)
@@ -205,6 +208,8 @@ public static class Program
                     found.Add(new($"{label}/{IdName(item.ItemId)}", view, $"\"{item.TitleFormatted}\"" + (item.IsEnabled ? "" : " (disabled)") + ((view as NavigationBarView)?.SelectedItemId == item.ItemId ? " [x]" : ""),
                         () => menu.PerformIdentifierAction(item.ItemId, 0)));
         }
+        // A drawer's header (app:headerLayout) has no id of its own: it is owner/header.
+        if (view is NavigationView { HeaderCount: > 0 } navigation) found.Add(new($"{label}/header", navigation, "(header)", () => navigation.GetHeaderView(0).PerformClick()));
         if (view is TabLayout tabs)
         {
             for (var i = 0; i < tabs.TabCount; i++)
@@ -248,7 +253,7 @@ public static class Program
             if (item != null) { output.WriteLine(name + " " + item); continue; }
             var line = (name ?? "") + " " + view.GetType().Name;
             if (Text(view) is { } text) line += $" \"{text.ReplaceLineEndings(" | ")}\"";
-            if (view switch { EditText { Text.Length: 0 } e => e.Hint, TextInputLayout { EditText.Text.Length: 0 } l => l.Hint, _ => null } is { } hint) line += $" (hint \"{hint}\")";
+            if (view switch { EditText { Text.Length: 0 } e => e.Hint, TextInputLayout { EditText.Text.Length: 0 } l => l.Hint, _ => null } is { Length: > 0 } hint) line += $" (hint \"{hint}\")";
             if (view switch { TextView t => t.Error, TextInputLayout l => l.Error, _ => null } is { Length: > 0 } error) line += $" (error \"{error}\")";
             if (view is CompoundButton c) line += c.Checked ? " [x]" : " [ ]";
             if (!view.Enabled) line += " (disabled)";
@@ -256,8 +261,8 @@ public static class Program
         }
         lock (Shown.Toasts) { foreach (var t in Shown.Toasts) output.WriteLine($"toast \"{t}\""); Shown.Toasts.Clear(); }
         lock (Shown.Snackbars) { foreach (var s in Shown.Snackbars) output.WriteLine($"snackbar \"{s}\""); Shown.Snackbars.Clear(); }
-        // Other apps started (dialer, maps, mail …) are the result of their action.
-        lock (Shown.Intents) { foreach (var i in Shown.Intents) output.WriteLine($"intent {i.Action} {i.Data}"); Shown.Intents.Clear(); }
+        // Other apps started (viewer, dialer, maps, mail …) are the result of their action.
+        lock (Shown.Intents) { foreach (var i in Shown.Intents) output.WriteLine($"intent {i.Action} {i.Data} {i.Type}".TrimEnd()); Shown.Intents.Clear(); }
         lock (Launcher.Opened) { foreach (var u in Launcher.Opened) output.WriteLine($"open {u}"); Launcher.Opened.Clear(); }
         lock (Shown.Dialogs) Shown.Dialogs.RemoveAll(d => !d.IsShowing);
         output.Flush();
@@ -304,6 +309,14 @@ public static class Program
             if (v.PerformLongClick()) return true;
             if (v.Parent is AdapterView list) return list.PerformItemLongClick(list.IndexOfChild(v)) || true;
         }
+        return true;
+    }
+
+    /// <summary>Queues a file of this machine for the next photo, video, gallery or file pick (the pickers' stand-in takes queued paths).</summary>
+    static bool Pick(TextWriter output, string path)
+    {
+        if (!File.Exists(path)) return Say(output, "no such file: " + path);
+        lock (Microsoft.Maui.Storage.FilePicker.Queued) Microsoft.Maui.Storage.FilePicker.Queued.Enqueue(Path.GetFullPath(path));
         return true;
     }
 
