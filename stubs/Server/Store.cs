@@ -20,7 +20,8 @@ public sealed class Store
     public readonly Dictionary<string, string> PushTokens = new(StringComparer.OrdinalIgnoreCase);
     public readonly HashSet<string> Bookmarks = new(StringComparer.OrdinalIgnoreCase), RevokedTokens = new();
     public readonly List<JsonObject> Messages = new();
-    public readonly byte[] Secret = RandomNumberGenerator.GetBytes(32);
+    // The signing key outlives a restart, as a real server's does (tokens issued before it stay valid): kept in a temp file.
+    public readonly byte[] Secret = SigningKey(Path.Combine(Path.GetTempPath(), "veltenex-stub-server.key"));
     long lastMessageId;
     // While set, every request is answered 503, as the gateway does while the backend is down.
     public volatile bool Unavailable;
@@ -77,6 +78,14 @@ public sealed class Store
     // ---- people and tokens ----
     public JsonObject Employee(string empId) => Find(Employees, "EmpId", empId);
     public static JsonObject Public(JsonObject employee) { var e = Clone(employee).AsObject(); e.Remove("Password"); return e; }
+
+    static byte[] SigningKey(string file)
+    {
+        try { if (File.ReadAllBytes(file) is { Length: 32 } key) return key; } catch (IOException) { }
+        var made = RandomNumberGenerator.GetBytes(32);
+        try { File.WriteAllBytes(file, made); } catch (IOException) { }
+        return made;
+    }
 
     public string IssueToken(JsonObject employee, string redirectUrl)
     {
