@@ -160,7 +160,7 @@ public class FormTests
 
         foreach (var bookmarked in new[] { true, false })
         {
-            screen.OnBookmarkIconClick(screen.AllFormManagerTemplate.Single(t => t.TemplateFormName == "Service checklist"));
+            screen.FindViewById(Resource.Id.CustomCategory).FindViewById(Resource.Id.FavoriteImage).PerformClick();
             Assert.Equal(bookmarked ? ViewStates.Visible : ViewStates.Gone, bookmarks.Visibility);
             await Until(() => { lock (ServerData) return ServerData.Bookmarks.Contains("1/TECH1") == bookmarked; });
         }

@@ -11,7 +11,7 @@ namespace Veltenex.Mobile.Droid.Utilities.Form;
 
 /// <summary>
 /// The form templates of the company: a tapped template starts a new form for the order, the
-/// bookmark icon adds or removes the template from the user's favourites (and its section at once).
+/// bookmark icon (its row has flipped the flag) adds or removes the template from the user's favourites (and its section at once).
 /// </summary>
 [Activity]
 public class FormTemplates : BaseFormTemplates
@@ -28,7 +28,6 @@ public class FormTemplates : BaseFormTemplates
 
     public override async void OnBookmarkIconClick(CommonFormManagerTemplate arg)
     {
-        arg.IsBookmarked = !arg.IsBookmarked;
         UpdateTemplatesList(AllFormManagerTemplate);
         var template = (await DbProxy.AllWithChildrenAsync<FormManagerTemplate>()).FirstOrDefault(t => t.TemplateId.ToString() == arg.TemplateId);
         if (template != null)
