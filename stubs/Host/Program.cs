@@ -2,7 +2,8 @@
 // activity, runs the main-thread queue, prints the screen as text and feeds it taps, typing and the back key from input lines.
 // Usage: Veltenex.Host <data folder>; then lines `tap <id>`, `hold <id>` (long press), `type <id> <text>`, `back`, `wait <seconds>`
 // (timers such as a minimum loading time run meanwhile), `pick <file>` (the file the next camera, gallery or file pick hands over),
-// `screen`, `quit` (a view whose name is already on the screen is <id>#2, #3, …).
+// `draw <id> x1,y1 x2,y2 …` (one stroke of touches on the view), `screen`, `quit` (a view whose name is already on the screen is
+// <id>#2, #3, …).
 using System.Diagnostics.Metrics;
 using System.Xml.Linq;
 using Android.App;
@@ -77,11 +78,12 @@ public static class Program
                     ["hold", var id] => Hold(id),
                     ["pick", .. var path] when path.Length > 0 => Pick(output, string.Join(' ', path)),
                     ["wait", var seconds] when double.TryParse(seconds, System.Globalization.CultureInfo.InvariantCulture, out var s) => Wait(s),
+                    ["draw", var id, var points] => Draw(output, id, points),
                     ["type", var id, var text] => TypeInto(id, text),
                     ["type", var id] => TypeInto(id, ""),
                     ["back"] => Back(),
                     ["screen"] => true,
-                    _ => Say(output, "commands: tap <id>, hold <id>, type <id> <text>, back, wait <seconds>, pick <file>, screen, quit"),
+                    _ => Say(output, "commands: tap <id>, hold <id>, type <id> <text>, draw <id> x1,y1 x2,y2 …, back, wait <seconds>, pick <file>, screen, quit"),
                 };
                 if (!done) output.WriteLine("no such view on the screen: " + parts.ElementAtOrDefault(1));
                 Settle();
@@ -196,10 +198,10 @@ public static class Program
     {
         if (view.Visibility != ViewStates.Visible) return;
         var name = IdName(view.Id);
-        // A text field made in code without an id (a dialog's input) is "edit".
-        var label = row ?? (name == null ? (view is EditText ? scope + "edit" : null) : scope + name);
-        // Plain layouts are not listed; rows, lists, fields, texts, images and clickable views are.
-        if (row != null || Text(view) != null || label != null && (view is not ViewGroup || view.Clickable || view is AdapterView or RecyclerView or TextInputLayout)) found.Add(new(label, view));
+        // Made in code without an id: a text field (a dialog's input) is "edit", a picture "image", a view that takes touches (a pad) its class name.
+        var label = row ?? (name == null ? (view is EditText ? scope + "edit" : Picture(view) != null ? scope + "image" : TakesTouches(view) ? scope + view.GetType().Name : null) : scope + name);
+        // Plain layouts are not listed; rows, lists, fields, texts, images, clickable views and views that take touches are.
+        if (row != null || Text(view) != null || label != null && (view is not ViewGroup || view.Clickable || view is AdapterView or RecyclerView or TextInputLayout || TakesTouches(view))) found.Add(new(label, view));
         if (view is Toolbar or NavigationBarView or NavigationView)
         {
             var menu = view switch { Toolbar t => t.Menu, NavigationBarView b => b.Menu, _ => ((NavigationView)view).Menu };
@@ -231,6 +233,13 @@ public static class Program
             else Walk(children[i], row == null ? scope : row + "/", found);
     }
 
+    static Android.Graphics.Bitmap Picture(View view) => (view as ImageView)?.Drawable is Android.Graphics.Drawables.BitmapDrawable { Bitmap: { IsRecycled: false } bitmap } ? bitmap : null;
+
+    static int DarkPixels(Android.Graphics.Bitmap b) =>
+        Enumerable.Range(0, b.Width * b.Height).Select(i => (uint)b.GetPixel(i % b.Width, i / b.Width)).Count(c => c >> 24 >= 128 && (c >> 16 & 255) < 128 && (c >> 8 & 255) < 128 && (c & 255) < 128);
+
+    static bool TakesTouches(View view) => view.GetType().GetMethod(nameof(View.OnTouchEvent), [typeof(MotionEvent)]).DeclaringType != typeof(View);
+
     static string Texts(View view) => view.Visibility != ViewStates.Visible ? null
         : string.Join(" ", new[] { Text(view) }.Concat((view as ViewGroup)?.Children.Select(Texts) ?? []).Where(t => t != null)) is { Length: > 0 } all ? all : null;
 
@@ -255,6 +264,7 @@ public static class Program
             if (Text(view) is { } text) line += $" \"{text.ReplaceLineEndings(" | ")}\"";
             if (view switch { EditText { Text.Length: 0 } e => e.Hint, TextInputLayout { EditText.Text.Length: 0 } l => l.Hint, _ => null } is { Length: > 0 } hint) line += $" (hint \"{hint}\")";
             if (view switch { TextView t => t.Error, TextInputLayout l => l.Error, _ => null } is { Length: > 0 } error) line += $" (error \"{error}\")";
+            if (Picture(view) is { } picture) line += $" (picture {picture.Width}x{picture.Height}, {DarkPixels(picture)} dark pixels)";
             if (view is CompoundButton c) line += c.Checked ? " [x]" : " [ ]";
             if (!view.Enabled) line += " (disabled)";
             output.WriteLine(line.TrimStart());
@@ -311,6 +321,25 @@ public static class Program
         }
         return true;
     }
+
+    /// <summary>One stroke of touches at the points (down, moves, up) as Android's input sends them: the deepest visible view that takes the down gets the rest.</summary>
+    static bool Draw(TextWriter output, string name, string points)
+    {
+        if (Find(name)?.View is not { } view) return false;
+        var at = points.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split(',').Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray()).ToList();
+        if (at.Count < 2 || at.Any(p => p.Length != 2)) return Say(output, "draw <id> x1,y1 x2,y2 …: two points or more");
+        View target = null;
+        for (var i = 0; i < at.Count; i++)
+        {
+            var touch = MotionEvent.Obtain(0, 0, i == 0 ? MotionEventActions.Down : i == at.Count - 1 ? MotionEventActions.Up : MotionEventActions.Move, at[i][0], at[i][1], 0);
+            if (i == 0) target = Touched(view, touch);
+            else target?.DispatchTouchEvent(touch);
+        }
+        return true;
+    }
+
+    static View Touched(View view, MotionEvent down) => view.Visibility != ViewStates.Visible ? null
+        : Enumerable.Reverse((view as ViewGroup)?.Children.ToList() ?? []).Select(c => Touched(c, down)).FirstOrDefault(t => t != null) ?? (view.DispatchTouchEvent(down) ? view : null);
 
     /// <summary>Queues a file of this machine for the next photo, video, gallery or file pick (the pickers' stand-in takes queued paths).</summary>
     static bool Pick(TextWriter output, string path)
