@@ -25,7 +25,7 @@ public sealed partial class Api
             if (!string.IsNullOrEmpty(reference) && Find(Arr(order, "Payments"), "Reference", reference) is { } charged)
                 charged["Id"] = S(c.Body, "Id");
             else
-                AddPayment(order, S(c.Body, "Id"), M(c.Body, "Amount"), S(c.Body, "PayType"), S(c.Body, "ChkCcNo"), reference, S(c.Body, "AddedBy") ?? c.Emp, S(c.Body, "DateAdd"));
+                AddPayment(order, S(c.Body, "Id"), M(c.Body, "Amount"), S(c.Body, "PayType"), S(c.Body, "ChkCcNo"), reference, S(c.Body, "AddedBy") ?? c.Emp, S(c.Body, "DateAdd"), S(c.Body, "ReferenceMemo"));
             store.OrderChanged(order, c.Emp);
             return null;
         });
@@ -109,13 +109,15 @@ public sealed partial class Api
 
     JsonObject Page(Call c) => paymentPages.GetValueOrDefault(c["page"]) is { } p && T(p, "Expires") > DateTime.UtcNow ? p : throw new Fail(404, "Payment page expired");
 
-    string AddPayment(JsonObject order, string id, decimal amount, string payType, string number, string reference, string by, string date)
+    string AddPayment(JsonObject order, string id, decimal amount, string payType, string number, string reference, string by, string date, string memo = null)
     {
-        Arr(order, "Payments").Add(new JsonObject
+        var payment = new JsonObject
         {
             ["Id"] = id ?? NewId(), ["Amount"] = amount, ["ChkCcNo"] = number ?? "", ["Reference"] = reference ?? "", ["DateAdd"] = Time(date) is { } d ? Iso(d) : Now,
             ["AddedBy"] = by, ["PayType"] = payType, ["IsCC"] = payType == "Credit" ? "Y" : "N",
-        });
+        };
+        if (!string.IsNullOrEmpty(memo)) payment["ReferenceMemo"] = memo;
+        Arr(order, "Payments").Add(payment);
         return id;
     }
 
