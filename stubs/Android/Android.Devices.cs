@@ -232,6 +232,8 @@ namespace Android.Webkit
 {
     using Context = global::Android.Content.Context;
     using IAttributeSet = global::Android.Util.IAttributeSet;
+    using global::Android.Widget;
+    using System.Text.RegularExpressions;
 
     public class MimeTypeMap : global::Java.Lang.Object
     {
@@ -255,22 +257,80 @@ namespace Android.Webkit
         public virtual bool DomStorageEnabled { get; set; }
         public virtual bool LoadsImagesAutomatically { get; set; } = true;
     }
-    /// <summary>Loads nothing: LoadUrl reports the page started and finished to its client on the main queue, so a test can follow a page's navigation by loading the next URL.</summary>
-    public class WebView : global::Android.Widget.AbsoluteLayout
+    /// <summary>A web view without a browser engine: an http(s) page is fetched and shown as plain views (its texts, its form's
+    /// fields as text fields and its button, each tagged with its element's id); the button posts the form and a Refresh header
+    /// loads the address it names, as a browser does; scripts do not run. Every page is reported started and finished to the
+    /// client; a later load goes to its ShouldOverrideUrlLoading first.</summary>
+    public class WebView : AbsoluteLayout
     {
+        static readonly System.Net.Http.HttpClient Http = new();
         WebViewClient client = new();
         public WebView(Context context) : base(context) { }
         public WebView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public virtual WebSettings Settings { get; } = new();
         public virtual string Url { get; private set; }
         public virtual void SetWebViewClient(WebViewClient client) => this.client = client ?? new WebViewClient();
-        public virtual void LoadUrl(string url) => global::Android.OS.MainQueue.Post(() =>
+        public virtual void LoadUrl(string url) => Load(url, null);
+        void Load(string url, System.Net.Http.HttpContent form) => global::Android.OS.MainQueue.Post(() =>
         {
             if (Url != null && client.ShouldOverrideUrlLoading(this, url)) return;
             Url = url;
             client.OnPageStarted(this, url, null);
-            client.OnPageFinished(this, url);
+            if (!url.StartsWith("http")) { client.OnPageFinished(this, url); return; }
+            Task.Run(async () =>
+            {
+                try
+                {
+                    using var answer = form == null ? await Http.GetAsync(url) : await Http.PostAsync(url, form);
+                    var (landed, html) = (answer.RequestMessage.RequestUri.ToString(), await answer.Content.ReadAsStringAsync());
+                    var refresh = answer.Headers.TryGetValues("Refresh", out var values) ? values.First() : null;
+                    global::Android.OS.MainQueue.Post(() => Show(landed, html, refresh));
+                }
+                catch (System.Net.Http.HttpRequestException e) { global::Android.OS.MainQueue.Post(() => Show(url, "<p>Web page not available: " + e.Message + "</p>", null)); }
+            });
         });
+        void Show(string url, string html, string refresh)
+        {
+            Url = url;
+            RemoveAllViews();
+            var fields = new List<(string Name, TextView Field)>();
+            string id = null, action = "", method = "get";
+            Button button = null;
+            static string Attr(string attrs, string name) => Regex.Match(attrs, $@"\b{name}=""([^""]*)""") is { Success: true } m ? System.Net.WebUtility.HtmlDecode(m.Groups[1].Value) : null;
+            var body = Regex.Replace(html, @"<(head|script|style)\b.*?</\1>|<![^>]*>", "", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            foreach (Match m in Regex.Matches(body, @"<(/?)(\w+)([^>]*)>|([^<]+)"))
+            {
+                var (tag, attrs) = (m.Groups[2].Value.ToLowerInvariant(), m.Groups[3].Value);
+                if (m.Groups[4].Success && System.Net.WebUtility.HtmlDecode(m.Groups[4].Value).Trim() is { Length: > 0 } text)
+                {
+                    if (button != null) button.Text = text;
+                    else AddView(new TextView(Context) { Text = text, Tag = id == null ? null : new global::Java.Lang.String(id) });
+                }
+                else if (m.Groups[1].Value == "/") { id = null; if (tag == "button") button = null; }
+                else if (tag == "form") (action, method) = (Attr(attrs, "action") ?? "", Attr(attrs, "method") ?? "get");
+                else if (tag == "input")
+                {
+                    var field = new EditText(Context) { Text = Attr(attrs, "value") ?? "", Hint = Attr(attrs, "name"), Tag = new global::Java.Lang.String(Attr(attrs, "id") ?? Attr(attrs, "name")) };
+                    fields.Add((Attr(attrs, "name"), field));
+                    if (Attr(attrs, "type") != "hidden") AddView(field);
+                }
+                else if (tag == "button")
+                {
+                    AddView(button = new Button(Context) { Tag = new global::Java.Lang.String(Attr(attrs, "id") ?? "button") });
+                    button.Click += (_, _) =>
+                    {
+                        var target = new Uri(new Uri(Url), action).ToString();
+                        var values = fields.Where(f => f.Name != null).Select(f => new KeyValuePair<string, string>(f.Name, f.Field.Text));
+                        if (method.Equals("post", StringComparison.OrdinalIgnoreCase)) Load(target, new System.Net.Http.FormUrlEncodedContent(values));
+                        else Load(target.Split('?')[0] + "?" + string.Join("&", values.Select(v => v.Key + "=" + Uri.EscapeDataString(v.Value))), null);
+                    };
+                }
+                else id = Attr(attrs, "id");
+            }
+            client.OnPageFinished(this, url);
+            if (refresh != null && Regex.Match(refresh, @"url=(.+)$", RegexOptions.IgnoreCase) is { Success: true } next)
+                Load(new Uri(new Uri(url), next.Groups[1].Value.Trim()).ToString(), null);
+        }
         public virtual void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) => LoadUrl(baseUrl ?? "about:blank");
         public virtual void StopLoading() { }
         public virtual bool CanGoBack() => false;

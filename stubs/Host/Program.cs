@@ -199,7 +199,8 @@ public static class Program
         if (view.Visibility != ViewStates.Visible) return;
         var name = IdName(view.Id);
         // Made in code without an id: a text field (a dialog's input) is "edit", a picture "image", a view that takes touches (a pad) its class name.
-        var label = row ?? (name == null ? (view is EditText ? scope + "edit" : Picture(view) != null ? scope + "image" : TakesTouches(view) ? scope + view.GetType().Name : null) : scope + name);
+        // An element of a web page is named by its element id.
+        var label = row ?? (name == null ? (view.Parent is Android.Webkit.WebView && view.Tag is Java.Lang.String element ? scope + element : view is EditText ? scope + "edit" : Picture(view) != null ? scope + "image" : TakesTouches(view) ? scope + view.GetType().Name : null) : scope + name);
         // Plain layouts are not listed; rows, lists, fields, texts, images, clickable views and views that take touches are.
         if (row != null || Text(view) != null || label != null && (view is not ViewGroup || view.Clickable || view is AdapterView or RecyclerView or TextInputLayout || TakesTouches(view))) found.Add(new(label, view));
         if (view is Toolbar or NavigationBarView or NavigationView)

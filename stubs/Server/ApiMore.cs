@@ -82,6 +82,8 @@ public sealed partial class Api
             };
             var callback = c.Base + "payments/hosted/callback?" + string.Join("&", query.Select(p => p.Key + "=" + Uri.EscapeDataString(p.Value)));
             var script = $"var m=JSON.stringify({{CallbackUrl:{new JsonArray(callback)[0]!.ToJsonString()}}});window.postMessage(m,'*');location.replace(JSON.parse(m).CallbackUrl);";
+            // Without scripts (a plain web view) the page still lands on its callback through the Refresh header.
+            c.Http.Response.Headers["Refresh"] = "0;url=" + callback;
             return Html($"<p id=\"result\">{E(message)}</p><script>{script}</script>");
         }, Auth.None);
         Map("POST", "Payments/WorkWavePayments/ProcessPayment", c =>
