@@ -277,8 +277,12 @@ public sealed partial class Api
         else list.Add(item.Parent == null ? item : item.DeepClone());
     }
 
+    // A mail is kept in the outbox and written to the server's log (there is no mail server here).
     void Mail(Call c, IEnumerable<string> to, string subject, string body)
-        => store.Outbox.Add(new JsonObject { ["From"] = c.Emp, ["To"] = new JsonArray(to.Select(t => (JsonNode)t).ToArray()), ["Subject"] = subject, ["Body"] = body, ["Sent"] = Now });
+    {
+        store.Outbox.Add(new JsonObject { ["From"] = c.Emp, ["To"] = new JsonArray(to.Select(t => (JsonNode)t).ToArray()), ["Subject"] = subject, ["Body"] = body, ["Sent"] = Now });
+        Console.WriteLine($"mail from {c.Emp} to {string.Join(", ", to)}: {subject} | {body}");
+    }
 
     // ---- order parts: items, notes, systems, signatures, documents ----
     void MapOrderParts()
