@@ -61,6 +61,8 @@ public sealed class AppFixture : IDisposable
         Environment.SetEnvironmentVariable("VELTENEX_CBM_URL", $"http://127.0.0.1:{port}");
         Environment.SetEnvironmentVariable("VELTENEX_FTNI_URL", $"http://127.0.0.1:{port}");
 
+        // A static injected property keeps the manager of the app an earlier test started; this container fills it again.
+        Veltenex.Mobile.Core.Managers.PushNotification.PushNotificationManager.ClientBoundMessageManager = null;
         Bootstrap.RegisterInjections();
         var container = TinyIoCContainer.Current;
         container.Register(Fake.Of<IPathUtility>(Directory.CreateTempSubdirectory("veltenex-app").FullName));
@@ -172,6 +174,18 @@ public sealed class AppFixture : IDisposable
     }
 
     /// <summary>
+    /// Runs the Android stand-in's main queue (activities start and close there) with the services MainApplication adds;
+    /// the test thread then goes on as a test.
+    /// </summary>
+    public static void RunMainQueue()
+    {
+        TinyIoCContainer.Current.Register<IHapticService, global::Mobile.Core.Common.Droid.Utility.HapticService>().AsSingleton();
+        var context = SynchronizationContext.Current;
+        Android.OS.MainQueue.RunUntilIdle();
+        SynchronizationContext.SetSynchronizationContext(context);
+    }
+
+    /// <summary>
     /// The GUID the stand-in server's seed gives to "#tag".
     /// </summary>
     public static Guid Seeded(string tag) => Guid.Parse(Store.Tag(tag));
@@ -269,6 +283,16 @@ public class Fake : DispatchProxy
         var inner = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Task<>) ? type.GenericTypeArguments[0] : type;
         if (method.Name is "GetPath" or "GetAbsolutePath")
             result = Directory.CreateDirectory(Path.Combine(Root, key)).FullName + (args.Length > 1 ? "/" + args[1] : "");
+        else if (Root != null && args.Length == 3 && args[0] is not DocumentPaths && args[1] is DocumentPaths folder) // into a folder under Root
+        {
+            result = Path.Combine(Directory.CreateDirectory(Path.Combine(Root, folder.ToString())).FullName, (string)args[2]);
+            if (args[0] is string text && method.Name == "CreateFile")
+                File.WriteAllText((string)result, text);
+            else
+                typeof(IPathUtility).GetMethods().Single(m => m.Name == method.Name && m.GetParameters() is [var from, { ParameterType: var to }]
+                        && from.ParameterType.IsInstanceOfType(args[0]) && to == typeof(string))
+                    .Invoke(new global::Mobile.Core.Common.Droid.PathUtility(), [args[0], result]);
+        }
         else if (Root != null && !args.OfType<DocumentPaths>().Any())
             result = method.Invoke(new global::Mobile.Core.Common.Droid.PathUtility(), args); // file work on given paths: 003's Android implementation
         else if (type == typeof(TimeoutHandler))
