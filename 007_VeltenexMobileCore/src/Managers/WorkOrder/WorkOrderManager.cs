@@ -193,6 +193,7 @@ public class WorkOrderManager : SMBaseManager, IWorkOrderManager
         await DbProxy.SaveWithChildrenAsync(order);
 
         await WorkOrderProxy.ClearOrderSchedules(scheduleIds);
+        BusManager.Publish(new OrderUpdatedMessage(this, orderId));
     }
 
     /// <summary>
@@ -218,6 +219,7 @@ public class WorkOrderManager : SMBaseManager, IWorkOrderManager
         await DbProxy.SaveWithChildrenAsync(order);
 
         await WorkOrderProxy.AddOrderQuoteSchedules(orderId, schedule);
+        BusManager.Publish(new OrderUpdatedMessage(this, orderId));
     }
 
     /// <summary>
