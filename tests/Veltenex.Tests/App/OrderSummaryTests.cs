@@ -142,12 +142,16 @@ public class OrderSummaryTests
     [Fact]
     public async Task FollowUpSchedulesAreClearedAndTheServerDropsThem()
     {
-        var summary = await OpenOrderAsync("u2");
-        Assert.True(summary.IsClearScheduleButtonVisible);
+        var list = await WorkListAsync<PendingsViewModel>();
+        bool Listed() => list.ItemsCollection.OfType<PendingItemViewModel>().Any(o => o.Id == Seeded("u2"));
+        var summary = await Open<OrderSummaryViewModel>((await SelectAsync(list, list.ItemsCollection.OfType<PendingItemViewModel>().Single(o => o.Id == Seeded("u2")))).Param);
+        Assert.True(summary.IsClearScheduleButtonVisible && Listed());
 
         await summary.ClearScheduleDateCommand.ExecuteAsync(null);
 
         Assert.True(summary.IsScheduleEmpty && summary.IsAddScheduleButtonVisible);
+        // The day's list drops the order.
+        await Until(() => !Listed());
         Assert.Empty((await OnServerAsync("u2")).Schedules);
     }
 }
