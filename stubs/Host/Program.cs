@@ -47,6 +47,8 @@ public static class Program
     {
         WatchHttpRequests();
         busyBefore = BusyThreads();
+        // A fresh start shows nothing yet (an earlier run in this process may have left dialogs open).
+        Shown.Clear();
         Context.DataDirectory = Path.GetFullPath(dataFolder);
         // On Android the MyDocuments folder is the app's files directory.
         Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Application.Context.FilesDir.AbsolutePath);

@@ -26,11 +26,11 @@ public class MvvmDroidTests
     {
         private string name = "Ann";
         private string note;
-        public string Name { get => name; set => SetProperty(ref name, value); }
+        public string Name { get => name; set { if (SetProperty(ref name, value)) SaveCommand.NotifyCanExecuteChanged(); } }
         public string Note { get => note; set => SetProperty(ref note, value); }
         public int Saves { get; private set; }
         public IRelayCommand SaveCommand { get; }
-        public RowViewModel() => SaveCommand = new RelayCommand(() => Saves++);
+        public RowViewModel() => SaveCommand = new RelayCommand(() => Saves++, () => Name != "");
     }
 
     private class RowHolder(LinearLayout row) : BaseItemViewHolder<RowViewModel>(row)
@@ -81,13 +81,16 @@ public class MvvmDroidTests
     }
 
     [Fact]
-    public void EditTextIsBoundBothWaysAndTheButtonRunsTheCommand()
+    public void EditTextIsBoundBothWaysAndTheButtonFollowsAndRunsTheCommand()
     {
         Assert.Equal("Ann", holder.Name.Text);
         holder.Name.Append(" Lee");
         Assert.Equal("Ann Lee", row.Name);
+        row.Name = "";
+        Assert.False(holder.Save.Enabled);
         row.Name = "Bo";
         Assert.Equal("Bo", holder.Name.Text);
+        Assert.True(holder.Save.Enabled);
 
         holder.Save.PerformClick();
         Assert.Equal(1, row.Saves);
