@@ -257,6 +257,12 @@ public class ApplicationAttribute : Attribute
     public bool AllowBackup { get; set; }
     public bool UsesCleartextTraffic { get; set; }
 }
+/// <summary>A background component the system creates from the manifest (the host starts it).</summary>
+public abstract class Service : ContextWrapper
+{
+    protected Service() : base(Application.Context) { }
+    public virtual void OnCreate() { }
+}
 [AttributeUsage(AttributeTargets.Class)]
 public class ServiceAttribute : Attribute
 {

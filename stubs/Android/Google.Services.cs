@@ -60,6 +60,20 @@ namespace Firebase.Analytics
         public virtual void SetUserProperty(string name, string value) { }
     }
 }
+namespace Firebase.Messaging
+{
+    /// <summary>Play services hand the app's messaging service its device token and the data pushes (the host delivers both).</summary>
+    public class FirebaseMessagingService : global::Android.App.Service
+    {
+        public virtual void OnNewToken(string token) { }
+        public virtual void OnMessageReceived(RemoteMessage message) { }
+    }
+    public class RemoteMessage : global::Java.Lang.Object
+    {
+        public RemoteMessage(IDictionary<string, string> data) { Data = data; }
+        public virtual IDictionary<string, string> Data { get; }
+    }
+}
 namespace Xamarin.Google.MLKit.Vision.Common
 {
     public class InputImage : global::Java.Lang.Object

@@ -1,7 +1,7 @@
 // Stands in for Android starting the app: reads 008's AndroidManifest.xml, creates the application class and the launcher
 // activity, runs the main-thread queue, prints the screen as text and feeds it taps, typing and the back key from input lines.
 // Usage: Veltenex.Host <data folder>; then lines `tap <id>`, `hold <id>` (long press), `type <id> <text>`, `back`, `wait <seconds>`
-// (timers such as a minimum loading time run meanwhile), `pick <file>` (the next camera or picker hands it over), `screen`, `quit` (a view whose name is already on the screen is <id>#2, #3, …).
+// (timers such as a minimum loading time run meanwhile), `pick <file>` (the next camera or picker hands it over), `push key=value …` (a data push), `location <lat> <long>` (a position fix), `screen`, `quit` (a view whose name is already on the screen is <id>#2, #3, …).
 using System.Diagnostics.Metrics;
 using System.Xml.Linq;
 using Android.App;
@@ -58,6 +58,17 @@ public static class Program
             var application = manifest.Element("application");
             var app = (Application)Activator.CreateInstance(TypeOf((string)application.Attribute(android + "name")), IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer);
             app.OnCreate();
+            // Play services: the messaging service the manifest declares gets a device token on the data folder's first run, and
+            // the data pushes typed as `push key=value …`.
+            messaging = application.Elements("service").FirstOrDefault(s => s.Descendants("action").Any(a => (string)a.Attribute(android + "name") == "com.google.firebase.MESSAGING_EVENT")) is { } service
+                ? (Firebase.Messaging.FirebaseMessagingService)Activator.CreateInstance(TypeOf((string)service.Attribute(android + "name"))) : null;
+            messaging?.OnCreate();
+            var tokenFile = Path.Combine(Context.DataDirectory, "firebase-token");
+            if (messaging != null && !File.Exists(tokenFile))
+            {
+                File.WriteAllText(tokenFile, "fcm-" + Guid.NewGuid().ToString("N"));
+                messaging.OnNewToken(File.ReadAllText(tokenFile));
+            }
             var launcher = application.Elements("activity").First(a => a.Descendants("category").Any(c => (string)c.Attribute(android + "name") == Intent.CategoryLauncher));
             var intent = new Intent(app, TypeOf((string)launcher.Attribute(android + "name"))) { Action = Intent.ActionMain };
             ActivityThread.Start(intent, null, -1);
@@ -78,8 +89,10 @@ public static class Program
                     ["type", var id] => TypeInto(id, ""),
                     ["back"] => Back(),
                     ["pick", ..] => Pick(line.Trim()[5..]),
+                    ["push", ..] when messaging != null => Push(line.Trim()[4..]),
+                    ["location", var lat, var lon] => Locate(lat, lon),
                     ["screen"] => true,
-                    _ => Say(output, "commands: tap <id>, hold <id>, type <id> <text>, back, pick <file>, wait <seconds>, screen, quit"),
+                    _ => Say(output, "commands: tap <id>, hold <id>, type <id> <text>, back, pick <file>, push key=value …, location <lat> <long>, wait <seconds>, screen, quit"),
                 };
                 if (!done) output.WriteLine("no such view on the screen: " + parts.ElementAtOrDefault(1));
                 Settle();
@@ -311,6 +324,26 @@ public static class Program
     static bool Wait(double seconds)
     {
         for (var end = Environment.TickCount64 + (long)(seconds * 1000); Environment.TickCount64 < end; Thread.Sleep(20)) MainQueue.RunPending();
+        return true;
+    }
+
+    /// <summary>The stand-in device gets a position fix from here on (as an emulator's geo fix), in degrees.</summary>
+    static bool Locate(string latitude, string longitude)
+    {
+        Android.Locations.LocationManager.TestLocation = new Android.Locations.Location(Android.Locations.LocationManager.GpsProvider)
+        {
+            Latitude = double.Parse(latitude, System.Globalization.CultureInfo.InvariantCulture), Longitude = double.Parse(longitude, System.Globalization.CultureInfo.InvariantCulture),
+            Accuracy = 5, Time = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(),
+        };
+        return true;
+    }
+
+    static Firebase.Messaging.FirebaseMessagingService messaging;
+
+    /// <summary>A data push (key=value pairs) reaches the app's messaging service, as Play services hand it over.</summary>
+    static bool Push(string pairs)
+    {
+        messaging.OnMessageReceived(new Firebase.Messaging.RemoteMessage(pairs.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=', 2)).ToDictionary(p => p[0], p => p.ElementAtOrDefault(1) ?? "")));
         return true;
     }
 

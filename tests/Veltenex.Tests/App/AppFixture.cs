@@ -62,6 +62,8 @@ public sealed class AppFixture : IDisposable
         Environment.SetEnvironmentVariable("VELTENEX_FTNI_URL", $"http://127.0.0.1:{port}");
 
         Bootstrap.RegisterInjections();
+        // A static [Inject] is filled once per process: drop the manager an earlier test's registrations left in it.
+        global::Veltenex.Mobile.Core.Managers.PushNotification.PushNotificationManager.ClientBoundMessageManager = null;
         var container = TinyIoCContainer.Current;
         container.Register(Fake.Of<IPathUtility>(Directory.CreateTempSubdirectory("veltenex-app").FullName));
         foreach (var type in AndroidOnly)

@@ -11,12 +11,12 @@ namespace Veltenex.Tests.Host;
 
 // Jobs run as a person does through stubs/Host: its input lines against the stand-in server, the screens it prints.
 [Collection("Android main queue")]
-public class SideMenuHostTests
+public class FromTheStartTests
 {
     const string Login = "type company_edit_text 100\ntype email_edit_text TECH1\ntype password_input_layout dana123\ntap login_button\n";
 
-    /// <summary>The screens the host printed for these input lines, on a fresh data folder and server.</summary>
-    internal static string[] Screens(string input)
+    /// <summary>The screens the host printed for these input lines on a fresh data folder, the server's data and the folder.</summary>
+    internal static (string[] Screens, Store Server, string Folder) Run(string input)
     {
         using var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
@@ -27,9 +27,10 @@ public class SideMenuHostTests
             Environment.SetEnvironmentVariable($"VELTENEX_{name}_URL", $"http://127.0.0.1:{port}{path}");
         var documents = Environment.GetEnvironmentVariable("XDG_DOCUMENTS_DIR");
         var output = new StringWriter();
+        var folder = Directory.CreateTempSubdirectory("veltenex-host").FullName;
         try
         {
-            Assert.Equal(0, Veltenex.Host.Program.Run(Directory.CreateTempSubdirectory("veltenex-host").FullName, new StringReader(input), output));
+            Assert.Equal(0, Veltenex.Host.Program.Run(folder, new StringReader(input), output));
         }
         finally
         {
@@ -40,7 +41,7 @@ public class SideMenuHostTests
             Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", documents);
             Task.Run(() => server.StopAsync()).Wait();
         }
-        return output.ToString().Split("\n> ");
+        return (output.ToString().Split("\n> "), (Store)server.Services.GetService(typeof(Store)), folder);
     }
 
     // The drawer header's taps come a host's settle time (over half a second) apart: the 1-second tap guard of a view's
@@ -48,9 +49,18 @@ public class SideMenuHostTests
     [Fact]
     public void FiveQuickTapsOnTheSideMenuHeaderAskForTheSupportCode()
     {
-        var screens = Screens(Login + "tap android:home\n" + string.Concat(Enumerable.Repeat("tap side_menu_nav_view/header\n", 5)));
+        var (screens, _, _) = Run(Login + "tap android:home\n" + string.Concat(Enumerable.Repeat("tap side_menu_nav_view/header\n", 5)));
         Assert.DoesNotContain("Send the app logs to support?", screens[^2]);
         Assert.Contains("android:message TextView \"Send the app logs to support?\"", screens[^1]);
         Assert.Contains("edit EditText", screens[^1]);
+    }
+
+    // Nothing handed Firebase's token to the app (its messaging service was missing), so the login registered no push token.
+    [Fact]
+    public void TheDeviceTokenFromPlayServicesGoesWithTheLoginsPushRegistration()
+    {
+        var (_, server, folder) = Run(Login);
+        Assert.StartsWith("fcm-", server.PushTokens["TECH1"]);
+        Assert.Equal(File.ReadAllText(Path.Combine(folder, "firebase-token")), server.PushTokens["TECH1"]);
     }
 }
