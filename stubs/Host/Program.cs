@@ -1,7 +1,8 @@
 // Stands in for Android starting the app: reads 008's AndroidManifest.xml, creates the application class and the launcher
 // activity, runs the main-thread queue, prints the screen as text and feeds it taps, typing and the back key from input lines.
 // Usage: Veltenex.Host <data folder>; then lines `tap <id>`, `hold <id>` (long press), `type <id> <text>`, `back`, `wait <seconds>`
-// (timers such as a minimum loading time run meanwhile), `pick <file>` (the next camera or picker hands it over), `push key=value …` (a data push), `location <lat> <long>` (a position fix), `screen`, `quit` (a view whose name is already on the screen is <id>#2, #3, …).
+// (timers such as a minimum loading time run meanwhile), `pick <file>` (the file the next camera, gallery or file pick hands over),
+// `push key=value …` (a data push), `location <lat> <long>` (a position fix), `screen`, `quit` (a view whose name is already on the screen is <id>#2, #3, …).
 using System.Diagnostics.Metrics;
 using System.Xml.Linq;
 using Android.App;
@@ -17,6 +18,7 @@ using AndroidX.RecyclerView.Widget;
 using Google.Android.Material.Navigation;
 using Google.Android.Material.Tabs;
 using Google.Android.Material.TextField;
+using Microsoft.Maui.ApplicationModel;
 
 namespace Veltenex.Host;
 
@@ -84,15 +86,15 @@ public static class Program
                 {
                     ["tap", var id] => Tap(id),
                     ["hold", var id] => Hold(id),
+                    ["pick", .. var path] when path.Length > 0 => Pick(output, string.Join(' ', path)),
                     ["wait", var seconds] when double.TryParse(seconds, System.Globalization.CultureInfo.InvariantCulture, out var s) => Wait(s),
                     ["type", var id, var text] => TypeInto(id, text),
                     ["type", var id] => TypeInto(id, ""),
                     ["back"] => Back(),
-                    ["pick", ..] => Pick(line.Trim()[5..]),
                     ["push", ..] when messaging != null => Push(line.Trim()[4..]),
                     ["location", var lat, var lon] => Locate(lat, lon),
                     ["screen"] => true,
-                    _ => Say(output, "commands: tap <id>, hold <id>, type <id> <text>, back, pick <file>, push key=value …, location <lat> <long>, wait <seconds>, screen, quit"),
+                    _ => Say(output, "commands: tap <id>, hold <id>, type <id> <text>, back, wait <seconds>, pick <file>, push key=value …, location <lat> <long>, screen, quit"),
                 };
                 if (!done) output.WriteLine("no such view on the screen: " + parts.ElementAtOrDefault(1));
                 Settle();
@@ -272,6 +274,9 @@ public static class Program
         }
         lock (Shown.Toasts) { foreach (var t in Shown.Toasts) output.WriteLine($"toast \"{t}\""); Shown.Toasts.Clear(); }
         lock (Shown.Snackbars) { foreach (var s in Shown.Snackbars) output.WriteLine($"snackbar \"{s}\""); Shown.Snackbars.Clear(); }
+        // Other apps started (viewer, dialer, maps, mail …) are the result of their action.
+        lock (Shown.Intents) { foreach (var i in Shown.Intents) output.WriteLine($"intent {i.Action} {i.Data} {i.Type}".TrimEnd()); Shown.Intents.Clear(); }
+        lock (Launcher.Opened) { foreach (var u in Launcher.Opened) output.WriteLine($"open {u}"); Launcher.Opened.Clear(); }
         lock (Shown.Dialogs) Shown.Dialogs.RemoveAll(d => !d.IsShowing);
         output.Flush();
     }
@@ -320,6 +325,14 @@ public static class Program
         return true;
     }
 
+    /// <summary>Queues a file of this machine for the next photo, video, gallery or file pick (the pickers' stand-in takes queued paths).</summary>
+    static bool Pick(TextWriter output, string path)
+    {
+        if (!File.Exists(path)) return Say(output, "no such file: " + path);
+        lock (Microsoft.Maui.Storage.FilePicker.Queued) Microsoft.Maui.Storage.FilePicker.Queued.Enqueue(Path.GetFullPath(path));
+        return true;
+    }
+
     /// <summary>Lets the given time pass with the main queue running, as a user waiting on the screen.</summary>
     static bool Wait(double seconds)
     {
@@ -344,13 +357,6 @@ public static class Program
     static bool Push(string pairs)
     {
         messaging.OnMessageReceived(new Firebase.Messaging.RemoteMessage(pairs.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=', 2)).ToDictionary(p => p[0], p => p.ElementAtOrDefault(1) ?? "")));
-        return true;
-    }
-
-    /// <summary>The next camera capture or picker (gallery, files) hands over this file, as the person's choice would.</summary>
-    static bool Pick(string path)
-    {
-        lock (Microsoft.Maui.Storage.FilePicker.Queued) Microsoft.Maui.Storage.FilePicker.Queued.Enqueue(Path.GetFullPath(path.Trim()));
         return true;
     }
 
