@@ -20,7 +20,8 @@ public sealed class Store
     public readonly Dictionary<string, string> PushTokens = new(StringComparer.OrdinalIgnoreCase);
     public readonly HashSet<string> Bookmarks = new(StringComparer.OrdinalIgnoreCase), RevokedTokens = new();
     public readonly List<JsonObject> Messages = new();
-    public readonly byte[] Secret = RandomNumberGenerator.GetBytes(32);
+    // The signing key outlives a restart, as a real server's does (tokens issued before it stay valid): kept in a temp file.
+    public readonly byte[] Secret = SigningKey(Path.Combine(Path.GetTempPath(), "veltenex-stub-server.key"));
     long lastMessageId;
     // While set, every request is answered 503, as the gateway does while the backend is down.
     public volatile bool Unavailable;
@@ -36,6 +37,14 @@ public sealed class Store
         PurchaseOrders = Arr(seed, "PurchaseOrders"); FormTemplates = Arr(seed, "FormTemplates"); Forms = Arr(seed, "Forms");
         foreach (var order in Objs(Orders)) FillOrder(order, S(order, "CreatedBy"));
         foreach (var po in Objs(PurchaseOrders)) FillPurchaseOrder(po, po["PoHdr"].AsObject(), po["PoDets"].AsArray());
+        // A seeded form lists only its values: each field takes the rest of its definition from the form's template.
+        foreach (var form in Objs(Forms))
+        {
+            var definitions = Objs(Find(FormTemplates, "TemplateId", S(form, "TemplateId"))["Data"]).SelectMany(p => Objs(p["PdfObjList"])).ToList();
+            foreach (var field in Objs(form["Data"]).SelectMany(p => Objs(p["PdfObjList"])))
+                foreach (var (key, value) in definitions.FirstOrDefault(d => Same(S(d, "FieldId"), S(field, "FieldId"))) ?? [])
+                    field[key] ??= value?.DeepClone();
+        }
     }
 
     // Seed shorthand: "#tag" is a fixed GUID made from the tag, "@d" today+d as a date, "@d HH:mm" that local time in UTC.
@@ -77,6 +86,14 @@ public sealed class Store
     // ---- people and tokens ----
     public JsonObject Employee(string empId) => Find(Employees, "EmpId", empId);
     public static JsonObject Public(JsonObject employee) { var e = Clone(employee).AsObject(); e.Remove("Password"); return e; }
+
+    static byte[] SigningKey(string file)
+    {
+        try { if (File.ReadAllBytes(file) is { Length: 32 } key) return key; } catch (IOException) { }
+        var made = RandomNumberGenerator.GetBytes(32);
+        try { File.WriteAllBytes(file, made); } catch (IOException) { }
+        return made;
+    }
 
     public string IssueToken(JsonObject employee, string redirectUrl)
     {
@@ -321,7 +338,7 @@ public sealed class Store
             ["Systems"] = new JsonArray(order["SystemIds"].AsArray().Select(s => Clone(Find(Systems, "Id", (string)s))).Where(s => s != null).ToArray()),
             ["Payments"] = Clone(order["Payments"]), ["Signatures"] = signatures, ["Notes"] = Clone(order["Notes"]),
             ["Client"] = new JsonArray(ClientOut(Client(order))), ["Documents"] = Clone(order["Documents"]), ["Schedules"] = Clone(order["Schedules"]),
-            ["OrderForms"] = new JsonArray(Objs(Forms).Where(f => Same(S(f, "ExternalEntityId4"), id)).Select(FormSummary).ToArray()),
+            ["OrderForms"] = new JsonArray(Objs(Forms).Where(f => Same(FormOrderId(f), id)).Select(FormSummary).ToArray()),
         };
     }
 
@@ -342,6 +359,10 @@ public sealed class Store
 
     public static IEnumerable<string> AppointmentPeople(JsonObject a) => Arr(a, "Attendees").Select(x => (string)x).Append(S(a["Schedule"], "empId"));
 
+    // A form names its order in whichever of its five external-entity pairs has the type "order".
+    public static string FormOrderId(JsonObject f)
+        => Enumerable.Range(1, 5).Where(i => S(f, $"ExternalEntityType{i}") == "order").Select(i => S(f, $"ExternalEntityId{i}")).FirstOrDefault();
+
     public static JsonObject FormSummary(JsonObject f)
     {
         var o = new JsonObject { ["id"] = Clone(f["FormId"]) };
@@ -349,6 +370,8 @@ public sealed class Store
                      "ExternalEntityType1", "ExternalEntityId1", "ExternalEntityType2", "ExternalEntityId2", "ExternalEntityType3", "ExternalEntityId3",
                      "ExternalEntityType4", "ExternalEntityId4", "ExternalEntityType5", "ExternalEntityId5" })
             o[key] = Clone(f[key]);
+        // The order's form list names the status (the form itself carries its number).
+        o["Status"] = new[] { "Draft", "InProgress", "OutForSignature", "Signed", "Complete", "Canceled", "Declined" }.ElementAtOrDefault((int)M(f, "Status")) ?? "Draft";
         return o;
     }
 
