@@ -1,6 +1,6 @@
 using System.Text;
 using Xunit;
-using static Veltenex.Tests.Host.SideMenuHostTests;
+using static Veltenex.Tests.Host.FromTheStartTests;
 
 namespace Veltenex.Tests.Host;
 
@@ -16,7 +16,7 @@ public class OrderPartsHostTests
     [Fact]
     public void ItemScreensShowTheLineTheDeleteSheetAndTheAddScreen()
     {
-        var screens = Screens(Login + $"tap homeDateTextView\ntype android:input {DateTime.Today.AddDays(1):yyyy-MM-dd}\ntap android:button1\n"
+        var (screens, _, _) = Run(Login + $"tap homeDateTextView\ntype android:input {DateTime.Today.AddDays(1):yyyy-MM-dd}\ntap android:button1\n"
             + "tap homeFeedRecyclerView[1]\ntap action_items_recycler_view[0]\ntap orderItemsRecyclerView[0]\nback\n"
             + "hold orderItemsRecyclerView[0]\nback\ntap orderItemsAddFAB\ntype order_details_search_et_layout filter\n"
             + "tap order_details_search_btn\ntap order_details_search_rv[0]/orderDetailsSearchAddButton\n");
@@ -35,7 +35,7 @@ public class OrderPartsHostTests
     {
         var clip = Path.Combine(Directory.CreateTempSubdirectory("veltenex-clip").FullName, "clip.mp4");
         File.WriteAllBytes(clip, Mp4(640, 360, seconds: 4, frames: 120));
-        var screens = Screens(Login + "tap homeFeedRecyclerView[1]\ntap action_items_recycler_view[2]\ntap orderReportInfoTextView\nback\n"
+        var (screens, _, _) = Run(Login + "tap homeFeedRecyclerView[1]\ntap action_items_recycler_view[2]\ntap orderReportInfoTextView\nback\n"
             + $"tap action_items_recycler_view[3]\ntap fragment_order_attachment_min_plus\npick {clip}\ntap fragment_order_attachments_video_action\n");
 
         Assert.Contains("systemsRecyclerView[0]/titleTextView TextView \"S-102 - Furnace\"", screens[7]);
