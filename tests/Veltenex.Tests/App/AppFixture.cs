@@ -64,6 +64,8 @@ public sealed class AppFixture : IDisposable
         // A static injected property keeps the manager of the app an earlier test started; this container fills it again.
         Veltenex.Mobile.Core.Managers.PushNotification.PushNotificationManager.ClientBoundMessageManager = null;
         Bootstrap.RegisterInjections();
+        // A static [Inject] is filled once per process: drop the manager an earlier test's registrations left in it.
+        global::Veltenex.Mobile.Core.Managers.PushNotification.PushNotificationManager.ClientBoundMessageManager = null;
         var container = TinyIoCContainer.Current;
         container.Register(Fake.Of<IPathUtility>(Directory.CreateTempSubdirectory("veltenex-app").FullName));
         foreach (var type in AndroidOnly)
