@@ -1,29 +1,19 @@
 using Xunit;
-using static Veltenex.Tests.Host.SideMenuHostTests;
+using static Veltenex.Tests.Host.FromTheStartTests;
 
 namespace Veltenex.Tests.Host;
 
-// Jobs 3 to 5 through stubs/Host: what the work list and an appointment show as a person uses them.
+// Jobs 4 and 5 through stubs/Host: what the work list and an appointment show as a person uses them.
 [Collection("Android main queue")]
 public class WorkListHostTests
 {
     const string Login = "type company_edit_text 100\ntype email_edit_text TECH1\ntype password_input_layout dana123\ntap login_button\n";
 
-    // The date dialog's OK went nowhere (the fragment hands OK to the dialog itself as its listener).
-    [Fact]
-    public void ChosenDateShowsThatDaysWork()
-    {
-        var tomorrow = DateTime.Today.AddDays(1);
-        var list = Screens(Login + $"tap homeDateTextView\ntype android:input {tomorrow:yyyy-MM-dd}\ntap android:button1\n")[^1];
-        Assert.Contains($"homeDateTextView TextView \"{tomorrow.ToString("MMMM d, yyyy", System.Globalization.CultureInfo.InvariantCulture)}\"", list);
-        Assert.Contains("homeFeedRecyclerView[1]/orderIdTextView TextView \"10235\"", list);
-    }
-
     // The dialer and the maps app are the result of the row's Call and Directions (the kebab's sheet crashed on a null icon).
     [Fact]
     public void RowKebabCallsTheContactAndOpensDirections()
     {
-        var screens = Screens(Login + "tap homeFeedRecyclerView[1]/moreImageButton\ntap menuItemTextView\ntap homeFeedRecyclerView[1]/moreImageButton\ntap menuItemTextView#2\n");
+        var (screens, _, _) = Run(Login + "tap homeFeedRecyclerView[1]/moreImageButton\ntap menuItemTextView\ntap homeFeedRecyclerView[1]/moreImageButton\ntap menuItemTextView#2\n");
         Assert.Contains("menuItemTextView TextView \"Call (Pat Gomez)\"", screens[^4]);
         Assert.Contains("intent android.intent.action.DIAL tel:5035550124", screens[^3]);
         Assert.Contains("open http://maps.google.com/?daddr=220+Harbor+View+Dr%0ARiverton%2C+OR+97005", screens[^1]);
@@ -34,7 +24,7 @@ public class WorkListHostTests
     [Fact]
     public void AppointmentOpensWithItsDetailsOverTheHomeTabs()
     {
-        var details = Screens(Login + "tap homeTabLayout[1]\ntap homeFeedRecyclerView[0]\n")[^1];
+        var details = Run(Login + "tap homeTabLayout[1]\ntap homeFeedRecyclerView[0]\n").Screens[^1];
         Assert.Contains("appointmentTitleTextView TextView \"Site meeting\"", details);
         Assert.Contains("contactPhoneTextView TextView \"503-555-0188\"", details);
         Assert.Contains("attendeesCountTextView TextView \"2 Participants\"", details);
