@@ -55,12 +55,31 @@ public class FromTheStartTests
         Assert.Contains("edit EditText", screens[^1]);
     }
 
-    // Nothing handed Firebase's token to the app (its messaging service was missing), so the login registered no push token.
+    // From the order's kebab: every action sheet crashed (no icon names on the 007 enums), the request field took no tap, the
+    // request sheet's Save sat in its hidden header, and the date picker's OK dropped the date. The login before it registered
+    // no push token: nothing handed Firebase's device token to the app (its messaging service was missing).
     [Fact]
-    public void TheDeviceTokenFromPlayServicesGoesWithTheLoginsPushRegistration()
+    public void FollowUpFromTheOrdersMenuWithRequestAndScheduleOpensTheNewOrder()
     {
-        var (_, server, folder) = Run(Login);
-        Assert.StartsWith("fcm-", server.PushTokens["TECH1"]);
+        var (screens, server, folder) = Run(Login + "tap homeFeedRecyclerView[1]\ntap moreImageButton\ntap menuItemTextView#3\n"
+            + "tap order_create_fragment_request_tappable_layout\ntype editText Replace the run capacitor\ntap confirmButton\n"
+            + "tap order_create_fragment_add_schedule_date_button\ntap android:button1\ntap android:button1\ntap base_order_create_fragment_create_quote_button\n");
+        Assert.Contains("menuItemTextView#3 TextView \"Create follow-up order\"", screens[^9]);
+        Assert.Contains("follow_up_text TextView \"Follow-up to 10231\"", screens[^1]);
+        Assert.Contains("request_text TextView \"Replace the run capacitor\"", screens[^1]);
+        Assert.Contains("schedule_text TextView \"" + DateTime.Now.ToString("MMM dd, yyyy", System.Globalization.CultureInfo.InvariantCulture), screens[^1]);
         Assert.Equal(File.ReadAllText(Path.Combine(folder, "firebase-token")), server.PushTokens["TECH1"]);
+        Assert.Contains(server.Orders.OfType<System.Text.Json.Nodes.JsonObject>(), o => Store.S(o["Header"], "RefOrder") == "10231" && Store.S(o["Header"], "Request") == "Replace the run capacitor");
+    }
+
+    // The customer, address and contact sat in the edit-summary card, which read-only (historical, completed) orders hide.
+    [Fact]
+    public void PastOrderFromTheServiceHistoryShowsItsCustomerReadOnly()
+    {
+        var (screens, _, _) = Run(Login + "tap homeFeedRecyclerView[1]\ntap moreImageButton\ntap menuItemTextView#4\ntap recyclerViewServiceHistory[6]\n");
+        Assert.Contains("infoNoteText TextView \"Historical view\"", screens[^1]);
+        Assert.Contains("company_name TextView \"Harbor View Apartments\"", screens[^1]);
+        Assert.Contains("department_text TextView \"Plumbing\"", screens[^1]);
+        Assert.DoesNotContain("changeStatusButton", screens[^1]);
     }
 }
