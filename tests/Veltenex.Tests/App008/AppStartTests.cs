@@ -8,6 +8,7 @@ using Android.Runtime;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using AndroidX.Fragment.App;
+using Google.Android.Material.Navigation;
 using Google.Android.Material.TextField;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Maui.ApplicationModel;
@@ -66,6 +67,19 @@ public sealed class AppStartTests : IDisposable
         var restarted = Launch();
         Assert.True(MainQueue.RunUntil(() => Screen<DashboardFragment>(restarted) != null, 30000));
         Assert.Null(Screen<LoginFragment>(restarted));
+
+        // Five quick taps on the side menu's header ask for the support code: its click handler's default 1-second
+        // guard swallowed all but the first tap, so the prompt never opened.
+        var header = Screen<DashboardFragment>(restarted).View.FindViewById<NavigationView>(Resource.Id.side_menu_nav_view).GetHeaderView(0);
+        bool asked() => Shown.Dialogs.Any(d => d.IsShowing && d.Window.DecorView.FindViewById<TextView>(16908299)?.Text == "Send the app logs to support?");
+        for (var tap = 0; tap < 5; tap++)
+        {
+            Assert.False(asked());
+            Thread.Sleep(50);
+            header.PerformClick();
+            MainQueue.RunUntilIdle();
+        }
+        Assert.True(asked());
     }
 
     public void Dispose()

@@ -44,17 +44,6 @@ public class FromTheStartTests
         return (output.ToString().Split("\n> "), (Store)server.Services.GetService(typeof(Store)), folder);
     }
 
-    // The drawer header's taps come a host's settle time (over half a second) apart: the 1-second tap guard of a view's
-    // click handler swallowed all but the first, so the five taps never opened the prompt.
-    [Fact]
-    public void FiveQuickTapsOnTheSideMenuHeaderAskForTheSupportCode()
-    {
-        var (screens, _, _) = Run(Login + "tap android:home\n" + string.Concat(Enumerable.Repeat("tap side_menu_nav_view/header\n", 5)));
-        Assert.DoesNotContain("Send the app logs to support?", screens[^2]);
-        Assert.Contains("android:message TextView \"Send the app logs to support?\"", screens[^1]);
-        Assert.Contains("edit EditText", screens[^1]);
-    }
-
     // From the order's kebab: every action sheet crashed (no icon names on the 007 enums), the request field took no tap, the
     // request sheet's Save sat in its hidden header, and the date picker's OK dropped the date. The login before it registered
     // no push token: nothing handed Firebase's device token to the app (its messaging service was missing).
