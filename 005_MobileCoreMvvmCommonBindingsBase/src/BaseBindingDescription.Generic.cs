@@ -111,7 +111,8 @@ public class BaseBindingDescription<TTarget, TSource> : BaseBindingDescription
     // Posts a target update; the platform half runs it on the UI thread.
     protected virtual void RunOnTargetThread(Action action) => action();
 
-    // Watches the target property for TwoWay: INotifyPropertyChanged, else an event named <Property>Changed or <Property>Change.
+    // Watches the target property for TwoWay: INotifyPropertyChanged, else an event named <Property>Changed or <Property>Change;
+    // a target with neither is only written to (null).
     protected virtual IDisposable SubscribeToTargetChanges(object owningObject, string propertyName)
     {
         if (owningObject is INotifyPropertyChanged notifier)
@@ -120,9 +121,8 @@ public class BaseBindingDescription<TTarget, TSource> : BaseBindingDescription
         }
 
         var eventName = BindingConstants.TargetChangedEventSuffixes.Select(suffix => propertyName + suffix)
-                            .FirstOrDefault(name => owningObject.GetType().GetEvent(name) != null)
-                        ?? throw new BindingException($"{owningObject.GetType().Name}.{propertyName} raises no change event");
-        return owningObject.WeakSubscribe<object, EventArgs>(eventName, OnTargetChanged);
+                            .FirstOrDefault(name => owningObject.GetType().GetEvent(name) != null);
+        return eventName == null ? null : owningObject.WeakSubscribe<object, EventArgs>(eventName, OnTargetChanged);
     }
 
     protected void OnTargetChanged(object sender, EventArgs e)

@@ -111,6 +111,17 @@ public class OrderItemsTests
     }
 
     [Fact]
+    public async Task LabourWithAnEmptiedBillableDurationCannotBeAdded()
+    {
+        var screen = await AddScreenAsync<AddNewLaborViewModel>(await OrderOnDeviceAsync("o2"), "LAB-TECH");
+        Assert.True(screen.AddToOrderCommand.CanExecute(null));
+
+        // As the two-way binding does when the field is emptied.
+        screen.GetType().GetProperty(nameof(screen.BillableDurationValue)).SetValue(screen, OptionalResult<decimal>.None);
+        Assert.False(screen.AddToOrderCommand.CanExecute(null));
+    }
+
+    [Fact]
     public async Task TemplateIsAddedWithTheChosenComponentsPricedFromThem()
     {
         var order = await OrderOnDeviceAsync("o2");

@@ -81,11 +81,19 @@ public class BindingTests
         set.Bind(editor).For(e => e.Text).To(vm => vm.Title).TwoWay();
         set.Apply();
         Assert.Equal("first", editor.Text);
+        // A target that raises no change event is only written to.
+        var label = new Label();
+        set.Bind(label).For(l => l.Text).To(vm => vm.Title).TwoWay().Apply();
 
         editor.Text = "typed";
         Assert.Equal("typed", viewModel.Title);
         viewModel.Title = "set";
-        Assert.Equal("set", editor.Text);
+        Assert.Equal(("set", "set"), (editor.Text, label.Text));
+    }
+
+    public class Label
+    {
+        public string Text { get; set; }
     }
 
     [Fact]

@@ -102,9 +102,9 @@ public class AddNewLaborViewModel : LaborItemDetailEditViewModel, IPageParameter
 
     protected override bool CanSaveChanges()
     {
-        // Unlike the stock item screen, only the extended-price error blocks saving. Quantity and
-        // price presence are not checked here.
-        return !HasExtendedPriceError;
+        // Unlike the stock item screen, quantity and price presence are not checked here; the save
+        // reads both durations, so they must hold values.
+        return !HasExtendedPriceError && DurationValue.HasResult && BillableDurationValue.HasResult;
     }
     
     #endregion

@@ -4,7 +4,7 @@ using Mobile.Core.Mvvm.Common.Bindings.Targets;
 namespace Mobile.Core.Mvvm.Droid.Bindings.Targets
 {
     /// <summary>
-    /// The value is a drawable resource id; 0 clears the image.
+    /// The value is a drawable resource id; 0 or -1 (no icon) clears the image.
     /// </summary>
     public class ImageViewDrawableTargetBinding : BaseTargetBinding<ImageView, int>
     {
@@ -13,7 +13,7 @@ namespace Mobile.Core.Mvvm.Droid.Bindings.Targets
         protected override void OnSetValue()
         {
             base.OnSetValue();
-            Target.SetImageResource(Value);
+            Target.SetImageResource(Value == -1 ? 0 : Value);
         }
     }
 }
