@@ -143,15 +143,17 @@ public class OrderSummaryTests
     public async Task FollowUpSchedulesAreClearedAndTheServerDropsThem()
     {
         var list = await WorkListAsync<PendingsViewModel>();
-        bool Listed() => list.ItemsCollection.OfType<PendingItemViewModel>().Any(o => o.Id == Seeded("u2"));
-        var summary = await Open<OrderSummaryViewModel>((await SelectAsync(list, list.ItemsCollection.OfType<PendingItemViewModel>().Single(o => o.Id == Seeded("u2")))).Param);
-        Assert.True(summary.IsClearScheduleButtonVisible && Listed());
+        IEnumerable<PendingItemViewModel> Orders() => list.ItemsCollection.OfType<PendingItemViewModel>();
+        bool Listed(bool timed) => Orders().Any(o => o.Id == Seeded("u2") && o.HasStartTime == timed);
+        var summary = await Open<OrderSummaryViewModel>((await SelectAsync(list, Orders().Single(o => o.Id == Seeded("u2")))).Param);
+        Assert.True(summary.IsClearScheduleButtonVisible && Listed(true));
 
         await summary.ClearScheduleDateCommand.ExecuteAsync(null);
 
         Assert.True(summary.IsScheduleEmpty && summary.IsAddScheduleButtonVisible);
-        // The day's list drops the order.
-        await Until(() => !Listed());
+        // The day's list keeps the order without a time, after the scheduled ones.
+        await Until(() => Listed(false));
+        Assert.Equal(Orders().OrderByDescending(o => o.HasStartTime), Orders());
         Assert.Empty((await OnServerAsync("u2")).Schedules);
     }
 }

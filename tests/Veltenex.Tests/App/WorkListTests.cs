@@ -37,7 +37,9 @@ public class WorkListTests
 
         await ((IAsyncRelayCommand)home.ChangeDateCommand).ExecuteAsync(DateTime.Today.AddDays(1));
 
-        Assert.Equal(["Pending (1)", "10235 08:30 AM"], Rows(pendings));
+        // The stored orders without a schedule follow the day's, without a time.
+        Assert.Equal("10235 08:30 AM", Rows(pendings)[1]);
+        Assert.All(Rows(pendings)[2..], row => Assert.EndsWith(" ", row));
         Assert.Empty(appointments.ItemsCollection);
         Assert.Equal(0, home.AppointmentsCount);
         await ((IAsyncRelayCommand)home.ChangeDateCommand).ExecuteAsync(DateTime.Today);

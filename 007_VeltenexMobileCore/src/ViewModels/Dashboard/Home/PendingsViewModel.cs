@@ -86,9 +86,11 @@ public class PendingsViewModel : HomeSubPageViewModel<HomeItemViewModel>, IEmpty
 
 	private async Task<WorkOrder[]> GetWorkOrdersByDateAsync(DateTime filterDateLocal)
 	{
+		// The day's scheduled orders, then the stored orders that have no schedule.
 		var workOrders =
 			(await WorkOrderManager.GetWorkOrdersByDateAsync(
-				DateTimeRange.Create(filterDateLocal))).ToArray();
+				DateTimeRange.Create(filterDateLocal)))
+			.Concat(await WorkOrderManager.GetWorkOrdersWithoutScheduleAsync()).ToArray();
 
 		// Takes the first client of each order, skips orders without one and removes duplicates.
 		// For example, orders for clients 7, 7 and 9 yield [7, 9].
