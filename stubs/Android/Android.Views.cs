@@ -342,6 +342,7 @@ public class LayoutInflater : Object
                 case "id": view.Id = IdOf(value); break;
                 case "visibility": view.Visibility = value switch { "gone" => ViewStates.Gone, "invisible" => ViewStates.Invisible, _ => ViewStates.Visible }; break;
                 case "enabled": view.Enabled = value == "true"; break;
+                case "elevation": view.Elevation = ResourceTable.ParseDimension(value, new DisplayMetrics()); break;
                 case "animateLayoutChanges" when view is ViewGroup g: g.LayoutTransition = value == "true" ? new LayoutTransition() : null; break;
                 case "tag": view.Tag = new global::Java.Lang.String(ResourceTable.Text(value)); break;
                 case "text" when view is global::Android.Widget.TextView t: t.Text = ResourceTable.Text(value); break;

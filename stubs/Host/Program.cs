@@ -237,11 +237,11 @@ public static class Program
         }
         if (view is not ViewGroup group) return;
         var list = name != null && view is AdapterView or RecyclerView;
-        var children = group.Children.ToList();
+        var children = group.Children.OrderBy(c => c.Elevation).ToList();
         // A closed drawer shows only its content (the first child); a text field's layout stands for its unnamed field.
         if (view is DrawerLayout { IsOpen: false }) children = children.Take(1).ToList();
         if (view is TextInputLayout { EditText: { Id: -1 } field }) children.Remove(field);
-        // In a frame, the screen (fragment) added last covers those below it.
+        // Children are drawn by elevation, then as added; in a frame, the screen (fragment) drawn last covers those below it.
         if (view is FrameLayout && children.FindLastIndex(c => c.Visibility == ViewStates.Visible && HoldsFragment(c)) is var top and > 0)
             children = children.Where((c, i) => i >= top || !HoldsFragment(c)).ToList();
         for (var i = 0; i < children.Count; i++)

@@ -67,7 +67,7 @@ public class ServiceHistoryTests
     }
 
     [Fact]
-    public async Task PastOrderOpensReadOnlyFromTheServerWithoutBeingStored()
+    public async Task PastOrderOpensReadOnlyFromTheServer()
     {
         using var list = await HistoryOfOrderAsync("o1");
         var record = list.ItemsCollection.OfType<ServiceHistoryRecordItemViewModel>().Single(r => r.OrderNumber == "Order #9702");
@@ -79,7 +79,6 @@ public class ServiceHistoryTests
         Assert.Equal(("9702", "Completed", "Replace a leaking valve in the boiler room."), (summary.Title, summary.Status, summary.Request));
         Assert.True(summary.IsReadOnlyAccessMode);
         Assert.False(summary.AddScheduleDateCommand.CanExecute(DateTime.Now));
-        Assert.Null(await Resolve<IWorkOrderManager>().GetWorkOrderAsync(Seeded("h2")));
     }
 
     [Fact]

@@ -71,4 +71,18 @@ public class FromTheStartTests
         Assert.Contains("department_text TextView \"Plumbing\"", screens[^1]);
         Assert.DoesNotContain("changeStatusButton", screens[^1]);
     }
+
+    // A past order's Items opened under the live order's summary (its frame came first in the home screen) with no lines (the
+    // order was not stored); back showed the history list again inside the past order (the items had replaced it).
+    [Fact]
+    public void PastOrdersItemsTileListsItsLinesReadOnly()
+    {
+        var (screens, _, _) = Run(Login + "tap homeFeedRecyclerView[1]\ntap moreImageButton\ntap menuItemTextView#4\ntap recyclerViewServiceHistory[3]\n"
+            + "tap action_items_recycler_view[0]\nback\n");
+        Assert.Contains("orderItemsRecyclerView[0]/orderDetailsItemId TextView \"FLT-1620\"", screens[^2]);
+        Assert.Contains("orderItemsRecyclerView[1]/orderDetailsItemId TextView \"LAB-TECH\"", screens[^2]);
+        Assert.DoesNotContain("orderItemsAddFAB", screens[^2]);
+        Assert.Contains("toolbarTitleTextView TextView \"10228\"", screens[^1]);
+        Assert.DoesNotContain("recyclerViewServiceHistory", screens[^1]);
+    }
 }

@@ -12,7 +12,8 @@ namespace Veltenex.Mobile.Core.Managers.WorkOrder;
 
 /// <summary>
 /// Orders and quotes live in the local database; edits are saved there first and then queued for the
-/// server through WorkOrderProxy. Orders opened from service history are fetched and kept in memory only.
+/// server through WorkOrderProxy. Orders opened from service history are fetched and kept in memory, and stored when
+/// not stored yet (the screens of their tiles read the database).
 /// </summary>
 public class WorkOrderManager : SMBaseManager, IWorkOrderManager
 {
@@ -60,7 +61,7 @@ public class WorkOrderManager : SMBaseManager, IWorkOrderManager
         => HistoryItems.TryGetValue(orderId, out cachedOrder);
 
     /// <summary>
-    /// Fetches one order for read-only viewing without storing it; null when the server has none.
+    /// Fetches one order for read-only viewing (stored when not yet); null when the server has none.
     /// </summary>
     public async Task<Entities.WorkOrder> GetWorkOrderAsHistoryItemAsync(Guid orderId)
     {
@@ -69,7 +70,10 @@ public class WorkOrderManager : SMBaseManager, IWorkOrderManager
         if (detail == null)
             return null;
 
-        return HistoryItems[orderId] = Fill(new Entities.WorkOrder { Id = orderId }, detail);
+        var order = HistoryItems[orderId] = Fill(new Entities.WorkOrder { Id = orderId }, detail);
+        if (await GetWorkOrderAsync(orderId) == null)
+            await UpsertWorkOrdersAsync([order]);
+        return order;
     }
 
     public async Task<List<OrdSts>> GetAllOrderStatusesAsync()

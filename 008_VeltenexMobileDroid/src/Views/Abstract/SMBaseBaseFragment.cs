@@ -39,7 +39,7 @@ public abstract class SMBaseBaseFragment<TViewModel> : BaseFragment<TViewModel>,
     {
         fragment.AddNavigationParam(navigationParam);
         (fragmentManager ?? ChildFragmentManager).BeginTransaction()
-            .Replace(containerId, fragment)
+            .Add(containerId, fragment)
             .AddToBackStack(fragment.GetType().Name)
             .Commit();
     }
