@@ -182,6 +182,8 @@ public sealed class AppFixture : IDisposable
     public static void RunMainQueue()
     {
         TinyIoCContainer.Current.Register<IHapticService, global::Mobile.Core.Common.Droid.Utility.HapticService>().AsSingleton();
+        TinyIoCContainer.Current.Register<IThumbnailService, global::Mobile.Core.Common.Droid.Utility.ThumbnailService>().AsSingleton();
+        TinyIoCContainer.Current.Register<global::Mobile.Core.Mvvm.Common.Bindings.Services.BaseTargetBindingsFactory, global::Mobile.Core.Mvvm.Droid.Bindings.Services.AndroidTargetBindingsFactory>().AsSingleton();
         var context = SynchronizationContext.Current;
         Android.OS.MainQueue.RunUntilIdle();
         SynchronizationContext.SetSynchronizationContext(context);

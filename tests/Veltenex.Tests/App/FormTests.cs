@@ -17,6 +17,11 @@ using Veltenex.Mobile.Core.Managers.Form.Entities.Templates;
 using Veltenex.Mobile.Droid.Utilities.Form;
 using Android.Views;
 using Android.Widget;
+using AndroidX.Fragment.App;
+using Veltenex.Mobile.Core.Entities;
+using Veltenex.Mobile.Core.Managers.Document.Database;
+using Veltenex.Mobile.Droid.Extensions;
+using Veltenex.Mobile.Droid.Views.Fragments.Order.Forms;
 using Veltenex.Mobile.Core.Resources;
 using Veltenex.Mobile.Core.ServerAccess.Proxies;
 using Veltenex.Mobile.Core.ViewModels.Navigation;
@@ -64,7 +69,7 @@ public class FormTests
             new FormField("CustomerName", [new TextFormElement(Widget(0))]), new FormField("OrderNumber", [new TextFormElement(Widget(1))]),
             new FormField("FiltersChanged", [new CheckBoxFormElement(Widget(2))]),
             new FormField("Condition", [new ComboBoxFormElement(Widget(3), [new FormOption("Good", "Good"), new FormOption("Fair", "Fair"), new FormOption("Poor", "Poor")])]),
-            new FormField("TechSignature", [new SignatureFormElement(Widget(4))]),
+            new FormField("TechSignature", [new SignatureFormElement(Widget(4))]), new FormField("SitePhoto", [new PushButtonFormElement(Widget(5))]),
         ]);
         var sdk = new PdfWrapperListeners(editor.PdfWrapperService);
         sdk.OnDocumentLoaded(document);
@@ -109,11 +114,46 @@ public class FormTests
 
         await Until(() => { lock (ServerData) return ServerData.Forms.Any(f => Store.FormOrderId(f.AsObject()) == order.ToString()); });
         var saved = (await ServerOrderAsync(order)).OrderForms.Single();
-        Assert.Equal("Service checklist", Assert.Single((await Open<OrderFormsViewModel>(new OrderNavigationParameter(order))).ItemsCollection).Title);
+        await Until(() => screen.ItemsCollection.Single().Title == "Service checklist");
         templates.Finish();
         RunMainQueue();
         var values = (await Resolve<FormsProxy>().GetFormAsync(saved.FormId)).Data.Single().PdfObjList.ToDictionary(f => f.FieldId, f => f.FieldValue);
         Assert.Equal(("Draft", "true", "Good", "10231"), (saved.Status, values["FiltersChanged"], values["Condition"], values["OrderNumber"]));
+    }
+
+    [Fact]
+    public async Task OrderImageSelectedInThePickerFillsTheImageField()
+    {
+        var order = await OrderOnDeviceAsync("o1");
+        var files = Resolve<ICoreDocumentFilesystemManager>();
+        using (var image = new SKBitmap(40, 30)) files.SaveDocument(image.Encode(SKEncodedImageFormat.Png, 100).ToArray(), order, "roof.png");
+        await Resolve<IDocumentManager>().SaveNewDocument(order, "roof.png", new DocumentType(), 0, null);
+        await new FormUtil(new FormsHost(), order).OpenNewFormAsync(1, Seeded("c1"));
+        var (editor, _, _) = await EditorAsync();
+        var field = editor.PdfWrapperService.CurrentSelectedPDFObject = editor.FormData.GetAllPdfObject().Single(f => f.FieldType == "ImageFile");
+        editor.OnImageSelected(field);
+        Shown.Dialogs.Last().Window.DecorView.FindViewById<ListView>(Resource.Id.GeneralLV).PerformItemClick(null, 2, 2);
+        RunMainQueue();
+        Assert.True(editor.SupportFragmentManager.Fragments.OfType<OrderFormDocumentPickerFragment>().Single().TryGetNavigationParam(out Guid shownFor) && shownFor == order);
+
+        // The editor has closed at the licence check: its picker opens in an open activity, as the editor holds it.
+        Application.Context.StartActivity(new Intent(Application.Context, typeof(AndroidX.AppCompat.App.AppCompatActivity)));
+        RunMainQueue();
+        var host = (FragmentActivity)ActivityThread.Current;
+        var picker = new OrderFormDocumentPickerFragment();
+        picker.AddNavigationParam(order);
+        host.SupportFragmentManager.BeginTransaction().Add(Android.Resource.Id.Content, picker).Commit();
+        RunMainQueue();
+        var list = (ViewGroup)host.FindViewById(Resource.Id.form_document_picker_recyclerview);
+        View Row() => Enumerable.Range(0, list.ChildCount).Select(list.GetChildAt).FirstOrDefault(r => r.FindViewById<TextView>(Resource.Id.fileNameTextView).Text == "roof.png");
+        await Until(() => { RunMainQueue(); return Row() != null; });
+        Row().PerformClick();
+        await Until(() => { RunMainQueue(); return host.SupportFragmentManager.Fragments.Single() is OrderFormImagePreviewFragment { FilePath: not null }; });
+        host.FindViewById(Resource.Id.form_image_preview_select_button).PerformClick();
+        host.Finish();
+        RunMainQueue();
+        Assert.Equal(File.ReadAllBytes(files.GetFileFullPath(order, "roof.png")),
+            File.ReadAllBytes(Resolve<IPathUtility>().GetAbsolutePath(DocumentPaths.LocalFormDatabasePath, field.FieldValue)));
     }
 
     [Fact]

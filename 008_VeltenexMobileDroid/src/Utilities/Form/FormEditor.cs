@@ -1,7 +1,12 @@
 using Android.App;
 using Android.Content;
+using Android.Widget;
+using Google.Android.Material.BottomSheet;
+using Microsoft.Maui.ApplicationModel;
+using Mobile.Core.Common.Droid.Utility.Extensions;
 using Mobile.Core.DL;
 using Mobile.Core.Forms.Common;
+using Mobile.Core.Forms.Common.Interfaces;
 using Mobile.Core.Forms.Droid;
 using Mobile.Core.Utilities;
 using Newtonsoft.Json;
@@ -9,13 +14,18 @@ using TinyIoC;
 using Veltenex.Mobile.Core.Managers.Form;
 using Veltenex.Mobile.Core.Managers.Form.Entities.Forms;
 using Veltenex.Mobile.Core.ServerAccess.Proxies;
+using Veltenex.Mobile.Core.ViewModels.Order.Forms;
+using Veltenex.Mobile.Core.ViewModels.Order.Forms.DocumentsPicker;
+using Veltenex.Mobile.Droid.Extensions;
+using Veltenex.Mobile.Droid.Views.Fragments.Order.Forms;
 
 namespace Veltenex.Mobile.Droid.Utilities.Form;
 
 /// <summary>
 /// The form editor for a form of an order: saves the form on the device and queues it (and its
 /// new images) for the server, downloads the images it shows, and hands a completed form to the
-/// completion screen.
+/// completion screen. An image field takes a photo, a gallery picture or one of the order's images
+/// (picked on the order's document screens, shown over the editor).
 /// </summary>
 [Activity]
 public class FormEditor : BaseFormEditor
@@ -23,6 +33,7 @@ public class FormEditor : BaseFormEditor
     [Inject] public FormsProxy FormsProxy { get; set; }
     [Inject] public DatabaseProxy DbProxy { get; set; }
     [Inject] public ICoreMediaPicker MediaPicker { get; set; }
+    [Inject] public IFormsStrings FormsStrings { get; set; }
 
     private FormManagerFormData Form => form ??= JsonConvert.DeserializeObject<FormManagerFormData>(Intent.GetStringExtra(FormUtil.FormKey));
     private FormManagerFormData form;
@@ -59,6 +70,7 @@ public class FormEditor : BaseFormEditor
         await DbProxy.SaveWithChildrenAsync(Form);
         await FormsProxy.UpsertForm(Form, PdfWrapperService.IsNewForm && !posted);
         posted = true;
+        BusManager.Publish(new RefreshFormsMessage(this));
         return Form.MobileGuid.Value;
     }
 
@@ -89,13 +101,59 @@ public class FormEditor : BaseFormEditor
         });
     }
 
-    public override async void DialogImageChoice()
+    public override void DialogImageChoice()
     {
-        var photo = await MediaPicker.CapturePhotoAsync();
-        if (photo != null)
+        string[] sources = [FormsStrings.TakePhoto, FormsStrings.PickFromGallery, FormsStrings.LocationImages];
+        new BottomSheetDialog(this).ShowListAndItems(sources, async (sender, e) =>
         {
-            var path = PathUtility.CreateFile(await photo.GetFileAsArrayAsync(), DocumentPaths.Temp, photo.FileName);
-            PdfWrapperService.AddImage(path);
+            if (e.Which == 2)
+            {
+                // The selected image comes back on the bus; the editor stays resumed under the picker.
+                global::Mobile.Core.Bus.BusManager.UnsubscribeAll(this);
+                BusManager.Subscribe<OrderFormDocumentSelectedMessage>(this, OnOrderImageSelected);
+                var picker = new OrderFormDocumentPickerFragment();
+                picker.AddNavigationParam(Form.OrderId);
+                SupportFragmentManager.BeginTransaction().Add(Android.Resource.Id.Content, picker)
+                    .AddToBackStack(nameof(OrderFormDocumentPickerFragment)).Commit();
+                return;
+            }
+
+            var file = e.Which == 0 ? await CapturePhotoAsync() : await MediaPicker.PickFromGalleryAsync();
+            if (file != null)
+            {
+                PdfWrapperService.AddImage(PathUtility.CreateFile(await file.GetFileAsArrayAsync(), DocumentPaths.Temp, file.FileName));
+            }
+        });
+    }
+
+    /// <summary>
+    /// Back closes the order's image screens first.
+    /// </summary>
+    public override void GoBack()
+    {
+        if (!SupportFragmentManager.PopBackStackImmediate())
+        {
+            base.GoBack();
         }
+    }
+
+    private async Task<CoreFileResult> CapturePhotoAsync()
+    {
+        try
+        {
+            return await MediaPicker.CapturePhotoAsync();
+        }
+        catch (Exception e)
+        {
+            Logger.Error(e);
+            Toast.MakeText(this, e is FeatureNotSupportedException ? FormsStrings.CameraNotAvailable : FormsStrings.CantTakePhoto, ToastLength.Long).Show();
+            return null;
+        }
+    }
+
+    private void OnOrderImageSelected(OrderFormDocumentSelectedMessage message)
+    {
+        SupportFragmentManager.PopBackStack(nameof(OrderFormDocumentPickerFragment), AndroidX.Fragment.App.FragmentManager.PopBackStackInclusive);
+        PdfWrapperService.AddImage(message.FileLocalPath);
     }
 }
