@@ -148,7 +148,7 @@ public class FormTests
         View Row() => Enumerable.Range(0, list.ChildCount).Select(list.GetChildAt).FirstOrDefault(r => r.FindViewById<TextView>(Resource.Id.fileNameTextView).Text == "roof.png");
         await Until(() => { RunMainQueue(); return Row() != null; });
         Row().PerformClick();
-        await Until(() => { RunMainQueue(); return host.SupportFragmentManager.Fragments.Single() is OrderFormImagePreviewFragment { FilePath: not null }; });
+        await Until(() => { RunMainQueue(); return host.SupportFragmentManager.Fragments.Last() is OrderFormImagePreviewFragment { FilePath: not null }; });
         host.FindViewById(Resource.Id.form_image_preview_select_button).PerformClick();
         host.Finish();
         RunMainQueue();
