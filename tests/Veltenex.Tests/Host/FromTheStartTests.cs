@@ -46,17 +46,21 @@ public class FromTheStartTests
 
     // From the order's kebab: every action sheet crashed (no icon names on the 007 enums), the request field took no tap, the
     // request sheet's Save sat in its hidden header, and the date picker's OK dropped the date. The login before it registered
-    // no push token: nothing handed Firebase's device token to the app (its messaging service was missing).
+    // no push token: nothing handed Firebase's device token to the app (its messaging service was missing). The new order's
+    // Items opened under the live order's summary (its frame came first in the home screen).
     [Fact]
     public void FollowUpFromTheOrdersMenuWithRequestAndScheduleOpensTheNewOrder()
     {
         var (screens, server, folder) = Run(Login + "tap homeFeedRecyclerView[1]\ntap moreImageButton\ntap menuItemTextView#3\n"
             + "tap order_create_fragment_request_tappable_layout\ntype editText Replace the run capacitor\ntap confirmButton\n"
-            + "tap order_create_fragment_add_schedule_date_button\ntap android:button1\ntap android:button1\ntap base_order_create_fragment_create_quote_button\n");
-        Assert.Contains("menuItemTextView#3 TextView \"Create follow-up order\"", screens[^9]);
-        Assert.Contains("follow_up_text TextView \"Follow-up to 10231\"", screens[^1]);
-        Assert.Contains("request_text TextView \"Replace the run capacitor\"", screens[^1]);
-        Assert.Contains("schedule_text TextView \"" + DateTime.Now.ToString("MMM dd, yyyy", System.Globalization.CultureInfo.InvariantCulture), screens[^1]);
+            + "tap order_create_fragment_add_schedule_date_button\ntap android:button1\ntap android:button1\n"
+            + "tap base_order_create_fragment_include_items_list[1]/itemComponentCheckbox\ntap base_order_create_fragment_create_quote_button\n"
+            + "tap action_items_recycler_view[0]\n");
+        Assert.Contains("menuItemTextView#3 TextView \"Create follow-up order\"", screens[^11]);
+        Assert.Contains("follow_up_text TextView \"Follow-up to 10231\"", screens[^2]);
+        Assert.Contains("request_text TextView \"Replace the run capacitor\"", screens[^2]);
+        Assert.Contains("schedule_text TextView \"" + DateTime.Now.ToString("MMM dd, yyyy", System.Globalization.CultureInfo.InvariantCulture), screens[^2]);
+        Assert.Contains("orderItemsRecyclerView[0]/orderDetailsItemId TextView \"CAP-4505\"", screens[^1]);
         Assert.Equal(File.ReadAllText(Path.Combine(folder, "firebase-token")), server.PushTokens["TECH1"]);
         Assert.Contains(server.Orders.OfType<System.Text.Json.Nodes.JsonObject>(), o => Store.S(o["Header"], "RefOrder") == "10231" && Store.S(o["Header"], "Request") == "Replace the run capacitor");
     }
@@ -84,5 +88,17 @@ public class FromTheStartTests
         Assert.DoesNotContain("orderItemsAddFAB", screens[^2]);
         Assert.Contains("toolbarTitleTextView TextView \"10228\"", screens[^1]);
         Assert.DoesNotContain("recyclerViewServiceHistory", screens[^1]);
+    }
+
+    // A linked quote's Items opened under the live order's summary (the quote's frame came after it in the home screen).
+    [Fact]
+    public void LinkedQuotesItemsTileListsItsLines()
+    {
+        var (screens, _, _) = Run(Login + "tap homeFeedRecyclerView[1]\ntap moreImageButton\ntap menuItemTextView#2\ntap linkedQuotesRecyclerView[0]\n"
+            + "tap action_items_recycler_view[0]\nback\nback\n");
+        Assert.Contains("orderItemsRecyclerView[0]/orderDetailsItemId TextView \"TPL-CAPKIT\"", screens[^3]);
+        Assert.Contains("toolbarTitleTextView TextView \"5011\"", screens[^2]);
+        Assert.DoesNotContain("orderItemsRecyclerView", screens[^2]);
+        Assert.Contains("linkedQuotesRecyclerView[0]/orderIdTextView TextView \"5011\"", screens[^1]);
     }
 }
