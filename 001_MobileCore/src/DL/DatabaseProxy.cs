@@ -69,9 +69,12 @@ namespace Mobile.Core.DL
             // Any existing backup is deleted first so the vacuum-into step writes a fresh file and
             // does not meet an old one.
             PathUtility.DeleteFile(backUpDatabasePath);
-            // This runs without the lock, so it can overlap a write on another thread. The
-            // FullMutex flag is what serializes it then.
-            SyncConnection.DatabaseVacuum(backUpDatabasePath);
+            // This runs under the lock, so it cannot overlap a write or transaction on another
+            // thread of this proxy.
+            lock (lockSync)
+            {
+                SyncConnection.DatabaseVacuum(backUpDatabasePath);
+            }
             return backUpDatabasePath;
         }
 
