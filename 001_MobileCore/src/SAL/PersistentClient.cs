@@ -44,6 +44,7 @@ namespace Mobile.Core.SAL {
 
         private const int FAILURE_PURGE_HOURS = 72;
         private const int MINIMUM_RETRY_ATTEMPT_SECONDS = 60;
+        private const int CONNECTED_RETRY_SECONDS = 5;
 
         public bool HasPendingMessages => this.MessageQueue.Any(m => !this.IsPendingLogoutMessage(m));
         public int PendingMessagesCount => this.MessageQueue.Count(m => !this.IsPendingLogoutMessage(m));
@@ -123,6 +124,7 @@ namespace Mobile.Core.SAL {
 
             using (await this.asyncLocker.LockAsync()) {
                 this.BusStatus = BusStatus.Running;
+                this.CancellationToken ??= new CancellationTokenSource();
                 QueuableHttpMessage message = null;
                 while (!MessageQueue.IsEmpty) {
 
@@ -225,13 +227,13 @@ namespace Mobile.Core.SAL {
                                     if (ex is not Exception exc) throw ex;
                                     else exc.CaptureAndThrow();
                                 } else {
-                                    // wait until connectivity returns
+                                    // wait until connectivity returns; while connected, wait a few seconds before the retry
                                     while (true) {
                                         if (CancellationToken.Token.IsCancellationRequested) break;
-                                        if (this.ConnectivityStatus.IsConnected()) break;
                                         try {
-                                            await Task.Delay(TimeSpan.FromSeconds(this.ConnectionRetryInterval), this.CancellationToken.Token);
+                                            await Task.Delay(TimeSpan.FromSeconds(this.ConnectivityStatus.IsConnected() ? CONNECTED_RETRY_SECONDS : this.ConnectionRetryInterval), this.CancellationToken.Token);
                                         } catch (Exception) { break; }
+                                        if (this.ConnectivityStatus.IsConnected()) break;
                                     }
                                 }
                             } else {
@@ -270,12 +272,12 @@ namespace Mobile.Core.SAL {
             }
             if (reload) {
                 await this.ReloadCache();
-                // After a reload, a flush that allows retries waits 30 seconds and flushes again.
+                // After a reload, a flush that allows retries waits MINIMUM_RETRY_ATTEMPT_SECONDS and flushes again.
                 // That flush passes the default attemptRetries of true, so retries can keep
                 // repeating while messages keep failing and are requeued.
                 if (attemptRetries && CancellationToken != null && !CancellationToken.Token.IsCancellationRequested) {
                     this.Logger.Info("Reloading messagequeue cache and processing previous messages from server errors");
-                    try { await Task.Delay(TimeSpan.FromSeconds(30), this.CancellationToken.Token); } catch (Exception) { }
+                    try { await Task.Delay(TimeSpan.FromSeconds(MINIMUM_RETRY_ATTEMPT_SECONDS), this.CancellationToken.Token); } catch (Exception) { }
                     await Task.Run(async () => await this.FlushMessagesAsync(), this.CancellationToken.Token);
                 }
             }
