@@ -46,13 +46,18 @@ namespace Mobile.Core.SAL
 			lock (locker)
 			{
 				// Calling Start again while started does nothing, so two loops never run at once.
-				if (State != PollerState.StartRequested && State != PollerState.Started)
+				if (State == PollerState.StopRequested)
+				{
+					// The previous loop has not exited yet; withdrawing the stop request keeps it running.
+					State = PollerState.Started;
+				}
+				else if (State != PollerState.StartRequested && State != PollerState.Started)
 				{
 					State = PollerState.Started;
 
-					// A task that has run to completion cannot be started again, so a fresh one is
+					// A task that has already been started cannot be started again, so a fresh one is
 					// created for a restart.
-					if (Task.Status == TaskStatus.RanToCompletion)
+					if (Task.Status != TaskStatus.Created)
 					{
 						this.Task = new Task(Poll);
 					}
@@ -66,7 +71,11 @@ namespace Mobile.Core.SAL
 		{
 			lock (locker)
 			{
-				State = PollerState.StopRequested;
+				// Only a running loop is asked to stop; Start reads a stop request as a live loop.
+				if (State == PollerState.Started)
+				{
+					State = PollerState.StopRequested;
+				}
 			}
 		}
 
@@ -77,6 +86,10 @@ namespace Mobile.Core.SAL
 			lock (locker)
 			{
 				state = State;
+				if (state == PollerState.StopRequested)
+				{
+					State = PollerState.Stopped;
+				}
 			}
 			// The loop keeps its own copy of the state and refreshes it only when a stop request
 			// is seen under the lock.
