@@ -214,9 +214,9 @@ namespace Mobile.Core.SAL.Telematics
 								throw;
 							}
 
-							// Waits in 60-second steps while offline; the message is not dequeued,
-							// so it is sent again once connected.
-							while (!CancellationToken.Token.IsCancellationRequested && !ConnectivityStatus.IsConnected())
+							// Waits at least one 60-second step, then keeps waiting while offline;
+							// the message is not dequeued, so it is sent again once connected.
+							do
 							{
 								try
 								{
@@ -226,7 +226,7 @@ namespace Mobile.Core.SAL.Telematics
 								{
 									break;
 								}
-							}
+							} while (!CancellationToken.Token.IsCancellationRequested && !ConnectivityStatus.IsConnected());
 						}
 						else
 						{
@@ -266,7 +266,10 @@ namespace Mobile.Core.SAL.Telematics
 			{
 				// Rebuilds the queue from the cache, merging old messages, before retrying after
 				// 30 seconds.
-				await SquashUploadsAsync();
+				using (await asyncLocker.LockAsync())
+				{
+					await SquashUploadsAsync();
+				}
 			}
 
 			if (needsRetry && attemptRetries && this.CancellationToken != null && !this.CancellationToken.Token.IsCancellationRequested)
@@ -463,9 +466,11 @@ namespace Mobile.Core.SAL.Telematics
 							var squashedList = aggregateObj.ToList();
 							squashedList.AddRange(messageObj);
 
-							// Only the aggregate's body changes; merged-in messages stay in the
-							// cache and are not queued again.
+							// The aggregate's new body is saved; merged-in messages are removed
+							// from the cache and are not queued again.
 							aggregate.Body = JsonConvert.SerializeObject(squashedList);
+							await Cache.UpdateAsync(aggregate);
+							await Cache.DeleteAsync(msg);
 						}
 					}
 					else
