@@ -25,7 +25,7 @@ namespace Mobile.Core.SAL
 				{
 					// Only our own timer firing counts as a timeout; cancellation coming from the
 					// caller's token is rethrown.
-					if (cts != null && cts.IsCancellationRequested)
+					if (cts != null && cts.IsCancellationRequested && !cancellationToken.IsCancellationRequested)
 					{
 						throw new TimeoutException();
 					}
