@@ -44,7 +44,7 @@ namespace Mobile.Core.Utilities
 
                         // The smaller ratio wins, so both sides fit. For example, 4000x3000 in
                         // 1600x1200 gives min(0.4, 0.4) = 0.4, which yields 1600x1200.
-                        var ResizeRate = Math.Min((float)maxWidth.Value / original.Width, (float)maxHeight.Value / original.Height);
+                        var ResizeRate = Math.Min(maxWidth.HasValue ? (float)maxWidth.Value / original.Width : float.MaxValue, maxHeight.HasValue ? (float)maxHeight.Value / original.Height : float.MaxValue);
 
                         // Rates of 1 or more leave the original size, so small images are never
                         // upscaled.
