@@ -410,8 +410,13 @@ namespace Mobile.Core.Utilities
 
         public void DispatchToListeners(LocationPositionEvent lpe)
         {
-            // Runs on the geolocator's event thread without taking the lock.
-            Observers.ForEach(i => i.Update(lpe));
+            // Runs on the geolocator's event thread; observers are notified outside the lock.
+            List<ILocationObserver> snapshot;
+            lock (this)
+            {
+                snapshot = new List<ILocationObserver>(Observers);
+            }
+            snapshot.ForEach(i => i.Update(lpe));
         }
 
         private void CheckGeoLocationStatus(object sender, ElapsedEventArgs e)
