@@ -27,8 +27,8 @@ namespace Mobile.Core.Utilities
         /// </summary>
         public async Task<byte[]> GetFileAsArrayAsync()
         {
-            Stream stream = await OpenReadAsync();
-            MemoryStream memoryStream = new MemoryStream();
+            using Stream stream = await OpenReadAsync();
+            using MemoryStream memoryStream = new MemoryStream();
             
             await stream.CopyToAsync(memoryStream);
             return memoryStream.ToArray();
