@@ -75,9 +75,8 @@ namespace Mobile.Core.Utilities
                     Log(logger, "Retrying attempt #" + (attempted + 1));
                     if (attempted > 0)
                     {
-                        // Thread.Sleep blocks the calling thread during the wait, unlike an
-                        // awaited delay.
-                        Thread.Sleep(retryInterval);
+                        // The awaited delay waits without blocking the calling thread.
+                        await Task.Delay(retryInterval);
                     }
 
                     return await action();
@@ -108,7 +107,7 @@ namespace Mobile.Core.Utilities
                     Log(logger, "Retrying attempt #" + (attempted + 1));
                     if (attempted > 0)
                     {
-                        Thread.Sleep(retryInterval);
+                        await Task.Delay(retryInterval);
                     }
 
                     await action();
