@@ -46,7 +46,20 @@ namespace Mobile.Core.Utilities.Telematics
         {
             Logger.Info("[Telematics] Telematics running ...");
 
-            await TelematicsProcessor.InitAsync(TelematicsConfiguration);
+            try
+            {
+                await TelematicsProcessor.InitAsync(TelematicsConfiguration);
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex);
+                lock (LockerListener)
+                {
+                    ListenerTask = null;
+                    IsLocationListenerRunning = false;
+                }
+                return;
+            }
 
             // Keep looping until cancellation requested
             while (!CancelSource.IsCancellationRequested)
@@ -66,9 +79,11 @@ namespace Mobile.Core.Utilities.Telematics
                                 var workDayStart = DateTime.ParseExact(TelematicsConfiguration.TrackingTime.WorkingTimeStart, "H:mm:ss", null);
                                 var workDayStop = DateTime.ParseExact(TelematicsConfiguration.TrackingTime.WorkingTimeStop, "H:mm:ss", null);
                                 // The start and stop times parse onto today's date. A window that
-                                // crosses midnight (stop earlier than start) therefore always
-                                // counts as outside.
-                                if (currentDate.IsBefore(workDayStart) || currentDate.IsAfter(workDayStop))
+                                // crosses midnight (stop earlier than start) counts as outside
+                                // only between stop and start.
+                                if (workDayStop < workDayStart
+                                    ? currentDate.IsBefore(workDayStart) && currentDate.IsAfter(workDayStop)
+                                    : currentDate.IsBefore(workDayStart) || currentDate.IsAfter(workDayStop))
                                 {
                                     Logger.Info($"[Telematics] Stop GPS Location: {workDayStart} < {currentDate} > {workDayStop}");
                                     // Outside working hours the loop calls Stop(true), which
@@ -225,7 +240,9 @@ namespace Mobile.Core.Utilities.Telematics
                         // The check is exclusive at both ends, the reverse of the test in
                         // RunAsync, so a time exactly at a boundary neither starts here nor stops
                         // there.
-                        if (currentDate.IsAfter(workDayStart) && currentDate.IsBefore(workDayStop))
+                        if (workDayStop < workDayStart
+                            ? currentDate.IsAfter(workDayStart) || currentDate.IsBefore(workDayStop)
+                            : currentDate.IsAfter(workDayStart) && currentDate.IsBefore(workDayStop))
                         {
                             Logger.Info($"[Telematics] Telematics is starting: {workDayStart} - {workDayStop}");
                             StartListener();
