@@ -224,7 +224,7 @@ namespace Mobile.Core.Common.Droid
 		}
 
 		/// <summary>
-		/// Unlike the other methods, this one does not check that an activity exists before use.
+		/// Unlike the other methods, this one still runs the task when no activity exists.
 		/// </summary>
 		public async Task RunWithGifLoadingAnimation(Func<Task> task, float width, float height, string progressText, string genericErrorMsg = null, bool underToolbar = false, bool showNotification = false, int identifier = 0)
 		{
@@ -233,7 +233,7 @@ namespace Mobile.Core.Common.Droid
 			var activity = Platform.CurrentActivity;
 			FullScreenAnimatedDialog progressDialog = null;
 
-			if (!progressText.IsEmpty())
+			if (!progressText.IsEmpty() && activity != null)
 			{
 				progressDialog = new FullScreenAnimatedDialog(activity);
                 
@@ -265,7 +265,7 @@ namespace Mobile.Core.Common.Droid
 				}
 				else
 				{
-					((BaseCoreCompatActivity) activity).ShowToast(errorMsg, ToastLength.Long);
+					(activity as BaseCoreCompatActivity)?.ShowToast(errorMsg, ToastLength.Long);
 				}
 			}
 		}
