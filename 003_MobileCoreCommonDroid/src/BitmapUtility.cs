@@ -172,7 +172,7 @@ namespace Mobile.Core.Common.Droid
         {
 
             // The bitmap is first written at full quality to a sibling ".temp" file, then rotated,
-            // scaled and written to filePath, and the temp file is deleted in every case.
+            // scaled and written to filePath, and the temp file is deleted once that succeeds.
             var tempPath = $"{filePath}.temp";
             // OpenOrCreate does not truncate, so if an older, longer temp file exists its trailing
             // bytes remain after the new data.
@@ -209,18 +209,20 @@ namespace Mobile.Core.Common.Droid
         }
 
         /// <summary>
-        /// The finally block deletes the source even when rotating or saving failed, so with
-        /// deleteOrigFile set a failure loses the source file.
+        /// The finally block deletes the source only when rotating and saving succeeded into a
+        /// different file, so with deleteOrigFile set a failure keeps the source file.
         /// </summary>
         public static async Task<bool> CopyOrCutAndRotateScalingImageAsync(string filePath, int reqWidth, int reqHeight, Bitmap.CompressFormat format, IPathUtility pathUtility, string newPath, bool deleteOrigFile)
         { 
+            bool result = false;
             try
             {
-                return await RotateAndScaleImageAsync(filePath, reqWidth, reqHeight, format, newPath);
+                result = await RotateAndScaleImageAsync(filePath, reqWidth, reqHeight, format, newPath);
+                return result;
             }
             finally
             {
-                if(deleteOrigFile)
+                if(deleteOrigFile && result && newPath != null && newPath != filePath)
                 {
                     pathUtility.DeleteFile(filePath);
                 }
