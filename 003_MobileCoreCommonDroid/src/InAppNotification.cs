@@ -223,7 +223,7 @@ namespace Mobile.Core.Common.Droid
             {
                 var container = Activity.FindViewById<ViewGroup>(ParentLayoutResourceId);
 
-                var notification = Activity.FindViewById(Resource.Id.Notification);
+                var notification = Activity.FindViewById(_notificationResourceId);
 
                 if (notification != null)
                 {
