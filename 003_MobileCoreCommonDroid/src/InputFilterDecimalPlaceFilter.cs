@@ -40,7 +40,7 @@ namespace Mobile.Core.Common.Droid
             // as typed.
             if (dotPos > -1 && dend > dotPos)
             {
-                if (source.Equals(culture) || (dest.Length() - dotPos) > MaxDigits)
+                if (source.ToString().Equals(culture) || (dest.Length() - dotPos) > MaxDigits)
                 {
                     return new StringBuilder("");
                 }
