@@ -420,6 +420,7 @@ namespace Android.Views
         public static void Enable(this View view, bool enabled, float disabledOpacity)
         {
             var opacity = enabled ? 1f : disabledOpacity;
+            view.Enabled = enabled;
             if (view is ViewGroup)
             {
                 var viewGroup = view as ViewGroup;
