@@ -1,3 +1,4 @@
+using System.Globalization;
 using Android.Graphics;
 
 namespace Mobile.Core.Common.Droid
@@ -53,7 +54,7 @@ namespace Mobile.Core.Common.Droid
         {
             // The API key travels in the query string. Returns null when the helper returns no
             // result.
-            return CacheBitmapUtility.GetBitmapWebClient($"{GMapsUrl}?center={lat},{lng}&zoom={zoom}&size={sizeX}x{sizeY}&scale={scale}&maptype={gMapsType.GetStringValue()}&format={imageFormat.GetStringValue()}&key={gMapskey}", sizeX, sizeY)?.Bitmap;
+            return CacheBitmapUtility.GetBitmapWebClient($"{GMapsUrl}?center={lat.ToString(CultureInfo.InvariantCulture)},{lng.ToString(CultureInfo.InvariantCulture)}&zoom={zoom}&size={sizeX}x{sizeY}&scale={scale}&maptype={gMapsType.GetStringValue()}&format={imageFormat.GetStringValue()}&key={gMapskey}", sizeX, sizeY)?.Bitmap;
         }
 
         /// <summary>
@@ -62,7 +63,7 @@ namespace Mobile.Core.Common.Droid
         /// </summary>
         public static RecyclingBitmap GetStaticMapCached(double lat, double lng, GMapsType gMapsType, int zoom, int sizeX, int sizeY, int scale, GMapsFormat imageFormat, string gMapskey)
         {
-            return CacheBitmapUtility.GetBitmapFromCacheOrPathOrUrl($"{GMapsUrl}?center={lat},{lng}&zoom={zoom}&size={sizeX}x{sizeY}&scale={scale}&maptype={gMapsType.GetStringValue()}&format={imageFormat.GetStringValue()}&key={gMapskey}", sizeX, sizeY);
+            return CacheBitmapUtility.GetBitmapFromCacheOrPathOrUrl($"{GMapsUrl}?center={lat.ToString(CultureInfo.InvariantCulture)},{lng.ToString(CultureInfo.InvariantCulture)}&zoom={zoom}&size={sizeX}x{sizeY}&scale={scale}&maptype={gMapsType.GetStringValue()}&format={imageFormat.GetStringValue()}&key={gMapskey}", sizeX, sizeY);
         }
 
         /// <summary>
