@@ -21,8 +21,10 @@ namespace Mobile.Core.Common.Droid
             alert.Show();
             alert.SetContentView(Resource.Layout.ProgressDialogFull);
             Window window = alert.Window;
-            window.Attributes.Width = ViewGroup.LayoutParams.MatchParent;
-            window.Attributes.Height = ViewGroup.LayoutParams.MatchParent;
+            WindowManagerLayoutParams attributes = window.Attributes;
+            attributes.Width = ViewGroup.LayoutParams.MatchParent;
+            attributes.Height = ViewGroup.LayoutParams.MatchParent;
+            window.Attributes = attributes;
             return alert;
         }
     }
