@@ -180,9 +180,8 @@ namespace Mobile.Core.Common.Droid.Security
 		
 		private readonly ReaderWriterLockSlim _padlock = new ReaderWriterLockSlim();
 
-		private async void Commit()
+		private void Commit()
 		{
-			await Task.Run(() =>
 			{
 				Context? ctx = null;
 
@@ -197,7 +196,7 @@ namespace Mobile.Core.Common.Droid.Security
 						KSInstance.Store(file, Password);
 					}
 				}
-			});
+			}
 		}
 	}
 }
