@@ -48,7 +48,7 @@ public abstract class BaseSheetDialogFragment<TResult> : BottomSheetDialogFragme
 	public override void OnDismiss(IDialogInterface dialog)
 	{
 		base.OnDismiss(dialog);
-		taskCompletionSource.SetResult(Result);
+		taskCompletionSource?.SetResult(Result);
 	}
 }
 }
