@@ -22,7 +22,7 @@ namespace Mobile.Core.Common.Droid
                 throw new ArgumentNullException("points");
             }
 
-            ScalePoints(points, 10);
+            points = ScalePoints(points, 10);
 
             var convertedLines = new List<Line>();
             var previousPointEmpty = false;
