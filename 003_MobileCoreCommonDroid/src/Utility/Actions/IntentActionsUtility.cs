@@ -117,7 +117,7 @@ public static class IntentActionsUtility
 
         var nfi = new NumberFormatInfo { NumberDecimalSeparator = "." };
         // lat and lng are concatenated as they are, so the caller supplies their decimal format.
-        OpenMaps(Uri.Parse("google.navigation:q =" + lat + "," + lng), context, true);
+        OpenMaps(Uri.Parse("google.navigation:q=" + lat + "," + lng), context, true);
     }
 
     public static void OpenOnGoogleMaps(string address, Context context)
