@@ -115,9 +115,9 @@ namespace Mobile.Core.Common.Droid.Utility.BarcodeScanning
 
                     // Use the proxy width and height based on the if the camera feed is portrait or landscape.
                     int width, height;
-                    // Dimensions reported to the handler are swapped when the rotation is 90
+                    // Dimensions reported to the handler are swapped when the rotation is 90 or 270
                     // degrees.
-                    if (System.Math.Abs(proxy.ImageInfo.RotationDegrees) == 90)
+                    if (System.Math.Abs(proxy.ImageInfo.RotationDegrees) % 180 == 90)
                     {
                         width = mediaImage.Height;
                         height = mediaImage.Width;
