@@ -36,6 +36,7 @@ public class BarcodeUtility : IDisposable
     private ICamera? _camera;
     private bool _torchOn;
     private CameraFacing _cameraFacing;
+    private int _autoFocusGeneration;
 
     #region PROPERTIES
 
@@ -137,13 +138,13 @@ public class BarcodeUtility : IDisposable
 
         var imageAnalysis = new ImageAnalysis.Builder();
         // Fixing the AE target range to one value pins the frame rate, for example 30 gives the
-        // range [30,30]. Auto-exposure is turned off with it.
+        // range [30,30]. Auto-exposure stays on so the range is honoured.
         if (RequestedFPS != null)
         {
             // Frame rate of the preview:
             new Camera2Interop.Extender(imageAnalysis)
                 .SetCaptureRequestOption(CaptureRequest.ControlAeMode,
-                    (int)ControlAEMode.Off) // disable auto-exposure
+                    (int)ControlAEMode.On) // keep auto-exposure on
                 .SetCaptureRequestOption(CaptureRequest.ControlAeTargetFpsRange,
                     new Android.Util.Range(Java.Lang.Integer.ValueOf((int)RequestedFPS),
                         Java.Lang.Integer.ValueOf((int)RequestedFPS)));
@@ -180,7 +181,7 @@ public class BarcodeUtility : IDisposable
             // Torch state is lost on rebind, so the requested state is applied again to the new
             // camera.
             HandleTorch();
-            // Each bind starts another focus loop, because the loop has no stop condition.
+            // Each bind starts a new focus loop, which ends the previous one.
             HandleAutoFoucs();
         }
         catch (Exception ex)
@@ -224,15 +225,17 @@ public class BarcodeUtility : IDisposable
 
     /// <summary>
     /// Every 3 s it refocuses on the centre of the preview. AF uses a point of 1/6 of the view and
-    /// AE one 1.5 times larger. Errors are swallowed so the loop never ends, even after Dispose.
+    /// AE one 1.5 times larger. Errors are swallowed; the loop ends after Dispose or when a newer one starts.
     /// </summary>
     public async void HandleAutoFoucs()
     {
+        var generation = ++_autoFocusGeneration;
         while (true)
         {
             try
             {
                 await Task.Delay(3000);
+                if (_isDisposed || generation != _autoFocusGeneration) return;
                 if (_camera == null) continue;
                 if (_control == null) continue;
 
