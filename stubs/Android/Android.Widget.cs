@@ -85,7 +85,7 @@ public class TextView : View
     public virtual int LineCount => Layout.LineCount;
     public virtual int SelectionStart => SelectionEnd;
     public virtual int SelectionEnd { get; private set; }
-    public IReadOnlyList<IInputFilter> GetFilters() => filters;
+    public IInputFilter[] GetFilters() => filters;
 
     public virtual void SetText(string value, BufferType type) => Replace(value ?? "", null, true);
     public virtual void SetText(ICharSequence value, BufferType type) => Replace(value?.ToString() ?? "", value, true);

@@ -145,7 +145,12 @@ namespace Mobile.Core.Common.Droid.Utility.Extensions
             {
                 // Text that does not parse in the given culture is left untouched.
                 if (!e.HasFocus && decimal.TryParse(editText.Text, NumberStyles.Any, cultureInfo, out decimal number))
+                {
+                    var filters = editText.GetFilters();
+                    editText.SetFilters(new IInputFilter[0]);
                     editText.Text = number.ToString($"N{maxDecimalLength}", cultureInfo);
+                    editText.SetFilters(filters);
+                }
             };
 
             editText.SetFilters(new IInputFilter[]
