@@ -81,6 +81,8 @@ public class VideoCompressor : IVideoCompressor
 
         private readonly SemaphoreSlim _semaphore;
 
+        private Exception? _error;
+
         public string OutputPath { get; set; }
 
         public event EventHandler<double>? ProgressUpdated;
@@ -148,10 +150,17 @@ public class VideoCompressor : IVideoCompressor
 
             // Waits until one of the completion callbacks releases the semaphore.
             await _semaphore.WaitAsync();
+
+            if (_error != null)
+            {
+                throw new CompressionErrorException($"Failed to compress video: {_error.Message}", _error,
+                    CompressionErrorType.UnknownError);
+            }
         }
 
         public void OnTranscodeCanceled()
         {
+            _error = new OperationCanceledException("Transcoding was canceled.");
             _semaphore.Release();
         }
 
@@ -162,6 +171,7 @@ public class VideoCompressor : IVideoCompressor
 
         public void OnTranscodeFailed(Java.Lang.Throwable exception)
         {
+            _error = exception;
             _semaphore.Release();
         }
 
