@@ -49,32 +49,29 @@ namespace Mobile.Core.Common.Droid.Views
         public override void OnViewCreated(View view, Bundle savedInstanceState)
         {
             GridView = view.FindViewById<GridView>(Resource.Id.gridView);
+            // The cached values are kept, so a recreated view gets an adapter with the same data,
+            // callback and selection.
             Adapter = new GridCalendarGridViewAdapter(FragmentID, CachedDate, CachedDataMap, CachedOnSelectedDateChangedAction, CachedSelectedDate);
             GridView.Adapter = Adapter;
-            // Cached values are cleared once the adapter owns them. CachedDate is kept because it
-            // is a value type.
-            CachedSelectedDate = null;
-            CachedOnSelectedDateChangedAction = null;
-            CachedDataMap = null;
         }
 
         public void SetData(DateTime date, Dictionary<string, Dictionary<string, List<CalendarAppointment>>> dataMap)
         {
+            CachedDate = date;
+            CachedDataMap = dataMap;
             if (Adapter == null)
             {
-                CachedDate = date;
-                CachedDataMap = dataMap;
                 return;
             }
-            // Once the adapter exists, data goes straight to it and the cache is skipped.
+            // Once the adapter exists, data also goes straight to it.
             Adapter.SetData(date, dataMap, true);
         }
 
         public void SetSelectedDate(DateTime date)
         {
+            CachedSelectedDate = date;
             if (Adapter == null)
             {
-                CachedSelectedDate = date;
                 return;
             }
             Adapter.SetSelectedDate(date);
@@ -88,9 +85,9 @@ namespace Mobile.Core.Common.Droid.Views
 
         public void SetOnSelectedDateChangedAction(Action<DateTime> action)
         {
+            CachedOnSelectedDateChangedAction = action;
             if (Adapter == null)
             {
-                CachedOnSelectedDateChangedAction = action;
                 return;
             }
             Adapter.OnSelectedDateChangedAction = action;
