@@ -62,7 +62,7 @@ namespace Mobile.Core.Common.Droid.Views
             // MinDate is read only here, so SetMinDate must be called before the fragment is
             // created.
             if (MinDate.HasValue)
-                PickerDialog.DatePicker.MinDate = (long)MinDate.Value.ToLocalTime().Subtract(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Local)).TotalMilliseconds;
+                PickerDialog.DatePicker.MinDate = new DateTimeOffset(MinDate.Value.ToLocalTime()).ToUnixTimeMilliseconds();
         }
 
         public override Dialog OnCreateDialog(Bundle savedState)
