@@ -76,12 +76,12 @@ namespace Mobile.Core.Common.Droid.Views
             if (customEllipsize != null)
             {
                 // With a custom mode, android:ellipsize defaults to End.
-                this.Ellipsize = this.EllipsizeFromString(ellipsize) ?? Android.Text.TextUtils.TruncateAt.End;
+                this.Ellipsize = this.PlatformEllipsizeFromString(ellipsize) ?? Android.Text.TextUtils.TruncateAt.End;
                 _customEllipsize = this.EllipsizeFromString(customEllipsize);
             }
             else
             {
-                this.Ellipsize = this.EllipsizeFromString(ellipsize);
+                this.Ellipsize = this.PlatformEllipsizeFromString(ellipsize);
             }
             this.SetMaxLines(lines);
         }
@@ -166,6 +166,22 @@ namespace Mobile.Core.Common.Droid.Views
                     return Android.Text.TextUtils.TruncateAt.End;
                 case "2":
                     return Android.Text.TextUtils.TruncateAt.Middle;
+                default:
+                    return null;
+            }
+        }
+
+        private Android.Text.TextUtils.TruncateAt PlatformEllipsizeFromString(string value)
+        {
+            // android:ellipsize values: "1" start, "2" middle, "3" end. Any other value gives null.
+            switch (value)
+            {
+                case "1":
+                    return Android.Text.TextUtils.TruncateAt.Start;
+                case "2":
+                    return Android.Text.TextUtils.TruncateAt.Middle;
+                case "3":
+                    return Android.Text.TextUtils.TruncateAt.End;
                 default:
                     return null;
             }
@@ -278,8 +294,8 @@ namespace Mobile.Core.Common.Droid.Views
 
         private string GetTextByTruncatingAtCenterOfLastLine(Layout layout, int originalLineCount, int maxLines)
         {
-            // With maxLines 1, both points are the end of the first line.
-            int middlePoint1 = layout.GetLineEnd(System.Math.Max(maxLines - 2, 0));
+            // The two points are the start and the end of the last allowed line.
+            int middlePoint1 = layout.GetLineStart(System.Math.Max(maxLines - 1, 0));
             int middlePoint2 = layout.GetLineEnd(System.Math.Max(maxLines - 1, 0));
             int middlePoint = middlePoint1 + ((middlePoint2 - middlePoint1) / 2);
             // Leaves room for the ellipsis. For example, line ends at 40 and 60 give a middle of
@@ -293,7 +309,7 @@ namespace Mobile.Core.Common.Droid.Views
             string workingTextStart = _fullText.Substring(0, middlePoint).Trim();
             string workingTextEnd = _fullText.Substring(cutoffPoint, _fullText.Length - cutoffPoint).Trim();
 
-            while (CreateWorkingLayout(workingTextStart + ELLIPSIS + workingTextEnd).LineCount > maxLines)
+            while (workingTextEnd.Length > 0 && CreateWorkingLayout(workingTextStart + ELLIPSIS + workingTextEnd).LineCount > maxLines)
             {
                 int indexOf = workingTextEnd.IndexOf(' ');
 
