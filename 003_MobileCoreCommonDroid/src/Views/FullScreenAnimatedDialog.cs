@@ -70,6 +70,13 @@ namespace Mobile.Core.Common.Droid.Views
             this.Dismiss();
         }
 
+        protected override void OnStop()
+        {
+            base.OnStop();
+            this.TopFragmentActivity?.SupportFragmentManager.RemoveOnBackStackChangedListener(this);
+            this.TopFragmentActivity = null;
+        }
+
         private Activity GetActivity(Context context)
         {
             if (context == null)
@@ -89,7 +96,7 @@ namespace Mobile.Core.Common.Droid.Views
         {
             if (ev.GetY() < this.ToolbarOffset && this.ParentActivity != null)
             {
-                if (this.ParentActivity is FragmentActivity fragmentActivity)
+                if (this.TopFragmentActivity == null && this.ParentActivity is FragmentActivity fragmentActivity)
                 {
                     this.TopFragmentActivity = fragmentActivity;
                     this.TopFragmentActivity.SupportFragmentManager.AddOnBackStackChangedListener(this);
