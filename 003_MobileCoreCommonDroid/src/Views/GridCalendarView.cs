@@ -129,7 +129,7 @@ namespace Mobile.Core.Common.Droid.Views
 
         public void Init(Fragment fragment)
         {
-            Init(fragment.ParentFragmentManager, fragment.Lifecycle);
+            Init(fragment.ChildFragmentManager, fragment.Lifecycle);
         }
 
         public void Init(FragmentManager fragmentManager, Lifecycle lifecycle)
@@ -159,6 +159,12 @@ namespace Mobile.Core.Common.Droid.Views
             Adapter = new GridCalenderViewPagerAdapter(fragmentManager, lifecycle, CachedOnSelectedDateChangedAction);
             MonthViewPager.OffscreenPageLimit = 1;
             MonthViewPager.Adapter = Adapter;
+            // Starting in the min month rests on page 0, so no earlier page can be reached.
+            if (CurrentDate.Year == MinDate.Year && CurrentDate.Month == MinDate.Month)
+            {
+                SelectedPosition = 0;
+                IsPrevBtnEnabled = false;
+            }
             MonthViewPager.SetCurrentItem(SelectedPosition, false);
             MonthViewPager.RegisterOnPageChangeCallback(new ViewPagerListeners(state =>
             {
@@ -248,6 +254,10 @@ namespace Mobile.Core.Common.Droid.Views
             SetDayOfWeekNames();
             UpdateMainFragment();
             UpdateOtherFragments();
+            if (SelectedPosition == 0)
+            {
+                Adapter.PageFragment(2)?.SetData(CurrentDate.AddMonths(2).Date, AppointmentsMap);
+            }
             SelectedPageFragment.SetSelectedDate(CurrentDate);
             CachedOnSelectedDateChangedAction = null;        
         }
