@@ -199,7 +199,7 @@ namespace Mobile.Core.Forms.Droid
             };
             FieldLabelSearch.QueryTextSubmit += (s, e) =>
             {
-                SearchQueryMenu = e.NewText;
+                SearchQueryMenu = e.Query;
                 RefreshSidePanel();
                 ((AndroidX.AppCompat.Widget.SearchView)s).ClearFocus();
             };
