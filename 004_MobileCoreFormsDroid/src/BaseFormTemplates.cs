@@ -163,7 +163,7 @@ namespace Mobile.Core.Forms.Droid
 			// closes.
 			TemplatesSearch.QueryTextSubmit += (s, e) =>
 			{
-				SearchQueryTemplate = e.NewText;
+				SearchQueryTemplate = e.Query;
 				RefreshTemplatesList();
 				(s as SearchView).ClearFocus();
 			};
