@@ -49,9 +49,10 @@ namespace Mobile.Core.Forms.Droid
             vh.Recycler.SetLayoutManager(layoutManager);
 
             var templateListAdapter = new FormTemplateListAdapter(Context, OnItemClickHandler, OnBookmarkIconClickHandler, GetBookmarkIcon);
-            // A divider decoration is added on each bind without removing earlier ones, so a
-            // recycled row gains one more per rebind.
-            vh.Recycler.AddItemDecoration(new RecyclerViewDividerItemDecoration(Context, 1, true));
+            // A divider decoration is added only when the nested list has none, so a recycled
+            // row keeps a single one.
+            if (vh.Recycler.ItemDecorationCount == 0)
+                vh.Recycler.AddItemDecoration(new RecyclerViewDividerItemDecoration(Context, 1, true));
             vh.Recycler.SetAdapter(templateListAdapter);
 
             // Categories are matched by exact string equality; a template with a null or
