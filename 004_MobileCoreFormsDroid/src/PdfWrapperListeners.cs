@@ -168,6 +168,10 @@ namespace Mobile.Core.Forms.Droid
             }
 
             var pdfObject = PdfWrapperService.GetPDFObjectFromFormElement(p0);
+            if (pdfObject == null)
+            {
+                return;
+            }
             // Records whether the updated field is the one currently selected, so FillFieldValue
             // can tell a direct edit from a change made elsewhere.
             var isFieldSelected = pdfObject.GetPdfFieldName() == PdfWrapperService?.CurrentSelectedPDFObject?.GetPdfFieldName();
@@ -330,13 +334,13 @@ namespace Mobile.Core.Forms.Droid
         public bool IsFormElementClickable(FormElement formElement)
         {
             var pdfObject = PdfWrapperService.GetPDFObjectFromFormElement(formElement);
-            return PdfWrapperService.IsEditingAllowed && pdfObject.IsEditable(PdfWrapperService.TechRoles, PdfWrapperService.FormDetail.Status);
+            return PdfWrapperService.IsEditingAllowed && pdfObject != null && pdfObject.IsEditable(PdfWrapperService.TechRoles, PdfWrapperService.FormDetail.Status);
         }
 
         public bool OnPrepareFormElementSelection(FormElement formElement)
         {
             var pdfObject = PdfWrapperService.GetPDFObjectFromFormElement(formElement);
-            return PdfWrapperService.IsEditingAllowed && pdfObject.IsEditable(PdfWrapperService.TechRoles, PdfWrapperService.FormDetail.Status);
+            return PdfWrapperService.IsEditingAllowed && pdfObject != null && pdfObject.IsEditable(PdfWrapperService.TechRoles, PdfWrapperService.FormDetail.Status);
         }
 
 
