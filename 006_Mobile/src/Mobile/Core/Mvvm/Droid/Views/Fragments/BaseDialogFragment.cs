@@ -170,6 +170,13 @@ namespace Mobile.Core.Mvvm.Droid.Views.Fragments
         {
         }
 
+        public override void OnDestroyView()
+        {
+            (bindingDescriptionSet as System.IDisposable)?.Dispose();
+            bindingDescriptionSet = null;
+            base.OnDestroyView();
+        }
+
         protected virtual void DoBind(BindingDescriptionSet<BaseDialogFragment<TViewModel>, TViewModel> bindingSet)
         {
         }
@@ -205,11 +212,13 @@ namespace Mobile.Core.Mvvm.Droid.Views.Fragments
 
         void DoBindInternal()
         {
-            // A new set replaces the previous one without disposing it.
-            bindingDescriptionSet = new BindingDescriptionSet<BaseDialogFragment<TViewModel>, TViewModel>(this);
-            DoBind(bindingDescriptionSet);
+            // A new set replaces the previous one, which is disposed first.
+            (bindingDescriptionSet as System.IDisposable)?.Dispose();
+            var set = new BindingDescriptionSet<BaseDialogFragment<TViewModel>, TViewModel>(this);
+            bindingDescriptionSet = set;
+            DoBind(set);
             // Apply is posted to the UI thread; it throws if the fragment has no activity.
-            Activity.RunOnUiThread(() => { bindingDescriptionSet.Apply(); });
+            Activity.RunOnUiThread(() => { set.Apply(); });
         }
     }
 }
