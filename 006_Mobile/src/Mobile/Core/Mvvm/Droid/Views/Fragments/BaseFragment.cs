@@ -165,9 +165,10 @@ namespace Mobile.Core.Mvvm.Droid.Views.Fragments
 
         protected virtual void UnBind()
         {
-            // This throws if no binding ever happened, for example when HasOptionsMenu is true but
-            // the menu was never prepared.
-            bindingDescriptionSet.Dispose();
+            // Nothing is disposed if no binding ever happened, for example when HasOptionsMenu is true
+            // but the menu was never prepared.
+            bindingDescriptionSet?.Dispose();
+            bindingDescriptionSet = null;
         }
 
         protected virtual void SubscribeForLayoutEvents()
@@ -192,6 +193,7 @@ namespace Mobile.Core.Mvvm.Droid.Views.Fragments
 
         void DoBindInternal()
         {
+            bindingDescriptionSet?.Dispose();
             bindingDescriptionSet = new BindingDescriptionSet<BaseFragment<TViewModel>, TViewModel>(this);
             DoBind(bindingDescriptionSet);
             Activity.RunOnUiThread(() => { bindingDescriptionSet.Apply(); });
