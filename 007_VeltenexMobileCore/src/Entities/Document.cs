@@ -16,7 +16,7 @@ public class Document
     /// SQLiteNetExtensions stores Sublinks serialized as text in a string property instead of a
     /// separate table.
     /// </summary>
-    [TextBlob("SublinksBlobbed")]
+    [TextBlob(nameof(SublinkBlobbed))]
     public DocumentSublink[] Sublinks { get; set; }
 
     public string SublinkBlobbed { get; set; }
