@@ -51,7 +51,17 @@ namespace Veltenex.Mobile.Core.Managers.ClientBoundMsg
             };
             // Elapsed fires on a thread-pool thread; going through TriggerSynchronizationAsync
             // puts timer ticks under the same lock as the other triggers.
-            FallBackTimer.Elapsed += async (sender, e) => await FallBackTimer_Elapsed(sender, e);
+            FallBackTimer.Elapsed += async (sender, e) =>
+            {
+                try
+                {
+                    await FallBackTimer_Elapsed(sender, e);
+                }
+                catch (Exception ex)
+                {
+                    Logger.Error(ex);
+                }
+            };
 
             Logger.Info($"Start timer {600000}");
         }
