@@ -61,9 +61,9 @@ public class CreditCardsManager : SMBaseManager, ICreditCardsManager
         }
         catch (Exception ex)
         {
-            // A failed fetch still caches an empty array with a current timestamp, so no retry
-            // happens until it expires.
+            // A failed fetch caches nothing, so the next call tries again.
             Logger.Warn($"Error while loading cards data for order {clientId}: {ex.Message}");
+            return;
         }
 
         var newValue = new CacheData(DateTime.UtcNow, cardsToUpdate);
