@@ -136,9 +136,15 @@ namespace Veltenex.Mobile.Core.Managers.Dashboard
 
             var response = result.Data;
 
+            if (response.Data == null)
+            {
+                Logger.Info("DashBoardManager: ProcessDashBoardScheduleChangeAsync response has no data");
+                return;
+            }
+
             var updatedAppointments = new List<Entities.Appointment>();
-            // When the response has no data, this list and the work-order list are empty, and
-            // every local item gathered above ends up deleted.
+            // A response without data has returned above, so local items are not deleted
+            // because of a missing payload.
             var rescheduledAppointments = response.Data?.Appointments?.ToArray() ?? Array.Empty<Entities.Appointment>();
             foreach (var rescheduledAppointment in rescheduledAppointments)
             {
