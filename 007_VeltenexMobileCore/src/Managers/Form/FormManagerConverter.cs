@@ -15,8 +15,10 @@ public static class FormManagerConverter
     /// </summary>
     private static IMapper Mapper => new MapperConfiguration(cfg =>
     {
-        cfg.CreateMap<FormManagerTemplate, CommonFormManagerTemplate>();
-        cfg.CreateMap<CommonFormManagerTemplate, FormManagerTemplate>();
+        cfg.CreateMap<FormManagerTemplate, CommonFormManagerTemplate>()
+            .ForMember(dest => dest.CreationDate, opt => opt.MapFrom(src => src.CreatedDate));
+        cfg.CreateMap<CommonFormManagerTemplate, FormManagerTemplate>()
+            .ForMember(dest => dest.CreatedDate, opt => opt.MapFrom(src => src.CreationDate));
 
         cfg.CreateMap<Veltenex.Mobile.Core.Entities.Forms.OptionList, global::Mobile.Core.Forms.Common.OptionList>();
         cfg.CreateMap<global::Mobile.Core.Forms.Common.OptionList, Veltenex.Mobile.Core.Entities.Forms.OptionList>();
