@@ -21,6 +21,8 @@ namespace Veltenex.Mobile.Core.Managers.WorkOrder
 
         private readonly AsyncLock Lock = new();
 
+        private readonly AsyncLock NextPageLock = new();
+
         [TinyIoC.Inject]
         public ServiceHistoryProxy Proxy { get; set; }
 
@@ -92,12 +94,15 @@ namespace Veltenex.Mobile.Core.Managers.WorkOrder
 
             // Waits for an in-flight load so its records count toward the offset, then still loads
             // one more page.
-            if (CurrentNextLoadingTasks.TryGetValue(clientId, out var task))
+            using (await NextPageLock.LockAsync())
             {
-                await task;
-            }
+                if (CurrentNextLoadingTasks.TryGetValue(clientId, out var task))
+                {
+                    await task;
+                }
 
-            await LoadNextPageOfServiceHistory(clientId);
+                await LoadNextPageOfServiceHistory(clientId);
+            }
         }
 
 
@@ -178,10 +183,10 @@ namespace Veltenex.Mobile.Core.Managers.WorkOrder
             CurrentTokenSource.Cancel();
             CurrentTokenSource = new CancellationTokenSource();
             CurrentInitialLoadingTasks.Clear();
-            LoadedFirstPages.Clear();
             // Deletes under the same lock as the saves.
             using (await Lock.LockAsync())
             {
+                LoadedFirstPages.Clear();
                 await DbProxy.DeleteAllAsync<ServiceHistoryRecordsCache>();
             }
         }
