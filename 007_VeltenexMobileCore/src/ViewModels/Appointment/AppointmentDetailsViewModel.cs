@@ -60,6 +60,8 @@ namespace Veltenex.Mobile.Core.ViewModels.Appointment
                 if (SetProperty(ref _isAppointmentCompleted, value))
                 {
                     IsReadOnlyAccessMode = _isAppointmentCompleted;
+                    IsAddAppointmentNoteVisible = !_isAppointmentCompleted && IsAppointmentNoteEmpty;
+                    IsEditAppointmentNoteVisible = !_isAppointmentCompleted && !IsAppointmentNoteEmpty;
                     OnPropertyChanged(nameof(IsEditAppointmentNoteVisible));
                     OnPropertyChanged(nameof(IsAddAppointmentNoteVisible));
                     OnPropertyChanged(nameof(IsReadOnlyAccessMode));
