@@ -295,7 +295,17 @@ public class PendingsViewModel : HomeSubPageViewModel<HomeItemViewModel>, IEmpty
 	/// <summary>
 	/// Declared async void so it can serve as a bus callback; callers cannot await it.
 	/// </summary>
-	protected async void OnListUpdated() => await Refresh();
+	protected async void OnListUpdated()
+	{
+		try
+		{
+			await Refresh();
+		}
+		catch (Exception ex)
+		{
+			System.Diagnostics.Debug.WriteLine(ex);
+		}
+	}
 
 	/// <inheritdoc/>
 	protected override async Task UpdateDataInternally() => await Refresh();
