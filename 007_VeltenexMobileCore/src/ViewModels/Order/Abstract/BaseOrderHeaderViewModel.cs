@@ -210,6 +210,11 @@ namespace Veltenex.Mobile.Core.ViewModels.Order.Abstract
 
         private async Task UpdateStatuses(Guid orderId)
         {
+            if (CurrentOrder is null)
+            {
+                return;
+            }
+
             var statusesResult = await WorkOrderManager.GetOrderStatusesAsync(orderId);
             
             // Only selectable statuses feed the change-status dialog.
