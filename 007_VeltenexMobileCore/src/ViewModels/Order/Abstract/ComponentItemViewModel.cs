@@ -22,7 +22,7 @@ namespace Veltenex.Mobile.Core.ViewModels.Order.Abstract
         public ITextModalSheet TextModalSheet { get; set; }
 
         /// <summary>
-        /// Casting to int drops any fractional part, so a QtyOrd of 2.5 is shown as 2.
+        /// QtyOrd is converted to decimal, so a QtyOrd of 2.5 is shown as 2.5.
         /// </summary>
         public ComponentItemViewModel(Detail entity)
         {
@@ -30,7 +30,7 @@ namespace Veltenex.Mobile.Core.ViewModels.Order.Abstract
             Entity = entity;
 
             // quantity
-            Quantity = (int)Entity.QtyOrd;
+            Quantity = (decimal)Entity.QtyOrd;
             
             // full description
             fullDescription = entity.Desc;
