@@ -81,7 +81,14 @@ public class OrderDocumentItemViewModel : SMFeedItemViewModel, IDisposable
         {
             BusManager!.Publish(new OrderDocumentFailedMessage(this));
         }
-        InitWithEntity(await DocumentsFacade!.GetOrderDocument(OrderId, e.FileName));
+        try
+        {
+            InitWithEntity(await DocumentsFacade!.GetOrderDocument(OrderId, e.FileName));
+        }
+        catch (Exception ex)
+        {
+            Logger!.Warn($"File with name {e.FileName} and order id: {OrderId} failed to refresh: {ex.Message}");
+        }
     }
 
     private async Task DownloadDocumentAsync()
