@@ -78,7 +78,9 @@ public class
         await base.LoadDataAsync(cancellationToken);
         var documents = await DocumentsFacade.GetOrderDocuments(Param.OrderId);
         // Each load builds fresh item view models, and each one subscribes to FileStateChanged.
+        var previousItems = ItemsCollection.ToList();
         ItemsCollection.ReplaceWith(documents.Select(document => new OrderDocumentItemViewModel(document)));
+        previousItems.ForEach(el => el.Dispose());
         OnPropertyChanged(nameof(LoadDataAsync));
     }
 
