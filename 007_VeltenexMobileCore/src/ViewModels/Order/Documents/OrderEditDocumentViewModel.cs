@@ -123,6 +123,7 @@ namespace Veltenex.Mobile.Core.ViewModels.Order.Documents
                 OnPropertyChanged(nameof(IsSystemLinked));
                 SaveButtonCommand.NotifyCanExecuteChanged();
                 RemoveSystemCommand.NotifyCanExecuteChanged();
+                ViewSystemsCommand.NotifyCanExecuteChanged();
             }
         }
 
@@ -515,7 +516,7 @@ namespace Veltenex.Mobile.Core.ViewModels.Order.Documents
             var previousName = Param.FileName;
 
             // Replace file name but preserve the original extension 
-            var newFileName = Path.ChangeExtension(FileName, Path.GetExtension(previousName));
+            var newFileName = FileName + Path.GetExtension(previousName);
 
             // The stored extension is kept. For example, FileName "Invoice" with Param.FileName
             // "scan.pdf" gives "Invoice.pdf". The type may be null when nothing is selected.
@@ -550,7 +551,7 @@ namespace Veltenex.Mobile.Core.ViewModels.Order.Documents
             var previousName = Param.NewFileLocalPath;
 
             // Replace file name but preserve the original extension 
-            var newFileName = Path.ChangeExtension(FileName, Path.GetExtension(previousName));
+            var newFileName = FileName + Path.GetExtension(previousName);
 
             // Same extension rule as for existing files: the name comes from FileName, the
             // extension from the local path.
