@@ -108,7 +108,7 @@ namespace Veltenex.Mobile.Core.ViewModels.Order.Items.Details
             SetProperty<OptionalResult<decimal>>(ref billableDurationValue, InitialBillableDurationValue, nameof(BillableDurationValue));
 
             // Falls back to today when the item has no start time.
-            InitialDate = DetailItem.StartDateTime?.Date ?? DateTime.Today;
+            InitialDate = DetailItem.StartDateTime?.ToLocalTime().Date ?? DateTime.Today;
             InitialStartTime = DetailItem.StartDateTime?.ToLocalTime().TimeOfDay;
             InitialStopTime = DetailItem.StopDateTime?.ToLocalTime().TimeOfDay;
 
