@@ -321,8 +321,12 @@ public class CreateOrEditOrderNoteViewModel : SMBasePageViewModel, IPageParamete
     private async Task SaveNoteAsync()
     {
         string toastMessage;
-        // The dropdown index maps directly into NoteTypes.
-        LookUp selectedCategory = NoteTypes[StatusDropdown.CurrentSelection];
+        // The dropdown index maps directly into NoteTypes. With no selection (-1) the first type is used.
+        LookUp selectedCategory = NoteTypes.FirstOrDefault();
+        if (StatusDropdown.CurrentSelection != -1)
+        {
+            selectedCategory = NoteTypes[StatusDropdown.CurrentSelection];
+        }
         // The print flag is stored as "Y" or "N".
         string printSetting = (PrintNoteInOrder ? "Y" : "N");
         if (IsInEditingMode)
