@@ -230,6 +230,7 @@ public class OrderPaymentDetailViewModel : BaseOrderHeaderFeedViewModel<OrderTra
 
         // When not ready, the button acts as Calculate and retries the recalculation.
         await TryRecalculatePaymentData();
+        await ReloadAsync();
     }
 
     private async Task TryRemoveTransactionAsync(OrderTransactionItemViewModel item)
