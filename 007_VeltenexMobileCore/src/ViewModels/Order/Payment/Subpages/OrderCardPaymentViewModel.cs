@@ -299,6 +299,7 @@ public class OrderCardPaymentViewModel : SMBasePageViewModel, IPageParameter<Mak
     private void SwitchToManualInput()
     {
         CurrentSelectedCardItem.Reset();
+        PayWithStoredCardCommand.NotifyCanExecuteChanged();
     }
 
     /// <summary>
