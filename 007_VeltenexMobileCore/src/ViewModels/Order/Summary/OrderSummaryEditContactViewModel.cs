@@ -278,7 +278,7 @@ public class OrderSummaryEditContactViewModel : SMBasePageViewModel, IPageParame
     /// </summary>
     protected override void GoBack()
     {
-        if (HasUnsavedChanges())
+        if (HasUnsavedChanges() || IsEmailInvalid)
         {
             Dialog.WithDestructiveAction(AppStrings.UnsavedChanges, AppStrings.LeaveMessage, () =>
             {
