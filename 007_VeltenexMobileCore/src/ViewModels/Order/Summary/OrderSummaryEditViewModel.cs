@@ -145,6 +145,9 @@ public class OrderSummaryEditViewModel : SMBasePageViewModel, IPageParameter<Gui
 
     private async Task SaveChangesAsync()
     {
+        if (WorkTypeDropdown.CurrentSelection == -1)
+            return;
+
         await WorkOrderManager.UpdateWorkOrderSummaryAsync(Param, Address1, Address2, City, StateDropdown.SelectedOption, Zip, WorkTypes[WorkTypeDropdown.CurrentSelection]);
 
         // This skips the prompt in the overridden GoBack.
