@@ -335,7 +335,7 @@ public class SearchItemsForPurchaseOrderViewModel : SMBaseFeedViewModel<SearchIt
         // With no type filter, only stock and non-stock results that have an Id are kept, because
         // CreateItemViewModel reads Id.Value.
         var viewModels = (
-            searchItemType == SearchItemType.None ? result.Where(i => (i.Type is SearchItemType.StockItem or SearchItemType.NonStock) && i.Id != null) : result)
+            searchItemType == SearchItemType.None ? result.Where(i => (i.Type is SearchItemType.StockItem or SearchItemType.NonStock) && i.Id != null) : result.Where(i => i.Id != null))
             .Select(CreateItemViewModel)
             .ToList();
 
