@@ -83,10 +83,15 @@ namespace Veltenex.Mobile.Core.ViewModels.ServiceHistory
             IsLoading = true;
             LoadMoreCommand.NotifyCanExecuteChanged();
 
-            await RequestMoreRecords();
-
-            IsLoading = false;
-            LoadMoreCommand.NotifyCanExecuteChanged();
+            try
+            {
+                await RequestMoreRecords();
+            }
+            finally
+            {
+                IsLoading = false;
+                LoadMoreCommand.NotifyCanExecuteChanged();
+            }
         }
 
         public IAsyncRelayCommand LoadMoreCommand { get; }
@@ -285,7 +290,17 @@ namespace Veltenex.Mobile.Core.ViewModels.ServiceHistory
             ActiveFilter = message.Parameter;
             CheckHasFilter();
 
-            var newDataSource = await AssignCurrentDataSource(ActiveFilter);
+            IHistoryData newDataSource;
+            try
+            {
+                newDataSource = await AssignCurrentDataSource(ActiveFilter);
+            }
+            catch (Exception)
+            {
+                InAppNotificationService.SetInAppNotificationError(Resources.AppStrings.ServiceHistoryGenericError, ErrorBannerContainerIdentifier);
+                await FallbackToPreviousState();
+                return;
+            }
             await PopulateList(newDataSource);
         }
 
