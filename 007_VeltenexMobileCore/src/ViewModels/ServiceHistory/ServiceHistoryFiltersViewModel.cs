@@ -339,7 +339,7 @@ public class ServiceHistoryFiltersViewModel : SMBasePageViewModel, IPageParamete
             // Let's check date from
             if (DateFromValue.TryGetValue(out DateTime dateFrom) && selectedDate < dateFrom)
             {
-                DateFromValue = DateToValue;
+                DateFromValue = DateTime.SpecifyKind(new DateTime(selectedDate.Year, selectedDate.Month, selectedDate.Day, 0, 0, 0), DateTimeKind.Local);
                 OnPropertyChanged(nameof(DateFrom));
             }
 
