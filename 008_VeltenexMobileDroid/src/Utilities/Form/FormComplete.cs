@@ -70,8 +70,16 @@ public class FormComplete : BaseFormComplete
         // A missing or non-numeric FormId parses to 0, so any value not above zero sends the form
         // by FormGuid instead. Exactly one of the id and the guid is passed, never both.
         Guid? formGuid = formIdInt > 0 ? null : FormGuid;
-        await FormsManager.SendEmails(nullableFormIdInt, formGuid, EmailSelectionAdapter.SelectedItems
-            .Select(x => x.Email).ToArray());
+        try
+        {
+            await FormsManager.SendEmails(nullableFormIdInt, formGuid, EmailSelectionAdapter.SelectedItems
+                .Select(x => x.Email).ToArray());
+        }
+        catch (System.Exception)
+        {
+            ShowCompletionDialog(false);
+            return;
+        }
 
         ShowCompletionDialog(true);
     }
