@@ -100,9 +100,13 @@ namespace Veltenex.Mobile.Droid.ViewHolders
                     {
                         BadgeUtils.DetachBadgeDrawable(badgeDrawable, actionBadgePlaceholder);
                     }
+                    else
+                    {
+                        BadgeUtils.AttachBadgeDrawable(badgeDrawable, actionBadgePlaceholder);
+                    }
 
-                    // Setting true again after a detach only makes the drawable visible; it does
-                    // not attach it again.
+                    // Setting true again after a detach makes the drawable visible and attaches
+                    // it again.
                     return;
                 }
 
