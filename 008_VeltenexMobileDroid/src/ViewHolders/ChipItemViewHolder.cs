@@ -50,13 +50,14 @@ namespace Veltenex.Mobile.Droid.ViewHolders
                     iconResId = Droid.Resource.Drawable.icon_chip_plus;
                     break;
                 default:
-                    // Any other action type hides the icon; the two known types never make it
-                    // visible again, so a recycled holder can keep it hidden.
+                    // Any other action type hides the icon; the two known types make it
+                    // visible again, so a recycled holder shows it when needed.
                     chipIconImageView.Visible(false);
                     return;
             }
 
             chipIconImageView.SetImageResource(iconResId);
+            chipIconImageView.Visible(true);
         }
 
         #endregion
