@@ -27,12 +27,11 @@ namespace Veltenex.Mobile.Droid.ViewHolders.ServiceHistory
                       .For(v => v.Text)
                       .To(vm => vm.Text);
 
-            // One-time binding: the radio state is read once when the row is bound and later
-            // changes to IsSelected are not pushed to the button.
+            // One-way binding: the radio state follows later changes to IsSelected.
             bindingSet.Bind(isFilterSelectedRadioButton)
                       .For(v => v.Checked)
                       .To(vm => vm.IsSelected)
-                      .OneTime();
+                      .OneWay();
         }
     }
 }
