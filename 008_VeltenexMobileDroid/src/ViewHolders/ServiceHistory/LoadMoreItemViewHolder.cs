@@ -51,12 +51,11 @@ namespace Veltenex.Mobile.Droid.ViewHolders.ServiceHistory
                       .For(v => v.Text)
                       .To(vm => vm.LoadMoreTitle);
 
-            // One-time binding: the spinner shows IsLoading as it was at bind time and does not
-            // follow later changes.
+            // One-way binding: the spinner follows IsLoading as it changes.
             bindingSet.Bind(progressIndicator)
                       .For(v => v.BindVisible())
                       .To(vm => vm.IsLoading)
-                      .OneTime();
+                      .OneWay();
         }
 
         private void LoadMoreButtonOnClick(object sender, EventArgs e)
