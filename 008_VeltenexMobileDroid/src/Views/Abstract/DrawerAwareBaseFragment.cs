@@ -24,6 +24,10 @@ namespace Veltenex.Mobile.Droid.Views.Abstract
 
         private ActionBarDrawerToggle actionBarDrawerToggle;
 
+        private NavigationBarView bottomNavigationView;
+
+        private EventHandler<NavigationBarView.ItemSelectedEventArgs> bottomNavigationItemSelectedHandler;
+
         protected DrawerAwareBaseFragment(DrawerLayout drawerLayout)
         {
             this.drawerLayout = drawerLayout;
@@ -59,6 +63,18 @@ namespace Veltenex.Mobile.Droid.Views.Abstract
         {
             base.OnConfigurationChanged(newConfig);
             this.actionBarDrawerToggle.OnConfigurationChanged(newConfig);
+        }
+
+        public override void OnDestroyView()
+        {
+            if (this.bottomNavigationView != null && this.bottomNavigationItemSelectedHandler != null)
+            {
+                this.bottomNavigationView.ItemSelected -= this.bottomNavigationItemSelectedHandler;
+            }
+
+            this.bottomNavigationView = null;
+            this.bottomNavigationItemSelectedHandler = null;
+            base.OnDestroyView();
         }
 
         protected override void InitView()
@@ -140,7 +156,8 @@ namespace Veltenex.Mobile.Droid.Views.Abstract
                 return;
             }
 
-            dashboardFragment.BottomNavigationView.ItemSelected += (sender, args) =>
+            this.bottomNavigationView = dashboardFragment.BottomNavigationView;
+            this.bottomNavigationItemSelectedHandler = (sender, args) =>
             {
                 switch (args.Item.ItemId)
                 {
@@ -162,6 +179,7 @@ namespace Veltenex.Mobile.Droid.Views.Abstract
                     }
                 }
             };
+            this.bottomNavigationView.ItemSelected += this.bottomNavigationItemSelectedHandler;
         }
     }
 }
