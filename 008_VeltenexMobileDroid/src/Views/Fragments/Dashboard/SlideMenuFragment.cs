@@ -38,7 +38,7 @@ public class SlideMenuFragment : SMBaseBaseFragment<MenuViewModel>
     
     /// <summary>
     /// The drawer is passed in, and each menu click calls CloseDrawers and PostDelayed on it; with
-    /// the parameterless constructor it stays null and a click would throw.
+    /// the parameterless constructor it stays null and the drawer is looked up among the view's parents.
     /// </summary>
     public SlideMenuFragment(DrawerLayout drawerLayout)
     {
@@ -136,13 +136,28 @@ public class SlideMenuFragment : SMBaseBaseFragment<MenuViewModel>
     /// </summary>
     private void ExecuteCommandFromDrawerMenuItem(System.Windows.Input.ICommand commandToExecute)
     {
-        drawerLayout.CloseDrawers();
+        var drawer = drawerLayout ?? FindParentDrawerLayout();
+        if (drawer == null)
+        {
+            commandToExecute.Execute(null);
+            return;
+        }
+
+        drawer.CloseDrawers();
 
         // Milliseconds is only the milliseconds part of the TimeSpan (0 to 999), so a delay of one
         // second or more would lose its whole seconds; 250 gives 250.
-        drawerLayout.PostDelayed(new Runnable(() =>
+        drawer.PostDelayed(new Runnable(() =>
         {
             commandToExecute.Execute(null);
         }), (long)TimeSpan.FromMilliseconds(250).Milliseconds);
+    }
+
+    private DrawerLayout FindParentDrawerLayout()
+    {
+        var parent = View?.Parent;
+        while (parent != null && parent is not DrawerLayout)
+            parent = (parent as View)?.Parent;
+        return parent as DrawerLayout;
     }
 }
