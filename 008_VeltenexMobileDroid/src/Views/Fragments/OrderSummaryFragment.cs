@@ -199,7 +199,7 @@ public class OrderSummaryFragment : SMBaseBaseFragment
     {
         base.UnsubscribeForLayoutEvents();
 
-        ViewModel.ChildNavigationEvent -= OnChildNavigateRequested;
+        ViewModel.ChildNavigationEvent -= Navigate;
     }
 
     protected override void OnToolbarNavigationClick(object sender, AndroidX.AppCompat.Widget.Toolbar.NavigationClickEventArgs e)
