@@ -105,6 +105,7 @@ namespace Mobile.Core.SAL.Telematics
 			using (await asyncLocker.LockAsync())
 			{
 				BusStatus = BusStatus.Running;
+				this.CancellationToken ??= new CancellationTokenSource();
 
 				while (!MessageQueue.IsEmpty)
 				{
