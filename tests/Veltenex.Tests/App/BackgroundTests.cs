@@ -45,6 +45,28 @@ public class BackgroundTests
     }
 
     [Fact]
+    public async Task ChangeMadeWhileTheServerIsDownIsRetriedAfterAPauseNotAtOnce()
+    {
+        await WorkListAsync<PendingsViewModel>();
+        using (await Open<PurchaseOrdersViewModel>()) { }
+        var queue = Resolve<PersistentClient>();
+
+        await WhileServerDownAsync(async () =>
+        {
+            using var edit = await Open<EditPurchaseOrderViewModel>(new EditPoParameter { PoId = Seeded("po3"), NavSource = EditPoParameter.EditSource.ViewPoFromList });
+            Fake.Answers.Enqueue("Ordered while the server was down");
+            await edit.AddSummaryCommand.ExecuteAsync(null);
+            await edit.SavePoCommand.ExecuteAsync(null);
+            await Until(() => queue.BusStatus == BusStatus.Running);
+            var checks = Fake.Called("IsConnected").Length;
+            await Task.Delay(1000);
+            Assert.InRange(Fake.Called("IsConnected").Length - checks, 0, 5); // a send that fails while connected waits before it is sent again
+        });
+
+        await FlushedAsync();
+    }
+
+    [Fact]
     public async Task OfficeChangeReachesTheLocalOrderThroughTheClientBoundMessagesOnAPushForThisSession()
     {
         var order = await OrderOnDeviceAsync("j4o1");
