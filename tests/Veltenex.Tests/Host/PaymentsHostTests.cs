@@ -29,4 +29,14 @@ public class PaymentsHostTests
         Assert.Equal(("Credit", 30m), (Store.S(payment, "PayType"), (decimal)payment["Amount"]));
         Assert.StartsWith("HT-", Store.S(payment, "Reference"));
     }
+
+    // Leaving the amount field wrote "123,456.78" back through the field's own 9-character limit, which cut it to "123,456.7".
+    [Fact]
+    public void CardAmountWithSixWholeDigitsKeepsItsCentsWhenTheFieldIsLeft()
+    {
+        var (screens, _, _) = Run(Login + "tap homeFeedRecyclerView[1]\ntap action_items_recycler_view[6]\ntap order_payment__pay_button\n"
+            + "tap enter_new_card_manually_button\ntype amount_input_layout\ntype amount_input_layout 123456.78\ntype name_on_card_input_layout Pat Gomez\n");
+
+        Assert.Contains("amount_input_layout TextInputLayout \"123,456.78\"", screens[^1]);
+    }
 }
