@@ -1,6 +1,7 @@
 using System.Globalization;
 using Android.Widget;
 using Mobile.Core.Common.Droid.Utility;
+using Mobile.Core.Common.Droid.Utility.Extensions;
 using Xunit;
 
 namespace Veltenex.Tests.DroidLib;
@@ -36,6 +37,13 @@ public class FormatControllerTests
 
         editText.Append("0");
         Assert.Equal("1,000.0", editText.Text);
+    }
+
+    [Fact]
+    public void Currency_field_refuses_a_second_decimal_separator()
+    {
+        var editText = Type("1.2.5", e => e.FormatAsCurrency(Culture));
+        Assert.Equal("1.25", editText.Text);
     }
 
     [Fact]
