@@ -122,6 +122,20 @@ public class FormTests
     }
 
     [Fact]
+    public async Task PdfFieldWithoutAFormObjectCannotBeClickedAndItsChangeIsIgnored()
+    {
+        await new FormUtil(new FormsHost(), await OrderOnDeviceAsync("o1")).OpenNewFormAsync(1, Seeded("c1"));
+        var (editor, sdk, _) = await EditorAsync();
+        editor.FindViewById<Button>(Resource.Id.StartEditMode).PerformClick();
+        var stray = new TextFormElement(new WidgetAnnotation(0, new RectF(200, 400, 450, 420)));
+        _ = new FormField("Remarks", [stray]);
+        stray.SetText("Left in the PDF");
+
+        sdk.OnFormElementUpdated(stray);
+        Assert.Equal([false, false], [sdk.IsFormElementClickable(stray), sdk.OnPrepareFormElementSelection(stray)]);
+    }
+
+    [Fact]
     public async Task OrderImageSelectedInThePickerFillsTheImageField()
     {
         var order = await OrderOnDeviceAsync("o1");
