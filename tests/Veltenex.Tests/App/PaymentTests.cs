@@ -228,6 +228,19 @@ public class PaymentTests
     }
 
     [Fact]
+    public async Task StoredCardsThatFailedToLoadAreFetchedAgain()
+    {
+        var order = await OrderOnDeviceAsync("o1");
+        var stored = Resolve<Veltenex.Mobile.Core.Managers.CreditCards.ICreditCardsManager>();
+        stored.ClearStoredCards(order);
+        await WhileServerDownAsync(() => stored.FetchOrderStoredCards(order));
+
+        var (_, card) = await PayWithAsync<OrderCardPaymentViewModel>("o1");
+
+        Assert.Equal("••••••••••••1111", card.CurrentSelectedCardItem.Number);
+    }
+
+    [Fact]
     public async Task ScannedCheckIsDepositedAndRecordedWithItsNumber()
     {
         var (detail, check) = await PayWithAsync<OrderCheckPaymentViewModel>("o2");
