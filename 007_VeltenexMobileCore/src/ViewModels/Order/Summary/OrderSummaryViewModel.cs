@@ -137,6 +137,11 @@ public class OrderSummaryViewModel : BaseOrderHeaderViewModel
     {
         await base.LoadDataAsync(cancellationToken);
 
+        if (CurrentOrder is null)
+        {
+            return;
+        }
+
         // Must be loaded before the duration helpers below, which read CurrentUser.EmpId.
         CurrentUser = await LookUpManager.GetLoggedEmployeesAsync();
         
