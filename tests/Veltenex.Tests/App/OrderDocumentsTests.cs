@@ -75,6 +75,23 @@ public class OrderDocumentsTests
     }
 
     [Fact]
+    public async Task FileWhoseNameHasADotIsAttachedUnderItsWholeName()
+    {
+        var documents = await DocumentsAsync("o2");
+        NavigationArgs opened = null;
+        documents.NavigationEvent += (_, e) => opened = e;
+        FilePicker.Queued.Enqueue(Path.Combine(Directory.CreateTempSubdirectory().FullName, "boiler-report.v2.txt"));
+        File.WriteAllText(FilePicker.Queued.Peek(), "Pressure holds at 1.5 bar.");
+        await documents.PickFileCommand.ExecuteAsync(null);
+
+        var editor = await Open<OrderEditDocumentViewModel>(opened.Param);
+        await editor.SaveButtonCommand.ExecuteAsync(null);
+
+        await Until(() => documents.ItemsCollection.Any(d => d.Name == "boiler-report.v2.txt"));
+        Assert.Contains((await ServerOrderAsync(Seeded("o2"))).Documents, d => d.FileName == "boiler-report.v2.txt");
+    }
+
+    [Fact]
     public async Task DocumentIsRenamedRetypedAndLinkedToASystem()
     {
         var documents = await DocumentsAsync("o8");
