@@ -114,6 +114,19 @@ public class OrderSummaryTests
     }
 
     [Fact]
+    public async Task LeavingAContactEditWithAnInvalidEmailAsksFirst()
+    {
+        var summary = await OpenOrderAsync("o2");
+        Fake.Answers.Enqueue(OrderSummaryEditActionType.Contact);
+        var edit = await FollowAsync<OrderSummaryEditContactViewModel>(summary, () => summary.OpenEditSummaryDialogCommand.ExecuteAsync(null), NavigationRoutes.OrderSummaryEditContact);
+        (edit.FirstName, edit.Email) = ("Sam", "sam@bakery");
+        Fake.ClearCalls();
+
+        Assert.Null(await NavigatedAsync(edit, () => edit.GoBackCommand.Execute(null)));
+        Assert.Equal("Unsaved changes", Fake.Called("WithDestructiveAction").Single()[0]);
+    }
+
+    [Fact]
     public async Task ContractInformationAndFullRequestOpenFromTheSummary()
     {
         var summary = await OpenOrderAsync("o1");
