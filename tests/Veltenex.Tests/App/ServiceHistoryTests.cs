@@ -1,3 +1,4 @@
+using CommunityToolkit.Mvvm.Input;
 using Veltenex.Mobile.Core.Managers.WorkOrder;
 using Veltenex.Mobile.Core.Services.ActionSheet.Enums;
 using Veltenex.Mobile.Core.ViewModels.Dashboard;
@@ -64,6 +65,21 @@ public class ServiceHistoryTests
 
         await Until(() => list.HasFilter && list.RecordsCounter == "Showing 3 of 3 records");
         Assert.Equal(["Quote #5011 Quote Open", "Order #10237 Dispatched", "Order #9870 Completed"], Rows(list));
+    }
+
+    [Fact]
+    public async Task ToDateBeforeTheFromDateShowsThatWholeDay()
+    {
+        using var list = await HistoryOfOrderAsync("o1");
+        var opened = await NavigatedAsync(list, () => list.OpenFiltersCommand.Execute(null));
+        using var filters = await Open<ServiceHistoryFiltersViewModel>(opened.Param);
+        Fake.Answers.Enqueue(DateTime.Today.AddDays(-10));
+        await ((IAsyncRelayCommand)filters.PickFromDateCommand).ExecuteAsync(null);
+        Fake.Answers.Enqueue(DateTime.Today.AddDays(-46));
+        await ((IAsyncRelayCommand)filters.PickToDateCommand).ExecuteAsync(null);
+        filters.ApplyFiltersCommand.Execute(null);
+
+        await Until(() => list.HasFilter && Rows(list) is ["Order #9870 Completed"]);
     }
 
     [Fact]
