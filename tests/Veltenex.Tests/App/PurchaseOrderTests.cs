@@ -63,14 +63,14 @@ public class PurchaseOrderTests
         Fake.Answers.Enqueue("Spare capacitors for the van");
         await create.AddSummaryCommand.ExecuteAsync(null);
         Assert.Equal(("Items to order (1)", "$14.00"), (create.ItemsTitle, create.TotalAmount));
-        var count = tab.ItemsCollection.Count;
+        var listed = tab.ItemsCollection.Select(i => i.PoId).ToList();
         Fake.ClearCalls();
         var back = await NavigatedAsync(create, () => create.SavePoCommand.ExecuteAsync(null));
 
         Assert.Equal(NavigationRoutes.Back, back.NavigationRoute);
         Assert.Equal("Purchase order created", Fake.Called("ShowToast").Single()[0]);
-        await Until(() => tab.ItemsCollection.Count == count + 1);
-        var id = tab.ItemsCollection[0].PoId;
+        await Until(() => tab.ItemsCollection.Count == listed.Count + 1);
+        var id = tab.ItemsCollection.Single(i => !listed.Contains(i.PoId)).PoId;
         await FlushedAsync();
         var created = await Resolve<PurchaseOrdersProxy>().GetPurchaseOrderDetailsAsync(id);
         Assert.Equal(("SUP01", "Open", "HVAC", "Spare capacitors for the van", "TECH1"),
