@@ -10,7 +10,7 @@ using static Veltenex.Tests.App.AppFixture;
 
 namespace Veltenex.Tests.App;
 
-// Jobs 5 to 8: an appointment opened from the work list, its status, its note and its type and contact.
+// An appointment opened from the work list, its status, its note and its type and contact.
 [Collection("App")]
 public class AppointmentTests
 {

@@ -9,7 +9,7 @@ using static Veltenex.Tests.App.AppFixture;
 
 namespace Veltenex.Tests.App;
 
-// Jobs 52-54: a follow-up order and a linked quote made from an order on the device, and the order's linked quotes.
+// A follow-up order and a linked quote made from an order on the device, and the order's linked quotes.
 [Collection("App")]
 public class FollowUpTests
 {

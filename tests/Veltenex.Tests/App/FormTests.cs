@@ -34,7 +34,7 @@ using Resource = _Microsoft.Android.Resource.Designer.Resource;
 
 namespace Veltenex.Tests.App;
 
-// Jobs 36-41: the forms of an order, a new form from a template, reopening and saving a form, bookmarks, deleting a form
+// The forms of an order, a new form from a template, reopening and saving a form, bookmarks, deleting a form
 // and e-mailing a completed one.
 [Collection("App")]
 public class FormTests

@@ -12,7 +12,7 @@ using static Veltenex.Tests.App.AppFixture;
 
 namespace Veltenex.Tests.App;
 
-// Job 1 (log in) and job 67 (log out) through the login screen and the side menu against the stand-in server.
+// Logging in and logging out through the login screen and the side menu against the stand-in server.
 [Collection("App")]
 public class LoginTests
 {

@@ -16,7 +16,7 @@ using static Veltenex.Tests.App.AppFixture;
 
 namespace Veltenex.Tests.App;
 
-// Jobs 64-67: the home layout chosen in the settings, the About information, diagnostic logs sent to support and log out.
+// The home layout chosen in the settings, the About information, diagnostic logs sent to support and log out.
 [Collection("App")]
 public class MenuTests
 {

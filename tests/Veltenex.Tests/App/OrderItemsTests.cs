@@ -15,7 +15,7 @@ using static Veltenex.Tests.App.AppFixture;
 
 namespace Veltenex.Tests.App;
 
-// Jobs 16-25: the items of an order, the price book, adding and editing lines, warehouse stock.
+// The items of an order, the price book, adding and editing lines, warehouse stock.
 [Collection("App")]
 public class OrderItemsTests
 {

@@ -9,7 +9,7 @@ using static Veltenex.Tests.App.AppFixture;
 
 namespace Veltenex.Tests.App;
 
-// Jobs 26-28: an order's notes.
+// An order's notes.
 [Collection("App")]
 public class OrderNotesTests
 {

@@ -18,7 +18,7 @@ using static Veltenex.Tests.App.AppFixture;
 
 namespace Veltenex.Tests.App;
 
-// Jobs 9 to 15: an order opened from the work list, its status, summary, main contact, contract and request, and its schedule.
+// An order opened from the work list, its status, summary, main contact, contract and request, and its schedule.
 [Collection("App")]
 public class OrderSummaryTests
 {

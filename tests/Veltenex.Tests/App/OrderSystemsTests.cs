@@ -8,7 +8,7 @@ using static Veltenex.Tests.App.AppFixture;
 
 namespace Veltenex.Tests.App;
 
-// Jobs 29-31: the equipment (systems) on an order.
+// The equipment (systems) on an order.
 [Collection("App")]
 public class OrderSystemsTests
 {

@@ -26,7 +26,7 @@ using static Veltenex.Tests.App.AppFixture;
 
 namespace Veltenex.Tests.App;
 
-// Jobs 44-51: what is owed and paid on an order, removing a transaction, cash, check, scanned check, hosted-page and
+// What is owed and paid on an order, removing a transaction, cash, check, scanned check, hosted-page and
 // stored-card payments, and the e-mailed receipt.
 [Collection("App")]
 public class PaymentTests

@@ -15,7 +15,7 @@ using static Veltenex.Tests.App.AppFixture;
 
 namespace Veltenex.Tests.App;
 
-// Jobs 58-63: the day's purchase orders, creating and editing one (with a photo), and ordering or linking a work-order item.
+// The day's purchase orders, creating and editing one (with a photo), and ordering or linking a work-order item.
 [Collection("App")]
 public class PurchaseOrderTests
 {

@@ -13,7 +13,7 @@ using static Veltenex.Tests.App.AppFixture;
 
 namespace Veltenex.Tests.App;
 
-// Jobs 55-57: a customer's service history from the order's kebab menu, filtered, and a past order opened read-only.
+// A customer's service history from the order's kebab menu, filtered, and a past order opened read-only.
 [Collection("App")]
 public class ServiceHistoryTests
 {

@@ -19,7 +19,7 @@ using static Veltenex.Tests.App.AppFixture;
 
 namespace Veltenex.Tests.App;
 
-// Jobs 42-43: the signatures of an order and a new signature drawn on 003's signature pad.
+// The signatures of an order and a new signature drawn on 003's signature pad.
 [Collection("App")]
 public class SignatureTests
 {

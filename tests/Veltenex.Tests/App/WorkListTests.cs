@@ -9,7 +9,7 @@ using static Veltenex.Tests.App.AppFixture;
 
 namespace Veltenex.Tests.App;
 
-// Jobs 3 and 4: the home work list of a chosen day in its three layouts, and calling or finding the customer from it.
+// The home work list of a chosen day in its three layouts, and calling or finding the customer from it.
 [Collection("App")]
 public class WorkListTests
 {

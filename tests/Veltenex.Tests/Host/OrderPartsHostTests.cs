@@ -4,7 +4,7 @@ using static Veltenex.Tests.Host.FromTheStartTests;
 
 namespace Veltenex.Tests.Host;
 
-// Items, notes, systems and documents of an order (jobs 16–35) as a person reaches them through stubs/Host.
+// Items, notes, systems and documents of an order as a person reaches them through stubs/Host.
 [Collection("Android main queue")]
 public class OrderPartsHostTests
 {

@@ -4,7 +4,7 @@ using static Veltenex.Tests.Host.FromTheStartTests;
 
 namespace Veltenex.Tests.Host;
 
-// A card paid on the hosted payment page (job 49) as a person does it through stubs/Host.
+// A card paid on the hosted payment page as a person does it through stubs/Host.
 [Collection("Android main queue")]
 public class PaymentsHostTests
 {

@@ -3,7 +3,7 @@ using static Veltenex.Tests.Host.FromTheStartTests;
 
 namespace Veltenex.Tests.Host;
 
-// Jobs 4 and 5 through stubs/Host: what the work list and an appointment show as a person uses them.
+// What the work list and an appointment show as a person uses them through stubs/Host.
 [Collection("Android main queue")]
 public class WorkListHostTests
 {
