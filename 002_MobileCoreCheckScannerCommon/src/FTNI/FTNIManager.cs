@@ -180,11 +180,11 @@ namespace Mobile.Core.CheckScanner.Common.FTNI
         {
             Logger.Info("FTNI Check Scanning: PostCheckImage");
 
-            string frontImagePath = PathUtility.GetAbsolutePath(DocumentPaths.PrivateDocuments, checkFileName);
+            string imagePath = PathUtility.GetAbsolutePath(DocumentPaths.PrivateDocuments, checkFileName);
 
-            if (PathUtility.FileExists(frontImagePath))
+            if (PathUtility.FileExists(imagePath))
             {
-                byte[] fileBytes = PathUtility.ReadFile(frontImagePath);
+                byte[] fileBytes = PathUtility.ReadFile(imagePath);
                 string encoded = Convert.ToBase64String(fileBytes);
 
                 try
