@@ -383,7 +383,7 @@ namespace Mobile.Core.CheckScanner.Common.FTNI
         /// </summary>
         protected virtual CheckPayment CreateCheckPaymentForPostProcessing(double checkAmount, IQAResponse iqa, FTNICredentials credentials, string deviceId)
         {
-            CheckPayment checkPayment = new CheckPayment
+            return new CheckPayment
             {
                 AccountNumber = iqa.AccountNumber,
                 ABANumber = iqa.ABANumber,
@@ -393,7 +393,6 @@ namespace Mobile.Core.CheckScanner.Common.FTNI
                 Field2 = Guid.NewGuid().ToString(),
                 Field3 = Credentials.CustomerId
             };
-            return checkPayment;
         }
 
         public void ClearCheckImageCache()
