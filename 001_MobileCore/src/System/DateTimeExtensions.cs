@@ -33,9 +33,7 @@ public static class DateTimeExtensions
 
     public static string ToDateString(this DateTime date)
     {
-        var dateString = $"{date.ToString("MMMM")} {date.Day}, {date.Year}";
-
-        return dateString;
+        return $"{date.ToString("MMMM")} {date.Day}, {date.Year}";
     }
 
     /// <summary>

@@ -234,8 +234,7 @@ namespace Mobile.Core.Utilities
         protected override void Append(StringBuilder builder, LogEventInfo logEvent)
         {
             TimeSpan ts = logEvent.TimeStamp - this.StartupTimeStamp;
-            var time = $"{ts.TotalMinutes:f2}";
-            builder.Append($"{time} m");
+            builder.Append($"{ts.TotalMinutes:f2} m");
         }
 	}
 }
