@@ -76,15 +76,15 @@ namespace Mobile.Core.Utilities
 
         public static double Round(double num, int numDecim)
         {
-            long Ten = 1;
+            long powerOfTen = 1;
 
             for (int i = 0; i < numDecim; i++)
-                Ten *= 10;
+                powerOfTen *= 10;
 
             // Adds 0.5 and truncates, so 12.345 with 2 decimals gives (int)1235.0 / 100 = 12.35;
             // it rounds negative values toward zero, and values over int.MaxValue / 10^numDecim
             // (about 21,474,836 m at 2 decimals) overflow.
-            return (int)(Ten * num + 0.5) / (double)Ten;
+            return (int)(powerOfTen * num + 0.5) / (double)powerOfTen;
         }
 
         //Math.IEEE Atan2
