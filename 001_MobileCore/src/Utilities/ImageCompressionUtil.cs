@@ -77,9 +77,9 @@ namespace Mobile.Core.Utilities
 
                                 using (var image = surface.Snapshot())
                                 {
-                                    using (var data2 = image.Encode(SKEncodedImageFormat.Png, compression))
+                                    using (var pngData = image.Encode(SKEncodedImageFormat.Png, compression))
                                     {
-                                        var bitmapArray = data2.ToArray();
+                                        var bitmapArray = pngData.ToArray();
                                         // When re-encoding does not save bytes, the untouched
                                         // input is returned. That output may be in the source
                                         // format and at its original size.
