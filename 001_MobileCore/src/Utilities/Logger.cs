@@ -126,7 +126,7 @@ namespace Mobile.Core.Utilities
             // Lines read: timestamp, minutes since start, level, install id, user id, then the
             // message with any exception.
             Layout layout = @"${longdate}|${elapsed-time}|${level:uppercase=true}|${UniqueInstallId}|${UserId}|${message::withexception=true}";
-            var logItems = LogLevel.Info;
+            var minLevel = LogLevel.Info;
 
             var memoryTarget = new MemoryTarget("memoryTarget");
             memoryTarget.Layout = layout;
@@ -135,7 +135,7 @@ namespace Mobile.Core.Utilities
 
             config.AddTarget("memoryTarget", memoryTarget);
 
-            LoggingRule memoryRule = new LoggingRule("*", logItems, memoryTarget);
+            LoggingRule memoryRule = new LoggingRule("*", minLevel, memoryTarget);
             config.LoggingRules.Add(memoryRule);
 
             // Past 500,000 bytes the file rolls into ArchivePath and one archive is kept. With
