@@ -172,7 +172,7 @@ namespace Mobile.Core.Mvvm.Droid.Views.Fragments
 
         public override void OnDestroyView()
         {
-            (bindingDescriptionSet as System.IDisposable)?.Dispose();
+            bindingDescriptionSet?.Dispose();
             bindingDescriptionSet = null;
             base.OnDestroyView();
         }
@@ -213,7 +213,7 @@ namespace Mobile.Core.Mvvm.Droid.Views.Fragments
         void DoBindInternal()
         {
             // A new set replaces the previous one, which is disposed first.
-            (bindingDescriptionSet as System.IDisposable)?.Dispose();
+            bindingDescriptionSet?.Dispose();
             var set = new BindingDescriptionSet<BaseDialogFragment<TViewModel>, TViewModel>(this);
             bindingDescriptionSet = set;
             DoBind(set);
