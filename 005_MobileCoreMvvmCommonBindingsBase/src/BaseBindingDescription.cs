@@ -46,7 +46,6 @@ public abstract class BaseBindingDescription : IDisposable
     {
         // The parsed expression is printed back as the property path string that bindings refer
         // to.
-        var expressions = PropertyExpressionParser.Parse(targetPropertyPath);
-        return expressions.Print();
+        return PropertyExpressionParser.Parse(targetPropertyPath).Print();
     }
 }
