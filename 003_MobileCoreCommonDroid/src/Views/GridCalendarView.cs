@@ -15,10 +15,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using static Android.Views.View;
 
-using CurCulture = System.Globalization.CultureInfo;
-using CurTextInfo = System.Globalization.TextInfo;
-using NavigationTextView = Android.Widget.TextView;
-
 namespace Mobile.Core.Common.Droid.Views
 {
     public partial class GridCalendarView : ConstraintLayout
@@ -62,8 +58,8 @@ namespace Mobile.Core.Common.Droid.Views
         /// </summary>
         private DateTime _maxDate = DateTime.MinValue.Date;
         private DateTime _minDate = DateTime.MaxValue.Date;
-        private CurCulture CultureInfo = CurCulture.CurrentCulture;
-        private CurTextInfo TextInfo = CurCulture.CurrentCulture.TextInfo;
+        private CultureInfo CultureInfo = CultureInfo.CurrentCulture;
+        private TextInfo TextInfo = CultureInfo.CurrentCulture.TextInfo;
 
         private ViewPager2 MonthViewPager;
         private TextView MonthNameTV;
@@ -135,7 +131,7 @@ namespace Mobile.Core.Common.Droid.Views
         public void Init(FragmentManager fragmentManager, Lifecycle lifecycle)
         {
             MonthViewPager = FindViewById<ViewPager2>(Resource.Id.viewPager);
-            MonthNameTV = FindViewById<NavigationTextView>(Resource.Id.monthName);
+            MonthNameTV = FindViewById<TextView>(Resource.Id.monthName);
             PrevMonthBtn = FindViewById<ImageView>(Resource.Id.prevMonthBtn);
             NextMonthBtn = FindViewById<ImageView>(Resource.Id.nxtMonthBtn);
             PrevMonthBtn.SetOnClickListener(new ViewOnClickListener(() =>

@@ -17,7 +17,6 @@ using Mobile.Core.Utilities.BarcodeScanning;
 using Xamarin.Google.MLKit.Vision.BarCode;
 using Xamarin.Google.MLKit.Vision.Barcode.Common;
 using Xamarin.Google.MLKit.Vision.Common;
-using Result = Android.Gms.Tasks.Task;
 
 namespace Mobile.Core.Common.Droid.Utility.BarcodeScanning
 {
@@ -342,7 +341,7 @@ namespace Mobile.Core.Common.Droid.Utility.BarcodeScanning
         /// Bridges a Play Services task to an awaitable .NET task. Completion depends entirely on
         /// TaskCompleteListener setting taskCompletionSource.
         /// </summary>
-        private static Task<Java.Lang.Object> ToAwaitableTask(Result task)
+        private static Task<Java.Lang.Object> ToAwaitableTask(Android.Gms.Tasks.Task task)
         {
             var taskCompletionSource = new TaskCompletionSource<Java.Lang.Object>();
             var onCompleteListener = new TaskCompleteListener(taskCompletionSource);

@@ -17,7 +17,6 @@ using Java.Util.Concurrent;
 using Microsoft.Maui.ApplicationModel;
 using Mobile.Core.Utilities.BarcodeScanning;
 using Exception = Java.Lang.Exception;
-using ExceptionRunnable = Java.Lang.Runnable;
 
 namespace Mobile.Core.Common.Droid.Utility.BarcodeScanning;
 
@@ -90,7 +89,7 @@ public class BarcodeUtility : IDisposable
         ScanningResult = new TaskCompletionSource<string?>();
         // CameraCallback runs on the main executor once the provider future completes, so Get() in
         // it returns without blocking.
-        _cameraFuture.AddListener(new ExceptionRunnable(CameraCallback), ContextCompat.GetMainExecutor(_context));
+        _cameraFuture.AddListener(new Java.Lang.Runnable(CameraCallback), ContextCompat.GetMainExecutor(_context));
     }
 
     #endregion
