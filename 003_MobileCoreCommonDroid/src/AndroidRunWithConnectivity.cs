@@ -191,8 +191,7 @@ namespace Mobile.Core.Common.Droid
 			});
 			try
 			{
-				var result = await func();
-				return result;
+				return await func();
 			}
 			finally
 			{

@@ -492,8 +492,7 @@ namespace Mobile.Core.Common.Droid
         public static Bitmap ToBitmap(this byte[] imageBytes)
         {
             // Returns null when the bytes cannot be decoded; a null array throws.
-            var bitmap = BitmapFactory.DecodeByteArray(imageBytes, 0, imageBytes.Length);
-            return bitmap;
+            return BitmapFactory.DecodeByteArray(imageBytes, 0, imageBytes.Length);
         }
 
 

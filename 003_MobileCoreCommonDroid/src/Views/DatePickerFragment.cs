@@ -37,8 +37,7 @@ namespace Mobile.Core.Common.Droid.Views
             bundle.PutBoolean(SHOWDELETE, showDelete);
             bundle.PutString(CANCELTEXT, cancelButtonText);
             bundle.PutString(OKTEXT, okButtonText);
-            var fragment = new DatePickerFragment() { Arguments = bundle };
-            return fragment;
+            return new DatePickerFragment() { Arguments = bundle };
         }
 
         public override void OnCreate(Bundle savedInstanceState)
