@@ -53,8 +53,8 @@ namespace Mobile.Core.Common.Droid.Views
             PickerDialog = new DatePickerDialog(Activity, this, date.Year, date.Month - 1, date.Day);
             // The dialog is the listener for its own buttons, so OK and cancel keep their built-in
             // behaviour and only the labels change.
-            PickerDialog.SetButton((int)DialogButtonType.Negative, cancelButtonText, PickerDialog as IDialogInterfaceOnClickListener);
-            PickerDialog.SetButton((int)DialogButtonType.Positive, okButtonText, PickerDialog as IDialogInterfaceOnClickListener);
+            PickerDialog.SetButton((int)DialogButtonType.Negative, cancelButtonText, PickerDialog);
+            PickerDialog.SetButton((int)DialogButtonType.Positive, okButtonText, PickerDialog);
             if (showDelete.Value)
                 PickerDialog.SetButton3(CommonStrings.DeleteDatePicker, OnDelete);
 
