@@ -324,7 +324,7 @@ namespace Mobile.Core.Forms.Droid
             dialog.Show();
             // GetButton returns a button only after Show, so the button is looked up after the
             // dialog is shown.
-            Android.Widget.Button positiveButton = (Android.Widget.Button)dialog.GetButton((int)DialogButtonType.Positive);
+            Android.Widget.Button positiveButton = dialog.GetButton((int)DialogButtonType.Positive);
 
             input.AfterTextChanged += (object sender, global::Android.Text.AfterTextChangedEventArgs args) =>
             {
