@@ -75,7 +75,7 @@ namespace Mobile.Core.Forms.Droid
         /// A page tap first closes an open side panel and the bottom clear-fields bar; returning
         /// false lets PSPDFKit handle the tap as usual.
         /// </summary>
-        public bool OnPageClick(IPdfDocument document, int pageIndex, MotionEvent @event, PointF pagePosition, Annotation pclickedAnnotation4)
+        public bool OnPageClick(IPdfDocument document, int pageIndex, MotionEvent @event, PointF pagePosition, Annotation clickedAnnotation)
         {
             if (Activity.SidePanelContent.Visibility == ViewStates.Visible)
             {
