@@ -997,9 +997,8 @@ namespace Mobile.Core.Forms.Droid
                     PdfWrapperService.AddSignature(absolutePicturePath);
                     break;
 
-                // 135 is the request code used by FormStatusSendActivity. The two places must keep
-                // the same value.
-                case 135 when resultCode == Result.Ok:
+                // EMPLOYEES_REQ is the request code used by FormStatusSendActivity.
+                case BaseFormNext.EMPLOYEES_REQ when resultCode == Result.Ok:
                     // The recipients are the customers only when the chosen role text equals
                     // CUSTOMER_LABEL. Any other role notifies employees.
                     bool toCustomer = data.GetStringExtra(BaseFormNext.SELECTED_ROLE) == CUSTOMER_LABEL;
@@ -1051,7 +1050,7 @@ namespace Mobile.Core.Forms.Droid
             _intent.PutExtra(BaseFormNext.CAN_SEND_TO_CUSTOMER, PdfWrapperService.CanSendToCustomer);
             _intent.PutExtra(BaseFormNext.CUSTOMERS_TO_NOTIFY, Intent.GetStringExtra(CUSTOMER_CONTACTS));
             _intent.PutExtra(BaseFormNext.CARD_CAPTURE, PdfWrapperService.FormDetail.IsCardCaptureEnabled);
-            EnsureRunOnUiThread(() => StartActivityForResult(_intent, 135));
+            EnsureRunOnUiThread(() => StartActivityForResult(_intent, BaseFormNext.EMPLOYEES_REQ));
         }
 
         public void OnSignatureSelected(PDFObject pDFObject, int minWidth, int minHeight)

@@ -1075,14 +1075,14 @@ namespace Mobile.Core.Forms.Droid
 
             CurrentSelectedPDFObject = pdfObject;
             // Auto-fill options take precedence over the field's option list. Both go through the
-            // same selector under request code 138, which the result handler must match.
+            // same selector under request code LOOKUP_DATA_SELECTION, which the result handler matches.
             if (!pdfObject.AutoFillOptions.IsEnumerableNullOrEmpty())
             {
                 var listBoxSelectorWithSearchIntent = new Intent(Context, typeof(ListSelectorWithSearch));
                 listBoxSelectorWithSearchIntent.PutExtra(ListSelectorWithSearch.TITLE_SCREEN_SELECTION, pdfObject.DisplayName);
                 listBoxSelectorWithSearchIntent.PutExtra(ListSelectorWithSearch.LOOKUP_DATA, JsonConvert.SerializeObject(pdfObject.AutoFillOptions));
 
-                Activity.StartActivityForResult(listBoxSelectorWithSearchIntent, 138);
+                Activity.StartActivityForResult(listBoxSelectorWithSearchIntent, BaseFormEditor.LOOKUP_DATA_SELECTION);
 
             }
             else if (!pdfObject.OptionList.IsEnumerableNullOrEmpty())
@@ -1092,7 +1092,7 @@ namespace Mobile.Core.Forms.Droid
                 listBoxSelectorWithSearchIntent.PutExtra(ListSelectorWithSearch.TITLE_SCREEN_SELECTION, pdfObject.DisplayName);
                 listBoxSelectorWithSearchIntent.PutExtra(ListSelectorWithSearch.LOOKUP_DATA, JsonConvert.SerializeObject(list));
 
-                Activity.StartActivityForResult(listBoxSelectorWithSearchIntent, 138);
+                Activity.StartActivityForResult(listBoxSelectorWithSearchIntent, BaseFormEditor.LOOKUP_DATA_SELECTION);
 
             }
             else
