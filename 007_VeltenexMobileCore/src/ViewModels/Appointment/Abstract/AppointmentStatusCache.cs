@@ -92,8 +92,7 @@ public class AppointmentStatusCache
 
         // The index is among selectable statuses only, so it lines up with a picker built from
         // them. It is -1 when there is no match.
-        var status = SelectableStatuses.FindIndex(s => s.Status == statusTitle);
-        return status;
+        return SelectableStatuses.FindIndex(s => s.Status == statusTitle);
     }
 
     public void Clear()
