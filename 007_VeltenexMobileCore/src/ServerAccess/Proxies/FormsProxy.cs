@@ -186,8 +186,7 @@ public class FormsProxy : SMBaseProxy
 
         using var httpRequest = new HttpRequestMessage(HttpMethod.Post, BuildRequestUri(FormsManagerPrefillEndpoint));
         httpRequest.Content = new JsonContent(JsonConvert.SerializeObject(formPrefillDataRequest));
-        var response = await RestClient.RequestAsync<List<PrefillKeyValue>>(httpRequest);
-        return response;
+        return await RestClient.RequestAsync<List<PrefillKeyValue>>(httpRequest);
     }
 
     /// <summary>
