@@ -127,9 +127,7 @@ namespace Veltenex.Mobile.Core.ViewModels.Order.Abstract
             {
                 param = value;
 
-                var oid = value.OrderId;
-
-                IsOrderCompleted = OrderStatusCache.Get(oid);
+                IsOrderCompleted = OrderStatusCache.Get(value.OrderId);
                 IsHistorical = param.IsHistorical;
             }
         }
