@@ -368,10 +368,9 @@ namespace Veltenex.Mobile.Core.ViewModels.PurchaseOrders
         {
             await base.OnItemSelectedAsync(item);
 
-            var snapSHot = item.GetItemSnapshot();
             var parameter = new EditPoItemNavParameter
             {
-                PoItem = snapSHot
+                PoItem = item.GetItemSnapshot()
             };
 
             NavigateTo(parameter, NavigationRoutes.EditPurchaseOrderItem);
