@@ -216,9 +216,8 @@ namespace Veltenex.Mobile.Core.Services
                 {
                     GetActionSheetItem(LinkItemToPurchaseOrderActionType.CreateNew, AppStrings.CreateNew)
                 };
-            // The cast gives the null title a type, so the call binds to the overload that takes a
-            // string title. The sheet has no title.
-            return SmActionSheet.ShowActionSheetAsync((string)null, items);
+            // The sheet has no title.
+            return SmActionSheet.ShowActionSheetAsync(null, items);
         }
 
         public Task<OptionalResult<PurchaseOrderDocumentActionType>> ShowPurchaseOrderDocumentActionSheetAsync()
