@@ -45,7 +45,7 @@ namespace Veltenex.Mobile.Core.Managers.ClientBoundMsg
         {
             // 600000 ms is 10 minutes, and AutoReset makes it repeat. It does not run until
             // InitClientBoundProcessor starts it.
-            FallBackTimer = new(600000)
+            FallBackTimer = new(Constants.FallBackTimerCBM)
             {
                 AutoReset = true
             };
@@ -63,7 +63,7 @@ namespace Veltenex.Mobile.Core.Managers.ClientBoundMsg
                 }
             };
 
-            Logger.Info($"Start timer {600000}");
+            Logger.Info($"Start timer {Constants.FallBackTimerCBM}");
         }
 
         public void InitClientBoundProcessor()
