@@ -139,7 +139,7 @@ namespace Veltenex.Mobile.Core.Managers.ClientBoundMsg
                 {
                     // At most one foreground sync per minute. The stamp is set after the attempt,
                     // even when being offline skipped it.
-                    if((DateTime.UtcNow - LastSyncOnMovingToForeGround).TotalMinutes > 1)
+                    if((DateTime.UtcNow - LastSyncOnMovingToForeGround).TotalMinutes > Constants.SyncOnComingToForegroundThreshold)
                     {
                         Logger.Info($"Synchronization CBM for {syncReason}");
 
