@@ -142,7 +142,7 @@ namespace Veltenex.Mobile.Core.Managers.Document
         return false;
       }
 
-      int maxFileSizeInMb = fileValidationData.IsVideo ? 30 : 5;
+      int maxFileSizeInMb = fileValidationData.IsVideo ? Constants.VideoFileMaxSizeInMegabytes : Constants.PhotoFileMaxSizeInMegabytes;
 
       long maxSizeInBytes = maxFileSizeInMb * 1024 * 1024;
 
