@@ -32,7 +32,7 @@ namespace Veltenex.Mobile.Droid.Adapters
             // Only view type 0 is accepted, so the base must report 0 for every position.
             if (viewType == AddItemsComponentViewType)
             {
-                return new AddItemsComponentsItemViewHolder(inflator?.Inflate(2131558543, parent, false));
+                return new AddItemsComponentsItemViewHolder(inflator?.Inflate(Resource.Layout.item_items_component, parent, false));
             }
 
             // Any other view type fails fast rather than binding the wrong holder.

@@ -33,7 +33,7 @@ namespace Veltenex.Mobile.Droid.Adapters
             {
                 // Parent is passed for layout params but not attached; RecyclerView attaches the
                 // row itself.
-                return new AttendeeItemViewHolder(inflator?.Inflate(2131558539, parent, false));
+                return new AttendeeItemViewHolder(inflator?.Inflate(Resource.Layout.item_attendee, parent, false));
             }
 
             // A view type other than 0 throws, since no other holder exists.

@@ -32,7 +32,7 @@ namespace Veltenex.Mobile.Droid.Adapters
             // Only view type 0 is accepted, so every position must report 0.
             if (viewType == AddItemsComponentViewType)
             {
-                return new OrderCreateQuoteComponentItemViewHolder(inflator?.Inflate(2131558543, parent, false));
+                return new OrderCreateQuoteComponentItemViewHolder(inflator?.Inflate(Resource.Layout.item_items_component, parent, false));
             }
 
             // Any other view type fails fast with an argument exception.

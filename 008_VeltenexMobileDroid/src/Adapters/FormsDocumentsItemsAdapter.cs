@@ -31,7 +31,7 @@ namespace Veltenex.Mobile.Droid.Adapters
             // Only view type 0 is accepted, so every position must report 0.
             if (viewType == ActionItemViewType)
             {
-                return new OrderDocumentItemViewHolder(inflator?.Inflate(2131558550, parent, false));
+                return new OrderDocumentItemViewHolder(inflator?.Inflate(Resource.Layout.item_order_document, parent, false));
             }
 
             // Any other view type throws instead of binding the wrong holder.

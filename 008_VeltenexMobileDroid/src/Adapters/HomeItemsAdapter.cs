@@ -37,9 +37,9 @@ namespace Veltenex.Mobile.Droid.Adapters
             // constant, a case here and a case in GetItemViewType.
             return viewType switch
             {
-                PendingItemViewType => new PendingItemViewHolder(inflator?.Inflate(2131558541, parent, false)),
-                AppointmentItemViewType => new AppointmentItemViewHolder(inflator?.Inflate(2131558540, parent, false)),
-                SectionItemViewType => new HomeSectionItemViewHolder(inflator?.Inflate(2131558542, parent, false)),
+                PendingItemViewType => new PendingItemViewHolder(inflator?.Inflate(Resource.Layout.item_home_pending, parent, false)),
+                AppointmentItemViewType => new AppointmentItemViewHolder(inflator?.Inflate(Resource.Layout.item_home_appointment, parent, false)),
+                SectionItemViewType => new HomeSectionItemViewHolder(inflator?.Inflate(Resource.Layout.item_home_section, parent, false)),
                 _ => throw new Exception("Unknown view type"),
             };
         }

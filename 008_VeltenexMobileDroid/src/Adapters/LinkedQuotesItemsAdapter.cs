@@ -31,7 +31,7 @@ namespace Veltenex.Mobile.Droid.Adapters
             // Only type 0 maps to a holder; any other value throws.
             return viewType switch
             {
-                PendingItemViewType => new LinkedQuoteItemViewHolder(inflator?.Inflate(2131558541, parent, false)),
+                PendingItemViewType => new LinkedQuoteItemViewHolder(inflator?.Inflate(Resource.Layout.item_home_pending, parent, false)),
                 _ => throw new Exception("Unknown view type"),
             };
         }

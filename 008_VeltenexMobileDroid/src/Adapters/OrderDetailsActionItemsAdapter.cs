@@ -31,7 +31,7 @@ namespace Veltenex.Mobile.Droid.Adapters
             // Only view type 0 is accepted, so every position must report 0.
             if (viewType == ActionItemViewType)
             {
-                return new ActionItemViewHolder(inflator?.Inflate(2131558546, parent, false));
+                return new ActionItemViewHolder(inflator?.Inflate(Resource.Layout.item_order_details_action, parent, false));
             }
 
             // Any other view type throws an argument exception.

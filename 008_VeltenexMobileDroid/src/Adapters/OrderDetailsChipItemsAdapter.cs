@@ -32,8 +32,8 @@ namespace Veltenex.Mobile.Droid.Adapters
             // throws.
             return viewType switch
             {
-                ChipItemViewType => new ChipItemViewHolder(inflator?.Inflate(2131558547, parent, false)),
-                ChipPrimaryItemViewType => new ChipItemViewHolder(inflator?.Inflate(2131558548, parent, false)),
+                ChipItemViewType => new ChipItemViewHolder(inflator?.Inflate(Resource.Layout.item_order_details_chip, parent, false)),
+                ChipPrimaryItemViewType => new ChipItemViewHolder(inflator?.Inflate(Resource.Layout.item_order_details_chip_primary, parent, false)),
                 _ => throw new ArgumentException("Unknown view type"),
             };
         }

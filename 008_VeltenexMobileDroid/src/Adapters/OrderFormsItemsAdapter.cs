@@ -31,7 +31,7 @@ namespace Veltenex.Mobile.Droid.Adapters
             // Only view type 0 is accepted, so every position must report 0.
             if (viewType == ActionItemViewType)
             {
-                return new OrderFormItemViewHolder(inflator?.Inflate(2131558551, parent, false));
+                return new OrderFormItemViewHolder(inflator?.Inflate(Resource.Layout.item_order_form, parent, false));
             }
 
             throw new ArgumentException("Unknown view type");

@@ -30,7 +30,7 @@ namespace Veltenex.Mobile.Droid.Adapters
             // Only view type 0 is accepted, so every position must report 0.
             if (viewType == OrderItemsViewType)
             {
-                return new OrderItemsItemViewHolder(inflator?.Inflate(2131558552, parent, false));
+                return new OrderItemsItemViewHolder(inflator?.Inflate(Resource.Layout.item_order_item, parent, false));
             }
 
             // Any other view type throws an argument exception.

@@ -34,7 +34,7 @@ namespace Veltenex.Mobile.Droid.Adapters
             // Only view type 0 is accepted, so every position must report 0.
             if (viewType == ChipItemViewType)
             {
-                return new OrderItemsSearchChipItemViewHolder(inflator?.Inflate(2131558549, parent, false));
+                return new OrderItemsSearchChipItemViewHolder(inflator?.Inflate(Resource.Layout.item_order_details_search_chip, parent, false));
             }
 
             // Any other view type throws an argument exception.

@@ -31,7 +31,7 @@ namespace Veltenex.Mobile.Droid.Adapters
             // Only view type 0 is accepted, so every position must report 0.
             if (viewType == OrderItemsSearchViewType)
             {
-                return new OrderItemsSearchItemViewHolder(inflator?.Inflate(2131558553, parent, false));
+                return new OrderItemsSearchItemViewHolder(inflator?.Inflate(Resource.Layout.item_order_item_search, parent, false));
             }
 
             // Any other view type throws an argument exception.

@@ -31,7 +31,7 @@ namespace Veltenex.Mobile.Droid.Adapters
             // Only view type 0 is accepted, so every position must report 0.
             if (viewType == ActionItemViewType)
             {
-                return new ReceiptReceiverItemViewHolder(inflator?.Inflate(2131558562, parent, false));
+                return new ReceiptReceiverItemViewHolder(inflator?.Inflate(Resource.Layout.item_receipt_receiver, parent, false));
             }
 
             throw new ArgumentException("Unknown view type");

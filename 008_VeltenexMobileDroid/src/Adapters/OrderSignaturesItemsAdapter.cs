@@ -31,7 +31,7 @@ namespace Veltenex.Mobile.Droid.Adapters
             // Only view type 0 is accepted, so every position must report 0.
             if (viewType == ActionItemViewType)
             {
-                return new OrderSignatureItemViewHolder(inflator?.Inflate(2131558555, parent, false));
+                return new OrderSignatureItemViewHolder(inflator?.Inflate(Resource.Layout.item_order_signature, parent, false));
             }
 
             // Any other view type throws an argument exception.

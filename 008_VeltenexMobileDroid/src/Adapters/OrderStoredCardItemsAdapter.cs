@@ -31,7 +31,7 @@ namespace Veltenex.Mobile.Droid.Adapters
             // Only view type 0 is accepted, so every position must report 0.
             if (viewType == OrderStoredCardItemViewType)
             {
-                return new StoredCardItemViewHolder(inflator?.Inflate(2131558568, parent, false));
+                return new StoredCardItemViewHolder(inflator?.Inflate(Resource.Layout.item_stored_card, parent, false));
             }
 
             // Any other view type throws an argument exception.

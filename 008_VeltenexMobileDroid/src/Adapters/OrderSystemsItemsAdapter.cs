@@ -31,7 +31,7 @@ namespace Veltenex.Mobile.Droid.Adapters
             // Only view type 0 is accepted, so every position must report 0.
             if (viewType == OrderSystemItemViewType)
             {
-                return new OrderSystemItemViewHolder(inflator?.Inflate(2131558556, parent, false));
+                return new OrderSystemItemViewHolder(inflator?.Inflate(Resource.Layout.item_order_system, parent, false));
             }
 
             // Any other view type throws an argument exception.

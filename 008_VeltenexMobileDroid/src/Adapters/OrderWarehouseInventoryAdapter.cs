@@ -31,7 +31,7 @@ namespace Veltenex.Mobile.Droid.Adapters
             // Only view type 0 is accepted, so every position must report 0.
             if (viewType == OrderWarehouseInventoryItemView)
             {
-                return new OrderWarehouseItemViewHolder(inflator?.Inflate(2131558558, parent, false));
+                return new OrderWarehouseItemViewHolder(inflator?.Inflate(Resource.Layout.item_order_warehouse, parent, false));
             }
 
             // Any other view type throws an argument exception.
