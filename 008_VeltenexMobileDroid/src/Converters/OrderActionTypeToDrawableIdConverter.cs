@@ -15,13 +15,13 @@ namespace Veltenex.Mobile.Droid.Converters
             // Unlisted action types yield -1, so the bound view must accept -1 as "no icon".
             return value switch
             {
-                OrderActionType.Email => 2131231014,
-                OrderActionType.Phone => 2131231034,
-                OrderActionType.SignInit => 2131231065,
-                OrderActionType.Directions => 2131230983,
-                OrderActionType.Invoice => 2131231061,
-                OrderActionType.Status => 2131231036,
-                OrderActionType.DigitalSign => 2131231006,
+                OrderActionType.Email => Resource.Drawable.ic_email,
+                OrderActionType.Phone => Resource.Drawable.ic_phone,
+                OrderActionType.SignInit => Resource.Drawable.ic_signature_initials,
+                OrderActionType.Directions => Resource.Drawable.ic_directions,
+                OrderActionType.Invoice => Resource.Drawable.ic_receipt,
+                OrderActionType.Status => Resource.Drawable.ic_pin_status,
+                OrderActionType.DigitalSign => Resource.Drawable.ic_draw_signature,
                 _ => -1,
             };
         }

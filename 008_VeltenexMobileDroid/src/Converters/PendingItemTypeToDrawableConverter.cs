@@ -17,9 +17,9 @@ namespace Veltenex.Mobile.Droid.Converters
             // -1 marks a type with no drawable and is checked below before any lookup.
             int selectedColor = value switch
             {
-                PendingItemType.Priority => 2131099827,
-                PendingItemType.Open => 2131099828,
-                PendingItemType.Stale => 2131099829,
+                PendingItemType.Priority => Resource.Color.pendingPriority,
+                PendingItemType.Open => Resource.Color.pendingOpen,
+                PendingItemType.Stale => Resource.Color.pendingStale,
                 _ => -1,
             };
 

@@ -15,9 +15,9 @@ namespace Veltenex.Mobile.Droid.Converters
             // the bound view must treat as "no icon".
             return value switch
             {
-                TransactionType.AppPayment => 2131230970,
-                TransactionType.CheckPayment => 2131230956,
-                TransactionType.RefundPayment => 2131230991,
+                TransactionType.AppPayment => Resource.Drawable.ic_credit_card,
+                TransactionType.CheckPayment => Resource.Drawable.ic_check,
+                TransactionType.RefundPayment => Resource.Drawable.ic_dollar_refund,
                 _ => -1,
             };
         }

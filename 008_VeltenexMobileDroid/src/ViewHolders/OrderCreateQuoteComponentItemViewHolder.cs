@@ -28,16 +28,16 @@ namespace Veltenex.Mobile.Droid.ViewHolders
         private TextInputLayout itemComponentInputLayout;
         private TextView itemComponentTitle;
         private TextView itemComponentText;
-        private readonly Color linkColor = ResourceExtensions.GetColor(2131100693);
+        private readonly Color linkColor = ResourceExtensions.GetColor(Resource.Color.link);
         private readonly SmEditTextDecimalFormatController QuantityController;
 
 
         public OrderCreateQuoteComponentItemViewHolder(View itemView) : base(itemView)
         {
-            itemComponentCheckbox = itemView.FindViewById<CheckBox>(2131362436);
-            itemComponentInputLayout = itemView.FindViewById<TextInputLayout>(2131362437);
-            itemComponentTitle = itemView.FindViewById<TextView>(2131362446);
-            itemComponentText = itemView.FindViewById<TextView>(2131362443);
+            itemComponentCheckbox = itemView.FindViewById<CheckBox>(Resource.Id.itemComponentCheckbox);
+            itemComponentInputLayout = itemView.FindViewById<TextInputLayout>(Resource.Id.itemComponentInputLayout);
+            itemComponentTitle = itemView.FindViewById<TextView>(Resource.Id.itemComponentTitle);
+            itemComponentText = itemView.FindViewById<TextView>(Resource.Id.itemComponentText);
             // The null-conditional leaves QuantityController null when the layout has no input
             // field, and the quantity binding then has no target.
             QuantityController = itemComponentInputLayout?.EditText.FormatAsDecimal(6, 5, true);

@@ -29,13 +29,13 @@ namespace Veltenex.Mobile.Droid.ViewHolders
 
         public OrderDocumentItemViewHolder(View itemView) : base(itemView)
         {
-            fileNameTextView = itemView.FindViewById<TextView>(2131362331);
-            descriptionTextView = itemView.FindViewById<TextView>(2131362248);
-            fileTypeImageView = itemView.FindViewById<ImageView>(2131362334);
-            fileThumbnailImageView = itemView.FindViewById<ImageView>(2131362332);
-            downloadImageButton = itemView.FindViewById<ImageButton>(2131362279);
-            progressView = itemView.FindViewById<ProgressBar>(2131362744);
-            playLayoutView = itemView.FindViewById<View>(2131362726);
+            fileNameTextView = itemView.FindViewById<TextView>(Resource.Id.fileNameTextView);
+            descriptionTextView = itemView.FindViewById<TextView>(Resource.Id.descriptionTextView);
+            fileTypeImageView = itemView.FindViewById<ImageView>(Resource.Id.fileTypeImageView);
+            fileThumbnailImageView = itemView.FindViewById<ImageView>(Resource.Id.fileThumbnailImageView);
+            downloadImageButton = itemView.FindViewById<ImageButton>(Resource.Id.downloadImageButton);
+            progressView = itemView.FindViewById<ProgressBar>(Resource.Id.progressView);
+            playLayoutView = itemView.FindViewById<View>(Resource.Id.playLayoutView);
         }
 
         /// <summary>

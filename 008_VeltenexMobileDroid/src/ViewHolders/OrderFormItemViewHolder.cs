@@ -28,11 +28,11 @@ namespace Veltenex.Mobile.Droid.ViewHolders
 
         public OrderFormItemViewHolder(View itemView) : base(itemView)
         {
-            titleTextView = itemView.FindViewById<TextView>(2131363510);
-            statusCardView = itemView.FindViewById<MaterialCardView>(2131363445);
-            statusTextView = itemView.FindViewById<TextView>(2131363447);
-            modifiedDateTextView = itemView.FindViewById<TextView>(2131362567);
-            chevronView = itemView.FindViewById<ImageView>(2131362279);
+            titleTextView = itemView.FindViewById<TextView>(Resource.Id.titleTextView);
+            statusCardView = itemView.FindViewById<MaterialCardView>(Resource.Id.statusCardView);
+            statusTextView = itemView.FindViewById<TextView>(Resource.Id.statusTextView);
+            modifiedDateTextView = itemView.FindViewById<TextView>(Resource.Id.modifiedDateTextView);
+            chevronView = itemView.FindViewById<ImageView>(Resource.Id.downloadImageButton);
         }
 
         /// <summary>

@@ -28,14 +28,14 @@ namespace Veltenex.Mobile.Droid.ViewHolders
 
         public OrderItemsItemViewHolder(View itemView) : base(itemView)
         {
-            orderDetailsPrice = itemView.FindViewById<TextView>(2131362664);
-            orderDetailsItemId = itemView.FindViewById<TextView>(2131362663);
-            orderDetailsDescription = itemView.FindViewById<TextView>(2131362661);
-            orderDetailsQuantity = itemView.FindViewById<TextView>(2131362665);
-            orderDetailsExtended = itemView.FindViewById<TextView>(2131362662);
-            orderDetailsSeparator = itemView.FindViewById<View>(2131362672);
-            itemPoLinkLabelLayout = itemView.FindViewById<CardView>(2131362449);
-            itemPoLinkLabelTextView = itemView.FindViewById<TextView>(2131362450);
+            orderDetailsPrice = itemView.FindViewById<TextView>(Resource.Id.orderDetailsPrice);
+            orderDetailsItemId = itemView.FindViewById<TextView>(Resource.Id.orderDetailsItemId);
+            orderDetailsDescription = itemView.FindViewById<TextView>(Resource.Id.orderDetailsDescription);
+            orderDetailsQuantity = itemView.FindViewById<TextView>(Resource.Id.orderDetailsQuantity);
+            orderDetailsExtended = itemView.FindViewById<TextView>(Resource.Id.orderDetailsExtended);
+            orderDetailsSeparator = itemView.FindViewById<View>(Resource.Id.orderDetailsSeparator);
+            itemPoLinkLabelLayout = itemView.FindViewById<CardView>(Resource.Id.itemPoLinkLabelLayout);
+            itemPoLinkLabelTextView = itemView.FindViewById<TextView>(Resource.Id.itemPoLinkLabelTextView);
         }
 
         protected override void DoBind(BindingDescriptionSet<BaseItemViewHolder<OrderItemsItemViewModel>, OrderItemsItemViewModel> bindingSet)

@@ -39,7 +39,7 @@ public class OrderItemsSearchItemViewHolder : BaseItemViewHolder<SearchResultIte
         }
     }
 
-    private readonly Android.Graphics.Color linkColor = 2131100693.GetColor();
+    private readonly Android.Graphics.Color linkColor = Resource.Color.link.GetColor();
 
     public OrderItemsSearchItemViewHolder(View itemView) : base(itemView)
     {

@@ -24,7 +24,7 @@ namespace Veltenex.Mobile.Droid.Views.Fragments
         TextView toolbarTitleTextView;
         TextView contractFullTextView;
 
-        protected override int ResourceLayoutId => 2131558511;
+        protected override int ResourceLayoutId => Resource.Layout.fragment_order_summary_request;
 
         protected override void InitView()
         {

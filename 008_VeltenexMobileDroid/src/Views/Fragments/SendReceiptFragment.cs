@@ -105,7 +105,7 @@ namespace Veltenex.Mobile.Droid.Views.Fragments
 
         private void InitRecyclerView ()
         {
-            emailsRecyclerView = View.FindViewById<RecyclerView>(2131362307);
+            emailsRecyclerView = View.FindViewById<RecyclerView>(Resource.Id.emailsRecyclerView);
             emailsRecyclerView.SetLayoutManager(new LinearLayoutManager(RequireActivity()));
             // The adapter starts from the view model's collection, so ViewModel must be set before
             // InitView runs.
@@ -117,11 +117,11 @@ namespace Veltenex.Mobile.Droid.Views.Fragments
         {
             additionalEmailInputLayout = View.FindViewById<TextInputLayout>(Resource.Id.additional_email_input_layout);
             addToListButton = View.FindViewById<Button>(Resource.Id.add_to_list_button);
-            infoTextView = View.FindViewById<TextView>(2131362424);
+            infoTextView = View.FindViewById<TextView>(Resource.Id.infoTextView);
             // Finds the same RecyclerView again; this returns the view InitRecyclerView already
             // configured.
-            emailsRecyclerView = View.FindViewById<RecyclerView>(2131362307);
-            emailsEmptyTextView = View.FindViewById<TextView>(2131362306);
+            emailsRecyclerView = View.FindViewById<RecyclerView>(Resource.Id.emailsRecyclerView);
+            emailsEmptyTextView = View.FindViewById<TextView>(Resource.Id.emailsEmptyTextView);
             sendButton = View.FindViewById<Button>(Resource.Id.send_button);
         }
 

@@ -93,9 +93,9 @@ public class SearchItemsForPurchaseOrderFragment : SMBaseClosableFragment<Search
         
         emptyViewLayoutRoot = View.FindViewById<ConstraintLayout>(Resource.Id.empty_state_layout_root);
         // Looked up by a raw numeric id rather than a Resource constant.
-        emptyViewTitleTextView = View.FindViewById<TextView>(2131362313);
+        emptyViewTitleTextView = View.FindViewById<TextView>(Resource.Id.emptyViewTitleTextView);
         emptyViewDescriptionTextView = View.FindViewById<TextView>(Resource.Id.empty_empty_description_tv);
-        sectionNameTextView = View.FindViewById<TextView>(2131363364);
+        sectionNameTextView = View.FindViewById<TextView>(Resource.Id.sectionNameTextView);
         
         InitChipsItemsRecyclerView();
         InitRecyclerView();
@@ -144,7 +144,7 @@ public class SearchItemsForPurchaseOrderFragment : SMBaseClosableFragment<Search
         chipItemsAdapter = new OrderItemsSearchChipItemsAdapter(ViewModel.ChipsCollection, RequireActivity());
         chipsItemsRecyclerView.SetAdapter(chipItemsAdapter);
             
-        var spacingValue = (int)Resources.GetDimension(2131166057);
+        var spacingValue = (int)Resources.GetDimension(Resource.Dimension.padding_micro);
         
         // Only the second spacing argument is set, giving spacing between chips and none on the
         // other axis.

@@ -57,7 +57,7 @@ public class SelectPurchaseOrderToLinkItemFragment : SMBaseClosableFragment<Sele
         purchaseOrdersScheduledToTextView = View.FindViewById<TextView>(Resource.Id.purchase_orders_scheduled_to_tv);
         // Reuses the same raw numeric id as the search screen's section label, here showing the
         // order count.
-        sectionNameTextView = View.FindViewById<TextView>(2131363364);
+        sectionNameTextView = View.FindViewById<TextView>(Resource.Id.sectionNameTextView);
         
         InitToolbarContent();
         InitPurchaseOrdersRecyclerView();

@@ -31,7 +31,7 @@ namespace Veltenex.Mobile.Droid.Views.Fragments.ServiceHistory
         RecyclerView filterOptionsRecyclerView;
         ServiceHistoryFilterOptionsAdapter adapter;
 
-        protected override int ResourceLayoutId => 2131558526;
+        protected override int ResourceLayoutId => Resource.Layout.fragment_service_history_filter_options;
         protected override int ToolbarBackButtonResId => DefaultToolbarId;
 
         /// <summary>

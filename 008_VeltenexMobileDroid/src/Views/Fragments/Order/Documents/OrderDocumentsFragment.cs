@@ -56,7 +56,7 @@ namespace Veltenex.Mobile.Droid.Views.Fragments.Order.Documents
         {
             // This must be set before base.ViewModelCreated so the base class already sees the
             // container id when it runs.
-            ViewModel.ErrorBannerContainerIdentifier = 2131362412;
+            ViewModel.ErrorBannerContainerIdentifier = Resource.Id.fragment_order_documents_error_banner_container;
             base.ViewModelCreated();
             
             // If no action has type Documents, FirstOrDefault returns null and IndexOf gives -1,
