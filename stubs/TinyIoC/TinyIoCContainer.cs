@@ -30,8 +30,6 @@ namespace TinyIoC
         [ThreadStatic]
         private static HashSet<Type> _constructing;
 
-        public static T TinyResolver<T>() where T : class => Current.Resolve<T>();
-
         public RegisterOptions Register<TRegister>() where TRegister : class => Register(typeof(TRegister), typeof(TRegister));
 
         public RegisterOptions Register<TRegister, TImplementation>() where TRegister : class where TImplementation : class, TRegister

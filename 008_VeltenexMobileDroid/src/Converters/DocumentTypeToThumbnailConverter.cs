@@ -25,7 +25,7 @@ public class DocumentTypeToThumbnailConverter : BaseBindingConverter<CoreMediaDo
 
     public DocumentTypeToThumbnailConverter()
     {
-        ThumbnailService = TinyIoCContainer.TinyResolver<IThumbnailService>();
+        ThumbnailService = TinyIoCContainer.Current.Resolve<IThumbnailService>();
     }
 
     public override Bitmap Convert(CoreMediaDocumentType value, string parameter)
