@@ -20,7 +20,7 @@ public class SmEditTextDecimalFormatController(EditText editText, int maxWholeDi
         if (allowSigns)
         {
             var numberFormat = culture.NumberFormat;
-            editText.KeyListener = (IKeyListener)DigitsKeyListener.GetInstance(
+            editText.KeyListener = DigitsKeyListener.GetInstance(
                 "0123456789" + numberFormat.NegativeSign + numberFormat.NumberDecimalSeparator + numberFormat.CurrencyGroupSeparator);
             editText.InputType |= InputTypes.NumberFlagSigned;
         }

@@ -49,7 +49,7 @@ namespace Veltenex.Mobile.Droid.Views.Abstract
             // The command runs 100 ms later, after the keyboard has had a chance to hide;
             // TimeSpan.Milliseconds gives 100 here because the span is under one second.
             View.PostDelayed(new Java.Lang.Runnable(() => ViewModel.GoBackCommand.Execute(null)),
-                             (long)TimeSpan.FromMilliseconds(100).Milliseconds);
+                             TimeSpan.FromMilliseconds(100).Milliseconds);
         }
 
         #endregion
@@ -104,7 +104,7 @@ namespace Veltenex.Mobile.Droid.Views.Abstract
                         homeFragment.ChildFragmentManager.PopBackStackImmediate();
                     }
                 }
-            }), (long)TimeSpan.FromMilliseconds(100).Milliseconds);
+            }), TimeSpan.FromMilliseconds(100).Milliseconds);
         }
 
         #endregion

@@ -341,7 +341,7 @@ public class OrderSummaryFragment : SMBaseBaseFragment
 
     protected override void ViewModelCreated()
     {
-        ((BaseOrderHeaderViewModel)ViewModel).ErrorBannerContainerIdentifier = Resource.Id.crossCuttingBannerContainer;
+        ViewModel.ErrorBannerContainerIdentifier = Resource.Id.crossCuttingBannerContainer;
 
         base.ViewModelCreated();
     }
@@ -680,7 +680,7 @@ public class OrderSummaryFragment : SMBaseBaseFragment
 
         // The actions adapter takes its initial items from the header view model. Its Items are
         // then kept in step by the one-way binding in DoBind.
-        actionItemsAdapter = new OrderDetailsActionItemsAdapter(((BaseOrderHeaderViewModel)ViewModel).ActionsCollection);
+        actionItemsAdapter = new OrderDetailsActionItemsAdapter(ViewModel.ActionsCollection);
         actionsRecyclerView.SetAdapter(actionItemsAdapter);
     }
 
@@ -698,7 +698,7 @@ public class OrderSummaryFragment : SMBaseBaseFragment
                 // The request's Show more link is visible only at 10 or more lines. Below that it
                 // is Gone.
                 requestShowMoreTextView.Visibility = requestTextView.LineCount >= 10 ? ViewStates.Visible : ViewStates.Gone;
-            }), (long)TimeSpan.FromMilliseconds(150).Milliseconds);
+            }), TimeSpan.FromMilliseconds(150).Milliseconds);
         };
     }
 
@@ -717,7 +717,7 @@ public class OrderSummaryFragment : SMBaseBaseFragment
                 // Show more appears only once the contract text reaches 10 or more lines. Shorter
                 // text hides it completely (Gone), so it takes no space.
                 contractInformationShowMoreTextView.Visibility = contractInformationTextView.LineCount >= 10 ? ViewStates.Visible : ViewStates.Gone;
-            }), (long)TimeSpan.FromMilliseconds(150).Milliseconds);
+            }), TimeSpan.FromMilliseconds(150).Milliseconds);
         };
         // The AfterTextChanged handler above reads this field only when it runs. Assigning the
         // field after the handler is attached works as long as the contract text is not changed

@@ -150,7 +150,7 @@ public class SlideMenuFragment : SMBaseBaseFragment<MenuViewModel>
         drawer.PostDelayed(new Runnable(() =>
         {
             commandToExecute.Execute(null);
-        }), (long)TimeSpan.FromMilliseconds(250).Milliseconds);
+        }), TimeSpan.FromMilliseconds(250).Milliseconds);
     }
 
     private DrawerLayout FindParentDrawerLayout()

@@ -110,7 +110,7 @@ namespace Veltenex.Mobile.Droid.Views.Fragments.ServiceHistory
 
             // TimeSpan.FromMilliseconds(100).Milliseconds is the millisecond component, which is
             // 100 here. Values of 1000 or more would wrap, for example 1500 gives 500.
-            View.PostDelayed(() => ViewModel.GoBackCommand.Execute(null), (long)TimeSpan.FromMilliseconds(100).Milliseconds);
+            View.PostDelayed(() => ViewModel.GoBackCommand.Execute(null), TimeSpan.FromMilliseconds(100).Milliseconds);
         }
 
         protected override void OnToolbarNavigationClick(object sender, AndroidX.AppCompat.Widget.Toolbar.NavigationClickEventArgs e)

@@ -33,7 +33,7 @@ public class SettingsFragment : SMBaseBaseFragment<SettingsViewModel>
     {
         base.OnToolbarNavigationClick(sender, e);
         
-        ((BaseCoreCompatActivity)MainActivity.Instance).GoBack();
+        MainActivity.Instance.GoBack();
     }
 
     protected override void OnNavigateRequested(NavigationRoutes navigationRoute, object navigationParam = null)
