@@ -3,7 +3,7 @@
 import json, os, re, shutil, sys
 
 ROOT = os.path.dirname(os.path.dirname(os.path.abspath(__file__)))
-PROJECTS = [('003', '003_MobileCoreCommonDroid'), ('004', '004_MobileCoreFormsDroid'), ('008', '008_VeltenexMobileDroid')]
+PROJECTS = [('003', 'Mobile.Core.Common.Droid'), ('004', 'Mobile.Core.Forms.Droid'), ('008', 'Veltenex.Mobile.Droid')]
 NESTED = {'anim': 'Animation', 'animator': 'Animator', 'array': 'Array', 'attr': 'Attribute', 'bool': 'Boolean',
           'color': 'Color', 'dimen': 'Dimension', 'drawable': 'Drawable', 'font': 'Font', 'id': 'Id', 'integer': 'Integer',
           'interpolator': 'Interpolator', 'layout': 'Layout', 'menu': 'Menu', 'mipmap': 'Mipmap', 'plurals': 'Plurals',

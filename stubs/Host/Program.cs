@@ -1,4 +1,4 @@
-// Stands in for Android starting the app: reads 008's AndroidManifest.xml, creates the application class and the launcher
+// Stands in for Android starting the app: reads Veltenex.Mobile.Droid's AndroidManifest.xml, creates the application class and the launcher
 // activity, runs the main-thread queue, prints the screen as text and feeds it taps, typing and the back key from input lines.
 // Usage: Veltenex.Host <data folder>; then lines `tap <id>`, `hold <id>` (long press), `type <id> <text>`, `back`, `wait <seconds>`
 // (timers such as a minimum loading time run meanwhile), `pick <file>` (the file the next camera, gallery or file pick hands over),

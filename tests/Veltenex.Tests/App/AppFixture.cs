@@ -70,7 +70,7 @@ public sealed class AppFixture : IDisposable
         container.Register(Fake.Of<IPathUtility>(Directory.CreateTempSubdirectory("veltenex-app").FullName));
         foreach (var type in AndroidOnly)
             typeof(Fake).GetMethod(nameof(Fake.Register)).MakeGenericMethod(type).Invoke(null, []);
-        container.Register<ISupportInformation>(new global::Mobile.Core.Common.Droid.Services.SupportInformation()); // 003's, on the Android stand-in
+        container.Register<ISupportInformation>(new global::Mobile.Core.Common.Droid.Services.SupportInformation()); // Mobile.Core.Common.Droid's, on the Android stand-in
         container.Register<ICoreMediaPicker>(new global::Mobile.Core.Common.Droid.Services.CoreDroidMediaPicker()); // Android's own; picks what the test queues
         container.Resolve<IDatabaseManager>().CreateDatabaseAsync().Wait();
     }
@@ -298,7 +298,7 @@ public class Fake : DispatchProxy
                     .Invoke(new global::Mobile.Core.Common.Droid.PathUtility(), [args[0], result]);
         }
         else if (Root != null && !args.OfType<DocumentPaths>().Any())
-            result = method.Invoke(new global::Mobile.Core.Common.Droid.PathUtility(), args); // file work on given paths: 003's Android implementation
+            result = method.Invoke(new global::Mobile.Core.Common.Droid.PathUtility(), args); // file work on given paths: Mobile.Core.Common.Droid's Android implementation
         else if (type == typeof(TimeoutHandler))
             result = new TimeoutHandler { InnerHandler = new HttpClientHandler() };
         else if (method.Name.StartsWith("Save") || method.Name.StartsWith("Store"))

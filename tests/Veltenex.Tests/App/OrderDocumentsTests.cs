@@ -11,7 +11,7 @@ using static Veltenex.Tests.App.AppFixture;
 
 namespace Veltenex.Tests.App;
 
-// An order's documents; the camera and file pickers are Android's own (003) over the stand-in's queue.
+// An order's documents; the camera and file pickers are Android's own (Mobile.Core.Common.Droid) over the stand-in's queue.
 [Collection("App")]
 public class OrderDocumentsTests
 {

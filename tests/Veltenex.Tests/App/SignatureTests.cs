@@ -19,7 +19,7 @@ using static Veltenex.Tests.App.AppFixture;
 
 namespace Veltenex.Tests.App;
 
-// The signatures of an order and a new signature drawn on 003's signature pad.
+// The signatures of an order and a new signature drawn on Mobile.Core.Common.Droid's signature pad.
 [Collection("App")]
 public class SignatureTests
 {
@@ -48,7 +48,7 @@ public class SignatureTests
         Fake.Answers.Enqueue(1);
         var opened = await NavigatedAsync(list, () => list.CreateNewSignatureCommand.ExecuteAsync(null));
         Assert.Equal(NavigationRoutes.OrderSignaturesCreate, opened.NavigationRoute);
-        // OrderSignaturesFragment opens CreateSignatureFragment with the parameter; its pad is 003's SignaturePadView.
+        // OrderSignaturesFragment opens CreateSignatureFragment with the parameter; its pad is Mobile.Core.Common.Droid's SignaturePadView.
         Application.Context.StartActivity(new Intent(Application.Context, typeof(AppCompatActivity)));
         RunMainQueue();
         var host = (AppCompatActivity)ActivityThread.Current;

@@ -18,7 +18,7 @@ using Xunit;
 
 namespace Veltenex.Tests.Droid;
 
-// 006's binding set, target bindings and fragment base on the Android stand-in (its main queue is shared, so these run one at a time).
+// Mobile.Core.Mvvm.Droid's binding set, target bindings and fragment base on the Android stand-in (its main queue is shared, so these run one at a time).
 [Collection("Android main queue")]
 public class MvvmDroidTests
 {

@@ -44,7 +44,7 @@ public class FromTheStartTests
         return (output.ToString().Split("\n> "), (Store)server.Services.GetService(typeof(Store)), folder);
     }
 
-    // From the order's kebab: every action sheet crashed (no icon names on the 007 enums), the request field took no tap, the
+    // From the order's kebab: every action sheet crashed (no icon names on the Veltenex.Mobile.Core enums), the request field took no tap, the
     // request sheet's Save sat in its hidden header, and the date picker's OK dropped the date. The login before it registered
     // no push token: nothing handed Firebase's device token to the app (its messaging service was missing). The new order's
     // Items opened under the live order's summary (its frame came first in the home screen).
