@@ -59,7 +59,18 @@ public class TextView : View
     public virtual string Hint { get; set; }
     public virtual string Error { get; set; }
     public virtual ImeAction ImeOptions { get; set; }
-    public virtual InputTypes InputType { get; set; } = InputTypes.ClassText;
+    InputTypes inputType = InputTypes.ClassText;
+    /// <summary>As on Android, a number class also installs the default digits key listener (this stand-in's en-US digits), replacing the one set before.</summary>
+    public virtual InputTypes InputType
+    {
+        get => inputType;
+        set
+        {
+            inputType = value;
+            if (((int)value & 0xF) == (int)InputTypes.ClassNumber)
+                KeyListener = global::Android.Text.Method.DigitsKeyListener.GetInstance("0123456789" + (value.HasFlag(InputTypes.NumberFlagSigned) ? "-+" : "") + (value.HasFlag(InputTypes.NumberFlagDecimal) ? "." : ""));
+        }
+    }
     public virtual IKeyListener KeyListener { get; set; }
     public virtual IMovementMethod MovementMethod { get; set; }
     /// <summary>With LinkMovementMethod, a tap on the text lands on its (first) link, whose span takes the click.</summary>
@@ -154,7 +165,7 @@ public class TextView : View
     public virtual void SetLinkTextColor(Color color) { }
     public virtual void SetHintTextColor(Color color) { }
     public virtual void SetCursorVisible(bool visible) { }
-    public virtual void SetRawInputType(InputTypes type) => InputType = type;
+    public virtual void SetRawInputType(InputTypes type) => inputType = type;
     public virtual void SetSingleLine(bool singleLine) => MaxLines = singleLine ? 1 : int.MaxValue;
     public virtual void SetCompoundDrawablesWithIntrinsicBounds(Drawable left, Drawable top, Drawable right, Drawable bottom) { }
     public virtual void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom) { }

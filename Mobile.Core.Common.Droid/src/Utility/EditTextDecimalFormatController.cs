@@ -88,13 +88,15 @@ public class EditTextDecimalFormatController : Java.Lang.Object, IInputFilter, I
 
     public void Activate()
     {
+        // Set before the key listener, because a number input type installs the default digits
+        // listener in its place.
+        EditText.InputType = Android.Text.InputTypes.ClassNumber | Android.Text.InputTypes.NumberFlagDecimal;
         // Only digits and the two separators can be typed, so a sign cannot be entered.
         EditText.KeyListener =
             (IKeyListener)DigitsKeyListener.GetInstance("0123456789" + DecimalSeparator + GroupSeparator);
         // Replaces any filters already set on the field.
         EditText.SetFilters(new IInputFilter[] { this });
         EditText.AddTextChangedListener(this);
-        EditText.InputType = Android.Text.InputTypes.ClassNumber | Android.Text.InputTypes.NumberFlagDecimal;
     }
 
     public OptionalResult<decimal> Number

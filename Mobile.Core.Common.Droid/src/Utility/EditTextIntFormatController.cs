@@ -57,11 +57,13 @@ public class EditTextIntFormatController : Java.Lang.Object, IInputFilter, IText
 
     public void Activate()
     {
+        // Set before the key listener, because a number input type installs the default digits
+        // listener in its place.
+        EditText.InputType = Android.Text.InputTypes.ClassNumber;
         // Only digits and the group separator can be typed, so a sign cannot be entered.
         EditText.KeyListener = (IKeyListener)DigitsKeyListener.GetInstance("0123456789" + GroupSeparator);
         EditText.SetFilters(new IInputFilter[] { this });
         EditText.AddTextChangedListener(this);
-        EditText.InputType = Android.Text.InputTypes.ClassNumber;
     }
 
     public OptionalResult<int> Number

@@ -40,6 +40,13 @@ public class FormatControllerTests
     }
 
     [Fact]
+    public void Decimal_controller_takes_the_decimal_comma_of_its_culture()
+    {
+        var editText = Type("12,5", e => new EditTextDecimalFormatController(e, 5, 2, CultureInfo.GetCultureInfo("de-DE")).Activate());
+        Assert.Equal("12,5", editText.Text);
+    }
+
+    [Fact]
     public void Currency_field_refuses_a_second_decimal_separator()
     {
         var editText = Type("1.2.5", e => e.FormatAsCurrency(Culture));

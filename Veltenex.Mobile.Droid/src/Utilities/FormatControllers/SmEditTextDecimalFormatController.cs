@@ -20,9 +20,9 @@ public class SmEditTextDecimalFormatController(EditText editText, int maxWholeDi
         if (allowSigns)
         {
             var numberFormat = culture.NumberFormat;
+            editText.InputType |= InputTypes.NumberFlagSigned;
             editText.KeyListener = DigitsKeyListener.GetInstance(
                 "0123456789" + numberFormat.NegativeSign + numberFormat.NumberDecimalSeparator + numberFormat.CurrencyGroupSeparator);
-            editText.InputType |= InputTypes.NumberFlagSigned;
         }
     }
 }
