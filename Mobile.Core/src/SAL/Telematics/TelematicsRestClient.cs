@@ -34,11 +34,11 @@ namespace Mobile.Core.SAL.Telematics
             // stored response; calling it again picks up a newer token.
             UpdateTelematicsConfigurationResponse();
 
-            // A single HttpClient is created per instance and reused for every request, so its
-            // 30-second Timeout applies to all of them.
+            // A single HttpClient is created per instance and reused for every request. Its timeout
+            // is infinite, so the per-request timeout set through SetTimeout governs each call.
             Client = new HttpClient(HttpClientHandlerFactory.GetHttpClientHandler(enableCompression: true))
             {
-                Timeout = DefaultTimeOut
+                Timeout = System.Threading.Timeout.InfiniteTimeSpan
             };
         }
 
@@ -51,8 +51,6 @@ namespace Mobile.Core.SAL.Telematics
             Logger.Info($"{request.Method.ToString()} {request.RequestUri.ToString()}");
 
             EnsureRequestHeaders(request);
-            // The per-request timeout is set here, while the client-wide Timeout stays at 30
-            // seconds.
             request.SetTimeout(timeOut);
             return await Client.RequestAsync(request).ConfigureAwait(false);
         }
