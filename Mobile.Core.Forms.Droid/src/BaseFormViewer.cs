@@ -254,14 +254,14 @@ public class BaseFormViewer : BaseCoreCompatActivity
         SearchResultHighlighter = new SearchResultHighlighter(this);
         // To display the first PDF for a certain URI, call the static method NewInstance with your desired document and (optionally) configuration.
         PdfFragment = SupportFragmentManager.FindFragmentById(Resource.Id.pdfFragment) as PdfFragment;
-        // An existing fragment, such as one restored after a configuration change, is reused, and
-        // the highlighter is then not added as a drawable provider.
+        // An existing fragment, such as one restored after a configuration change, is reused; the
+        // new highlighter is added as a drawable provider either way.
         if (PdfFragment == null)
         {
             PdfFragment = PdfFragment.NewInstance(docUri, configuration);
-            PdfFragment.AddDrawableProvider(SearchResultHighlighter);
             SupportFragmentManager.BeginTransaction().Replace(Resource.Id.pdfFragment, PdfFragment).Commit();
         }
+        PdfFragment.AddDrawableProvider(SearchResultHighlighter);
     }
 
     private void HighlightResults(IList<SearchResult> results)
