@@ -6,17 +6,17 @@ namespace Mobile.Core.Mvvm.Droid.Bindings.Converters
     public class BoolVisibilityInvisibleConverter : BaseBindingConverter<bool, ViewStates>
     {
         /// <summary>
-        /// True hides the view with Invisible, so it keeps its layout space; ConvertBack returns
-        /// true only for Invisible.
+        /// True shows the view and false hides it with Invisible, so it keeps its layout space;
+        /// ConvertBack returns true only for Visible.
         /// </summary>
         public override ViewStates Convert(bool value, object parameter)
         {
-            return value ? ViewStates.Invisible : ViewStates.Visible;
+            return value ? ViewStates.Visible : ViewStates.Invisible;
         }
 
         public override bool ConvertBack(ViewStates value, object parameter)
         {
-            return value == ViewStates.Invisible;
+            return value == ViewStates.Visible;
         }
     }
 }

@@ -7,7 +7,7 @@ namespace Mobile.Core.Mvvm.Droid.Bindings.Converters
     public class BoolVisibilityInvisibleInvertedConverter : BaseBindingConverter<bool, ViewStates>
     {
         /// <summary>
-        /// True gives Invisible and false gives Visible, the same mapping as
+        /// True gives Invisible and false gives Visible, the inverse of
         /// BoolVisibilityInvisibleConverter.
         /// </summary>
         public override ViewStates Convert(bool value, object parameter)
