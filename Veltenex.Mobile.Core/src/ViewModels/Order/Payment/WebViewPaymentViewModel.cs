@@ -2,6 +2,7 @@ using Veltenex.Mobile.Core.Entities.PaymentApi;
 using Veltenex.Mobile.Core.Managers.Order.Payments;
 using Veltenex.Mobile.Core.ViewModels.Abstract;
 using Veltenex.Mobile.Core.ViewModels.Navigation.Parameters;
+using Veltenex.Mobile.Core.Resources;
 using Mobile.Core.Mvvm.Common.Commands;
 using Mobile.Core.Mvvm.Common.Navigation;
 using Mobile.Core.Utilities;
@@ -53,8 +54,10 @@ public class WebViewPaymentViewModel : SMBasePageViewModel, IPageParameter<Payme
         }
         catch (Exception ex)
         {
-            // Any failure, including parsing or recording, is logged and the page still closes.
+            // Any failure, including parsing or recording, is logged and shown, and the page still
+            // closes.
             Logger.Error(ex);
+            Toast.ShowToast(AppStrings.SomethingWrong);
             GoBack();
         }
     }
